@@ -1,0 +1,20 @@
+using System.Collections;
+using PELRILOR.Rugby.Database;
+
+using UnityEngine;
+
+using TournamentType = GameData.TournamentType;
+
+namespace PELRILOR.Rugby.Menu
+{
+	public class SeasonSelectionViewController : ViewController
+	{
+		/// <summary>
+		/// There is nothing to set up; the coroutine ends on its first step.
+		/// </summary>
+		public override IEnumerator Init()
+		{
+            yield break;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace uUnit
+{
+    namespace Renderer
+    {
+        /// <summary>
+        /// Column used to order results in the renderer.
+        /// </summary>
+        enum SortColumn
+        {
+            Name, Result, Duration
+        }
+    }
+}
