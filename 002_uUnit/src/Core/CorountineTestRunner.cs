@@ -53,7 +53,7 @@ namespace uUnit.Core {
         {
             _runTests = false;
             // Checked before each test, so the current test completes and the following ones stay
-            // Waiting.
+            // Pending.
             _testContext.CancelTests = true;
         }
 
@@ -189,12 +189,12 @@ namespace uUnit.Core {
                 }
 
                 Type testClass = test.TestMethod.DeclaringType;
-                // The instance is fetched before the status check, so even non-Waiting tests can
+                // The instance is fetched before the status check, so even non-Pending tests can
                 // trigger fixture setup and cleanup.
                 var classInstance = GetTestClassInstance(testClass, test.FixtureSetup, test.FixtureTearDown, test.TidyUp);
 
-                // Only Waiting tests run; tests already run or excluded are passed over.
-                if (test.InstanceStatus == TestInstanceStatus.Waiting)
+                // Only Pending tests run; tests already run or excluded are passed over.
+                if (test.InstanceStatus == TestInstanceStatus.Pending)
                 {
                     //set flags
                     test.InstanceStatus = TestInstanceStatus.Executing;

@@ -17,7 +17,7 @@ namespace uUnit.Core.Runner
         }
 
         public TestInstanceOutcome TestInstanceOutcome { get; private set; }
-        public TimeSpan Duration { get; private set; }
+        public TimeSpan Duration { get; set; }
         public AssertionExceptionBase Exception { get; private set; }
     }
 }
