@@ -515,7 +515,7 @@ public class testcase {
         this.categoriesField = new System.Collections.Generic.List<category>();
     }
     
-    [System.Xml.Serialization.XmlArrayAttribute(Order=0)]
+    [System.Xml.Serialization.XmlArrayAttribute()]
     [System.Xml.Serialization.XmlArrayItemAttribute("category", IsNullable=false)]
     public System.Collections.Generic.List<category> categories {
         get {
