@@ -359,7 +359,7 @@ namespace uUnit.Core
         private string ConcatinatedOutput(List<ILoggableOutput> output)
         {
             // Each output item goes on its own line.
-            return string.Join(Environment.NewLine, output.Select(x => x.ToString()).ToArray());
+            return string.Join(Environment.NewLine, output.Select(x => x.Message).ToArray());
         }
     }
 }
