@@ -193,7 +193,7 @@ namespace uUnit.Core
                 TestTearDown = tearDown,
                 FixtureTearDown = fixtureTearDown,
                 TidyUp = tidyup,
-                InstanceOutcome = initialInstanceStatus == TestInstanceStatus.Ignored ? TestInstanceOutcome.Ignored : TestInstanceOutcome.Inconclusive,
+                InstanceOutcome = initialInstanceStatus == TestInstanceStatus.Ignored ? TestInstanceOutcome.Ignored : TestInstanceOutcome.Pending,
                 Duration = TimeSpan.Zero
             };
 
