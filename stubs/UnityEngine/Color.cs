@@ -1,0 +1,57 @@
+// A plain stand-in for the Unity engine, not the real one: an RGBA colour of floats.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Color
+	{
+		public float r;
+		public float g;
+		public float b;
+		public float a;
+
+		public Color(float r, float g, float b, float a)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = a;
+		}
+
+		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+
+		public static Color white { get { return new Color(1f, 1f, 1f); } }
+		public static Color black { get { return new Color(0f, 0f, 0f); } }
+		public static Color red { get { return new Color(1f, 0f, 0f); } }
+		public static Color green { get { return new Color(0f, 1f, 0f); } }
+		public static Color blue { get { return new Color(0f, 0f, 1f); } }
+		public static Color yellow { get { return new Color(1f, 0.92f, 0.016f); } }
+		public static Color cyan { get { return new Color(0f, 1f, 1f); } }
+		public static Color magenta { get { return new Color(1f, 0f, 1f); } }
+		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f); } }
+		public static Color gray { get { return grey; } }
+
+		/// <summary>This gamma (sRGB) colour in linear space; alpha is kept.</summary>
+		public Color linear
+		{
+			get { return new Color(ToLinear(r), ToLinear(g), ToLinear(b), a); }
+		}
+
+		static float ToLinear(float c)
+		{
+			return c <= 0.04045f ? c / 12.92f : (float)Math.Pow((c + 0.055f) / 1.055f, 2.4f);
+		}
+
+		public static Color Lerp(Color a, Color b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+		}
+	}
+}
