@@ -1,8 +1,21 @@
-// A plain stand-in for the Unity engine's Behaviour, not the real one.
+// A plain stand-in for the Unity engine, not the real one: a component that can be switched on and off.
 namespace UnityEngine
 {
 	public class Behaviour : Component
 	{
-		public bool enabled { get; set; }
+		bool enabledValue = true;
+
+		/// <summary>Switching a MonoBehaviour on or off sends it OnEnable or OnDisable while its GameObject is active.</summary>
+		public bool enabled
+		{
+			get { return enabledValue; }
+			set
+			{
+				if (value == enabledValue) return;
+				enabledValue = value;
+				MonoBehaviour mb = this as MonoBehaviour;
+				if (mb != null) mb.UpdateEnabledState();
+			}
+		}
 	}
 }

@@ -1,0 +1,22 @@
+// A plain stand-in for the Unity engine, not the real one: the IMGUI event that OnGUI reads, set by the host loop.
+namespace UnityEngine
+{
+	public enum EventType
+	{
+		MouseDown = 0,
+		Repaint = 7,
+		Layout = 8,
+		mouseDown = 0,
+		layout = 8,
+	}
+
+	public class Event
+	{
+		public static Event current { get; internal set; }
+
+		public EventType type { get; internal set; }
+		public int button { get; internal set; }
+		public Vector2 mousePosition { get; internal set; }
+		public bool isMouse { get { return type == EventType.MouseDown; } }
+	}
+}
