@@ -68,7 +68,9 @@ namespace UnityEngine
 		static float WrapDegrees(float angle)
 		{
 			angle %= 360f;
-			return angle < 0f ? angle + 360f : angle;
+			if (angle < 0f)
+				angle += 360f;
+			return angle >= 360f || angle == 0f ? 0f : angle;
 		}
 
 		void ToMatrix(out float m00, out float m02, out float m10, out float m11, out float m12, out float m20, out float m22)
