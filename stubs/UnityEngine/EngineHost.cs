@@ -156,7 +156,7 @@ namespace UnityEngine
 		public static void SetJoystickNames(params string[] names) { Input.joystickNames = (string[])names.Clone(); }
 
 		/// <summary>Sends a message (OnCollisionEnter, OnAnimatorMove...) to every script on an active GameObject.</summary>
-		internal static void SendMessageToBehaviours(GameObject go, string message, object arg = null)
+		internal static void SendToBehaviours(GameObject go, string message, object arg = null)
 		{
 			if (!go.activeInHierarchy) return;
 			foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
