@@ -1,4 +1,4 @@
-// A plain stand-in for the Unity engine, not the real one: an Animator that keeps its parameters, layer weights and the state last played; no clips are sampled and there is no root motion.
+// A plain stand-in for the Unity engine, not the real one: an Animator that keeps its parameters, layer weights and the state last played, and moves on each frame; no clips are sampled and there is no root motion.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -28,8 +28,8 @@ namespace UnityEngine
 
 	public struct MatchTargetWeightMask
 	{
-		public Vector3 positionXYZWeight;
-		public float rotationWeight;
+		readonly Vector3 positionXYZWeight;
+		readonly float rotationWeight;
 
 		public MatchTargetWeightMask(Vector3 positionXYZWeight, float rotationWeight)
 		{
@@ -47,7 +47,6 @@ namespace UnityEngine
 	public class AnimationClipPair
 	{
 		public AnimationClip originalClip;
-		public AnimationClip overrideClip;
 	}
 
 	public class RuntimeAnimatorController : Object
@@ -81,7 +80,6 @@ namespace UnityEngine
 	public struct AnimationInfo
 	{
 		public AnimationClip clip;
-		public float weight;
 	}
 
 	public class Animator : Behaviour
@@ -93,6 +91,23 @@ namespace UnityEngine
 		readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 		readonly Dictionary<int, AnimatorStateInfo> states = new Dictionary<int, AnimatorStateInfo>();
 		readonly AnimationClip clip = new AnimationClip();
+
+		static Animator()
+		{
+			EngineHost.AnimationHook += AnimateAll;
+		}
+
+		// Each frame every enabled animator on an active object moves on, then its scripts take the (absent) root motion.
+		static void AnimateAll(float deltaTime)
+		{
+			foreach (Animator animator in FindObjectsOfType<Animator>())
+			{
+				if (!animator.enabled)
+					continue;
+				animator.Update(deltaTime);
+				EngineHost.SendToBehaviours(animator.gameObject, "OnAnimatorMove");
+			}
+		}
 
 		public float speed { get; set; } = 1f;
 		public bool applyRootMotion { get; set; }
@@ -106,7 +121,6 @@ namespace UnityEngine
 			return (int)(Crc32.Update(0xFFFFFFFFu, bytes, 0, bytes.Length) ^ 0xFFFFFFFFu);
 		}
 
-		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
 		public void SetFloat(int id, float value) { floats[id] = value; }
 
 		/// <summary>Moves the parameter towards value, most of the way over dampTime seconds.</summary>
@@ -116,17 +130,13 @@ namespace UnityEngine
 			floats[id] = dampTime > 0f ? current + (value - current) * Mathf.Clamp01(deltaTime / dampTime) : value;
 		}
 
-		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-
 		public float GetFloat(int id)
 		{
 			float value;
 			return floats.TryGetValue(id, out value) ? value : 0f;
 		}
 
-		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { bools[id] = value; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 
 		public bool GetBool(int id)
 		{
@@ -139,16 +149,9 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { bools[id] = true; }
-		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
 		public void ResetTrigger(int id) { bools[id] = false; }
 
 		public void SetLayerWeight(int layerIndex, float weight) { layerWeights[layerIndex] = weight; }
-
-		public float GetLayerWeight(int layerIndex)
-		{
-			float weight;
-			return layerWeights.TryGetValue(layerIndex, out weight) ? weight : (layerIndex == 0 ? 1f : 0f);
-		}
 
 		/// <summary>Makes the named state current on the layer (-1: the base layer) at normalizedTime (default: its start).</summary>
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -193,7 +196,7 @@ namespace UnityEngine
 
 		public AnimationInfo[] GetCurrentAnimationClipState(int layerIndex)
 		{
-			return new[] { new AnimationInfo { clip = clip, weight = 1f } };
+			return new[] { new AnimationInfo { clip = clip } };
 		}
 
 		public bool IsInTransition(int layerIndex) { return false; }

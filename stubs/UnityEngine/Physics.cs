@@ -103,6 +103,11 @@ namespace UnityEngine
 		Vector3 torque;
 		internal bool onGround;
 
+		static Rigidbody()
+		{
+			EngineHost.FixedStepHook += Physics.Simulate;
+		}
+
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;

@@ -14,30 +14,18 @@ namespace UnityEngine
 		public bool useLightProbes { get; set; }
 		public Transform lightProbeAnchor { get; set; }
 
-		public Material sharedMaterial
-		{
-			get { return shared.Length > 0 ? shared[0] : null; }
-			set
-			{
-				sharedMaterials = new[] { value };
-			}
-		}
+		public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } }
+		public Material[] sharedMaterials { get { return (Material[])shared.Clone(); } }
 
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])shared.Clone(); }
-			set
-			{
-				shared = value == null ? new Material[0] : (Material[])value.Clone();
-				instanced = false;
-			}
-		}
-
-		/// <summary>This renderer's own copy of its first material, made on first use.</summary>
+		/// <summary>This renderer's own copy of its first material, made on first use; a material set here is its own.</summary>
 		public Material material
 		{
 			get { return materials.Length > 0 ? shared[0] : null; }
-			set { sharedMaterial = value; }
+			set
+			{
+				shared = new[] { value };
+				instanced = true;
+			}
 		}
 
 		/// <summary>This renderer's own copies of its materials, made on first use.</summary>
@@ -54,7 +42,6 @@ namespace UnityEngine
 				}
 				return (Material[])shared.Clone();
 			}
-			set { sharedMaterials = value; }
 		}
 	}
 
@@ -85,36 +72,17 @@ namespace UnityEngine
 
 	public class Mesh : Object
 	{
-		public Vector3[] vertices { get; set; } = new Vector3[0];
+		public Vector3[] vertices { get { return new Vector3[0]; } }
 		public Bounds bounds { get; set; }
 		public int blendShapeCount { get { return 0; } }
-
-		internal Mesh Copy()
-		{
-			return new Mesh { name = name, vertices = (Vector3[])vertices.Clone(), bounds = bounds };
-		}
 	}
 
 	public class MeshFilter : Component
 	{
 		Mesh own;
 
-		public Mesh sharedMesh { get; set; }
-
-		/// <summary>This filter's own copy of its mesh, made on first use (a new empty mesh when it has none).</summary>
-		public Mesh mesh
-		{
-			get
-			{
-				if (own == null || own != sharedMesh)
-				{
-					own = sharedMesh != null ? sharedMesh.Copy() : new Mesh();
-					sharedMesh = own;
-				}
-				return own;
-			}
-			set { own = sharedMesh = value; }
-		}
+		/// <summary>This filter's own mesh, made on first use (empty: there are no mesh assets).</summary>
+		public Mesh mesh { get { return own ?? (own = new Mesh()); } }
 	}
 
 	public class TextMesh : Component
@@ -156,8 +124,8 @@ namespace UnityEngine
 
 		public Color color
 		{
-			get { return GetValue("_Color", Color.white); }
-			set { properties["_Color"] = value; }
+			get { return GetValue<Vector4>("_Color", Color.white); }
+			set { SetColor("_Color", value); }
 		}
 
 		public Texture mainTexture
@@ -171,8 +139,10 @@ namespace UnityEngine
 
 		public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
 		public float GetFloat(string propertyName) { return GetValue(propertyName, 0f); }
-		public void SetColor(string propertyName, Color value) { properties[propertyName] = value; }
+		// Colours and vectors share one store, as a shader's colour property is a vector of four.
+		public void SetColor(string propertyName, Color value) { properties[propertyName] = (Vector4)value; }
 		public void SetVector(string propertyName, Vector4 value) { properties[propertyName] = value; }
+		public Vector4 GetVector(string propertyName) { return GetValue(propertyName, Vector4.zero); }
 		public void SetMatrix(string propertyName, Matrix4x4 value) { properties[propertyName] = value; }
 		public void SetTexture(string propertyName, Texture value) { properties[propertyName] = value; }
 		public Texture GetTexture(string propertyName) { return GetValue<Texture>(propertyName, null); }

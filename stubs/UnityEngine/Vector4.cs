@@ -20,6 +20,28 @@ namespace UnityEngine
 
 		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
 
+		/// <summary>True when the two are closer than 1e-5.</summary>
+		public static bool operator ==(Vector4 a, Vector4 b)
+		{
+			float x = a.x - b.x, y = a.y - b.y, z = a.z - b.z, w = a.w - b.w;
+			return x * x + y * y + z * z + w * w < 1e-10f;
+		}
+
+		public static bool operator !=(Vector4 a, Vector4 b) { return !(a == b); }
+
+		public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
+		public static implicit operator Vector4(Vector2 v) { return new Vector4(v.x, v.y, 0f, 0f); }
+
+		public override bool Equals(object other)
+		{
+			if (!(other is Vector4))
+				return false;
+			Vector4 v = (Vector4)other;
+			return x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z) && w.Equals(v.w);
+		}
+
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
+
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
