@@ -13,18 +13,16 @@ static class Program
 	static int Main()
 	{
 		EngineHost.IsEditor = true;
-		new GameObject("uUnit").AddComponent<ExampleTestManager>();
+		var manager = new GameObject("uUnit").AddComponent<ExampleTestManager>();
 		int frames = 0;
 		do
 		{
+			DrawnText.Take();
 			EngineHost.Frame();
 		}
-		while (EngineHost.CoroutinesRunning && ++frames < MaxFrames);
+		while (EngineHost.HasRunningCoroutines(manager) && ++frames < MaxFrames);
 
-		foreach (var label in EngineHost.Labels)
-		{
-			Console.WriteLine(label);
-		}
-		return EngineHost.CoroutinesRunning ? 1 : 0;
+		Console.WriteLine(string.Join(Environment.NewLine, DrawnText.Take()));
+		return EngineHost.HasRunningCoroutines(manager) ? 1 : 0;
 	}
 }

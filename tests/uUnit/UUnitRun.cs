@@ -34,11 +34,14 @@ namespace uUnitTests
 			{
 				var host = new GameObject("uUnit");
 				var manager = host.AddComponent<Manager>();
+				DrawnText.Take();
 				EngineHost.Frame();
-				FirstFrameLabels = EngineHost.Labels.ToList();
-				for (Frames = 1; EngineHost.CoroutinesRunning && Frames < 200; Frames++)
+				FirstFrameLabels = DrawnText.Take().ToList();
+				for (Frames = 1; EngineHost.HasRunningCoroutines(manager) && Frames < 200; Frames++)
+				{
 					EngineHost.Frame();
-				LastFrameLabels = EngineHost.Labels.ToList();
+					LastFrameLabels = DrawnText.Take().ToList();
+				}
 				var runner = (ITestRunner)typeof(TestManagerBase).GetField("_runner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
 				Tests = runner.TestStatuses.ToList();
 				ObjectsLeft = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)).Select(x => x.name).ToList();
