@@ -43,22 +43,24 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>The text that labels and boxes drew in the repaint passes since the host last took it.</summary>
+	/// <summary>What the renderer would draw as text: the labels and boxes of the latest frame's repaint pass.</summary>
 	public static class DrawnText
 	{
 		static readonly List<string> lines = new List<string>();
+		static Event pass;
 
-		public static string[] Take()
-		{
-			string[] taken = lines.ToArray();
-			lines.Clear();
-			return taken;
-		}
+		public static IList<string> LastFrame { get { return lines.AsReadOnly(); } }
 
 		internal static void Draw(string text)
 		{
-			if (Event.current != null && Event.current.type == EventType.Repaint)
-				lines.Add(text);
+			if (Event.current == null || Event.current.type != EventType.Repaint)
+				return;
+			if (pass != Event.current)
+			{
+				lines.Clear();
+				pass = Event.current;
+			}
+			lines.Add(text);
 		}
 	}
 
