@@ -17,12 +17,11 @@ static class Program
 		int frames = 0;
 		do
 		{
-			DrawnText.Take();
 			EngineHost.Frame();
 		}
 		while (EngineHost.HasRunningCoroutines(manager) && ++frames < MaxFrames);
 
-		Console.WriteLine(string.Join(Environment.NewLine, DrawnText.Take()));
+		Console.WriteLine(string.Join(Environment.NewLine, DrawnText.LastFrame));
 		return EngineHost.HasRunningCoroutines(manager) ? 1 : 0;
 	}
 }

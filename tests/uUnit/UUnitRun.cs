@@ -34,14 +34,11 @@ namespace uUnitTests
 			{
 				var host = new GameObject("uUnit");
 				var manager = host.AddComponent<Manager>();
-				DrawnText.Take();
 				EngineHost.Frame();
-				FirstFrameLabels = DrawnText.Take().ToList();
+				FirstFrameLabels = DrawnText.LastFrame.ToList();
 				for (Frames = 1; EngineHost.HasRunningCoroutines(manager) && Frames < 200; Frames++)
-				{
 					EngineHost.Frame();
-					LastFrameLabels = DrawnText.Take().ToList();
-				}
+				LastFrameLabels = DrawnText.LastFrame.ToList();
 				var runner = (ITestRunner)typeof(TestManagerBase).GetField("_runner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
 				Tests = runner.TestStatuses.ToList();
 				ObjectsLeft = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)).Select(x => x.name).ToList();
