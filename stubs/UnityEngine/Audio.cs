@@ -1,0 +1,26 @@
+// A plain stand-in for the Unity engine, not the real one: no sound is made; the audio clock runs with the game's own clock.
+namespace UnityEngine
+{
+	public enum AudioSpeakerMode
+	{
+		Mode5point1 = 6,
+	}
+
+	public class AudioListener : Behaviour
+	{
+	}
+
+	public class AudioClip : Object
+	{
+		/// <summary>Seconds; no sound data is loaded, so none.</summary>
+		public float length { get { return 0f; } }
+	}
+
+	public static class AudioSettings
+	{
+		public static AudioSpeakerMode speakerMode { get; set; }
+
+		/// <summary>Seconds of audio played since start: the host's unscaled game time.</summary>
+		public static double dspTime { get { return Time.realtimeSinceStartup; } }
+	}
+}
