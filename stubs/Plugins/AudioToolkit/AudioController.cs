@@ -41,7 +41,7 @@ public class AudioController : MonoBehaviour
 	{
 		GameObject go = new GameObject("AudioController");
 		go.AddComponent<AudioController>().enabled = false;
-		return new ResourceRequest(go);
+		return EngineHost.FinishedRequest(go);
 	}
 
 	public static void SetInstance(GameObject go)
@@ -65,11 +65,6 @@ public class AudioController : MonoBehaviour
 	public static void SetCategoryVolume(string name, float volume)
 	{
 		GetCategory(name).Volume = volume;
-	}
-
-	public static float GetCategoryVolume(string name)
-	{
-		return GetCategory(name).Volume;
 	}
 
 	public static AudioObject Play(string audioID)
