@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Every method is [Conditional]. When its symbol is not defined, the compiler drops the whole

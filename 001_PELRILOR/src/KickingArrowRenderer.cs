@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// Runs in edit mode too. The plane's visibility follows show every frame, including in the editor.

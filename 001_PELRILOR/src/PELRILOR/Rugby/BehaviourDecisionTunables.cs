@@ -1,4 +1,3 @@
-using PELRILOR.Rugby.Gameplay.AI;
 
 using UnityEngine;
 

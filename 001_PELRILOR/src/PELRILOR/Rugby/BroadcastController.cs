@@ -5,7 +5,6 @@ using UnityEngine;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.CameraParams;
-using PELRILOR.Rugby.MobileBridge;
 
 namespace PELRILOR.Rugby
 {

@@ -6,7 +6,6 @@ using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Menu;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace PELRILOR.Rugby {
     public class FrontEndDataManager : MonoBehaviour {

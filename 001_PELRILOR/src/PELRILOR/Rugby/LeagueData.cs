@@ -1,4 +1,3 @@
-using PELRILOR.Rugby.Gameplay.Match;
 using System.Collections.Generic;
 using UnityEngine;
 

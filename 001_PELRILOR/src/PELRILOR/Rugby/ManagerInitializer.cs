@@ -4,7 +4,6 @@ using UnityEngine;
 using PELRILOR.Rugby.Menu;
 using PELRILOR.Rugby.ApplicationFlow;
 using PELRILOR.Rugby.Gameplay;
-using PELRILOR.Rugby.Input;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.SimEngine;
 using PELRILOR.Rugby.AdBoards;

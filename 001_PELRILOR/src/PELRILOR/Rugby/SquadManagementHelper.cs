@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PELRILOR.RPG.Cloud;
 using PELRILOR.Rugby.Menu;
 
 namespace PELRILOR.Rugby

@@ -3,7 +3,6 @@ using PELRILOR.Rugby;
 using SystemEvents = PELRILOR.SystemEvents;
 using GameEvents = PELRILOR.Rugby.GameEvents;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using PELRILOR.UserManagement;
 
 namespace PELRILOR.Rugby

@@ -1,4 +1,3 @@
-using PELRILOR.Rugby.Gameplay.Match;
 using UnityEngine;
 
 namespace PELRILOR.Rugby {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
-using PELRILOR.Rugby.SFX;
 
 namespace PELRILOR.Rugby.Audio {
 	/// <summary>

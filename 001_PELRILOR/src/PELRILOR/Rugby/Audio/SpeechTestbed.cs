@@ -2,8 +2,6 @@ using UnityEngine;
 
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
-using PELRILOR.Rugby.Utilities;
-using PELRILOR.Rugby.SFX;
 
 namespace PELRILOR.Rugby.Audio {
 	/// <summary>

@@ -1,6 +1,4 @@
 using UnityEngine;
-using PELRILOR.Rugby.GameFlow;
-using PELRILOR.Rugby.Core;
 using PELRILOR.Rugby.Menu;
 
 namespace PELRILOR.Rugby.CameraParams

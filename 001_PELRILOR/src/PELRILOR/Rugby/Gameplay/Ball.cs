@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Text;
 using UnityEngine;
-using PELRILOR.Rugby.Kicking;
 
 namespace PELRILOR.Rugby.Gameplay
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PELRILOR.Rugby.AssetUtility;
 
 namespace PELRILOR.Rugby.Gameplay
 {

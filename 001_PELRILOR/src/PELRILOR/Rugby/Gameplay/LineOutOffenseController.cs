@@ -1,7 +1,5 @@
 namespace PELRILOR.Rugby.Gameplay {
-    using PELRILOR.Rugby.Animation.Messaging;
     using InputLib;
-    using uFlock;
     using UnityEngine;
     using PELRILOR.Rugby.Menu;
     using PELRILOR.Rugby.GameEvents;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using PELRILOR.Rugby.ManagedSteam;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Menu;
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using PELRILOR.Rugby.UI;
 using PELRILOR.Rugby.Menu;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;

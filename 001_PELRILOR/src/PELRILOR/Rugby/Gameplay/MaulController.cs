@@ -1,7 +1,6 @@
 namespace PELRILOR.Rugby.Gameplay {
     using PELRILOR.Rugby.GameEvents;
     using InputLib;
-    using uFlock;
     using UnityEngine;
     using PELRILOR.Rugby.Menu;
     using PELRILOR.Rugby.Audio;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PELRILOR.Rugby.UserData;
 
 namespace PELRILOR.Rugby.Gameplay
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 using UnityEngine;
-using PELRILOR.Rugby.Commands;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.HBDebug;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using PELRILOR.Rugby.AI;
 using PELRILOR.Rugby.GameEvents;
 
 namespace PELRILOR.Rugby.Gameplay

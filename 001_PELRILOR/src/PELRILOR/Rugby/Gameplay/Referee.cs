@@ -8,7 +8,6 @@ using System.Text;
 using PELRILOR.Rugby.AdBoards;
 using PELRILOR.Rugby.ApplicationFlow;
 using PELRILOR.Rugby.Audio;
-using PELRILOR.Rugby.Automation;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Menu;
 using PELRILOR.SystemEvents;

@@ -3,7 +3,6 @@ using PELRILOR.HBDebug;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Menu;
 using PELRILOR.Rugby.Gameplay;
-using Steamworks;
 using PELRILOR.Rugby.GameEvents;
 
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using InputLib;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
-using Steamworks;
 
 namespace PELRILOR.Rugby.Gameplay
 {

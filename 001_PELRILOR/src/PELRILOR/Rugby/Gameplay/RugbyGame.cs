@@ -2,7 +2,6 @@ using System;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
-using PELRILOR.Rugby.LayoutGroups;
 using InputLib;
 using UnityEngine;
 using TF = PELRILOR.Rugby.PartBoneAnimator.TransformNameMapping;

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 
 
-using PELRILOR.Framework;
-using PELRILOR.Framework.Net;
 
 namespace PELRILOR.Rugby.Gameplay
 {

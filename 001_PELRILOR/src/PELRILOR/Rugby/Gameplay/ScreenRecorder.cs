@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using PELRILOR.Rugby.GameEvents;
-using SteamworksCore;
 
 namespace PELRILOR.Rugby.Gameplay
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using PELRILOR.Rugby.Gameplay;
-using PELRILOR.Rugby.Input;
 using PELRILOR.Rugby.Menu;
 using InputLib;
 using PELRILOR.Rugby.Audio;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using PELRILOR.Rugby.Gameplay;
-using PELRILOR.Rugby.Input;
 
 using InputLib;
 

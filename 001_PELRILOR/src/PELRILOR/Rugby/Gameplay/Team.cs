@@ -6,7 +6,6 @@ using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Gameplay.BehaviourTree;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Menu;
-using Steamworks;
 
 namespace PELRILOR.Rugby.Gameplay
 {

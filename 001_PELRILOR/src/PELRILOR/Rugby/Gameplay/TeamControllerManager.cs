@@ -1,12 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.Collections.Generic;
-using SRFramework.Entities.Players;
-using SRFramework.Controllers;
-using SRFramework.Entities.Teams;
 using UnityEngine;
 using PELRILOR.Rugby.GameEvents;
-using PELRILOR.Rugby.Input;
 
 namespace PELRILOR.Rugby.Gameplay {
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using RIE;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Audio;
 

@@ -4,7 +4,6 @@ namespace PELRILOR.Rugby.Menu
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
-    using PELRILOR.UIEvents;
     using PELRILOR.Rugby.GameEvents;
     using PELRILOR.Rugby.Audio;
 

@@ -1,12 +1,9 @@
-using Database;
 
 using PELRILOR.Rugby.Audio;
 
-using PELRILOR.Rugby.Database;
 
 using PELRILOR.Rugby.GameEvents;
 
-using PELRILOR.Rugby.Localization;
 
 using PELRILOR.Rugby.Menu;
 

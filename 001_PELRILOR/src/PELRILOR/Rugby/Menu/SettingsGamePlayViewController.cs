@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 
-using Database;
 
 using PELRILOR.Rugby.Audio;
 
-using PELRILOR.Rugby.Database;
 
 using PELRILOR.Rugby.GameEvents;
 
-using PELRILOR.Rugby.Localization;
 
 using PELRILOR.Rugby.Menu;
 

@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using PELRILOR.Rugby.ApplicationFlow;
-using PELRILOR.Rugby.Assets;
 using PELRILOR.Rugby.Audio;
-using PELRILOR.Rugby.Database;
 using PELRILOR.Rugby.GameEvents;
 using UnityEngine;
 

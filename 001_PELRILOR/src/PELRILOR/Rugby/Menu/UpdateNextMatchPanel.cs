@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 
-using PELRILOR.Rugby.Localization;
 
-using PELRILOR.Rugby.Database;
 
 using PELRILOR.Rugby.Menu;
 

@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PELRILOR.Rugby.Gameplay.Statistics;
-using PELRILOR.Rugby.Gameplay.Strategy_Tactics;
-using RootMotion.Dynamics;
 
 namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 {

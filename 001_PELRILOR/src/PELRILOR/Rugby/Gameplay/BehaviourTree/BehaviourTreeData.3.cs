@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using PELRILOR.Rugby.Gameplay.BehaviourUtilities;
-using PELRILOR.Rugby.Gameplay.BehaviourTreeUtility;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,15 +1,7 @@
 using System;
 using UnityEngine;
 
-using Contradictory.GameDirector;
-using PELRILOR.Rugby.Sim.Builders;
-using PELRILOR.Rugby.Sim.Events;
-using PELRILOR.Rugby.Sim.Formulas;
-using PELRILOR.Rugby.Sim.InverseKinematics;
-using PELRILOR.Rugby.Sim.Modifiers;
-using Assets.Utils;
 using Random = UnityEngine.Random;
-using PELRILOR.InputHandlers;
 
 namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 {

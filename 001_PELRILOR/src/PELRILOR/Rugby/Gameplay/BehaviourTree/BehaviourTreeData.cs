@@ -1,17 +1,5 @@
-using PELRILOR.Core;
-using PELRILOR.Core.Extensions;
-using PELRILOR.Core.Utilities;
-using PELRILOR.Rugby.Data;
-using PELRILOR.Rugby.Gameplay.Actions;
-using PELRILOR.Rugby.Gameplay.BehaviourTree.Decorators;
-using PELRILOR.Rugby.Gameplay.BehaviourTree.Nodes;
-using PELRILOR.Rugby.ImmediateMode;
-using PELRILOR.Rugby.Utilities;
 using UnityEngine;
-using PELRILOR.Rugby.Gameplay.Weightings;
-using PELRILOR.Rugby.Misc;
 using PELRILOR.Rugby.Gameplay;
-using PELRILOR.Rugby.Gameplay.BehaviourTree.Composites;
 
 namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 {
