@@ -25,6 +25,9 @@ namespace UnityEngine
 		/// <summary>Pauses the editor; a player does nothing.</summary>
 		public static void Break() { }
 
+		/// <summary>Nothing is drawn.</summary>
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
+
 		static void Write(LogType type, object message)
 		{
 			Write(type, message == null ? "Null" : message.ToString(), new System.Diagnostics.StackTrace(2, true).ToString());
