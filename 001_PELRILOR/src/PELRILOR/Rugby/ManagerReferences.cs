@@ -2,7 +2,6 @@ namespace PELRILOR.Rugby
 {
   using UnityEngine;
   using PELRILOR.Rugby.Gameplay;
-  using PELRILOR.Rugby.Stats;
   using PELRILOR.Rugby.TeamManagement;
 
   /// <summary>

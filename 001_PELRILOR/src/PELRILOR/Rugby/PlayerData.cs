@@ -4,8 +4,6 @@ namespace PELRILOR.Rugby
 
   using PELRILOR.Rugby.TeamManagement;
 
-  using PELRILOR.Rugby.Stats;
-
   [ TableName( "players", DefaultTableName = "players_default" )]
   public class PlayerData : DomainEntity
   {
