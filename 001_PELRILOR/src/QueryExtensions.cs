@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using PELRILOR.Code;
 
 public static class QueryExtensions {
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using PELRILOR.Rugby.Database;
 
 using UnityEngine;
 

@@ -1,8 +1,6 @@
-using Database;
 
 using PELRILOR.Rugby.Audio;
 
-using PELRILOR.Rugby.Database;
 
 using PELRILOR.Rugby.GameEvents;
 

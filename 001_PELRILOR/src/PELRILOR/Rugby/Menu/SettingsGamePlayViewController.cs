@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using Database;
 
 using PELRILOR.Rugby.Audio;
 
-using PELRILOR.Rugby.Database;
 
 using PELRILOR.Rugby.GameEvents;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using PELRILOR.Rugby.ApplicationFlow;
 using PELRILOR.Rugby.Assets;
 using PELRILOR.Rugby.Audio;
-using PELRILOR.Rugby.Database;
 using PELRILOR.Rugby.GameEvents;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using PELRILOR.Rugby.ApplicationFlow;
 using PELRILOR.Rugby.Assets;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.Cloud;
-using PELRILOR.Rugby.Database;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Io;

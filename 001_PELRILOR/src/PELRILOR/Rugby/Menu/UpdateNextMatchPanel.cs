@@ -4,7 +4,6 @@ using System.Collections;
 
 using PELRILOR.Rugby.Localization;
 
-using PELRILOR.Rugby.Database;
 
 using PELRILOR.Rugby.Menu;
 
