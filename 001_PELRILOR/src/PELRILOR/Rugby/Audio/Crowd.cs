@@ -1321,7 +1321,7 @@ namespace PELRILOR.Rugby.Audio
 			if(StaticLoadingScreen.GetInstance().IsVisible())
 				return;
 				
-			if(eventData.SystemUIState == SystemUIState.Paused)
+			if(eventData.SystemUIState == SystemUIEvent.SYSTEM_UI_STATE.CLOSE)
 			{
 				// This stops all per-frame work, so the beds hold their current volume and pitch.
 				this.AllowCrowdUpdate = false;

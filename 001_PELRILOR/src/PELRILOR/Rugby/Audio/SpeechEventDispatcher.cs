@@ -1253,9 +1253,9 @@ namespace PELRILOR.Rugby.Audio
             // current value.
             if (!StaticLoadingScreen.GetInstance().IsVisible())
             {
-                // Speech stays halted while the UI is HIDDEN or the game is paused, and resumes
-                // otherwise.
-                if ((eventData.SystemUIState == SystemUIState.HIDDEN) || (isPaused))
+                // Speech stays halted while the system UI closes the game off or the game is
+                // paused, and resumes otherwise.
+                if ((eventData.SystemUIState == SystemUIEvent.SYSTEM_UI_STATE.CLOSE) || (isPaused))
                 {
                     speechManager.SpeechContextManager.HaltSpeech = true;
                 }
