@@ -12,7 +12,7 @@ namespace PELRILOR
         /// <summary>
         /// The tolerance EqualsFloat uses when none is given.
         /// </summary>
-        public const float FLOAT_TOLERANCE = 0.0001f;
+        private const float FLOAT_TOLERANCE = 0.0001f;
 
         public static float DistXZ(this Vector3 a, Vector3 b)
         {

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace PELRILOR
 {
     /// <summary>
@@ -17,7 +19,7 @@ namespace PELRILOR
             get { return state; }
             set
             {
-                if (System.Collections.Generic.EqualityComparer<T>.Default.Equals(state, value))
+                if (EqualityComparer<T>.Default.Equals(state, value))
                 {
                     return;
                 }

@@ -357,8 +357,13 @@ namespace PELRILOR
         public static float GetTimeToCoverDistance(float initialSpeed, float targetSpeed, float rate, float distance)
         {
             rate = Mathf.Abs(rate);
+            if (rate <= 0f)
+            {
+                return TimeForDistance(initialSpeed, 0f, distance);
+            }
+
             float change = targetSpeed - initialSpeed;
-            float timeToTarget = rate > 0f ? Mathf.Abs(change) / rate : 0f;
+            float timeToTarget = Mathf.Abs(change) / rate;
             float distanceToTarget = (initialSpeed + targetSpeed) * 0.5f * timeToTarget;
 
             if (distance <= distanceToTarget)

@@ -6,9 +6,7 @@ namespace PELRILOR.Rugby
     /// </summary>
     public struct SystemControllerIndex
     {
-        public const int ANY_INDEX = -2;
-
-        public static readonly SystemControllerIndex Any = new SystemControllerIndex(ANY_INDEX);
+        public static readonly SystemControllerIndex Any = new SystemControllerIndex(-2);
 
         private readonly int sysIndex;
 
