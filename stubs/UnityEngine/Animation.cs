@@ -201,6 +201,9 @@ namespace UnityEngine
 
 		public bool IsInTransition(int layerIndex) { return false; }
 
+		/// <summary>The state a transition leads to; there are no transitions, so none.</summary>
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default(AnimatorStateInfo); }
+
 		/// <summary>Advances every layer's state by deltaTime at this animator's speed.</summary>
 		public void Update(float deltaTime)
 		{
@@ -214,7 +217,7 @@ namespace UnityEngine
 
 		/// <summary>Where the root is: the object's own position, as no clip moves it.</summary>
 		public Vector3 rootPosition { get { return transform.position; } }
-		public Quaternion rootRotation { get { return transform.rotation; } }
+		public Quaternion rootRotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public Vector3 bodyPosition { get { return transform.position; } }
 		public Quaternion bodyRotation { get { return transform.rotation; } }
 		public Vector3 deltaPosition { get { return Vector3.zero; } }
@@ -237,6 +240,7 @@ namespace UnityEngine
 		public void InterruptMatchTarget(bool completeMatch = true) { }
 
 		public float recorderStopTime { get { return 0f; } }
+		public float playbackTime { get; set; }
 
 		public void StartRecording(int frameCount) { }
 		public void StopRecording() { }

@@ -54,6 +54,14 @@ namespace PELRILOR
         }
 
         /// <summary>
+        /// The vector with its height set to y.
+        /// </summary>
+        public static Vector3 ReplaceY(this Vector3 v, float y)
+        {
+            return new Vector3(v.x, y, v.z);
+        }
+
+        /// <summary>
         /// The pitch position (x, z) as a Vector2.
         /// </summary>
         public static Vector2 xz(this Vector3 v)

@@ -1,4 +1,4 @@
-using PELRILOR.Rugby.Gameplay.Kicking;
+using static PELRILOR.Rugby.Gameplay.Kicking;
 using PELRILOR.Rugby.Gameplay;
 using UnityEngine;
 using PELRILOR.Rugby.Gameplay.Referee;

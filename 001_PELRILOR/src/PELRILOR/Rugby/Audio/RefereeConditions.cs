@@ -1,4 +1,4 @@
-using PELRILOR.Rugby.Gameplay.Kicking;
+using static PELRILOR.Rugby.Gameplay.Kicking;
 using UnityEngine;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Gameplay.Referee;

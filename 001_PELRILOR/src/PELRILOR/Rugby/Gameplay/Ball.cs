@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Text;
 using UnityEngine;
+using static PELRILOR.Rugby.Gameplay.Kicking;
 
 namespace PELRILOR.Rugby.Gameplay
 {

@@ -154,7 +154,7 @@ namespace PELRILOR.Rugby.Gameplay
             while (reachedGround == false)
             {
                 Vector3 lastPos = new Vector3(GetQ(1), GetQ(3), GetQ(5));
-                ODESolver.RungeKutta4(this, dt, results);
+                ODESolver.RungeKutta4(this, dt, results, 0);
                 Vector3 velTest = new Vector3(GetQ(0), GetQ(2), GetQ(4));
                 // Set once, at the first step where vertical velocity stops rising.
                 if (predictedApex == Vector3.zero && velTest.y <= 0.0f)

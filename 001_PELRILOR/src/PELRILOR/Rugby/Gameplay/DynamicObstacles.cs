@@ -320,7 +320,7 @@ namespace PELRILOR.Rugby.Gameplay
 				return false;
 			}
 
-			if (player.State != Player.PlayerState.Default)
+			if (player.State != Player.PlayerState.Free)
 			{
 				// The player is actively disconnected from the game, and shouldn't avoid anything.
 				return false;
@@ -594,6 +594,94 @@ namespace PELRILOR.Rugby.Gameplay
 				}
 			}
 			return populatedBy;
+		}
+
+		/// <summary>
+		/// Bends the player's move around every obstruction in use that avoidanceFlags and the
+		/// switches above let him avoid: team-mates, opponents he should avoid, formations he is
+		/// not in, goalposts and other obstacles. Each one adjusts the move already adjusted, with
+		/// his memory of which side he passes it on and, for a player, that player's memory of
+		/// him; the speed factors combine as Pathfinder.CombineRelativeSpeed does.
+		/// </summary>
+		public void AdjustPlayerMoveVector(Player player, Vector3 moveVector, int avoidanceFlags, out Vector3 newMoveVector, out float relativeSpeed)
+		{
+			newMoveVector = moveVector;
+			relativeSpeed = 1.0f;
+			if (this.obstructions == null || !DynamicObstacles.CanUseAvoidance(player) || moveVector.sqrMagnitude < 0.0001f)
+			{
+				return;
+			}
+
+			PlayerPathfinder pathFinding = player.MovementLogic.PathFinding;
+			int ownIndex = this.FindObstructionIndex(player);
+			int ownFormation = ownIndex >= 0 ? this.obstructions[ownIndex].FormationId : Obstruction.InvalidFormation;
+			Vector3 finish = player.MovementLogic.Target;
+			bool ignoreFinish = !player.MovementLogic.StopAtTarget;
+			for (int index = 0; index < this.obstructions.Count; index++)
+			{
+				Obstruction it = this.obstructions[index];
+				if (it == null || !it.InUse || index == ownIndex)
+				{
+					continue;
+				}
+
+				int avoidanceBit;
+				PlayerPathfinder.PlayerObstacleData otherMemory = null;
+				switch (it.GetObstructionType())
+				{
+					case ObstructionObjectType.Player:
+						Player other = it.Reference as Player;
+						if (!this.PlayersAreObstacles || other == null)
+						{
+							continue;
+						}
+						bool teammate = Player.AreTeammates(player, other);
+						if (!teammate && !this.ShouldOpponentBeAvoided(player, other))
+						{
+							continue;
+						}
+						avoidanceBit = teammate ? DynamicObstacles.TeammateAvoidanceBit : DynamicObstacles.OpponentAvoidanceBit;
+						if (ownIndex >= 0 && other.MovementLogic.PathFinding != null)
+						{
+							otherMemory = other.MovementLogic.PathFinding[ownIndex];
+						}
+						break;
+					case ObstructionObjectType.Goalpost:
+						if (!this.GoalpostsAreObstacles)
+						{
+							continue;
+						}
+						avoidanceBit = DynamicObstacles.GoalpostAvoidanceBit;
+						break;
+					case ObstructionObjectType.Generic:
+						if (!this.GenericAreObstacles)
+						{
+							continue;
+						}
+						avoidanceBit = DynamicObstacles.GenericAvoidanceBit;
+						break;
+					default:
+						if (!this.FormationsAreObstacles || (ownFormation != Obstruction.InvalidFormation && it.FormationId == ownFormation))
+						{
+							continue;
+						}
+						avoidanceBit = DynamicObstacles.FormationAvoidanceBit;
+						break;
+				}
+				if ((avoidanceFlags & avoidanceBit) == 0)
+				{
+					continue;
+				}
+
+				PlayerPathfinder.PlayerObstacleData memory = pathFinding != null ? pathFinding[index] : null;
+				Vector3 newFinish;
+				float speed;
+				if (Pathfinder.AdjustMoveVectorToMissObstruction(player.Position, memory, otherMemory, newMoveVector, it, finish, ignoreFinish, out newMoveVector, out newFinish, out speed))
+				{
+					relativeSpeed = Pathfinder.CombineRelativeSpeed(relativeSpeed, speed);
+					finish = newFinish;
+				}
+			}
 		}
 
 		public void Update(float deltaTime)

@@ -4,7 +4,7 @@ namespace PELRILOR.Rugby.Gameplay
     using System.Collections.Generic;
     using System.Collections;
     using PELRILOR.Rugby.GameEvents;
-    using PlaceKicks;
+    using static PlaceKicks;
     using Gameplay;
     using PELRILOR.Rugby.AnimationTagging;
 
@@ -864,7 +864,7 @@ namespace PELRILOR.Rugby.Gameplay
                         dropBallHorizontalSpeed = Vector3.Distance(new Vector3(contactPoint.x, 0.0f, contactPoint.z),
                                                                    new Vector3(Ball.Position.x, 0.0f, Ball.Position.z)) / timeToBounce;
                         
-                        Ball.SendToTarget(contactPoint, dropBallHorizontalSpeed, Vector3.zero, rotation);
+                        Ball.SendToTarget(contactPoint, dropBallHorizontalSpeed, Vector3.zero, rotation, false);
 
                         yield return Player.WaitForBool(() => KickBallBounce);
 
@@ -899,7 +899,7 @@ namespace PELRILOR.Rugby.Gameplay
 
                     if (tags[2] != null && kickType == Kicking.KickType.TapKick)
                     {
-                        Ball.SendToTarget(contactPoint, dropBallHorizontalSpeed, Vector3.zero, rotation);
+                        Ball.SendToTarget(contactPoint, dropBallHorizontalSpeed, Vector3.zero, rotation, false);
                         yield return Player.WaitForBool(() =>KickContactBall);
 
                          float tagAngle = Vector3.Angle(Vector3.forward, Player.Forward) * Mathf.Sign(Player.Forward.x);
@@ -911,7 +911,7 @@ namespace PELRILOR.Rugby.Gameplay
                         dropBallHorizontalSpeed = Vector3.Distance(new Vector3(contactPoint.x, 0.0f, contactPoint.z),
                                                                    new Vector3(Ball.Position.x, 0.0f, Ball.Position.z)) / timeToCatch;
 
-                        Ball.SendToTarget(contactPoint, dropBallHorizontalSpeed, Vector3.zero, rotation);
+                        Ball.SendToTarget(contactPoint, dropBallHorizontalSpeed, Vector3.zero, rotation, false);
 
                         yield return Player.WaitForBool( () => TapKickCatchBall);
  
@@ -932,7 +932,7 @@ namespace PELRILOR.Rugby.Gameplay
 
             if (kickType != Kicking.KickType.TapKick)
             {
-                Ball.SendToTarget(contactPoint, dropBallHorizontalSpeed, Vector3.zero, rotation);
+                Ball.SendToTarget(contactPoint, dropBallHorizontalSpeed, Vector3.zero, rotation, false);
 
                 yield return Player.WaitForBool(() => KickContactBall);
                 StageOfKick = KickStage.ContactMade;

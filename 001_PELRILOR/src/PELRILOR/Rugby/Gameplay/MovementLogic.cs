@@ -443,27 +443,27 @@ namespace PELRILOR.Rugby.Gameplay
                 return;
             }
 
-            // avoidRefs is true for every level except the default. AvoidOpponents and
-            // AvoidTeammates differ only in which of avoidTm0 and avoidTm1 is set.
+            // props is true for every level except the default. AvoidOpponents and
+            // AvoidTeammates differ only in which of teammates and opponents is set.
             switch (LevelOfPathfinding)
             {
                 case PathfindingLevel.AvoidAll:
-                    PathFinding.SetAvoidance(avoidTm0: true, avoidTm1: true, avoidRefs: true, avoidProps: true);
+                    PathFinding.SetAvoidance(teammates: true, opponents: true, props: true, formations: true);
                     break;
                 case PathfindingLevel.AvoidNonplayer:
-                    PathFinding.SetAvoidance(avoidTm0: false, avoidTm1: false, avoidRefs: true, avoidProps: true);
+                    PathFinding.SetAvoidance(teammates: false, opponents: false, props: true, formations: true);
                     break;
                 case PathfindingLevel.AvoidOpponents:
-                    PathFinding.SetAvoidance(avoidTm0: false, avoidTm1: true, avoidRefs: true, avoidProps: true);
+                    PathFinding.SetAvoidance(teammates: false, opponents: true, props: true, formations: true);
                     break;
                 case PathfindingLevel.AvoidTeammates:
-                    PathFinding.SetAvoidance(avoidTm0: true, avoidTm1: false, avoidRefs: true, avoidProps: true);
+                    PathFinding.SetAvoidance(teammates: true, opponents: false, props: true, formations: true);
                     break;
                 case PathfindingLevel.AvoidProps:
-                    PathFinding.SetAvoidance(avoidTm0: false, avoidTm1: false, avoidRefs: true, avoidProps: false);
+                    PathFinding.SetAvoidance(teammates: false, opponents: false, props: true, formations: false);
                     break;
                 default:
-                    PathFinding.SetAvoidance(avoidTm0: false, avoidTm1: false, avoidRefs: false, avoidProps: false);
+                    PathFinding.SetAvoidance(teammates: false, opponents: false, props: false, formations: false);
                     break;
             }
         }
@@ -785,7 +785,7 @@ namespace PELRILOR.Rugby.Gameplay
 
             // A human player in base state who is not in a tackle always takes root motion, even
             // when IgnoreAnimationForMovement is set.
-            if (Player.State == Player.PlayerState.BaseState && Player.IsHuman && !Player.TackleLogic.IsTackling && !Player.TackleLogic.IsBeingTackled)
+            if (Player.State == Player.PlayerState.Free && Player.IsHuman && !Player.TackleLogic.IsTackling && !Player.TackleLogic.IsBeingTackled)
             {
                 updatedPosition = animator.rootPosition;
                 updatedRotation = animator.rootRotation;

@@ -345,7 +345,7 @@ namespace PELRILOR.Rugby.Gameplay
       for(int i = 0; i < 15; i++)
       {
         // Player is out of ruck role, i.e. no longer contestable.
-        if(team.Players[i].State == Player.PlayerState.Ruck && !team.Players[i].IsSuspended && !team.Players[i].IsInjured)
+        if(team.Players[i].State == Player.PlayerState.RuckPlayer && !team.Players[i].IsSuspended && !team.Players[i].IsInjured)
         {
           if(team.Players[i].IsOffside == false)
           {

@@ -1336,9 +1336,9 @@ namespace PELRILOR.Rugby.Gameplay
 			Player.Animator.SetInteger(PlayerAnimator.IsChisteraPass, passType == PassType.Chistera ? 1 : 0);
 
 			bool startAsOffload = false;
-			// This only counts as an offload once the tackle is past the Impact phase. Passing
-			// earlier in a tackle uses the normal speed and length tunables.
-			startAsOffload = (Player.TackleLogic.IsBeingTackled && Player.TackleLogic.CurrentTacklePlaybackInfo != null && Player.TackleLogic.CurrentTacklePlaybackInfo.phase > TacklePhase.Impact);
+			// This only counts as an offload once the tackle is past its contact (PreContact)
+			// clip. Passing earlier in a tackle uses the normal speed and length tunables.
+			startAsOffload = (Player.TackleLogic.IsBeingTackled && Player.TackleLogic.CurrentTacklePlaybackInfo != null && Player.TackleLogic.CurrentTacklePlaybackInfo.phase > TackleAnimationData.ClipType.PreContact);
 
 			PassInfo passInfo = new PassInfo()
 			{
@@ -1478,7 +1478,7 @@ namespace PELRILOR.Rugby.Gameplay
             }
             else
             {
-                startedAsOffload = Player.TackleLogic.IsBeingTackled && Player.TackleLogic.CurrentTacklePlaybackInfo != null && Player.TackleLogic.CurrentTacklePlaybackInfo.phase > TacklePhase.Impact;
+                startedAsOffload = Player.TackleLogic.IsBeingTackled && Player.TackleLogic.CurrentTacklePlaybackInfo != null && Player.TackleLogic.CurrentTacklePlaybackInfo.phase > TackleAnimationData.ClipType.PreContact;
                 isChistera = Player.Animator.IsInChisteraPassingState();
 				passInfo = new PassInfo()
 				{

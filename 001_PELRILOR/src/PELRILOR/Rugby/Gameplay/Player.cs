@@ -2040,7 +2040,7 @@ namespace PELRILOR.Rugby.Gameplay
 			// An offside player is penalised for gaining the ball unless a teammate passed it.
 			if (IsOffside && RulesTunables.GetInstance().EnableRules && RulesTunables.GetInstance().CheckForOffsides && (passedBy == null || passedBy.Team != Team))
 			{
-				Referee.RulesManager.SetInfringement(RulesManager.InfringementState.Offside, Team, true);
+				Referee.RulesManager.SetInfringement(RulesManager.InfringementState.Offside, Team, true, false);
 			}
 			// Catching after this team's declared mark awards the free kick. Any other catch
 			// cancels a pending mark.
@@ -2069,7 +2069,7 @@ namespace PELRILOR.Rugby.Gameplay
 			Ball.HoldBallInLeftHand(this, carryOverPassInfo);
 			if (IsOffside && RulesTunables.GetInstance().EnableRules && RulesTunables.GetInstance().CheckForOffsides && (passedBy == null || passedBy.Team != Team))
 			{
-				Referee.RulesManager.SetInfringement(RulesManager.InfringementState.Offside, Team, true);
+				Referee.RulesManager.SetInfringement(RulesManager.InfringementState.Offside, Team, true, false);
 			}
 			if (Referee.RulesManager.MarkHelper.MarkDeclared && object.ReferenceEquals(Referee.RulesManager.MarkHelper.MarkingTeam, Team))
 			{
@@ -2346,7 +2346,7 @@ namespace PELRILOR.Rugby.Gameplay
 					{
 						position = new Vector3(Position.x - PassTunables.GetInstance().OffloadToNobodyOffset.x * (float)TargetGoalDirection, 1f, Position.z + PassTunables.GetInstance().OffloadToNobodyOffset.y * (float)TargetGoalDirection);
 					}
-					Ball.SendToTarget(position, PassTunables.GetInstance().OffloadToNobodySpeed, ((Component)Ball).rigidbody.angularVelocity, Vector3.zero);
+					Ball.SendToTarget(position, PassTunables.GetInstance().OffloadToNobodySpeed, ((Component)Ball).rigidbody.angularVelocity, Vector3.zero, true);
 					Ball.IsBeingPassed = true;
 					Ball.PassedBy = this;
 					PassCatchLogic.HasPassBeenTriggered = false;
@@ -2833,11 +2833,11 @@ namespace PELRILOR.Rugby.Gameplay
 			// CardType was just set to cardType, so this message shows the converted card.
 			if (CardType == CardManager.CardType.Red)
 			{
-				GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_RED_CARD"), Name, Tunables.GetInstance().PenaltyRefereeMessageDisplaytime, RefereeMessage.MessageColor.RED_CARD, false);
+				GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_RED_CARD"), Name, Tunables.GetInstance().PenaltyRefereeMessageDisplaytime, Menu.RefereeMessage.MessageColor.RED_CARD, false);
 			}
 			else
 			{
-				GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_YELLOW_CARD"), Name, Tunables.GetInstance().PenaltyRefereeMessageDisplaytime, RefereeMessage.MessageColor.YELLOW_CARD, false);
+				GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_YELLOW_CARD"), Name, Tunables.GetInstance().PenaltyRefereeMessageDisplaytime, Menu.RefereeMessage.MessageColor.YELLOW_CARD, false);
 			}
 		}
 
@@ -2988,7 +2988,7 @@ namespace PELRILOR.Rugby.Gameplay
 				Vector3 catchPosition = playerByCurrentRole.Position + rotatedOffset;
 				catchPosition.y = catchInfo.OffsetFromRoot.y;
 				float distance = Extensions.DistXZ(Ball.Position, catchPosition);
-				Ball.SendToTarget(catchPosition, LineoutTunables.GetInstance().LineoutPassTapSpeed, Vector3.zero, PassTunables.GetInstance().PassRotation);
+				Ball.SendToTarget(catchPosition, LineoutTunables.GetInstance().LineoutPassTapSpeed, Vector3.zero, PassTunables.GetInstance().PassRotation, true);
 				Ball.IsBeingPassed = true;
 				Ball.PassedBy = this;
 				if (Ball.PassInfo != null)
@@ -3304,7 +3304,7 @@ namespace PELRILOR.Rugby.Gameplay
 			}
 			FormationType formationType = PassCatchLogic.GetFormationTypeFromPassType(passType);
 			PassCatchLogic.PassDirection direction = ((requestingPlayer.Position.x - Position.x) * (float)TargetGoalDirection >= 0f) ? PassCatchLogic.PassDirection.Right : PassCatchLogic.PassDirection.Left;
-			PassCatchLogic.SetupPass(requestingPlayer, formationType, direction, false, false, requestingPlayer.Position, passType);
+			PassCatchLogic.SetupPass(requestingPlayer, formationType, direction, false, false, requestingPlayer.Position, passType, null);
 			PassCatchLogic.TriggerPass();
 			ListenForShouldReleaseBall = true;
 		}
@@ -3436,7 +3436,7 @@ namespace PELRILOR.Rugby.Gameplay
 		{
 			if (DebugFlags.GetInstance().EnableMecanimReplays)
 			{
-				playerAnimator.Animator.InterpolateFrames(t, frame1.AnimatorTime, frame2.AnimatorTime);
+				playerAnimator.InterpolateFrames(t, frame1.AnimatorTime, frame2.AnimatorTime);
 			}
 			else
 			{

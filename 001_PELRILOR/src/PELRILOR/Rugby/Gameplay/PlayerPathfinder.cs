@@ -247,7 +247,7 @@ namespace PELRILOR.Rugby.Gameplay
 			}
 			if (this.allowWarping)
 			{
-				if (player.MovementLogic.LevelOfPathfinding != MovementLogic.PathfindingLevel.AvoidNothing)
+				if (player.MovementLogic.LevelOfPathfinding != MovementLogic.PathfindingLevel.None)
 				{
 					// First, warp out of goalposts, because these are invariant.
 					for (int index = 0; index < 4; index++)

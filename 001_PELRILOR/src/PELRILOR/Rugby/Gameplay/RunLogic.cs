@@ -141,6 +141,22 @@ namespace PELRILOR.Rugby.Gameplay
 			return foundGap;
 		}
 
+		/// <summary>
+		/// As IsGapAvailable(ref Defense.Gap), giving the gap's midpoint on the ground and its
+		/// width.
+		/// </summary>
+		public bool IsGapAvailable( ref Vector3 gapPosition, ref float gapSize )
+		{
+			Defense.Gap gap = new Defense.Gap();
+			if ( !IsGapAvailable( ref gap ) )
+			{
+				return false;
+			}
+			gapPosition = new Vector3( gap.MidPointOfGapX, 0.0f, gap.MidPointOfGapZ );
+			gapSize = gap.SizeOfGap;
+			return true;
+		}
+
 		public bool IsOnBreakaway( float minOpponentDistance )
 		{
 			Vector3 playerPosition = Player.Position;

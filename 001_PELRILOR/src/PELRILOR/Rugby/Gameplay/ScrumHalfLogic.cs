@@ -86,7 +86,7 @@ namespace PELRILOR.Rugby.Gameplay
             {
                 // Recomputed each frame because the team's hang-back position changes with play.
                 Vector3 target = Player.Team.GetScrumHalfHangBackPosition();
-                Player.MovementLogic.DetermineValidTarget(ref target);
+                Player.MovementLogic.DetermineValidTarget(ref target, -1f, 1f, -1f, 1f);
                 Player.MovementLogic.Target = target;
                 Player.MovementLogic.SetFaceTarget(Player.Ball.Position);
                 yield return null;
@@ -644,7 +644,7 @@ namespace PELRILOR.Rugby.Gameplay
             PassCatchLogic.ScrumHalfPassType scrumHalfPassType =
                 (distToTarget > PassTunables.GetInstance().ScrumHalfLongPassDistanceThreshold
                     ? PassCatchLogic.ScrumHalfPassType.Long
-                    : PassCatchLogic.ScrumHalfPassType.Quick);
+                    : PassCatchLogic.ScrumHalfPassType.Short);
 
             if (scrumHalfPassType == PassCatchLogic.ScrumHalfPassType.Long)
             {

@@ -395,7 +395,7 @@ namespace PELRILOR.Rugby.Gameplay
 			if (player.Team.CanInjurePlayer(player) && !isBreakingTackle)
 			{
 			    Player.PlayerInjuryTypes injuryType = InjuryManager.GetInstance.CheckForInjury(player);
-				if (injuryType != Player.PlayerInjuryTypes.NoInjury)
+				if (injuryType != Player.PlayerInjuryTypes.None)
 				{
 					player.ApplyInjury(injuryType);
 				}
@@ -419,7 +419,7 @@ namespace PELRILOR.Rugby.Gameplay
 				Player passTarget = null;
 				// Only AI players offload by themselves, and never while a release is already
 				// pending.
-				if (!player.IsHuman && !player.ListenForShouldReleaseBall && player.ShouldOffloadBall(out passTarget))
+				if (!player.IsHuman && !player.ListenForShouldReleaseBall && player.ShouldOffloadBall(ref passTarget))
 				{
 					PassCatchLogic.PassType passType = PassCatchLogic.PassType.Short;
 					
@@ -434,14 +434,14 @@ namespace PELRILOR.Rugby.Gameplay
 						}
 					}
 					
-					// Lateral_In when the target is level or further along the attack direction in
-					// x, otherwise Lateral_Out.
+					// Right when the target is level or further right in the attack direction in
+					// x, otherwise Left.
 					PassCatchLogic.PassDirection passDirection = (passTarget.Position.x - player.Position.x) * player.TargetGoalDirection >= 0f ?
-						PassCatchLogic.PassDirection.Lateral_In : PassCatchLogic.PassDirection.Lateral_Out;
+						PassCatchLogic.PassDirection.Right : PassCatchLogic.PassDirection.Left;
 
 					FormationType formationType = player.PassCatchLogic.GetFormationTypeFromPassType(passType);
 					
-					player.PassCatchLogic.SetupPass(passTarget, formationType, passDirection, true, false, passTarget.Position, passType);
+					player.PassCatchLogic.SetupPass(passTarget, formationType, passDirection, true, false, passTarget.Position, passType, null);
 					player.PassCatchLogic.TriggerPass();
 					player.ListenForShouldReleaseBall = true;
 				}
@@ -1182,7 +1182,7 @@ namespace PELRILOR.Rugby.Gameplay
 			
 			if (useMatchTarget)
 			{
-				tackleAnimator.CancelMatchTarget();
+				tackleAnimator.CancelMatchTarget(false);
 			}
 			
 			yield return ((totalLength - (Time.time - startTime)) / totalLength);

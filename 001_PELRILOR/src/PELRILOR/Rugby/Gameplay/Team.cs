@@ -2660,7 +2660,7 @@ namespace PELRILOR.Rugby.Gameplay
 
         /// <summary>
         /// Scans the half-open range [start, end) and returns -1 if nobody qualifies. Excludes the
-        /// current scrum half, players not in STATE_NONE, players tackling or being tackled, and
+        /// current scrum half, players not in the Free state, players tackling or being tackled, and
         /// players joining a maul.
         /// </summary>
         public int FindAvailableClosestPlayer(int start, int end, Vector3 position)
@@ -2670,7 +2670,7 @@ namespace PELRILOR.Rugby.Gameplay
             for (int i = start; i < end; ++i)
             {
                 if (players[i].CurrentRole != PlayerRole.ScrumHalf &&
-                    players[i].State == Player.PlayerState.STATE_NONE &&
+                    players[i].State == Player.PlayerState.Free &&
                     !players[i].TackleLogic.IsTackling && !players[i].TackleLogic.IsBeingTackled &&
                     !players[i].ShouldJoinMaul)
                 {
@@ -2714,7 +2714,7 @@ namespace PELRILOR.Rugby.Gameplay
             for (int i = start; i < end; ++i)
             {
                 if (players[i].CurrentRole != PlayerRole.ScrumHalf &&
-                    players[i].State == Player.PlayerState.STATE_NONE)
+                    players[i].State == Player.PlayerState.Free)
                 {
                     if (players[i].Position.x * players[i].TargetGoalDirection <= position.x * players[i].TargetGoalDirection &&
                         !players[i].TackleLogic.IsTackling && !players[i].TackleLogic.IsBeingTackled &&
@@ -2740,7 +2740,7 @@ namespace PELRILOR.Rugby.Gameplay
             for (int i = start; i < end; ++i)
             {
                 if (players[i].CurrentRole != PlayerRole.ScrumHalf &&
-                    players[i].State == Player.PlayerState.STATE_NONE)
+                    players[i].State == Player.PlayerState.Free)
                 {
                     if (players[i].Position.x * players[i].TargetGoalDirection >= position.x * players[i].TargetGoalDirection &&
                         !players[i].TackleLogic.IsTackling && !players[i].TackleLogic.IsBeingTackled &&
@@ -4624,7 +4624,7 @@ namespace PELRILOR.Rugby.Gameplay
                     teamSide = GameHudViewController.GetInstance().GetTeamGUISide(GameSettings.ControllerSettings.AWAY);
                 }
 
-                GameHudViewController.GetInstance().SendRefereeMessage(teamSide, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_REPLACEMENT"), LocalizedTextObject.GetLocalizedText("STR_REF_MSG_REPLACEMENT", messageArgs), Referee.SubstitutionRefereeMessageDisplaytime, RefereeMessage.MessageColor.SUBSTITUTION, true);
+                GameHudViewController.GetInstance().SendRefereeMessage(teamSide, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_REPLACEMENT"), LocalizedTextObject.GetLocalizedText("STR_REF_MSG_REPLACEMENT", messageArgs), Referee.SubstitutionRefereeMessageDisplaytime, Menu.RefereeMessage.MessageColor.SUBSTITUTION, true);
             }
 
             return true;

@@ -1,0 +1,283 @@
+using UnityEngine;
+
+namespace PELRILOR.Rugby.Gameplay
+{
+	/// <summary>
+	/// Kick types and the kick maths: where a kick aims, the ball's launch values for each type
+	/// from BallTunables, and whether the last kick allows a mark. A kick's launch velocity is a
+	/// horizontal speed (its x and z) and an upward speed (its y); the aim only gives the
+	/// direction, so the distance is the ball's. Targets are points on the ground (y 0), except
+	/// the goal kicks', which aim at the middle of the posts' crossbar.
+	/// </summary>
+	public static class Kicking
+	{
+		/// <summary>
+		/// The kick animation reads the value as an integer (PlayerAnimator.KickType), so the
+		/// order is the controller's.
+		/// </summary>
+		public enum KickType
+		{
+			None,
+			Punt,
+			UpUnder,
+			DropGoal,
+			Grubber,
+			Conversion,
+			Chip,
+			Kickoff,
+			TapKick,
+			DropOut,
+			ScrumHalfBox,
+			ForTouch,
+			ForTouchMaxGain,
+			Unused_1,
+			Unused_2
+		}
+
+		/// <summary>
+		/// The stage of a holder who is not kicking, compared with KickLogic.StageOfKick.
+		/// </summary>
+		public const KickLogic.KickStage GroundPass = KickLogic.KickStage.Invalid;
+
+		private const float TouchlineX = 31.82f;
+		private const float TryLineZ = 49.82f;
+		private const float CrossbarHeight = 3f;
+		/// <summary>How far over the touchline a kick for touch aims.</summary>
+		private const float OverTouchlineDistance = 2f;
+		/// <summary>How far inside the touchlines an open-play kick aims at most.</summary>
+		private const float InsideTouchlineDistance = 5f;
+		private const float PredictTimeStep = 0.033f;
+		private const float CatchHeight = 1.6f;
+
+		/// <summary>
+		/// Set by DetermineMarkEligibleKickType for the last kick: whether a catch from it may be
+		/// claimed as a mark.
+		/// </summary>
+		public static bool IsMarkEligibleKickType { get; private set; }
+
+		/// <summary>
+		/// A mark may be called from a kick that is caught on the full: not from a kick-off, a tap
+		/// kick, a goal kick or a grubber along the ground (None clears it, as after a bounce).
+		/// </summary>
+		public static void DetermineMarkEligibleKickType(KickType kickType)
+		{
+			switch (kickType)
+			{
+			case KickType.Punt:
+			case KickType.UpUnder:
+			case KickType.Chip:
+			case KickType.DropGoal:
+			case KickType.DropOut:
+			case KickType.ScrumHalfBox:
+			case KickType.ForTouch:
+			case KickType.ForTouchMaxGain:
+				IsMarkEligibleKickType = true;
+				break;
+			default:
+				IsMarkEligibleKickType = false;
+				break;
+			}
+		}
+
+		/// <summary>
+		/// The launch values of a kick of this type from BallTunables. A type without its own
+		/// values (None, the unused ones) leaves them as they are.
+		/// </summary>
+		public static void SetBallRotationAndAngularVelocity(KickType kickType, ref Vector3 rotation, ref Vector3 velocity, ref Vector3 angularVelocity)
+		{
+			BallTunables tunables = BallTunables.GetInstance();
+			switch (kickType)
+			{
+			case KickType.Punt:
+				Set(tunables.PuntRotation, tunables.PuntVelocity, tunables.PuntAngularVelocity, ref rotation, ref velocity, ref angularVelocity);
+				break;
+			case KickType.UpUnder:
+				Set(tunables.UpUnderRotation, tunables.UpUnderVelocity, tunables.UpUnderAngularVelocity, ref rotation, ref velocity, ref angularVelocity);
+				break;
+			case KickType.Chip:
+				Set(tunables.ChipKickRotation, tunables.ChipKickVelocity, tunables.ChipKickAngularVelocity, ref rotation, ref velocity, ref angularVelocity);
+				break;
+			case KickType.Grubber:
+				Set(tunables.GrubberRotation, tunables.GrubberHardVelocity, tunables.GrubberHardAngularVelocity, ref rotation, ref velocity, ref angularVelocity);
+				break;
+			case KickType.DropGoal:
+				Set(tunables.DropGoalRotation, tunables.DropGoalKickVelocity, tunables.DropGoalAngularVelocity, ref rotation, ref velocity, ref angularVelocity);
+				break;
+			case KickType.Conversion:
+				Set(tunables.ConversionKickRotation, tunables.ConversionKickVelocity, tunables.ConversionKickAngularVelocity, ref rotation, ref velocity, ref angularVelocity);
+				break;
+			case KickType.Kickoff:
+				Set(tunables.KickoffRotation, tunables.KickoffVelocity, tunables.KickoffAngularVelocity, ref rotation, ref velocity, ref angularVelocity);
+				break;
+			case KickType.DropOut:
+				Set(tunables.DropOutKickRotation, tunables.DropOutKickVelocity, tunables.DropOutKickAngularVelocity, ref rotation, ref velocity, ref angularVelocity);
+				break;
+			case KickType.ScrumHalfBox:
+				Set(rotation, tunables.ScrumHalfBoxKickVelocity, tunables.ScrumHalfBoxKickAngularVelocity, ref rotation, ref velocity, ref angularVelocity);
+				break;
+			case KickType.ForTouch:
+			case KickType.ForTouchMaxGain:
+				Set(tunables.ForTouchKickRotation, tunables.ForTouchKickVelocity, tunables.ForTouchKickAngularVelocity, ref rotation, ref velocity, ref angularVelocity);
+				break;
+			case KickType.TapKick:
+				Set(tunables.TapKickRotation, Vector3.zero, Vector3.zero, ref rotation, ref velocity, ref angularVelocity);
+				break;
+			}
+		}
+
+		private static void Set(Vector3 rotationValue, Vector3 velocityValue, Vector3 angularVelocityValue, ref Vector3 rotation, ref Vector3 velocity, ref Vector3 angularVelocity)
+		{
+			rotation = rotationValue;
+			velocity = velocityValue;
+			angularVelocity = angularVelocityValue;
+		}
+
+		/// <summary>
+		/// Where a kick of this type by the kicker aims. Goal kicks aim at the posts he attacks;
+		/// kick-offs and drop-outs drop short (BallTunables' short ranges) and punts and
+		/// up-and-unders long (the deep ranges), to the forwards' side (the kicker's left) or the
+		/// backs' side (his right) at random; chips and grubbers go short straight on; kicks for
+		/// touch go to the nearer touchline at forty-five degrees. Open-play aims stay
+		/// InsideTouchlineDistance inside the touchlines.
+		/// </summary>
+		public static Vector3 GetKickTarget(KickType kickType, Player kicker)
+		{
+			int direction = kicker.TargetGoalDirection;
+			Vector3 position = kicker.Position;
+			BallTunables tunables = BallTunables.GetInstance();
+			switch (kickType)
+			{
+			case KickType.Conversion:
+			case KickType.DropGoal:
+				return new Vector3(0f, CrossbarHeight, TryLineZ * direction);
+			case KickType.ForTouch:
+				float touchX = NearerTouchline(position.x);
+				return new Vector3(touchX, 0f, position.z + Mathf.Abs(touchX - position.x) * direction);
+			case KickType.Chip:
+			case KickType.Grubber:
+				return AimInsideField(position + new Vector3(0f, 0f, (tunables.KickShortBacksMin.y + tunables.KickShortBacksMax.y) * 0.5f * direction));
+			case KickType.Kickoff:
+			case KickType.DropOut:
+				return AimInRange(kicker, tunables.KickShortForwardsMin, tunables.KickShortForwardsMax, tunables.KickShortBacksMin, tunables.KickShortBacksMax);
+			default:
+				return AimInRange(kicker, tunables.KickDeepForwardsMin, tunables.KickDeepForwardsMax, tunables.KickDeepBacksMin, tunables.KickDeepBacksMax);
+			}
+		}
+
+		/// <summary>
+		/// A point in one of the two ranges, taken as x across and y down the field from the
+		/// kicker in his attacking direction.
+		/// </summary>
+		private static Vector3 AimInRange(Player kicker, Vector2 forwardsMin, Vector2 forwardsMax, Vector2 backsMin, Vector2 backsMax)
+		{
+			bool forwardsSide = Random.value < 0.5f;
+			Vector2 min = forwardsSide ? forwardsMin : backsMin;
+			Vector2 max = forwardsSide ? forwardsMax : backsMax;
+			float across = Random.Range(min.x, max.x);
+			float down = Random.Range(min.y, max.y);
+			int direction = kicker.TargetGoalDirection;
+			return AimInsideField(kicker.Position + new Vector3(across * direction, 0f, down * direction));
+		}
+
+		private static Vector3 AimInsideField(Vector3 aim)
+		{
+			aim.x = Mathf.Clamp(aim.x, -(TouchlineX - InsideTouchlineDistance), TouchlineX - InsideTouchlineDistance);
+			aim.y = 0f;
+			return aim;
+		}
+
+		private static float NearerTouchline(float x)
+		{
+			return (x < 0f ? -1f : 1f) * (TouchlineX + OverTouchlineDistance);
+		}
+
+		/// <summary>
+		/// How far a kick at this launch velocity carries before it comes down to the ground,
+		/// without air.
+		/// </summary>
+		public static float GetKickDistance(Vector3 velocity)
+		{
+			float gravity = -Physics.gravity.y;
+			float horizontalSpeed = Mathf.Max(Mathf.Abs(velocity.x), Mathf.Abs(velocity.z));
+			return horizontalSpeed * 2f * Mathf.Max(velocity.y, 0f) / gravity;
+		}
+
+		/// <summary>
+		/// A kick for an off-the-ball runner: it comes down where the runner will be when it
+		/// lands, turned in towards the kicker's attacking direction to within maxAngle degrees,
+		/// at the distance the ball carries.
+		/// </summary>
+		public static Vector3 GetKickAheadOfPlayerTarget(Vector3 velocity, Vector3 angularVelocity, float maxAngle, Player kicker, Player runner)
+		{
+			float distance = GetKickDistance(velocity);
+			float flightTime = 2f * Mathf.Max(velocity.y, 0f) / -Physics.gravity.y;
+			Vector3 runnerAtLanding = runner.MovementLogic.PredictPosition(flightTime);
+			Vector3 attack = new Vector3(0f, 0f, kicker.TargetGoalDirection);
+			Vector3 aim = (runnerAtLanding - kicker.Position).Flattened();
+			if (aim.sqrMagnitude < 0.0001f)
+			{
+				aim = attack;
+			}
+			aim = Vector3.RotateTowards(attack, aim.normalized, maxAngle * Mathf.Deg2Rad, 0f);
+			return (kicker.Position + aim.normalized * distance).Flattened();
+		}
+
+		/// <summary>
+		/// The kick for touch that gains the most ground: over the nearer touchline as far down
+		/// the field as the ball carries, or straight at the line when it does not carry that far.
+		/// </summary>
+		public static Vector3 GetKickForTouchTargetNoWind(Vector3 velocity, Player kicker)
+		{
+			float distance = GetKickDistance(velocity);
+			Vector3 position = kicker.Position;
+			float touchX = NearerTouchline(position.x);
+			float across = Mathf.Abs(touchX - position.x);
+			float down = distance > across ? Mathf.Sqrt(distance * distance - across * across) : 0f;
+			return new Vector3(touchX, 0f, Mathf.Clamp(position.z + down * kicker.TargetGoalDirection, -TryLineZ, TryLineZ));
+		}
+
+		/// <summary>
+		/// As GetKickForTouchTargetNoWind, aimed off so that the wind carries the ball there.
+		/// </summary>
+		public static Vector3 GetKickForTouchTarget(Vector3 velocity, Player kicker)
+		{
+			return AimIntoWind(GetKickForTouchTargetNoWind(velocity, kicker), velocity, kicker);
+		}
+
+		/// <summary>
+		/// Straight down the field as far as the ball carries, short of the try line.
+		/// </summary>
+		public static Vector3 GetKickDownFieldTargetNoWind(Vector3 velocity, Player kicker)
+		{
+			Vector3 target = kicker.Position.Flattened();
+			target.z = Mathf.Clamp(target.z + GetKickDistance(velocity) * kicker.TargetGoalDirection, -TryLineZ, TryLineZ);
+			return target;
+		}
+
+		/// <summary>
+		/// As GetKickDownFieldTargetNoWind, aimed off so that the wind carries the ball there.
+		/// </summary>
+		public static Vector3 GetKickDownFieldTarget(Vector3 velocity, Player kicker)
+		{
+			return AimIntoWind(GetKickDownFieldTargetNoWind(velocity, kicker), velocity, kicker);
+		}
+
+		/// <summary>
+		/// Flies the kick at the target through the match's wind (the ball's predictor) and moves
+		/// the aim back by how far the wind took it off.
+		/// </summary>
+		private static Vector3 AimIntoWind(Vector3 target, Vector3 velocity, Player kicker)
+		{
+			Ball ball = kicker.Ball;
+			Vector3 start = ball.Position.Flattened();
+			Vector3 direction = (target - start).Flattened().normalized;
+			Vector3 wind = GameManager.GetInstance().GetGameSettings().Wind;
+			Vector3 catchPosition = Vector3.zero;
+			float catchTime = 0f;
+			Vector3 withoutWind = ball.Predictor.Predict(start, ball.GetAdjustedVelocity(velocity, direction), Vector3.zero, PredictTimeStep, Vector2.zero, CatchHeight, ref catchPosition, ref catchTime, false);
+			Vector3 withWind = ball.Predictor.Predict(start, ball.GetAdjustedVelocity(velocity, direction), Vector3.zero, PredictTimeStep, wind.xz(), CatchHeight, ref catchPosition, ref catchTime, false);
+			Vector3 drift = (withWind - withoutWind).Flattened();
+			return target - drift;
+		}
+	}
+}
