@@ -156,7 +156,7 @@ namespace PELRILOR.Rugby.Gameplay
         // The penalty comes once the delay reaches HumanRuckPlayBallDelay + TimeLimitToPlayBall
         // (for example 1 + 3 = 4 s) and the scrum-half has started no action.
         if( Ruck.GetInstance().RuckDecided 
-            && Referee.PossessionTeam.FormationScrumHalfAction == FormationAction.NONE
+            && Referee.PossessionTeam.FormationScrumHalfAction == Team.ScrumHalfAction.None
             && Ruck.GetInstance().RuckCanPlayBallDelay >= RuckTunables.GetInstance().HumanRuckPlayBallDelay + RuckTunables.GetInstance().TimeLimitToPlayBall )
         {
 			    Referee.RulesManager.SetInfringement(RulesManager.InfringementState.RuckNotPlayingBall, Ruck.GetInstance().PossessionTeam, true, true);
@@ -175,7 +175,7 @@ namespace PELRILOR.Rugby.Gameplay
       // spent, the scrum-half has no action and no play is chosen. It never builds in practice
       // mode.
       if( Scrum.GetInstance().AllowScrumEnd && !RugbyGame.IsPracticeMode() &&
-          Referee.PossessionTeam.ScrumTeam.Stamina <= 0f && Referee.PossessionTeam.FormationScrumHalfAction == FormationAction.NONE
+          Referee.PossessionTeam.ScrumTeam.Stamina <= 0f && Referee.PossessionTeam.FormationScrumHalfAction == Team.ScrumHalfAction.None
           && !Referee.PossessionTeam.TacticLogic.PlayChosen )
       {
         Scrum.GetInstance().ScrumCanPlayBallDelay += deltaTime;

@@ -331,7 +331,7 @@ public sealed class Maul {
             }
         }
         // Check to see if the maul has stalled out without playing the ball.
-        if ( CanPlayBallOut && attackingTeam.FormationScrumHalfAction != FormationConstants.MaulAction.None )
+        if ( CanPlayBallOut && attackingTeam.FormationScrumHalfAction != Team.ScrumHalfAction.None )
         {
             ShowPrompts = false;
             maulEndOpacity -= (Time.deltaTime * MaulTunables.GetInstance().MaulFadeRate);

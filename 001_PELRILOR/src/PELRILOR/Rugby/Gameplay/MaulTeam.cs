@@ -988,7 +988,7 @@ namespace PELRILOR.Rugby.Gameplay
             for (int i = start; i < end; i++)
             {
                 //check that the player is available, not a scrum half, and is not joining the maul
-                if (Team.Players[i].CurrentRole != PlayerRole.ScrumHalf && Team.Players[i].State == Player.PlayerState.None && !Team.Players[i].TackleLogic.IsTackling && !Team.Players[i].TackleLogic.IsBeingTackled && !Team.Players[i].ShouldJoinMaul)
+                if (Team.Players[i].CurrentRole != PlayerRole.ScrumHalf && Team.Players[i].State == Player.PlayerState.Free && !Team.Players[i].TackleLogic.IsTackling && !Team.Players[i].TackleLogic.IsBeingTackled && !Team.Players[i].ShouldJoinMaul)
                 {
                     float dist = Vector3.Distance(position, Team.Players[i].Position);
                     if (dist < closest)

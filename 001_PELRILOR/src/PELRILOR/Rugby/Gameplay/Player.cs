@@ -2580,7 +2580,7 @@ namespace PELRILOR.Rugby.Gameplay
 		public IEnumerator NumberEightRun()
 		{
 			ScrumHalfLogic.IsPerformingScrumHalfAction = true;
-			ScrumPosition positionInFormation = Team.ScrumTeam.GetPlayerInFormation(this);
+			FormationPlayer positionInFormation = Team.ScrumTeam.GetPlayerInFormation(this);
 			positionInFormation.Reset();
 			Forward = new Vector3(0f, 0f, TargetGoalDirection);
 			TargetFacingDirectionRadians = FacingDirectionRadians;

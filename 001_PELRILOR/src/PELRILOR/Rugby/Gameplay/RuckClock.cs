@@ -108,10 +108,10 @@ namespace PELRILOR.Rugby.Gameplay
 
         private void SetScale()
         {
-            // Scale is distance-based only with the very zoomed camera. Otherwise the last scale
+            // Scale is distance-based only with the side-on camera. Otherwise the last scale
             // is kept. For example, a distance of 20 with a scalar of 0.03 gives 0.6 times the
             // initial scale.
-            if (GameManager.Exists() && GameManager.GetInstance().GetGameOptions().CurrentCameraSettings == GameOptions.STAGE_CAMERA_SETTINGS.VERY_ZOOMED)
+            if (GameManager.Exists() && GameManager.GetInstance().GetGameOptions().CurrentCameraSettings == GameSettings.CameraSettings.SIDE_ON)
             {
                 UnityEngine.Plane camPlane = new UnityEngine.Plane(UnityEngine.Camera.main.transform.forward, UnityEngine.Camera.main.transform.position);
                 float distanceToClosestPlayer = camPlane.GetDistanceToPoint(transform.localPosition);

@@ -317,7 +317,7 @@ namespace PELRILOR.Rugby.Gameplay
 			FormationMeterManager.GetInstance().SetRuckClockEnabled( false );
 			FormationMeterManager.GetInstance().FormationPrompt.SetEnabled( false );
 
-			GameSettings.ControllerSettings controllerSettings = Player.Referee.IsHomeTeam( Player.Team ) ? GameSettings.ControllerSettings.Human1 : GameSettings.ControllerSettings.Human2;
+			GameSettings.ControllerSettings controllerSettings = Player.Referee.IsHomeTeam( Player.Team ) ? GameSettings.ControllerSettings.HOME : GameSettings.ControllerSettings.AWAY;
 			FormationMeterManager.GetInstance().SetMeterSideOpacity( GameHudViewController.GetInstance().GetTeamGUISide( controllerSettings ), 1.0f );
 
 			Player.Team.RuckTeam.RuckBallHeldToPreventSteal = false;
@@ -363,7 +363,7 @@ namespace PELRILOR.Rugby.Gameplay
 			FormationMeterManager.GetInstance().SetRuckClockEnabled( false );
 			FormationMeterManager.GetInstance().FormationPrompt.SetEnabled( false );
 
-			GameSettings.ControllerSettings controllerSettings = Player.Referee.IsHomeTeam( Player.Team ) ? GameSettings.ControllerSettings.Human1 : GameSettings.ControllerSettings.Human2;
+			GameSettings.ControllerSettings controllerSettings = Player.Referee.IsHomeTeam( Player.Team ) ? GameSettings.ControllerSettings.HOME : GameSettings.ControllerSettings.AWAY;
 			FormationMeterManager.GetInstance().SetMeterSideOpacity( GameHudViewController.GetInstance().GetTeamGUISide( controllerSettings ), 1.0f );
 
 			// Set before the fade, so for those frames the ruck counts as released while this
@@ -390,7 +390,7 @@ namespace PELRILOR.Rugby.Gameplay
 			FormationMeterManager.GetInstance().SetRuckClockEnabled( false );
 			FormationMeterManager.GetInstance().FormationPrompt.SetEnabled( false );
 
-			GameSettings.ControllerSettings controllerSettings = Player.Referee.IsHomeTeam( Player.Team ) ? GameSettings.ControllerSettings.Human1 : GameSettings.ControllerSettings.Human2;
+			GameSettings.ControllerSettings controllerSettings = Player.Referee.IsHomeTeam( Player.Team ) ? GameSettings.ControllerSettings.HOME : GameSettings.ControllerSettings.AWAY;
 			FormationMeterManager.GetInstance().SetMeterSideOpacity( GameHudViewController.GetInstance().GetTeamGUISide( controllerSettings ), 1.0f );
 
 			Ruck.GetInstance().RuckBallReleased = true;

@@ -898,7 +898,7 @@ namespace PELRILOR.Rugby.Gameplay
 			FormationMeterManager.GetInstance().SetRuckClockEnabled(false);
 			FormationMeterManager.GetInstance().FormationPrompt.SetEnabled(false);
 			// Restores full opacity to this team's meter side.
-			GameSettings.ControllerSettings teamControllerSettingsType = this.Referee.IsHomeTeam(this.Team) ? GameSettings.ControllerSettings.HomeTeam : GameSettings.ControllerSettings.AwayTeam;
+			GameSettings.ControllerSettings teamControllerSettingsType = this.Referee.IsHomeTeam(this.Team) ? GameSettings.ControllerSettings.HOME : GameSettings.ControllerSettings.AWAY;
 			FormationMeterManager.GetInstance().SetMeterSideOpacity(GameHudViewController.GetInstance().GetTeamGUISide(teamControllerSettingsType), 1f);
 			Player holdingPlayer = this.Referee.Ball.HoldingPlayer;
 			if (holdingPlayer != null)

@@ -202,7 +202,7 @@ namespace PELRILOR.Rugby.Gameplay
             
             Scrum.GetInstance().ReadyToFeedBall = true;
             bool leftSide = true;
-            if (Menu.GameHudViewController.GetInstance().GetTeamGUISide(global::GameSettings.ControllerSettings.HOME) == Menu.GameHudViewController.Side.RIGHT)
+            if (Menu.GameHudViewController.GetInstance().GetTeamGUISide(GameSettings.ControllerSettings.HOME) == Menu.GameHudViewController.Side.RIGHT)
             {
                 leftSide = false;
             }

@@ -795,7 +795,7 @@ namespace PELRILOR.Rugby.Gameplay
 					// Pushing away from the team's own direction counts as no push. The side
 					// camera judges this by input x against the target direction; the end-on
 					// camera judges it by input z against possession.
-					if ((((this.Team.TargetDirection == -1 && direction.x > 0.0f) || (this.Team.TargetDirection == 1 && direction.x < 0.0f)) && GameManager.GetInstance().GetGameOptions().CurrentCameraSettings == GameSettings.CameraSettings.SIDE) ||
+					if ((((this.Team.TargetDirection == -1 && direction.x > 0.0f) || (this.Team.TargetDirection == 1 && direction.x < 0.0f)) && GameManager.GetInstance().GetGameOptions().CurrentCameraSettings == GameSettings.CameraSettings.SIDE_ON) ||
 						(((this.Team != Referee.PossessionTeam && direction.z > 0.0f) || (this.Team == Referee.PossessionTeam && direction.z < 0.0f)) && GameManager.GetInstance().GetGameOptions().CurrentCameraSettings == GameSettings.CameraSettings.END_ON))
 					{
 						// -90 marks "not pushing". The negative angle also zeroes the vibration
