@@ -1,0 +1,208 @@
+using System.Linq;
+using PELRILOR;
+using PELRILOR.Rugby;
+using PELRILOR.Rugby.GameEvents;
+using PELRILOR.Rugby.Gameplay;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.SetPieces
+{
+	// The four set pieces as the referee starts them in a match. Where a step waits on an
+	// animation event (the feed, the release of a throw, a catch), the test makes the call the
+	// event or the behaviour tree makes.
+	public class SetPieceTests
+	{
+		[Fact]
+		public void ScrumPacksEngagePushAndTheBallComesOutToTheWinnerTurnedOver()
+		{
+			Referee referee = SetPieceMatch.Start();
+			try
+			{
+				Team home = referee.HomeTeam, away = referee.AwayTeam;
+				Scrum scrum = Scrum.GetInstance();
+				scrum.SetupScrum(new Vector3(0f, 0f, 10f), home);
+				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.Scrum);
+
+				// Both packs bind, eight a side, the home side putting in.
+				Assert.Equal(8, home.Players.Count(p => p.State == Player.PlayerState.ScrumPlayer));
+				Assert.Equal(8, away.Players.Count(p => p.State == Player.PlayerState.ScrumPlayer));
+				Assert.Same(home, referee.PossessionTeam);
+
+				// The feed engages the packs and they push on their stamina.
+				home.ScrumTeam.ScrumFeedBall();
+				referee.Ball.SetHeldOverride(null);
+				referee.Ball.Position = scrum.ScrumPosition;
+				EngineHost.Frame();
+				Assert.Equal(Scrum.ScrumState.Pushing, scrum.State);
+				Assert.True(scrum.AllowScrumHook);
+
+				// The away hooker strikes against the head; the ball comes out at the back of the
+				// pack on top and is turned over if that is the away pack.
+				away.ScrumTeam.HookBall();
+				SetPieceMatch.RunUntil(() => scrum.AllowScrumEnd);
+				Assert.True(home.ScrumTeam.Stamina < 100f && away.ScrumTeam.Stamina < 100f);
+				Team winner = scrum.ClearWinningTeam;
+				Assert.Same(winner, referee.PossessionTeam);
+				Assert.Same(winner, scrum.LastScrumTeamPossession);
+				Assert.True(scrum.AllowScrumHalfPickUp);
+
+				// The winning scrum half plays the ball and the scrum ends in open play.
+				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.OpenPlay);
+				Assert.Equal(Scrum.ScrumState.NotInScrum, scrum.State);
+			}
+			finally
+			{
+				SetPieceMatch.End();
+			}
+		}
+
+		[Fact]
+		public void RuckPlayersJoinTheClockCountsAndAStealTurnsItOverUntilTheBallIsPickedUp()
+		{
+			Referee referee = SetPieceMatch.Start();
+			try
+			{
+				Team home = referee.HomeTeam, away = referee.AwayTeam;
+				Player tacklee = home.GetPlayerByCurrentRole(PlayerRole.NumberEight);
+				referee.Ball.SetHeldOverride(tacklee);
+				tacklee.RuckLogic.TackleeFormRuck();
+
+				Assert.Equal(Referee.GameState.Ruck, referee.State);
+				Assert.Equal(RuckTunables.GetInstance().MinRuckSize, home.RuckTeam.PlayersInRuck);
+				float clock = referee.FormationReferee.RuckHoldPenaltyCounter;
+				SetPieceMatch.RunUntil(() => Ruck.GetInstance().TotalRuckTime > 0.5f);
+				Assert.True(referee.FormationReferee.RuckHoldPenaltyCounter < clock);
+
+				// A full steal meter wins the ball against the head.
+				away.RuckTeam.RuckingStealPower = 100f;
+				away.RuckTeam.AttemptSteal();
+				Assert.Same(away, Ruck.GetInstance().WinningTeam);
+				Assert.True(Ruck.GetInstance().BallTurnedOver);
+				Assert.Same(away, referee.PossessionTeam);
+
+				// Picking the ball up ends the ruck; the packs leave it.
+				away.GetPlayerByCurrentRole(PlayerRole.ScrumHalf).HoldBall(false);
+				Assert.Equal(Referee.GameState.OpenPlay, referee.State);
+				Assert.False(Ruck.GetInstance().RuckExists);
+				Assert.Equal(0, home.RuckTeam.PlayersInRuck);
+				Assert.Equal(0, away.RuckTeam.PlayersInRuck);
+			}
+			finally
+			{
+				SetPieceMatch.End();
+			}
+		}
+
+		[Fact]
+		public void MaulFormsFromACaughtBallPushesAndEndsAsItsReasonSays()
+		{
+			Referee referee = SetPieceMatch.Start();
+			try
+			{
+				Team home = referee.HomeTeam;
+				Maul.EndMaulReason reason = Maul.EndMaulReason.None;
+				GameEventManager.Instance.AddEventListener<MaulEnded>(e => reason = e.EndReason);
+				home.LineoutTeam.UpdateLineoutPlayerIndicies();
+				home.OtherTeam.LineoutTeam.UpdateLineoutPlayerIndicies();
+
+				Player catcher = home.LineoutTeam.GetPlayerAtFormationIndex(LineoutLogic.BackLineoutIndex);
+				catcher.HoldBall(false);
+				Maul.GetInstance().TriggerMaul(catcher, null);
+
+				// The maul forms round the catcher: both sides send their first players in.
+				Assert.Equal(Referee.GameState.Maul, referee.State);
+				Assert.Same(catcher, home.MaulTeam.CoreMauler);
+				Assert.True(home.MaulTeam.IsMauling && home.OtherTeam.MaulTeam.IsMauling);
+				Assert.True(home.MaulTeam.PlayersInMaul >= 2);
+
+				SetPieceMatch.RunUntil(() => Maul.GetInstance().AllowMaulPush);
+				SetPieceMatch.RunUntil(() => Maul.GetInstance().TotalMaulTime > 0.5f);
+				Assert.True(home.MaulTeam.Stamina < MaulTunables.GetInstance().MaxiumEnergy);
+
+				// An incidental collapse, charged to no side, leaves the ball unplayable.
+				Maul.GetInstance().CollapseMaul(null);
+				Assert.Equal(Maul.EndMaulReason.BallUnplayable, reason);
+			}
+			finally
+			{
+				SetPieceMatch.End();
+			}
+		}
+
+		[Fact]
+		public void LineoutThrowToTheCalledJumperIsStolenTappedDownAndEnds()
+		{
+			Referee referee = SetPieceMatch.Start();
+			try
+			{
+				Team home = referee.HomeTeam, away = referee.AwayTeam;
+				LineoutCatch caught = null;
+				GameEventManager.Instance.AddEventListener<LineoutCatch>(e => caught = e);
+				referee.LineoutTeam = home;
+				referee.RulesManager.OutOfBoundsHelper.OutOfBoundsPosition = new Vector3(31.82f, 0f, 0f);
+				referee.HandleBallOutOfBounds(false);
+				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.Lineout);
+				Assert.Equal(LineoutState.WaitingForThrow, Lineout.GetInstance().State);
+
+				// The thrower calls the back and lets go, as its throw animation does.
+				Player hooker = home.GetPlayerByCurrentRole(PlayerRole.Hooker);
+				home.LineoutTeam.TargetBackThrow();
+				hooker.SetAction(hooker.LineoutLogic.AILineOutThrow(LineoutTeam.LineoutThrowTarget.Back));
+				SetPieceMatch.RunUntil(() => Lineout.GetInstance().HasStartedThrow);
+				hooker.ShouldReleaseBall = true;
+				SetPieceMatch.RunUntil(() => Lineout.GetInstance().State == LineoutState.HasBeenThrown);
+
+				// The away back jumper steals it and taps it down to the home scrum half.
+				away.LineoutTeam.TargetBackThrow();
+				Player jumper = away.LineoutTeam.GetPlayerAtFormationIndex(LineoutLogic.BackLineoutIndex);
+				jumper.LineoutLogic.DoLineoutCatch();
+				EngineHost.Frame();
+				Assert.True(caught.IsSteal);
+				Assert.Equal(LineoutState.HasBeenCaughtByFrontPod, Lineout.GetInstance().State);
+				jumper.LineoutCatchPassEvent();
+				EngineHost.Frame();
+				Assert.Equal(LineoutState.HasBeenThrownToScrumHalf, Lineout.GetInstance().State);
+
+				away.GetPlayerByCurrentRole(PlayerRole.ScrumHalf).LineoutLogic.DoLineoutCatch();
+				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.OpenPlay);
+				Assert.Equal(LineoutState.Finished, Lineout.GetInstance().State);
+			}
+			finally
+			{
+				SetPieceMatch.End();
+			}
+		}
+
+		[Fact]
+		public void QuickLineoutCaughtByATeamMateGoesStraightToOpenPlay()
+		{
+			Referee referee = SetPieceMatch.Start();
+			try
+			{
+				Team home = referee.HomeTeam;
+				Player taker = home.GetPlayerByCurrentRole(PlayerRole.LeftWing);
+				home.QuickLineoutTaker = taker;
+				taker.HoldBall(false);
+				Lineout.GetInstance().SetupLineout();
+				referee.SetupQuickLineout();
+				Assert.Equal(Referee.GameState.QuickLineout, referee.State);
+
+				// Any pass reports the throw; only the quick throw-in counts, once the ball is away.
+				Lineout.GetInstance().StartThrow();
+				taker.ReleaseBall();
+				EngineHost.Frame();
+				Assert.Equal(LineoutState.HasBeenThrown, Lineout.GetInstance().State);
+
+				// A quick lineout has no jumpers: the first catch ends it.
+				home.GetPlayerByCurrentRole(PlayerRole.RightWing).HoldBall(false);
+				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.OpenPlay);
+				Assert.Equal(LineoutState.Finished, Lineout.GetInstance().State);
+			}
+			finally
+			{
+				SetPieceMatch.End();
+			}
+		}
+	}
+}
