@@ -21,6 +21,7 @@ namespace Tests.SetPieces
 			{
 				Team home = referee.HomeTeam, away = referee.AwayTeam;
 				Scrum scrum = Scrum.GetInstance();
+				ScrumTunables.GetInstance().ChanceForIncidentalCollapse = 0f;
 				scrum.SetupScrum(new Vector3(0f, 0f, 10f), home);
 				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.Scrum);
 

@@ -350,25 +350,13 @@ namespace PELRILOR.Rugby.Gameplay
 			scrumSpeed = 0.0f;
 			canCollapseIncidentally = true;
 			incidentalCollapseTimer = tunables.IncidentalCollapseTimer;
-
-			switch (GameManager.GetInstance().GetDifficulty())
-			{
-				case GameSettings.AIDifficulty.AI_DIFFICULTY_EASY:
-					sweetSpotChangeRate = tunables.ScrumSweetSpotChangeRateEasy;
-					break;
-				case GameSettings.AIDifficulty.AI_DIFFICULTY_MEDIUM:
-					sweetSpotChangeRate = tunables.ScrumSweetSpotChangeRateMedium;
-					break;
-				case GameSettings.AIDifficulty.AI_DIFFICULTY_HARD:
-					sweetSpotChangeRate = tunables.ScrumSweetSpotChangeRateHard;
-					break;
-			}
 			CalculateNewSweetSpot();
 		}
 
 		/// <summary>
 		/// Rerolls both the current and the target spot, as the maul does. End-on gives x in -1..1
-		/// and z in 0..1; otherwise x is in 0..1 and z in -1..1.
+		/// and z in 0..1; otherwise x is in 0..1 and z in -1..1. How long the spot holds and how
+		/// fast it drifts go with the difficulty.
 		/// </summary>
 		private void CalculateNewSweetSpot()
 		{
@@ -388,12 +376,15 @@ namespace PELRILOR.Rugby.Gameplay
 			{
 				case GameSettings.AIDifficulty.AI_DIFFICULTY_EASY:
 					sweetSpotChangeTimer = tunables.ScrumSweetSpotChangeTimerEasy;
+					sweetSpotChangeRate = tunables.ScrumSweetSpotChangeRateEasy;
 					break;
 				case GameSettings.AIDifficulty.AI_DIFFICULTY_MEDIUM:
 					sweetSpotChangeTimer = tunables.ScrumSweetSpotChangeTimerMedium;
+					sweetSpotChangeRate = tunables.ScrumSweetSpotChangeRateMedium;
 					break;
 				case GameSettings.AIDifficulty.AI_DIFFICULTY_HARD:
 					sweetSpotChangeTimer = tunables.ScrumSweetSpotChangeTimerHard;
+					sweetSpotChangeRate = tunables.ScrumSweetSpotChangeRateHard;
 					break;
 			}
 		}
