@@ -6,7 +6,6 @@ using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Menu;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace PELRILOR.Rugby {
     public class FrontEndDataManager : MonoBehaviour {
@@ -899,7 +898,7 @@ namespace PELRILOR.Rugby {
             string selectQuery = string.Format(
                         @"SELECT te.id AS team_id, localizedname, assetname, awayalpha, awayblue,awaygreen,awayred, awaycolorgroup, homealpha, homeblue, homegreen, homered, homecolorgroup, captainid, kickofftakerid, longgoalkickerid, longpunterid, rank, shortgoalkickerid, shortpunterid, defaultstadiumid, vicecaptainid,
 
-				tpl_pl.id AS tpl_id, positionid,
+				tpl_pl.id AS tpl_id, positionid, jerseynumber,
 
 				tpl_pl.playerid AS player_id, firstname, lastname, nationalityid, height, weight, attack, defense, speed, acceleration, agility, handling, passing, kickaccuracy, kickpower, goalkicking, tackling, strength, rucking, tpl_pl.scrummaging AS player_scrummaging, hooking, tpl_pl.lineouts AS player_lineouts, discipline, aggression, tpl_pl.stamina AS player_stamina, consistency, temperament, creativity, bravery, fitness, footpreference, headmodel, headtexture, headaccessory, armaccessory, legaccessory, haircolor, hairaccessory, underarmor, blendaverage, blendthick, health, skill1, skill2, skill3, position1, position2, position3, playerportrait
 
@@ -1051,6 +1050,7 @@ namespace PELRILOR.Rugby {
                 tpl.teamId = teamId;
                 tpl.player = playerData;
                 tpl.position = GetPosition(query.GetInteger("positionid"));
+                tpl.jerseyNumber = query.GetInteger("jerseynumber");
 
                 currentTeam.Roster.Add(tpl);
             }
@@ -1519,7 +1519,7 @@ namespace PELRILOR.Rugby {
                     yield return null;
                 }
 
-                while (SystemUIManager.GetInstance().GetCurrentSystemUIState() == SystemUIManager.UIState.ACTIVE) {
+                while (SystemUIManager.GetInstance().GetCurrentSystemUIState() == SystemUIManager.SystemUIState.Active) {
                     yield return null;
                 }
             }
