@@ -300,10 +300,10 @@ namespace Tests.Data
 
 			// One goal kick scored from one attempt, then an attempt missed: the ticker's kicking average halves.
 			achievements.SetPlayerStats(new Dictionary<string, string> { { "NumberOfGoalKicks", "1" }, { "NumberOfSuccessfulGoalKick", "1" } });
-			string before = new FrontendTicker().GetLocalStat(FrontendTicker.LocalStat.AVERAGEKICKGOAL);
+			Assert.Equal("Goal kicking success: 100.00%", new FrontendTicker().GetLocalStat(FrontendTicker.LocalStat.AVERAGEKICKGOAL));
 			achievements.IncrementGoalKickAttempts(primary);
 			Assert.Equal(2, achievements.GetPlayerStat(PlayerStatData.Stats.NumberOfGoalKicks));
-			Assert.Equal(before.Replace("100.00", "50.00"), new FrontendTicker().GetLocalStat(FrontendTicker.LocalStat.AVERAGEKICKGOAL));
+			Assert.Equal("Goal kicking success: 50.00%", new FrontendTicker().GetLocalStat(FrontendTicker.LocalStat.AVERAGEKICKGOAL));
 			Assert.Equal(PlayerStatData.Stats.NumberOfGoalKicks, updates[0].Stat);
 
 			// Winning the World Cup unlocks its achievement on the platform, and the stat is saved with the profile.
