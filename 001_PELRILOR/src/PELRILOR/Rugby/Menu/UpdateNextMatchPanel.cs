@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 
-using PELRILOR.Rugby.Localization;
 
 
 using PELRILOR.Rugby.Menu;
