@@ -19,6 +19,17 @@ namespace PELRILOR.Rugby
         /// <summary>Seconds each ticker line shows.</summary>
         private const float TICKER_INTERVAL = 8.0f;
 
+        /// <summary>The stat counting the seasons played to the end in each cup that has one.</summary>
+        private static readonly Dictionary<FrontEndDataManager.GameModes, PlayerStatData.Stats> CompletedStats = new Dictionary<FrontEndDataManager.GameModes, PlayerStatData.Stats>
+        {
+            { FrontEndDataManager.GameModes.PRO12_CUP, PlayerStatData.Stats.CompletedPro12 },
+            { FrontEndDataManager.GameModes.SIX_COUNTRIES_CUP, PlayerStatData.Stats.Completed6Countries },
+            { FrontEndDataManager.GameModes.FOUR_NATIONS_CUP, PlayerStatData.Stats.Completed4Nations },
+            { FrontEndDataManager.GameModes.EUROPEAN_TROPHY, PlayerStatData.Stats.CompletedEuropeanTrophy },
+            { FrontEndDataManager.GameModes.SOUTHERN15_CUP, PlayerStatData.Stats.CompletedSouthern15 },
+            { FrontEndDataManager.GameModes.CUSTOM_CUP, PlayerStatData.Stats.CompletedCustomCup },
+        };
+
         private static AchievementManager instance = null;
         private static bool saveInProgress = false;
 
@@ -169,11 +180,6 @@ namespace PELRILOR.Rugby
 
         private void OnSeasonComplete(SeasonComplete e)
         {
-            if (!e.ControllerID.IsValid())
-            {
-                return;
-            }
-
             if (e.HumanControlledWinner)
             {
                 if (e.SeasonType == FrontEndDataManager.GameModes.WORLD_CUP)
@@ -186,26 +192,10 @@ namespace PELRILOR.Rugby
                 }
             }
 
-            switch (e.SeasonType)
+            PlayerStatData.Stats completed;
+            if (CompletedStats.TryGetValue(e.SeasonType, out completed))
             {
-                case FrontEndDataManager.GameModes.PRO12_CUP:
-                    IncreaseStat(e.ControllerID, PlayerStatData.Stats.CompletedPro12, 1.0f);
-                    break;
-                case FrontEndDataManager.GameModes.SIX_COUNTRIES_CUP:
-                    IncreaseStat(e.ControllerID, PlayerStatData.Stats.Completed6Countries, 1.0f);
-                    break;
-                case FrontEndDataManager.GameModes.FOUR_NATIONS_CUP:
-                    IncreaseStat(e.ControllerID, PlayerStatData.Stats.Completed4Nations, 1.0f);
-                    break;
-                case FrontEndDataManager.GameModes.EUROPEAN_TROPHY:
-                    IncreaseStat(e.ControllerID, PlayerStatData.Stats.CompletedEuropeanTrophy, 1.0f);
-                    break;
-                case FrontEndDataManager.GameModes.SOUTHERN15_CUP:
-                    IncreaseStat(e.ControllerID, PlayerStatData.Stats.CompletedSouthern15, 1.0f);
-                    break;
-                case FrontEndDataManager.GameModes.CUSTOM_CUP:
-                    IncreaseStat(e.ControllerID, PlayerStatData.Stats.CompletedCustomCup, 1.0f);
-                    break;
+                IncreaseStat(e.ControllerID, completed, 1.0f);
             }
 
             StartCoroutine(SaveStats());
