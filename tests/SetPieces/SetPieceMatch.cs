@@ -27,8 +27,9 @@ namespace Tests.SetPieces
 				r.gameObject.tag = "Referee";
 				r.HomeTeam = TeamObject("HomeTeam");
 				r.AwayTeam = TeamObject("AwayTeam");
-				r.Ball = new GameObject("Ball").AddComponent<Ball>();
-				r.Ball.gameObject.AddComponent<Rigidbody>();
+				GameObject ball = new GameObject("Ball");
+				ball.AddComponent<Rigidbody>();
+				r.Ball = ball.AddComponent<Ball>();
 				r.PlayerIndicatorPrefab = Prefab<PlayerIndicator>(null);
 				r.FormationIndicatorPrefab = Prefab<FormationIndicator>((i, model) => i.model = model);
 				r.LineoutIndicatorPrefab = Prefab<LineoutIndicator>((i, model) => i.model = model);

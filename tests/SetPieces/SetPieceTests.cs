@@ -59,6 +59,33 @@ namespace Tests.SetPieces
 		}
 
 		[Fact]
+		public void ScrumCollapsedByNoSideIsSetAgainWithTheSamePutIn()
+		{
+			Referee referee = SetPieceMatch.Start();
+			try
+			{
+				Team away = referee.AwayTeam;
+				Scrum scrum = Scrum.GetInstance();
+				scrum.SetupScrum(new Vector3(5f, 0f, -20f), away);
+				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.Scrum);
+
+				// An incidental collapse is nobody's penalty: the referee waits in
+				// ScrumInfringement, then the same side puts in at the same spot.
+				scrum.CollapseScrum(null);
+				Assert.Equal(Scrum.ScrumState.ScrumCollapsed, scrum.State);
+				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.ScrumInfringement);
+				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.Scrum);
+				Assert.Same(away, referee.PossessionTeam);
+				Assert.Equal(new Vector3(5f, 0f, -20f), scrum.ScrumPosition);
+				Assert.Equal(Scrum.ScrumState.NotInScrum, scrum.State);
+			}
+			finally
+			{
+				SetPieceMatch.End();
+			}
+		}
+
+		[Fact]
 		public void RuckPlayersJoinTheClockCountsAndAStealTurnsItOverUntilTheBallIsPickedUp()
 		{
 			Referee referee = SetPieceMatch.Start();
@@ -108,6 +135,7 @@ namespace Tests.SetPieces
 				home.OtherTeam.LineoutTeam.UpdateLineoutPlayerIndicies();
 
 				Player catcher = home.LineoutTeam.GetPlayerAtFormationIndex(LineoutLogic.BackLineoutIndex);
+				referee.PossessionTeam = home;
 				catcher.HoldBall(false);
 				Maul.GetInstance().TriggerMaul(catcher, null);
 
@@ -144,7 +172,9 @@ namespace Tests.SetPieces
 				referee.RulesManager.OutOfBoundsHelper.OutOfBoundsPosition = new Vector3(31.82f, 0f, 0f);
 				referee.HandleBallOutOfBounds(false);
 				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.Lineout);
+				EngineHost.RunFrames(5);
 				Assert.Equal(LineoutState.WaitingForThrow, Lineout.GetInstance().State);
+				Assert.Same(home, referee.PossessionTeam);
 
 				// The thrower calls the back and lets go, as its throw animation does.
 				Player hooker = home.GetPlayerByCurrentRole(PlayerRole.Hooker);
