@@ -365,6 +365,7 @@ namespace InputLib.Unity3D
 		
 		void AddDeviceStateChangeHandler()
 		{
+			JoystickStatusChanged += OnDeviceStateChanged;
 		}
 		
 		void OnDeviceStateChanged(int controllerIndex, bool isConnected)

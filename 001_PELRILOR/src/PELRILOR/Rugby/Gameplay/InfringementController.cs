@@ -163,7 +163,7 @@ namespace PELRILOR.Rugby.Gameplay
 					int targetDirection = player.Team.TargetDirection;
 					this.orientation = new UnityEngine.Vector3(0f, 0f, (float)targetDirection);
 				}
-				InputLib.GamePad.SetVibration(connIndex, 0f, 0f);
+				GamePad.SetVibration(connIndex, 0f, 0f);
 				if (player.HasBall)
 				{
 					this.orientation.z = (float)player.Team.TargetDirection;

@@ -86,7 +86,7 @@ namespace PELRILOR.Rugby.Gameplay
             userController = controller;
             Player offTheBallPlayer = userController.Player;
             SystemControllerIndex deviceIndex = userController.Id;
-            InputLib.IPadState gamePadState = InputLib.GamePad.GetState(deviceIndex);
+            InputLib.IPadState gamePadState = GamePad.GetState(deviceIndex);
 
             // With no controlled player, control passes to another off-the-ball teammate and input
             // is skipped this frame.

@@ -380,7 +380,7 @@ namespace PELRILOR.Rugby.Gameplay {
 
             float distance = float.MaxValue;
             Player closestPlayer = null;
-            for (int i = 0; i < Team.MAXPLAYERS; ++i) {
+            for (int i = 0; i < Team.NumPlayers; ++i) {
                 if (Team.Players[i].CanBeUserControlled()) {
                     if (considerOffsidePlayers || Team.Players[i].IsOffside == false) {
                         float dist = Team.Players[i].Position.DistXZSqr(Team.Referee.Ball.Position);
@@ -415,7 +415,7 @@ namespace PELRILOR.Rugby.Gameplay {
 
             float distance = float.MaxValue;
             Player closestPlayer = null;
-            for (int i = 0; i < Team.MAXPLAYERS; ++i) {
+            for (int i = 0; i < Team.NumPlayers; ++i) {
                 if (Team.Players[i].CanBeUserControlled()) {
                     if (considerOffsidePlayers || Team.Players[i].IsOffside == false) {
                         float dist = Team.Players[i].Position.DistXZSqr(Team.Referee.Ball.GetNextBounce());
@@ -468,7 +468,7 @@ namespace PELRILOR.Rugby.Gameplay {
         public void SwitchToPlayerClosestToBall () {
             float distance = float.MaxValue;
             int closestPlayerIndex = 0;
-            for (int i = 0; i < Team.MAXPLAYERS; ++i) {
+            for (int i = 0; i < Team.NumPlayers; ++i) {
                 if (Team.Players [i].CanBeUserControlled()) {
                     float dist = Vector3.Distance (Team.Players [i].Position, Team.Referee.Ball.Position);
                     if (dist < distance) {
@@ -497,7 +497,7 @@ namespace PELRILOR.Rugby.Gameplay {
             float distance = float.MaxValue;
             int closestPlayerIndex = 0;
             Player controllingPlayer = controller.Player;
-            for(int i=0; i<Team.MAXPLAYERS; ++i)
+            for(int i=0; i<Team.NumPlayers; ++i)
             {
                 Player candidatePlayer = Team.Players[i];
                 if (candidatePlayer.CanBeUserControlled())
@@ -533,7 +533,7 @@ namespace PELRILOR.Rugby.Gameplay {
             float distance = float.MaxValue;
             int closestPlayerIndex = 0;
             Player controllingPlayer = controller.Player;
-            for(int i=0; i<Team.MAXPLAYERS; ++i)
+            for(int i=0; i<Team.NumPlayers; ++i)
             {
                 Player candidatePlayer = Team.Players[i];
                 if (candidatePlayer.CanBeUserControlled())
@@ -562,7 +562,7 @@ namespace PELRILOR.Rugby.Gameplay {
             UserController controller = GetUserController(controllerId);
             Player choosenPlayer = null;
 
-            for (int i = 0; i < Team.MAXPLAYERS; ++i) {
+            for (int i = 0; i < Team.NumPlayers; ++i) {
                 if (Team.Players [i].CanBeUserControlled() && Team.Players [i].HasBall) {
                     choosenPlayer = Team.Players[i];
                     break;
@@ -767,7 +767,7 @@ namespace PELRILOR.Rugby.Gameplay {
             float distance = float.MaxValue;
             int closestPlayerIndex = 0;
 
-            for (int i=0, len=Team.MAXPLAYERS; i<len; ++i) {
+            for (int i=0, len=Team.NumPlayers; i<len; ++i) {
                 Player candidatePlayer = Team.Players[i];
                 if (candidatePlayer.ShouldJoinRuck == false &&
                     candidatePlayer.State != Player.PlayerState.RuckPlayer &&
@@ -1367,8 +1367,8 @@ namespace PELRILOR.Rugby.Gameplay {
 						UserController runnerController = null;
 						bool dualInput = UsersConnected > 1;
 						// The runner is the team player closest to the ruck, searched across all
-						// MAXPLAYERS.
-						int closestIndex = Team.FindClosestPlayer(0, Team.MAXPLAYERS, Ruck.GetInstance().RuckPosition);
+						// NumPlayers.
+						int closestIndex = Team.FindClosestPlayer(0, Team.NumPlayers, Ruck.GetInstance().RuckPosition);
 						runnerPlayer = Team.Players[closestIndex];
 						if(dualInput) {
 							runnerIndex = GetRandomValidControllerId();

@@ -105,7 +105,7 @@ namespace PELRILOR.Rugby.Gameplay
         /// </summary>
         public void StopVibration()
         {
-            InputLib.GamePad.SetVibration(UserController.Id, 0, 0);
+            GamePad.SetVibration(UserController.Id, 0, 0);
         }
 
         public void VibrationUpdate(float deltaTime)
@@ -118,14 +118,14 @@ namespace PELRILOR.Rugby.Gameplay
                 case VibrationType.None:
                     {
                         leftMotor = rightMotor = 0f;
-                        InputLib.GamePad.SetVibration(UserController.Id, leftMotor, rightMotor);
+                        GamePad.SetVibration(UserController.Id, leftMotor, rightMotor);
                         
                         break;
                     }
                 case VibrationType.Tackle:
                 case VibrationType.Kick:
                     {
-                        InputLib.GamePad.SetVibration(UserController.Id, leftMotor, rightMotor);
+                        GamePad.SetVibration(UserController.Id, leftMotor, rightMotor);
 
                         // Tackle and Kick buzz for just over 0.25 s, then None turns the motors
                         // off on the next update.
@@ -140,7 +140,7 @@ namespace PELRILOR.Rugby.Gameplay
                 case VibrationType.Ruck:
                 case VibrationType.Scrum:
                 {
-                    InputLib.GamePad.SetVibration(UserController.Id, leftMotor, rightMotor);
+                    GamePad.SetVibration(UserController.Id, leftMotor, rightMotor);
                     // These get exactly one update at the given strength, then fall to None.
                     vibrationType = VibrationType.None;
 
@@ -148,7 +148,7 @@ namespace PELRILOR.Rugby.Gameplay
                 }
                 case VibrationType.Lineout:
                     {
-                        InputLib.GamePad.SetVibration(UserController.Id, leftMotor, rightMotor);
+                        GamePad.SetVibration(UserController.Id, leftMotor, rightMotor);
 
                         if (timeSinceLastPulse > 0.15f)
                         {
@@ -165,7 +165,7 @@ namespace PELRILOR.Rugby.Gameplay
                     {
                         case HeartbeatState.LeftVentricle:
                             {
-                                InputLib.GamePad.SetVibration(UserController.Id, 0f, rightMotor);
+                                GamePad.SetVibration(UserController.Id, 0f, rightMotor);
                                 timeSinceLastPulse = 0f;
                                 heartbeatState = HeartbeatState.RightVentricle;
 
@@ -175,7 +175,7 @@ namespace PELRILOR.Rugby.Gameplay
                             {
                                 if (timeSinceLastPulse > .5f)
                                 {
-                                    InputLib.GamePad.SetVibration(UserController.Id, leftMotor, 0);
+                                    GamePad.SetVibration(UserController.Id, leftMotor, 0);
                                     timeSinceLastPulse = 0f;
                                     heartbeatState = HeartbeatState.Pause;
                                 }

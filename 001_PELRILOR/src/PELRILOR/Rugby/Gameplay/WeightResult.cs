@@ -231,7 +231,7 @@ public class WeightResult
     public static WeightResult GetNewPlayerPass(float weight, Player player,
                                                 PassCatchLogic.PassType value0,
                                                 PassCatchLogic.PassDirection value1,
-                                                bool value2)
+                                                bool value2 = false)
     {
         WeightResult wr = weightResultCache[cacheEntry];
         IterateCache();

@@ -22,7 +22,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
         public WeightFunc<Context, float> Urgency { get; set; }
         public WeightFunc<Context, BehaviourNode> Selector { get; set; }
         public Func<BehaviourNode[]> Children { get; set; }
-        public ActionFunc<Context, IEnumerator> Action { get; set; }
+        public ActionFunc<Context, WeightResult, IEnumerator> Action { get; set; }
         public PlayerAction.ImmediateActionArgs StartAction { get; set; }
         public PlayerAction.ImmediateAction FinalAction { get; set; }
 

@@ -356,7 +356,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             {
                 Name = "PostPassWaitForAnim",
                 Uninterruptible = true,
-                Weight = (Context ctxt) => (ctxt.Player.State == Player.PlayerState.OpenPlay && ctxt.Referee.State == Referee.GameState.OpenPlay &&
+                Weight = (Context ctxt) => (ctxt.Player.State == Player.PlayerState.Free && ctxt.Referee.State == Referee.GameState.OpenPlay &&
                         !ctxt.Player.TackleLogic.IsTackling && !ctxt.Player.TackleLogic.IsBeingTackled && ctxt.Player.IsInMaskedPassingState()) ? 4.1f : 0.0f,
                 Action = (Context ctxt, WeightResult args) => ctxt.Player.ContinueMovementUntilPassAnimationCompletes()
             };

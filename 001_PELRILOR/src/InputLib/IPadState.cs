@@ -1,0 +1,14 @@
+namespace InputLib
+{
+	/// <summary>
+	/// One pad as read at the latest update.
+	/// </summary>
+	public interface IPadState
+	{
+		bool IsConnected { get; }
+		GamePadState.ButtonSet Buttons { get; }
+		GamePadState.DPadSet DPad { get; }
+		GamePadState.StickPair ThumbSticks { get; }
+		GamePadState.TriggerPair Triggers { get; }
+	}
+}
