@@ -1,7 +1,6 @@
 using System;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Gameplay.BehaviourTree;
-using PELRILOR.Rugby.Gameplay.Kicking;
 using UnityEngine;
 
 namespace PELRILOR.Rugby.Gameplay.BehaviourTree
