@@ -279,7 +279,7 @@ namespace PELRILOR.Rugby
 			replacementStrings.Add((sysControllerIndex.SysIndex+1).ToString());
 
 			PELRILOR.Rugby.Menu.GenericPopUpViewController.ShowNewPopUp
-				(confirmButtons, Menu.GenericPopUpViewController.ButtonAlignment.Center, "STR_POPUP_CONTROLLERDISCONNECT", replacementStrings, null, true);
+				(confirmButtons, Menu.GenericPopUpViewController.ButtonAlignment.Vertical, "STR_POPUP_CONTROLLERDISCONNECT", replacementStrings, null, true);
 
 		}
 

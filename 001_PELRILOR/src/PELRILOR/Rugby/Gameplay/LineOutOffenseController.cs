@@ -137,12 +137,12 @@ namespace PELRILOR.Rugby.Gameplay {
                                     // Multiplying by the side the player stands on mirrors the
                                     // stick for both touchlines. For example, at x = -20 a stick x
                                     // of +0.5 gives -0.5, which is a back throw. Front needs the
-                                    // Front formation; anything else, including a centred stick,
+                                    // SevenMan formation; anything else, including a centred stick,
                                     // gives middle.
                                     if (controllerVectorFlat.x * Mathf.Sign(player.Position.x) < 0) {
                                         player.Team.LineoutTeam.TargetBackThrow();
                                         throwTarget = LineoutTeam.LineoutThrowTarget.Back;
-                                    } else if (controllerVectorFlat.x * Mathf.Sign(player.Position.x) > 0 && player.Team.LineoutTeam.Formation == LineoutTeam.LineoutFormation.Front) {
+                                    } else if (controllerVectorFlat.x * Mathf.Sign(player.Position.x) > 0 && player.Team.LineoutTeam.Formation == LineoutTeam.LineoutFormation.SevenMan) {
                                         player.Team.LineoutTeam.TargetFrontThrow();
                                         throwTarget = LineoutTeam.LineoutThrowTarget.Front;
                                     } else {

@@ -577,7 +577,7 @@ namespace PELRILOR.Rugby.Gameplay
             bool isNotInTransition = isNotInKickOrPassState && !player.Animator.IsInTransition((int)PlayerAnimator.Layers.COMPLETE);
             // The same free-to-act rule is reused from UpdateDirectionalPassing. A queued move
             // waits until no kick, pass, try, scrum-half action or tackle escape is in progress.
-            if (this.userController.QueuedSpecialMove != UserController.SpecialMove.None && player.State == Player.PlayerState.DefaultState && player.Ball.IsHeld && ReferenceEquals(player.Ball.HoldingPlayer, player) && isNotInTransition)
+            if (this.userController.QueuedSpecialMove != UserController.SpecialMove.None && player.State == Player.PlayerState.Free && player.Ball.IsHeld && ReferenceEquals(player.Ball.HoldingPlayer, player) && isNotInTransition)
             {
                 this.TriggerSpecialMove(player, this.userController.QueuedSpecialMove);
                 this.userController.QueuedSpecialMove = UserController.SpecialMove.None;
@@ -1760,7 +1760,7 @@ namespace PELRILOR.Rugby.Gameplay
 
                 // Triggering needs the default player state, own possession, no blocking action
                 // and CanMove. Otherwise the second branch may only queue.
-                if (player.State == Player.PlayerState.DefaultState && player.Ball.IsHeld && ReferenceEquals(player.Ball.HoldingPlayer, player) && isFreeToPerformAction && player.CanMove)
+                if (player.State == Player.PlayerState.Free && player.Ball.IsHeld && ReferenceEquals(player.Ball.HoldingPlayer, player) && isFreeToPerformAction && player.CanMove)
                 {
                     // A spin needs four distinct directions since the stick left centre. Returning
                     // to Middle clears the history, so the usual sequence is [Middle, Left,

@@ -21,7 +21,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             // The result's bool slot is read as the long-pass-and-pop flag.
             bool longPassAndPop = parameters.GetBool();
 
-            return ctxt.Player.PassCatchLogic.PassBallAction(player, type, direction, longPassAndPop);
+            return ctxt.Player.PassCatchLogic.PassBallAction(player, type, direction, longPassAndPop, false, null);
         }
 
         public static IEnumerator MoveToPointWrapper(Context ctxt, WeightResult parameters)

@@ -167,7 +167,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                     if (ctxt.Team.IsHumanControlled == false && Scrum.GetInstance().WinningTeam == ctxt.Player.Team &&
                         ctxt.Team.TacticLogic.HasDecidedOnTactic && !ctxt.Team.TacticLogic.PlayChosen &&
                         ctxt.Player.ScrumLogic.ScrumCanGatherBall && ctxt.Ball.IsHeld == false &&
-                        ctxt.Team.ScrumTeam.ScrumHalfAction == ScrumTeam.ScrumHalfActions.PickUp)
+                        ctxt.Team.ScrumTeam.ScrumHalfAction == Team.ScrumHalfAction.PickUp)
                     {
                         Vector3 pos = ctxt.Team.ScrumTeam.GetScrumHalfPosition();
                         if (Extensions.DistXZ(ctxt.Player.Position, pos) < 0.7f)

@@ -23,8 +23,8 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 					if(ctxt.Ball.KickedBy == null || ctxt.Team.KickReceiver == null)
 					{
 						//If no boot receiver yet, everyone who can run to the ball.
-						if(!ctxt.Ball.IsHeld && ctxt.Player.IsClosestOnTeamToTarget(ctxt.Ball.GetNextBounce(), 
-							includeFlyHalfCatch: true) && !ctxt.Ball.IsBeingKicked)
+						if(!ctxt.Ball.IsHeld && ctxt.Player.IsClosestOnTeamToTarget(ctxt.Ball.GetNextBounce()
+							) && !ctxt.Ball.IsBeingKicked)
 							return 2;
 					}
 					return 0;
@@ -250,7 +250,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 				Weight = (ctxt) => {
 					var lineUpPos = new Vector3();
 					if (ctxt.Player.HasBall == false 
-						&& ctxt.Player.MovementLogic.IsAtLineUpPosition(Referee.GameState.Kickoff, out lineUpPos) == false)
+						&& ctxt.Player.MovementLogic.IsAtLineUpPosition(Referee.GameState.Kickoff, ref lineUpPos) == false)
 					{
 						return WeightResult.GetNewVector(10 * 0.2f, lineUpPos);
 					}
@@ -272,7 +272,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 					if (ctxt.Player.HasBall == false 
 						//We want flyhalf to wait until later to getup to set up for the conversion kick.
 						&& (ctxt.Player.Role != PlayerRole.FlyHalf || ctxt.Player.Team != ctxt.Referee.PossessionTeam)
-						&& ctxt.Player.MovementLogic.IsAtLineUpPosition(Referee.GameState.Conversion, out lineUpPos) == false)
+						&& ctxt.Player.MovementLogic.IsAtLineUpPosition(Referee.GameState.Conversion, ref lineUpPos) == false)
 					{
 						return WeightResult.GetNewVector(10 * 0.2f, lineUpPos);
 					}
@@ -300,7 +300,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 				Weight = (ctxt) => {
 					var lineUpPos = new Vector3();
 					//We only want the flyhalf to lineup for the ball. The kicker can just dive forward onto the ball to take the kick.
-					if(ctxt.Player.HasBall && ctxt.Player.Role == PlayerRole.FlyHalf && ctxt.Player.KickLogic.IsAtConversionKickBallPosition(out lineUpPos) == false)
+					if(ctxt.Player.HasBall && ctxt.Player.Role == PlayerRole.FlyHalf && ctxt.Player.KickLogic.IsAtConversionKickBallPosition(ref lineUpPos) == false)
 					{
 						return WeightResult.GetNewVector(10 * 0.2f, lineUpPos);
 					}

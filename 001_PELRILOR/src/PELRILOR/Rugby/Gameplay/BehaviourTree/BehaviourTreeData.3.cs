@@ -795,7 +795,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 
 					return 0f;
 				},
-				Children = () => { return CelebrationTreeChildren ??= new[] {Celebrate}; }
+				Children = () => { return CelebrationTreeChildren ?? (CelebrationTreeChildren = new[] {Celebrate}); }
 			};
 		}
 

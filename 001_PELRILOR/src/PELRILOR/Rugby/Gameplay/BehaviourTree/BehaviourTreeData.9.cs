@@ -271,7 +271,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                     Vector3 lineUpPos = new Vector3();
                     return !ctxt.Player.IsLyingDown && 
                     ctxt.Player.CurrentRole == PlayerRole.ScrumHalf && 
-                    !ctxt.Player.MovementLogic.IsAtLineUpPosition(Referee.GameState.Lineout, out lineUpPos) &&
+                    !ctxt.Player.MovementLogic.IsAtLineUpPosition(Referee.GameState.Lineout, ref lineUpPos) &&
                     !ctxt.Player.HasBall ? WeightResult.GetNewVector(5f, lineUpPos) : WeightResult.GetNewVector(0f, lineUpPos);
                 },
                 Action = BehaviourTreeActions.MoveToActionFaceActionPos,
@@ -336,7 +336,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                     else
                         return (WeightResult)0f;
                 },
-                Action = (ctxt, args) => ctxt.Player.PassCatchLogic.PassBallAction(args.GetPlayer(), PassCatchLogic.PassType.QuickLineout)
+                Action = (ctxt, args) => ctxt.Player.PassCatchLogic.PassBallAction(args.GetPlayer(), PassCatchLogic.PassType.QuickLineout, PassCatchLogic.PassDirection.None, false, false, null)
             };
             // Tolerance here is 0.3, while the take nodes test CloseEnough. The facing target is x
             // = 0 at the mark's z. Both take nodes also require the facing to have reached its
