@@ -4,6 +4,7 @@ namespace PELRILOR.Rugby
 
   using PELRILOR.Rugby.TeamManagement;
 
+
   [ TableName( "players", DefaultTableName = "players_default" )]
   public class PlayerData : DomainEntity
   {
