@@ -57,18 +57,18 @@ namespace InputLib
 			get { return new DPadSet(this); }
 		}
 
-		public StickPair ThumbSticks
+		public Pair<Stick> ThumbSticks
 		{
 			get
 			{
-				return new StickPair(new Stick(this[LogicalInputs.Axes.AXIS0], this[LogicalInputs.Axes.AXIS1]),
+				return new Pair<Stick>(new Stick(this[LogicalInputs.Axes.AXIS0], this[LogicalInputs.Axes.AXIS1]),
 					new Stick(this[LogicalInputs.Axes.AXIS2], this[LogicalInputs.Axes.AXIS3]));
 			}
 		}
 
-		public TriggerPair Triggers
+		public Pair<float> Triggers
 		{
-			get { return new TriggerPair(this[LogicalInputs.Axes.AXIS4], this[LogicalInputs.Axes.AXIS5]); }
+			get { return new Pair<float>(this[LogicalInputs.Axes.AXIS4], this[LogicalInputs.Axes.AXIS5]); }
 		}
 
 		/// <summary>
@@ -132,24 +132,15 @@ namespace InputLib
 			}
 		}
 
-		public struct StickPair
+		/// <summary>
+		/// The left and right sticks, or triggers.
+		/// </summary>
+		public struct Pair<T>
 		{
-			public readonly Stick Left;
-			public readonly Stick Right;
+			public readonly T Left;
+			public readonly T Right;
 
-			public StickPair(Stick left, Stick right)
-			{
-				Left = left;
-				Right = right;
-			}
-		}
-
-		public struct TriggerPair
-		{
-			public readonly float Left;
-			public readonly float Right;
-
-			public TriggerPair(float left, float right)
+			public Pair(T left, T right)
 			{
 				Left = left;
 				Right = right;

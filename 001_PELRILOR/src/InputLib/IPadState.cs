@@ -8,7 +8,7 @@ namespace InputLib
 		bool IsConnected { get; }
 		GamePadState.ButtonSet Buttons { get; }
 		GamePadState.DPadSet DPad { get; }
-		GamePadState.StickPair ThumbSticks { get; }
-		GamePadState.TriggerPair Triggers { get; }
+		GamePadState.Pair<GamePadState.Stick> ThumbSticks { get; }
+		GamePadState.Pair<float> Triggers { get; }
 	}
 }
