@@ -26,7 +26,7 @@ namespace Tests.AI
 			EngineHost.Reset();
 		}
 
-		static void StartInput(params string[] joysticks)
+		internal static void StartInput(params string[] joysticks)
 		{
 			EngineHost.SetJoystickNames(joysticks);
 			PeripheralManager.Destroy();

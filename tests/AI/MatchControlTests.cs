@@ -28,14 +28,7 @@ namespace Tests.AI
 			gameManager.GetGameSettings().SetControllerStatus(statuses);
 			gameManager.IsGameLoaded = true;
 
-			EngineHost.SetJoystickNames(Enumerable.Repeat(Pad, pads.Length).ToArray());
-			PeripheralManager.Destroy();
-			PeripheralManager.Create();
-			PeripheralManager.GetInstance().Init();
-			PeripheralManager.GetInstance().ConfigureGamePeripherals();
-			GamePadDeviceFactory.GetInstance().SetDefaultDevice("InputManager");
-			GameInput.Controller = GamePadDeviceFactory.GetInstance().GamePadDevice;
-			if (GameInput.instance == null) new GameObject("GameInput").AddComponent<GameInput>();
+			InputLibTests.StartInput(Enumerable.Repeat(Pad, pads.Length).ToArray());
 			GlobalControllerManager.Destroy();
 			GlobalControllerManager.Create();
 			GlobalControllerManager.GetInstance().Init();
