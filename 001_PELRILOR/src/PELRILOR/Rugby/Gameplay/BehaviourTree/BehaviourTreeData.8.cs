@@ -1,6 +1,7 @@
 using System;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Gameplay.BehaviourTree;
+using static PELRILOR.Rugby.Gameplay.Kicking;
 using UnityEngine;
 
 namespace PELRILOR.Rugby.Gameplay.BehaviourTree
