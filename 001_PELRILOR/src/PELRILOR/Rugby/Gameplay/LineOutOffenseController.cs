@@ -137,11 +137,7 @@ namespace PELRILOR.Rugby.Gameplay {
                                     // Multiplying by the side the player stands on mirrors the
                                     // stick for both touchlines. For example, at x = -20 a stick x
                                     // of +0.5 gives -0.5, which is a back throw. Front needs the
-<<<<<<< HEAD
-                                    // seven-man formation; anything else, including a centred stick,
-=======
                                     // SevenMan formation; anything else, including a centred stick,
->>>>>>> main
                                     // gives middle.
                                     if (controllerVectorFlat.x * Mathf.Sign(player.Position.x) < 0) {
                                         player.Team.LineoutTeam.TargetBackThrow();

@@ -167,11 +167,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                     if (ctxt.Team.IsHumanControlled == false && Scrum.GetInstance().WinningTeam == ctxt.Player.Team &&
                         ctxt.Team.TacticLogic.HasDecidedOnTactic && !ctxt.Team.TacticLogic.PlayChosen &&
                         ctxt.Player.ScrumLogic.ScrumCanGatherBall && ctxt.Ball.IsHeld == false &&
-<<<<<<< HEAD
                         ctxt.Team.ScrumTeam.ScrumHalfAction == Team.ScrumHalfAction.None)
-=======
-                        ctxt.Team.ScrumTeam.ScrumHalfAction == Team.ScrumHalfAction.PickUp)
->>>>>>> main
                     {
                         Vector3 pos = ctxt.Team.ScrumTeam.GetScrumHalfPosition();
                         if (Extensions.DistXZ(ctxt.Player.Position, pos) < 0.7f)
