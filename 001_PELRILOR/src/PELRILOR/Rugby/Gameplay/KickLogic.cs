@@ -375,7 +375,7 @@ namespace PELRILOR.Rugby.Gameplay
             Kicking.SetBallRotationAndAngularVelocity(Kicking.KickType.Conversion, ref ballRotation, 
                 ref ballVelocity, ref ballAngularVelocity);
 
-            Vector3 kickTarget = Kicking.GetKickTarget(Kicking.KickType.Conversion, Player).normalized;
+            Vector3 kickTarget = (Kicking.GetKickTarget(Kicking.KickType.Conversion, Player) - Player.Position).normalized;
 
             ballVelocity.z *= kickTarget.z;
 

@@ -133,50 +133,63 @@ namespace PELRILOR.Rugby.Gameplay
 		}
 
 		/// <summary>
-		/// Where a kick of this type by the kicker aims. Goal kicks aim at the posts he attacks;
-		/// kick-offs and drop-outs drop short (BallTunables' short ranges) and punts and
-		/// up-and-unders long (the deep ranges), to the forwards' side (the kicker's left) or the
-		/// backs' side (his right) at random; chips and grubbers go short straight on; kicks for
-		/// touch go to the nearer touchline at forty-five degrees. Open-play aims stay
-		/// InsideTouchlineDistance inside the touchlines.
+		/// Where a kick of this type by the kicker aims. Goal kicks aim at the posts he attacks and
+		/// a kick for touch over the nearer touchline (GetKickForTouchTargetNoWind). The others aim
+		/// where the ball comes down at the distance it carries: chips and grubbers straight on;
+		/// kick-offs and drop-outs (BallTunables' short ranges) and punts, up-and-unders and box
+		/// kicks (the deep ranges) land the range's x across, to the forwards' side (the kicker's
+		/// left) or the backs' side (his right) at random, and at least InsideTouchlineDistance
+		/// inside the touchlines.
 		/// </summary>
 		public static Vector3 GetKickTarget(KickType kickType, Player kicker)
 		{
-			int direction = kicker.TargetGoalDirection;
-			Vector3 position = kicker.Position;
 			BallTunables tunables = BallTunables.GetInstance();
 			switch (kickType)
 			{
 			case KickType.Conversion:
 			case KickType.DropGoal:
-				return new Vector3(0f, CrossbarHeight, TryLineZ * direction);
+				return new Vector3(0f, CrossbarHeight, TryLineZ * kicker.TargetGoalDirection);
 			case KickType.ForTouch:
-				float touchX = NearerTouchline(position.x);
-				return new Vector3(touchX, 0f, position.z + Mathf.Abs(touchX - position.x) * direction);
+				return GetKickForTouchTargetNoWind(tunables.ForTouchKickVelocity, kicker);
 			case KickType.Chip:
+				return AimAcross(kicker, tunables.ChipKickVelocity, 0f);
 			case KickType.Grubber:
-				return AimInsideField(position + new Vector3(0f, 0f, (tunables.KickShortBacksMin.y + tunables.KickShortBacksMax.y) * 0.5f * direction));
+				return AimAcross(kicker, tunables.GrubberHardVelocity, 0f);
 			case KickType.Kickoff:
+				return AimAcross(kicker, tunables.KickoffVelocity, AcrossInRange(tunables.KickShortForwardsMin, tunables.KickShortForwardsMax, tunables.KickShortBacksMin, tunables.KickShortBacksMax));
 			case KickType.DropOut:
-				return AimInRange(kicker, tunables.KickShortForwardsMin, tunables.KickShortForwardsMax, tunables.KickShortBacksMin, tunables.KickShortBacksMax);
+				return AimAcross(kicker, tunables.DropOutKickVelocity, AcrossInRange(tunables.KickShortForwardsMin, tunables.KickShortForwardsMax, tunables.KickShortBacksMin, tunables.KickShortBacksMax));
+			case KickType.UpUnder:
+				return AimAcross(kicker, tunables.UpUnderVelocity, AcrossInRange(tunables.KickDeepForwardsMin, tunables.KickDeepForwardsMax, tunables.KickDeepBacksMin, tunables.KickDeepBacksMax));
+			case KickType.ScrumHalfBox:
+				return AimAcross(kicker, tunables.ScrumHalfBoxKickVelocity, AcrossInRange(tunables.KickDeepForwardsMin, tunables.KickDeepForwardsMax, tunables.KickDeepBacksMin, tunables.KickDeepBacksMax));
 			default:
-				return AimInRange(kicker, tunables.KickDeepForwardsMin, tunables.KickDeepForwardsMax, tunables.KickDeepBacksMin, tunables.KickDeepBacksMax);
+				return AimAcross(kicker, tunables.PuntVelocity, AcrossInRange(tunables.KickDeepForwardsMin, tunables.KickDeepForwardsMax, tunables.KickDeepBacksMin, tunables.KickDeepBacksMax));
 			}
 		}
 
 		/// <summary>
-		/// A point in one of the two ranges, taken as x across and y down the field from the
-		/// kicker in his attacking direction.
+		/// How far across a kick lands, from one of the two ranges (their x) at random: negative
+		/// to the forwards' side, positive to the backs'.
 		/// </summary>
-		private static Vector3 AimInRange(Player kicker, Vector2 forwardsMin, Vector2 forwardsMax, Vector2 backsMin, Vector2 backsMax)
+		private static float AcrossInRange(Vector2 forwardsMin, Vector2 forwardsMax, Vector2 backsMin, Vector2 backsMax)
 		{
-			bool forwardsSide = Random.value < 0.5f;
-			Vector2 min = forwardsSide ? forwardsMin : backsMin;
-			Vector2 max = forwardsSide ? forwardsMax : backsMax;
-			float across = Random.Range(min.x, max.x);
-			float down = Random.Range(min.y, max.y);
+			return Random.value < 0.5f ? Random.Range(forwardsMin.x, forwardsMax.x) : Random.Range(backsMin.x, backsMax.x);
+		}
+
+		/// <summary>
+		/// The point a kick at this launch velocity comes down at, across metres to the kicker's
+		/// right as he attacks, kept inside the touchlines.
+		/// </summary>
+		private static Vector3 AimAcross(Player kicker, Vector3 velocity, float across)
+		{
 			int direction = kicker.TargetGoalDirection;
-			return AimInsideField(kicker.Position + new Vector3(across * direction, 0f, down * direction));
+			float distance = GetKickDistance(velocity);
+			Vector3 aim = kicker.Position;
+			aim.x = Mathf.Clamp(aim.x + across * direction, -(TouchlineX - InsideTouchlineDistance), TouchlineX - InsideTouchlineDistance);
+			float sideways = aim.x - kicker.Position.x;
+			aim.z += Mathf.Sqrt(Mathf.Max(distance * distance - sideways * sideways, 0f)) * direction;
+			return AimInsideField(aim);
 		}
 
 		private static Vector3 AimInsideField(Vector3 aim)

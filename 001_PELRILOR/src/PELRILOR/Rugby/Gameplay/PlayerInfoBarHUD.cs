@@ -57,8 +57,8 @@ namespace PELRILOR.Rugby.Gameplay
         [SerializeField]
         private KickPowerMeter KickPower;
 
-        private Team.OffensiveTactic OffensiveIndex = Team.OffensiveTactic.EXPANSIVE;
-        private Team.DefensiveTactic DefensiveIndex = Team.DefensiveTactic.DRIFT;
+        private Team.OffensiveTactic OffensiveIndex = Team.OffensiveTactic.Expansive;
+        private Team.DefensiveTactic DefensiveIndex = Team.DefensiveTactic.Drift;
 
         private TweenPosition[] tweenPositions;
         private TweenAlpha[] tweenAlphas;
@@ -95,19 +95,19 @@ namespace PELRILOR.Rugby.Gameplay
             SetEnabled(false);
 
             //Set Strings
-            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.EXPANSIVE] = "STR_TACTICS_EXPANSIVE";
-            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.CRASH_BALL] = "STR_TACTICS_CRASH_BALL";
-            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.PICK_AND_GO] = "STR_TACTICS_PICK_AND_GO";
-            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.SET_PLAY_1] = "STR_TACTICS_SET_PLAY_1";
-            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.SET_PLAY_2] = "STR_TACTICS_SET_PLAY_2";
-            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.SET_PLAY_3] = "STR_TACTICS_SET_PLAY_3";
-            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.SET_PLAY_4] = "STR_TACTICS_SET_PLAY_4";
-            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.KICK] = "STR_TACTICS_KICK";
+            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.Expansive] = "STR_TACTICS_EXPANSIVE";
+            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.CrashBall] = "STR_TACTICS_CRASH_BALL";
+            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.PickAndGo] = "STR_TACTICS_PICK_AND_GO";
+            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.SetPlayOne] = "STR_TACTICS_SET_PLAY_1";
+            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.SetPlayTwo] = "STR_TACTICS_SET_PLAY_2";
+            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.SetPlayThree] = "STR_TACTICS_SET_PLAY_3";
+            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.SetPlayFour] = "STR_TACTICS_SET_PLAY_4";
+            TacticsOffensiveStringValues[(int)Team.OffensiveTactic.Kick] = "STR_TACTICS_KICK";
 
-            TacticsDefensiveStringValues[(int)Team.DefensiveTactic.DRIFT] = "STR_TACTICS_DRIFT";
-            TacticsDefensiveStringValues[(int)Team.DefensiveTactic.BLITZ] = "STR_TACTICS_BLITZ";
-            TacticsDefensiveStringValues[(int)Team.DefensiveTactic.MAN_ON_MAN] = "STR_TACTICS_MAN_ON_MAN";
-            TacticsDefensiveStringValues[(int)Team.DefensiveTactic.KICK] = "STR_TACTICS_KICK";
+            TacticsDefensiveStringValues[(int)Team.DefensiveTactic.Drift] = "STR_TACTICS_DRIFT";
+            TacticsDefensiveStringValues[(int)Team.DefensiveTactic.Blitz] = "STR_TACTICS_BLITZ";
+            TacticsDefensiveStringValues[(int)Team.DefensiveTactic.ManOnMan] = "STR_TACTICS_MAN_ON_MAN";
+            TacticsDefensiveStringValues[(int)Team.DefensiveTactic.Kick] = "STR_TACTICS_KICK";
         }
 
         /// <summary>

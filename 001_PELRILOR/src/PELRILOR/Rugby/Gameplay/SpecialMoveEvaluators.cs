@@ -1,5 +1,4 @@
 using UnityEngine;
-using TF = PELRILOR.Rugby.PartBoneAnimator.TransformNameMapping;
 
 namespace PELRILOR.Rugby.Gameplay
 {

@@ -809,7 +809,7 @@ namespace PELRILOR.Rugby.Gameplay
                     players[plrIdx].Name = name + "Player" + (plrIdx + 1);
                     players[plrIdx].PlayerId = players[plrIdx].UniqueId; // By default there is no playerId to uniqueId link.
                 }
-                players[plrIdx].JerseyNumber = teamData.Roster[plrIdx].position.id;
+                players[plrIdx].JerseyNumber = useRosterStats ? teamData.Roster[plrIdx].position.id : plrIdx + 1;
             }
 
             InitialOffsidePosition = Vector3.down;
