@@ -17,7 +17,7 @@ namespace Tests.Players
 	// assets, so what their events and transitions would do is done by the tests.
 	internal static class PlayersMatch
 	{
-		public static Referee Start()
+		public static Referee Start(GameData match = null)
 		{
 			EngineHost.Reset();
 			UnityEngine.Random.seed = 10;
@@ -28,6 +28,11 @@ namespace Tests.Players
 			Add<ManagerInitializer>("BackendManagers", m => m.GameArea = ManagerInitializer.Area.BackendOnly);
 			Add<AudioManager>("AudioManager", a => { a.BackendAudioPrefab = new GameObject("BackendAudio"); a.PracticeAudioPrefab = a.BackendAudioPrefab; });
 			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+			new GameObject("PlayerAccessories").AddComponent<PlayerAccessories>();
+			if (match != null)
+			{
+				GameManager.GetInstance().SetGameData(match);
+			}
 			foreach (MonoBehaviour tunables in new GameObject("TunablesManager").AddComponent<TunablesManager>().GetComponents<MonoBehaviour>())
 			{
 				SerializeDefaults(tunables);
@@ -69,15 +74,83 @@ namespace Tests.Players
 			return referee;
 		}
 
-		public static void RunUntil(Func<bool> done, int maxFrames = 600)
+		public static void RunUntil(Func<bool> done, int maxFrames = 600, Action eachFrame = null)
 		{
 			for (int frame = 0; frame < maxFrames && !done(); frame++)
 			{
+				if (eachFrame != null)
+				{
+					eachFrame();
+				}
 				EngineHost.Frame();
 			}
 			if (!done())
 			{
 				throw new TimeoutException("The match did not get there in " + maxFrames + " frames.");
+			}
+		}
+
+		public static void Frames(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				EngineHost.Frame();
+			}
+		}
+
+		// The kicker's clip reaches the ball: it drops, bounces (drop kicks) and is met.
+		public static void Kick(Player kicker)
+		{
+			RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.StartingKick, 600);
+			kicker.KickDropBallEvent();
+			Frames(5);
+			kicker.KickBallBounceEvent();
+			Frames(5);
+			kicker.KickBallContactEvent();
+			RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.Invalid, 60);
+		}
+
+		// The opening kick-off is taken, putting the ball in open play.
+		public static void KickOff(Referee referee)
+		{
+			Kick(referee.Ball.HoldingPlayer);
+			RunUntil(() => referee.State == Referee.GameState.OpenPlay, 60);
+		}
+
+		// Puts a player on the spot, standing, his own logic held off.
+		public static void Place(Player player, Vector3 position)
+		{
+			player.BehaviourLogic.WaitForActionsToFinish = true;
+			player.ClearActions();
+			player.Position = position;
+			player.MovementLogic.Target = position;
+			player.MovementLogic.ForwardSpeed = 0f;
+		}
+
+		// Runs the player's action, moving him by his own speed (the clips give no root motion),
+		// and gives the nearest he came to any of the others.
+		public static float Run(Player player, System.Collections.IEnumerator action, int frames, params Player[] others)
+		{
+			player.MovementLogic.IgnoreAnimationForMovement = true;
+			player.SetAction(action);
+			float closest = float.MaxValue;
+			for (int i = 0; i < frames; i++)
+			{
+				EngineHost.Frame();
+				foreach (Player other in others)
+				{
+					closest = Mathf.Min(closest, player.Position.DistXZ(other.Position));
+				}
+			}
+			return closest;
+		}
+
+		// The controller's part in a catch: once the catch is triggered the arms play the catch.
+		public static void Catching(Player catcher)
+		{
+			if (catcher.Animator.GetBool(PlayerAnimator.MaskCatch))
+			{
+				catcher.Animator.Play(PlayerAnimator.MaskedCatchState, (int)PlayerAnimator.Layers.ARMS, 0f);
 			}
 		}
 
