@@ -223,14 +223,21 @@ namespace UnityEngine
 		public Vector3 deltaPosition { get { return Vector3.zero; } }
 		public Quaternion deltaRotation { get { return Quaternion.identity; } }
 
-		/// <summary>The child named after the bone, if there is one; else this object's transform.</summary>
+		/// <summary>The child named after the bone, if there is one, active or not; else this object's transform.</summary>
 		public Transform GetBoneTransform(HumanBodyBones humanBoneId)
 		{
-			string boneName = humanBoneId.ToString();
-			foreach (Transform child in GetComponentsInChildren<Transform>())
-				if (child.name == boneName)
-					return child;
-			return transform;
+			return FindBone(transform, humanBoneId.ToString()) ?? transform;
+		}
+
+		static Transform FindBone(Transform parent, string boneName)
+		{
+			foreach (Transform child in parent)
+			{
+				Transform bone = child.name == boneName ? child : FindBone(child, boneName);
+				if (bone != null)
+					return bone;
+			}
+			return null;
 		}
 
 		public bool isMatchingTarget { get { return false; } }

@@ -17,10 +17,21 @@ namespace Tests.Players
 	// assets, so what their events and transitions would do is done by the tests.
 	internal static class PlayersMatch
 	{
-		public static Referee Start(GameData match = null)
+		// The engine's log of errors and exceptions since the match started.
+		public static readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+
+		public static Referee Start()
 		{
 			EngineHost.Reset();
 			UnityEngine.Random.seed = 10;
+			errors.Clear();
+			Application.RegisterLogCallback((condition, stackTrace, type) =>
+			{
+				if (type == LogType.Exception || type == LogType.Error)
+				{
+					errors.Add(condition + "\n" + stackTrace);
+				}
+			});
 
 			new GameObject("UiSfxManager").AddComponent<UiSfxManager>();
 			new GameObject("GameHud") { tag = "GameHud" };
@@ -28,11 +39,9 @@ namespace Tests.Players
 			Add<ManagerInitializer>("BackendManagers", m => m.GameArea = ManagerInitializer.Area.BackendOnly);
 			Add<AudioManager>("AudioManager", a => { a.BackendAudioPrefab = new GameObject("BackendAudio"); a.PracticeAudioPrefab = a.BackendAudioPrefab; });
 			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+			// The pitch: the ball's bounces are collisions with the "Ground".
+			new GameObject("Pitch") { tag = "Ground" }.AddComponent<Collider>();
 			new GameObject("PlayerAccessories").AddComponent<PlayerAccessories>();
-			if (match != null)
-			{
-				GameManager.GetInstance().SetGameData(match);
-			}
 			foreach (MonoBehaviour tunables in new GameObject("TunablesManager").AddComponent<TunablesManager>().GetComponents<MonoBehaviour>())
 			{
 				SerializeDefaults(tunables);
@@ -52,6 +61,11 @@ namespace Tests.Players
 					b.gameObject.AddComponent<MeshRenderer>();
 					Serialize(b, "_cachedTransform", b.transform);
 					Serialize(b, "ballShadow", Model(b.transform));
+					b.BallLandingIndicator = Add<BallLandingIndicator>("BallLandingIndicator", i =>
+					{
+						i.gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
+						i.Ball = b;
+					});
 				});
 				r.PlayerIndicatorPrefab = Prefab<PlayerIndicator>((i, model) => { i.model = model; i.offBall = Model(i.transform); });
 				r.FormationIndicatorPrefab = Prefab<FormationIndicator>((i, model) => i.model = model);
@@ -86,14 +100,25 @@ namespace Tests.Players
 			}
 			if (!done())
 			{
-				throw new TimeoutException("The match did not get there in " + maxFrames + " frames.");
+				throw new TimeoutException("The match did not get there in " + maxFrames + " frames." + " Errors: " + Errors());
 			}
 		}
 
-		public static void Frames(int count)
+		// The errors logged so far, for a failing assertion to show.
+		public static string Errors()
+		{
+			return string.Join(" | ", errors.ConvertAll(e => string.Join(" ", e.Split('\n'), 0, Math.Min(4, e.Split('\n').Length))).ToArray());
+		}
+
+		// Frames in which these players follow only the actions they are given, not their AI.
+		public static void Frames(int count, params Player[] held)
 		{
 			for (int i = 0; i < count; i++)
 			{
+				foreach (Player player in held)
+				{
+					player.BehaviourLogic.WaitForActionsToFinish = true;
+				}
 				EngineHost.Frame();
 			}
 		}
@@ -101,13 +126,14 @@ namespace Tests.Players
 		// The kicker's clip reaches the ball: it drops, bounces (drop kicks) and is met.
 		public static void Kick(Player kicker)
 		{
-			RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.StartingKick, 600);
+			Action hold = () => kicker.BehaviourLogic.WaitForActionsToFinish = kicker.Actions.Count > 0;
+			RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.StartingKick, 600, hold);
 			kicker.KickDropBallEvent();
-			Frames(5);
+			Frames(5, kicker);
 			kicker.KickBallBounceEvent();
-			Frames(5);
+			Frames(5, kicker);
 			kicker.KickBallContactEvent();
-			RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.Invalid, 60);
+			RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.Invalid, 60, hold);
 		}
 
 		// The opening kick-off is taken, putting the ball in open play.
@@ -131,11 +157,16 @@ namespace Tests.Players
 		// and gives the nearest he came to any of the others.
 		public static float Run(Player player, System.Collections.IEnumerator action, int frames, params Player[] others)
 		{
+			// As the behaviour logic readies movement for an action, but moving by speed, not clips.
+			player.MovementLogic.SpeedMatch = null;
+			player.MovementLogic.DesiredSpeed = player.Attributes.GetMaxSpeed();
 			player.MovementLogic.IgnoreAnimationForMovement = true;
 			player.SetAction(action);
 			float closest = float.MaxValue;
 			for (int i = 0; i < frames; i++)
 			{
+				// The behaviour tree would replace the action (and movement's settings) with its own.
+				player.BehaviourLogic.WaitForActionsToFinish = player.Actions.Count > 0;
 				EngineHost.Frame();
 				foreach (Player other in others)
 				{
@@ -143,6 +174,21 @@ namespace Tests.Players
 				}
 			}
 			return closest;
+		}
+
+		// The pickup clip's part: a player bending for the ball gathers it.
+		public static void PickingUp(Referee referee)
+		{
+			foreach (Team team in new[] { referee.HomeTeam, referee.AwayTeam })
+			{
+				foreach (Player player in team.Players)
+				{
+					if (player.State == Player.PlayerState.PickupBall || player.State == Player.PlayerState.PickupBallStanding || player.State == Player.PlayerState.DivingOnBall)
+					{
+						player.HoldBallEvent();
+					}
+				}
+			}
 		}
 
 		// The controller's part in a catch: once the catch is triggered the arms play the catch.
@@ -218,8 +264,21 @@ namespace Tests.Players
 		static GameObject PlayerModel()
 		{
 			GameObject model = Add<Animator>("PlayerModel", a => { }).gameObject;
+			Bone(model, HumanBodyBones.Head, new Vector3(0f, 1.75f, 0f));
+			Bone(model, HumanBodyBones.Chest, new Vector3(0f, 1.3f, 0f));
+			Bone(model, HumanBodyBones.RightHand, new Vector3(0.3f, 1.1f, 0.2f));
+			Bone(model, HumanBodyBones.LeftHand, new Vector3(-0.3f, 1.1f, 0.2f));
+			Bone(model, HumanBodyBones.RightFoot, new Vector3(0.15f, 0.05f, 0f));
+			Bone(model, HumanBodyBones.LeftFoot, new Vector3(-0.15f, 0.05f, 0f));
 			model.SetActive(false);
 			return model;
+		}
+
+		static void Bone(GameObject model, HumanBodyBones bone, Vector3 position)
+		{
+			GameObject go = new GameObject(bone.ToString());
+			go.transform.parent = model.transform;
+			go.transform.localPosition = position;
 		}
 
 		// As the serializer leaves them: no field of a serializable class, nor element of an array

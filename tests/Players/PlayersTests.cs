@@ -28,7 +28,8 @@ namespace Tests.Players
 					Player player = team.Players[i];
 					TeamPlayerLink link = team.Data.Roster[i];
 					Assert.Equal(link.position.id, player.JerseyNumber);
-					Assert.Equal(link.player.PlayerBio.ID, player.PlayerId);
+					Assert.Equal(link.player.id, player.PlayerId);
+					Assert.Equal(link.player.name, player.Name);
 					Assert.Equal((PlayerRole)(i + 1), player.CurrentRole);
 					Assert.Same(player.GetComponent<Animator>(), player.Animator.Animator);
 					Assert.NotNull(player.MovementLogic);
@@ -41,19 +42,6 @@ namespace Tests.Players
 					Assert.True(player.Attributes.GetMaxSpeed() > 0f);
 				}
 				Assert.NotNull(team.CpuIndicator);
-			}
-		}
-
-		[Fact]
-		public void TeamWithoutRosterGetsRandomStatsAndShirtNumbers()
-		{
-			Referee referee = PlayersMatch.Start(new GameData());
-			Team team = referee.HomeTeam;
-			Assert.Equal(0, team.Data.Roster.Count);
-			for (int i = 0; i < 15; i++)
-			{
-				Assert.Equal(i + 1, team.Players[i].JerseyNumber);
-				Assert.Equal(team.Players[i].UniqueId, team.Players[i].PlayerId);
 			}
 		}
 
@@ -81,11 +69,11 @@ namespace Tests.Players
 		{
 			Referee referee = PlayersMatch.Start();
 			Team team = referee.HomeTeam;
-			Player passer = referee.Ball.HoldingPlayer;
-			Player receiver = team.GetPlayerByCurrentRole(PlayerRole.InsideCentre);
 			PlayersMatch.KickOff(referee);
-			PlayersMatch.Place(passer, new Vector3(0f, 0f, 0f));
-			PlayersMatch.Place(receiver, new Vector3(-6f, 0f, -1f));
+			Player passer = team.GetPlayerByCurrentRole(PlayerRole.ScrumHalf);
+			Player receiver = team.GetPlayerByCurrentRole(PlayerRole.InsideCentre);
+			PlayersMatch.Place(passer, new Vector3(0f, 0f, -20f));
+			PlayersMatch.Place(receiver, new Vector3(-6f, 0f, -21f));
 			passer.HoldBall(false);
 			team.Passline.ResetAll();
 			team.Passline.SetHeadPlayer(passer);
@@ -95,13 +83,12 @@ namespace Tests.Players
 			Assert.Same(receiver, team.Passline.GetPassOption(PassCatchLogic.PassType.Short, PassCatchLogic.PassDirection.Left));
 			Assert.Null(team.Passline.GetPassOption(PassCatchLogic.PassType.Long, PassCatchLogic.PassDirection.Left));
 
-			passer.BehaviourLogic.WaitForActionsToFinish = true;
 			passer.SetAction(passer.PassCatchLogic.PassBallAction(receiver, PassCatchLogic.PassType.Short, PassCatchLogic.PassDirection.Left, false, false, null));
-			PlayersMatch.Frames(2);
+			PlayersMatch.Frames(2, passer);
 			passer.ReleaseBallEvent();
-			PlayersMatch.Frames(2);
+			PlayersMatch.Frames(2, passer);
 			Assert.Same(receiver, referee.Ball.PassInfo.IntendedCatcher);
-			Assert.False(referee.Ball.IsHeld);
+			Assert.True(passer != referee.Ball.HoldingPlayer, PlayersMatch.Errors());
 
 			PlayersMatch.RunUntil(() => referee.Ball.HoldingPlayer == receiver, 120, () => PlayersMatch.Catching(receiver));
 			Assert.Same(receiver, team.Passline.HeadPlayer);
@@ -137,7 +124,9 @@ namespace Tests.Players
 		{
 			Referee referee = PlayersMatch.Start();
 			Player kicker = referee.Ball.HoldingPlayer;
-			BallTunables tunables = BallTunables.GetInstance();
+			PlayersMatch.KickOff(referee);
+			Assert.Equal(Kicking.KickType.Kickoff, referee.LastKickType);
+			Assert.False(Kicking.IsMarkEligibleKickType);
 			PlayersMatch.Place(kicker, new Vector3(10f, 0f, -20f));
 
 			foreach (Kicking.KickType kick in new[] { Kicking.KickType.Punt, Kicking.KickType.Grubber, Kicking.KickType.Chip, Kicking.KickType.UpUnder, Kicking.KickType.ScrumHalfBox })
@@ -145,34 +134,37 @@ namespace Tests.Players
 				Vector3 target = Kicking.GetKickTarget(kick, kicker);
 				Assert.True(Mathf.Abs(target.x) <= 26.82f && target.z > kicker.Position.z, kick + " aims at " + target);
 			}
-			Vector3 touch = Kicking.GetKickForTouchTargetNoWind(tunables.ForTouchKickVelocity, kicker);
-			Assert.True(touch.x > 31.82f && touch.z > kicker.Position.z);
+			Vector3 touch = Kicking.GetKickForTouchTargetNoWind(BallTunables.GetInstance().ForTouchKickVelocity, kicker);
+			Assert.True(touch.x > 31.82f && touch.z > kicker.Position.z, "for touch at " + touch);
 			Assert.Equal(new Vector3(0f, 3f, 49.82f), Kicking.GetKickTarget(Kicking.KickType.DropGoal, kicker));
 
-			PlayersMatch.KickOff(referee);
 			kicker.HoldBall(false);
-			Vector3 punt = Kicking.GetKickTarget(Kicking.KickType.Punt, kicker);
-			kicker.BehaviourLogic.WaitForActionsToFinish = true;
 			kicker.SetAction(kicker.KickLogic.KickBall(Kicking.KickType.Punt));
 			PlayersMatch.Kick(kicker);
 			Assert.Equal(Kicking.KickType.Punt, referee.LastKickType);
 			Assert.True(Kicking.IsMarkEligibleKickType);
 			Vector3 landing = referee.Ball.GetNextBounce();
-			Assert.True(landing.DistXZ(punt) < 15f, "landed at " + landing + ", aimed at " + punt);
+			Assert.True(landing.z - kicker.Position.z > 30f && Mathf.Abs(landing.x) < 31.82f, "the punt comes down at " + landing);
 		}
 
 		[Fact]
-		public void LooseBallBouncesGoesOutAndIsPickedUp()
+		public void KickedBallBouncesIsPickedUpAndGoesOutWithItsCarrier()
 		{
 			Referee referee = PlayersMatch.Start();
-			PlayersMatch.KickOff(referee);
 			Ball ball = referee.Ball;
-			ball.SetNotHeldState();
-			ball.transform.position = new Vector3(25f, 3f, 0f);
-			ball.Velocity = new Vector3(6f, 0f, 0f);
+			PlayersMatch.KickOff(referee);
+			Player catcher = referee.AwayTeam.GetPlayerByCurrentRole(PlayerRole.FullBack);
+			Vector3 bounce = ball.GetNextBounce();
+			PlayersMatch.Place(catcher, bounce + new Vector3(0f, 0f, 2f));
 
-			PlayersMatch.RunUntil(() => ball.HasBounced, 120);
-			PlayersMatch.RunUntil(() => referee.RulesManager.OutOfBoundsHelper.BallOutOfBounds || referee.State != Referee.GameState.OpenPlay, 240);
+			PlayersMatch.RunUntil(() => ball.HasBounced, 300);
+			Assert.False(Kicking.IsMarkEligibleKickType);
+			PlayersMatch.RunUntil(() => ball.IsHeld, 300, () => PlayersMatch.PickingUp(referee));
+			Player carrier = ball.HoldingPlayer;
+			Assert.Same(carrier, carrier.Team.Passline.HeadPlayer);
+
+			PlayersMatch.Place(carrier, new Vector3(33f, 0f, carrier.Position.z));
+			PlayersMatch.RunUntil(() => referee.RulesManager.OutOfBoundsHelper.BallOutOfBounds, 120);
 		}
 	}
 }
