@@ -121,6 +121,7 @@ namespace UnityEngine
 			return (int)(Crc32.Update(0xFFFFFFFFu, bytes, 0, bytes.Length) ^ 0xFFFFFFFFu);
 		}
 
+		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
 		public void SetFloat(int id, float value) { floats[id] = value; }
 
 		/// <summary>Moves the parameter towards value, most of the way over dampTime seconds.</summary>

@@ -43,6 +43,7 @@ namespace UnityEngine
 		public int height { get; protected set; }
 		public TextureWrapMode wrapMode { get; set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+		public float mipMapBias { get; set; }
 	}
 
 	public class Texture2D : Texture
@@ -68,6 +69,9 @@ namespace UnityEngine
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
 
 		public void Apply() { }
+
+		/// <summary>The pixels stay as they are: the stand-in keeps textures uncompressed.</summary>
+		public void Compress(bool highQuality) { }
 
 		/// <summary>The pixels as a PNG file: 8-bit RGBA, top row first.</summary>
 		public byte[] EncodeToPNG()

@@ -131,8 +131,8 @@ namespace PELRILOR.Rugby.Gameplay
         /// </summary>
         private void SetScale()
         {
-            // Only the fixed camera rescales; with other settings the prompt keeps its last scale.
-            if (GameManager.Exists() && GameManager.GetInstance().GetGameOptions().CurrentCameraSettings == GameOptions.CameraSettings.Fixed)
+            // Only the side-on camera rescales; with other settings the prompt keeps its last scale.
+            if (GameManager.Exists() && GameManager.GetInstance().GetGameOptions().CurrentCameraSettings == GameSettings.CameraSettings.SIDE_ON)
             {
                 Plane plane = new Plane(Camera.main.transform.forward, Camera.main.transform.position);
                 // Signed distance from the camera plane, so scale grows in step with depth and the

@@ -148,9 +148,9 @@ namespace PELRILOR.Rugby.Gameplay
 		
 		private void SetScale()
 		{
-			// Only the ISO camera scales by distance. Example: 20 units from the camera plane
+			// Only the side-on camera scales by distance. Example: 20 units from the camera plane
 			// gives 0.6 times the initial scale.
-			if( GameManager.Exists() && GameManager.GetInstance().GetGameOptions().CurrentCameraSettings == GameSettings.CameraSettings.ISO )
+			if( GameManager.Exists() && GameManager.GetInstance().GetGameOptions().CurrentCameraSettings == GameSettings.CameraSettings.SIDE_ON )
 			{
 				Plane plane = new Plane( Camera.main.transform.forward, Camera.main.transform.position );
 				float d = plane.GetDistanceToPoint( transform.localPosition );

@@ -1006,10 +1006,10 @@ namespace PELRILOR.Rugby.Gameplay
         protected void PreloadSkinToneMaterials(PlayerTextureLoader.PlayerTextureType geometryType, int skinTone, int underArmor, 
                                                 int blendAverage, int blendThick)
         {
-            // The skin function is found by offsetting from Skin2 by the tone, so tone values must
-            // line up with the enum members that follow Skin2. For example, tone 3 selects Skin2 +
+            // The skin function is found by offsetting from ColorIndex0 by the tone, so tone values must
+            // line up with the enum members from ColorIndex0. For example, tone 3 selects ColorIndex0 +
             // 3. Callers pass a tone already clamped by GetValidSkinTone.
-            PlayerTextureLoader.PlayerTextureFunction function = PlayerTextureLoader.PlayerTextureFunction.Skin2 + skinTone;
+            PlayerTextureLoader.PlayerTextureFunction function = PlayerTextureLoader.PlayerTextureFunction.ColorIndex0 + skinTone;
             PlayerTextureLoader.GetInstance().PreloadTextureAsync(geometryType, 0, function, blendAverage, blendThick);
             PlayerTextureLoader.GetInstance().PreloadTextureAsync(geometryType, 0, PlayerTextureLoader.PlayerTextureFunction.AO, blendAverage, blendThick);
             
@@ -1062,9 +1062,9 @@ namespace PELRILOR.Rugby.Gameplay
                 meshRenderer = geoTransform.GetComponent<SkinnedMeshRenderer>();
             }
 
-            // Same Skin2 offset as in PreloadSkinToneMaterials, so the texture fetched here is the
+            // Same ColorIndex0 offset as in PreloadSkinToneMaterials, so the texture fetched here is the
             // one that was preloaded.
-            PlayerTextureLoader.PlayerTextureFunction function = PlayerTextureLoader.PlayerTextureFunction.Skin2 + skinTone;
+            PlayerTextureLoader.PlayerTextureFunction function = PlayerTextureLoader.PlayerTextureFunction.ColorIndex0 + skinTone;
 
             SetMaterialTexture(meshRenderer, PlayerTextureLoader.GetInstance().GetTexture(geometryType, 0, function, blendAverage, blendThick), "_MainTex");
             SetMaterialTexture(meshRenderer, PlayerTextureLoader.GetInstance().GetTexture(geometryType, 0, PlayerTextureLoader.PlayerTextureFunction.AO, blendAverage, blendThick), "_AmbientOcclusionTex");
@@ -1101,7 +1101,7 @@ namespace PELRILOR.Rugby.Gameplay
         
         protected void PreloadHeadMaterials(PlayerTextureLoader.PlayerTextureType geometryType, int headModel, int skinTone, int blendAverage, int blendThick)
         { 
-            PlayerTextureLoader.PlayerTextureFunction function = PlayerTextureLoader.PlayerTextureFunction.Skin2 + skinTone;
+            PlayerTextureLoader.PlayerTextureFunction function = PlayerTextureLoader.PlayerTextureFunction.ColorIndex0 + skinTone;
             PlayerTextureLoader.GetInstance().PreloadTextureAsync(geometryType, headModel, function, blendAverage, blendThick);
             PlayerTextureLoader.GetInstance().PreloadTextureAsync(geometryType, headModel, PlayerTextureLoader.PlayerTextureFunction.AO, blendAverage, blendThick);
             if (GraphicsSettings.AreShadersUsingNormalMaps() == true)
@@ -1133,8 +1133,8 @@ namespace PELRILOR.Rugby.Gameplay
                 meshRenderer = geoTransform.GetComponent<SkinnedMeshRenderer>();
             }
             
-            // Same Skin2 offset as in PreloadHeadMaterials.
-            PlayerTextureLoader.PlayerTextureFunction function = PlayerTextureLoader.PlayerTextureFunction.Skin2 + skinTone;
+            // Same ColorIndex0 offset as in PreloadHeadMaterials.
+            PlayerTextureLoader.PlayerTextureFunction function = PlayerTextureLoader.PlayerTextureFunction.ColorIndex0 + skinTone;
 
             SetMaterialTexture(meshRenderer, PlayerTextureLoader.GetInstance().GetTexture(geometryType, headModel, function, blendAverage, blendThick), "_MainTex");
             SetMaterialTexture(meshRenderer, PlayerTextureLoader.GetInstance().GetTexture(geometryType, headModel, PlayerTextureLoader.PlayerTextureFunction.AO, blendAverage, blendThick), "_AmbientOcclusionTex");
