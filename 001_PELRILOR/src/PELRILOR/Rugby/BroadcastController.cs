@@ -1314,7 +1314,7 @@ namespace PELRILOR.Rugby
 		private void OnBallKicked(BallKicked evt)
 		{
 			// During a penalty punt, any kick counts.
-			if (evt.KickType == Kicking.KickType.InPlay || evt.KickType == Kicking.KickType.DropOut || referee.State == Referee.GameState.PenaltyPunt)
+			if (evt.KickType == Kicking.KickType.Kickoff || evt.KickType == Kicking.KickType.DropOut || referee.State == Referee.GameState.PenaltyPunt)
 			{
 				this.isBallBeingKicked = true;
 			}

@@ -55,7 +55,7 @@ namespace PELRILOR.Rugby.Gameplay
         private UILabel TacticsBodyText;
 
         [SerializeField]
-        private KickPowerMeter KickPower;
+        private PELRILOR.Rugby.Menu.KickPowerMeter KickPower;
 
         private Team.OffensiveTactic OffensiveIndex = Team.OffensiveTactic.EXPANSIVE;
         private Team.DefensiveTactic DefensiveIndex = Team.DefensiveTactic.DRIFT;
