@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -12,19 +10,11 @@ namespace Tests.Presentation
 	// unless the scene overrides the platform defaults; the game reads the result from its statics.
 	public class GraphicsPresetTests : IDisposable
 	{
-		// The statics the rest of the game reads are put back as they were.
-		readonly Dictionary<FieldInfo, object> statics = new Dictionary<FieldInfo, object>();
+		readonly GraphicsStatics statics = new GraphicsStatics();
 
 		public GraphicsPresetTests()
 		{
 			EngineHost.Reset();
-			foreach (FieldInfo field in typeof(GraphicsSettings).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-			{
-				if (!field.IsLiteral)
-				{
-					statics[field] = field.GetValue(null);
-				}
-			}
 		}
 
 		public void Dispose()
@@ -33,35 +23,15 @@ namespace Tests.Presentation
 			{
 				Object.DestroyImmediate(go);
 			}
-			QualitySettings.SetQualityLevel(3);
-			QualitySettings.antiAliasing = 0;
-			Shader.globalMaximumLOD = int.MaxValue;
-			foreach (KeyValuePair<FieldInfo, object> value in statics)
-			{
-				value.Key.SetValue(null, value.Value);
-			}
+			statics.Restore();
 			EngineHost.Reset();
-		}
-
-		static GraphicsSettings Apply(int qualityLevel, Action<GraphicsSettings> inspector = null)
-		{
-			QualitySettings.SetQualityLevel(qualityLevel);
-			GameObject go = new GameObject("GraphicsSettings");
-			go.SetActive(false);
-			GraphicsSettings settings = go.AddComponent<GraphicsSettings>();
-			if (inspector != null)
-			{
-				inspector(settings);
-			}
-			go.SetActive(true);
-			return settings;
 		}
 
 		[Fact]
 		public void PcPresetFollowsTheChosenQualityLevel()
 		{
 			QualitySettings.antiAliasing = 4;
-			Apply(0);
+			GraphicsStatics.Apply(0);
 			Assert.Equal(GraphicsSettings.ShaderQualityLODMinimum, Shader.globalMaximumLOD);
 			Assert.Equal(GraphicsSettings.ShadowQualityLevel.Off, GraphicsSettings.GetShadowQuality());
 			Assert.False(GraphicsSettings.IsWeatherEnabled());
@@ -71,7 +41,7 @@ namespace Tests.Presentation
 			Assert.Equal(4, QualitySettings.antiAliasing);
 
 			// The middle level: medium shaders, weather but no reflections, no field wear, low post effects.
-			Apply(3);
+			GraphicsStatics.Apply(3);
 			Assert.Equal(GraphicsSettings.ShaderQualityLODMedium, Shader.globalMaximumLOD);
 			Assert.True(GraphicsSettings.IsWeatherEnabled());
 			Assert.True(GraphicsSettings.UseLowSpecWeather());
@@ -80,7 +50,7 @@ namespace Tests.Presentation
 			Assert.Equal(GraphicsSettings.PostProcessingQualityLevel.Low, GraphicsSettings.GetPostProcessingQualityLevel());
 
 			// The top level: everything on, reflections at full size (within the screen).
-			Apply(5);
+			GraphicsStatics.Apply(5);
 			Assert.Equal(GraphicsSettings.ShaderQualityLODHigh, Shader.globalMaximumLOD);
 			Assert.True(GraphicsSettings.UsingReflectionTextures());
 			Assert.Equal(Mathf.Min(512, Mathf.Min(Screen.width, Screen.height)), GraphicsSettings.GetReflectionTextureSize(512));
@@ -93,7 +63,7 @@ namespace Tests.Presentation
 		[Fact]
 		public void OverriddenPlatformDefaultsKeepTheInspectorLevels()
 		{
-			Apply(5, settings =>
+			GraphicsStatics.Apply(5, settings =>
 			{
 				settings.OverridePlatformDefaults = true;
 				settings.ShaderLevel = GraphicsSettings.ShaderQualityLevel.Low;

@@ -112,6 +112,11 @@ namespace PELRILOR.Rugby.Gameplay
             ReleaseEventHandlers();
         }
 
+        public void Update()
+        {
+            RadarUpdate();
+        }
+
         public void RadarUpdate()
         {
             if ((true == Enabled) && (Referee != null))
