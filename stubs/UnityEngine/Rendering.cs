@@ -113,6 +113,12 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, object> properties;
 
+		public Material(Shader shader)
+		{
+			this.shader = shader;
+			properties = new Dictionary<string, object>();
+		}
+
 		public Material(Material source)
 		{
 			name = source.name;

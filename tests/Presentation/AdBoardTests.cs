@@ -60,7 +60,8 @@ namespace Tests.Presentation
 				board.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Custom/AdBoard")) { name = "ad01" };
 			}
 
-			// As the referee does for a stadium with the Aviva pads.
+			// The scene's first frame, then what the referee does for a stadium with the Aviva pads.
+			EngineHost.Frame();
 			Assert.True(manager.LoadConfiguration("Aviva"));
 			manager.LoadTextures1();
 			while (!manager.IsLoaded())

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Gameplay;
 using UnityEngine;
@@ -19,7 +20,7 @@ namespace Tests.Presentation
 		static void Run(MonoBehaviour owner, IEnumerator routine)
 		{
 			bool done = false;
-			owner.StartCoroutine(Then(routine, () => done = true));
+			owner.StartCoroutine(Then(owner, routine, () => done = true));
 			for (int frame = 0; frame < 600 && !done; frame++)
 			{
 				EngineHost.Frame();
@@ -27,9 +28,9 @@ namespace Tests.Presentation
 			Assert.True(done);
 		}
 
-		static IEnumerator Then(IEnumerator routine, Action done)
+		static IEnumerator Then(MonoBehaviour owner, IEnumerator routine, Action done)
 		{
-			yield return routine;
+			yield return owner.StartCoroutine(routine);
 			done();
 		}
 

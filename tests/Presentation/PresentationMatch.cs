@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.Gameplay;
@@ -25,7 +26,10 @@ namespace Tests.Presentation
 			UnityEngine.Random.seed = 10;
 
 			new GameObject("UiSfxManager").AddComponent<UiSfxManager>();
-			new GameObject("GameHud") { tag = "GameHud" };
+			// The HUD's in-world meters and prompts, their parts as the HUD prefab gives them.
+			GameObject hud = new GameObject("GameHud") { tag = "GameHud" };
+			Add<FormationMeterManager>("FormationMeters", m => Tests.FrontEnd.FrontEndWorld.Fill(m)).transform.parent = hud.transform;
+			Add<ButtonPromptManager>("ButtonPrompts", m => Tests.FrontEnd.FrontEndWorld.Fill(m)).transform.parent = hud.transform;
 			Add<ManagerInitializer>("GlobalManagers", m => m.GameArea = ManagerInitializer.Area.Global);
 			Add<ManagerInitializer>("BackendManagers", m => m.GameArea = ManagerInitializer.Area.BackendOnly);
 			// The camera option the settings screen saved.

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.ScreenshotTool;
@@ -87,7 +88,7 @@ namespace Tests.Presentation
 			Assert.Equal(new[] { 100, 101, 202 }, tool.players.Select(p => p.player.PlayerId).ToArray());
 
 			// Then the stadium for the time of day and weather is loaded around them.
-			Assert.StartsWith("Stadium02", EngineHost.LevelRequests.Last());
+			Assert.StartsWith("LoadLevelAdditiveAsync Stadium02", EngineHost.LevelRequests.Last());
 		}
 	}
 }

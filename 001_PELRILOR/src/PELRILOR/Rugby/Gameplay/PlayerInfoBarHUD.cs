@@ -1,6 +1,7 @@
 using UnityEngine;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
+using PELRILOR.Rugby.Menu;
 
 namespace PELRILOR.Rugby.Gameplay
 {
@@ -55,7 +56,7 @@ namespace PELRILOR.Rugby.Gameplay
         private UILabel TacticsBodyText;
 
         [SerializeField]
-        private PELRILOR.Rugby.Menu.KickPowerMeter KickPower;
+        private KickPowerMeter KickPower;
 
         private Team.OffensiveTactic OffensiveIndex = Team.OffensiveTactic.EXPANSIVE;
         private Team.DefensiveTactic DefensiveIndex = Team.DefensiveTactic.DRIFT;
