@@ -94,23 +94,12 @@ namespace Tests.Presentation
 
 		public static void RunUntil(Func<bool> done, int maxFrames = 3600)
 		{
-			for (int frame = 0; frame < maxFrames && !done(); frame++)
-			{
-				EngineHost.Frame();
-			}
-			if (!done())
-			{
-				throw new TimeoutException("The match did not get there in " + maxFrames + " frames.");
-			}
+			Tests.SetPieces.SetPieceMatch.RunUntil(done, maxFrames);
 		}
 
 		public static void End()
 		{
-			foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
-			{
-				Object.DestroyImmediate(go);
-			}
-			EngineHost.Reset();
+			Tests.SetPieces.SetPieceMatch.End();
 		}
 
 		// Scene objects get their serialized fields before they wake.
