@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using PELRILOR.Rugby.Gameplay.Team;
+using static PELRILOR.Rugby.Gameplay.Team;
 
 namespace PELRILOR.Rugby
 {

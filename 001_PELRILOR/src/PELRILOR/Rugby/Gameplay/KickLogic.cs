@@ -4,7 +4,7 @@ namespace PELRILOR.Rugby.Gameplay
     using System.Collections.Generic;
     using System.Collections;
     using PELRILOR.Rugby.GameEvents;
-    using PlaceKicks;
+    using static PlaceKicks;
     using Gameplay;
     using PELRILOR.Rugby.AnimationTagging;
 

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace PELRILOR.Rugby
+{
+    public class FullTeamPositionTunables : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace PELRILOR.Rugby
+{
+    public class GraphicsTunables : MonoBehaviour
+    {
+        public static GraphicsTunables GetInstance()
+        {
+            return TunablesManager.GetInstance().Graphics;
+        }
+    }
+}
