@@ -1,7 +1,7 @@
 
 using UnityEngine;
 
-using AIDifficulty = GameSettings.AIDifficulty;
+using AIDifficulty = PELRILOR.Rugby.GameSettings.AIDifficulty;
 
 namespace PELRILOR.Rugby {
 	/// <summary>
