@@ -122,7 +122,7 @@ namespace PELRILOR.Rugby
         /// </summary>
         public IEnumerator Init()
         {
-            Transform tactics = transform.Find("Tactics");
+            Transform tactics = transform.FindChild("Tactics");
             if (tactics == null)
             {
                 tactics = new GameObject("Tactics").transform;
@@ -130,7 +130,7 @@ namespace PELRILOR.Rugby
             }
             foreach (string tacticName in PasslineTacticNames)
             {
-                if (tactics.Find(tacticName) == null)
+                if (tactics.FindChild(tacticName) == null)
                 {
                     GameObject tactic = new GameObject(tacticName);
                     tactic.transform.parent = tactics;
