@@ -104,16 +104,16 @@ namespace PELRILOR.Rugby
 		{	
 			switch (situation)
 			{
-				case GameData.GameType.GameTypeFriendlyMatch:
+				case GameData.GameType.FRIENDLY_MATCH:
 				{
 					return HomeSupportPercentFriendlyMatch;
 				}
-				case GameData.GameType.GameTypeLeagueGame:
-				case GameData.GameType.GameTypeTourGame:
-				case GameData.GameType.GameTypeExtra:
-				case GameData.GameType.GameTypeProChampions:
-				case GameData.GameType.GameTypeChampionship:
-				case GameData.GameType.GameTypeMutliplayerOnline:
+				case GameData.GameType.SEASON:
+				case GameData.GameType.ROUND:
+				case GameData.GameType.QUARTER_FINAL:
+				case GameData.GameType.SEMI_FINAL:
+				case GameData.GameType.BRONZE_FINAL:
+				case GameData.GameType.FINAL:
 				{
 					return HomeSupportPercentTournament;
 				}

@@ -1,7 +1,7 @@
 using PELRILOR.Rugby.Gameplay.Kicking;
 using UnityEngine;
 using PELRILOR.Rugby.Gameplay;
-using PELRILOR.Rugby.Gameplay.Referee;
+using static PELRILOR.Rugby.Gameplay.Referee;
 using static PELRILOR.Rugby.Gameplay.CardManager;
 
 /// <summary>

@@ -44,7 +44,7 @@ namespace PELRILOR.Rugby.Gameplay
       
       if(referee.Ball.WasHumanAtHoldTime)
       {
-        threshold += RulesTunables.GetInstance().ForwardPassHumanBonus;
+        threshold += RulesTunables.GetInstance().ForwardPassHumanBonus * targetGoalDirection;
       }
       return threshold;
     }

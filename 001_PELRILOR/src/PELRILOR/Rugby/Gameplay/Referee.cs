@@ -2444,7 +2444,7 @@ namespace PELRILOR.Rugby.Gameplay
 
         /// <summary>
         /// Sides switch before stats are calculated. Player stats are written for every game type
-        /// except VERSUS_CPU.
+        /// except a friendly (FRIENDLY_MATCH).
         /// </summary>
         public void OnFulltime(Fulltime eventData)
         {
@@ -2458,7 +2458,7 @@ namespace PELRILOR.Rugby.Gameplay
                     if (game != null)
                     {
                         GameData gameData = game.GetGameData();
-                        if (gameData != null && gameData.GameCondition != GameData.GameType.VERSUS_CPU)
+                        if (gameData != null && gameData.GameCondition != GameData.GameType.FRIENDLY_MATCH)
                         {
                             UpdatePlayerStats();
                         }
@@ -2704,7 +2704,7 @@ namespace PELRILOR.Rugby.Gameplay
         public void OnQuitToSeasonMenu()
         {
             GameData gameData = GameManager.GetInstance().GetGameData();
-            if (gameData.GameCondition != GameData.GameType.VERSUS_CPU)
+            if (gameData.GameCondition != GameData.GameType.FRIENDLY_MATCH)
             {
                 gameData.Completed = true;
             }
@@ -2715,7 +2715,7 @@ namespace PELRILOR.Rugby.Gameplay
         public void ForfeitTournamentMatch(bool homeQuit)
         {
             GameData gameData = GameManager.GetInstance().GetGameData();
-            if (gameData.GameCondition != GameData.GameType.VERSUS_CPU)
+            if (gameData.GameCondition != GameData.GameType.FRIENDLY_MATCH)
             {
                 ResetTeamDataForForfeit(homeQuit);
             }

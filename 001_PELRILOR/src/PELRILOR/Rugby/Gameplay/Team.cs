@@ -4959,7 +4959,7 @@ namespace PELRILOR.Rugby.Gameplay
             if (!object.ReferenceEquals(gameManager, null))
             {
                 GameData gameData = gameManager.GetGameData();
-                if (!object.ReferenceEquals(gameData, null) && gameData.GameCondition != GameData.GameType.EXHIBITION && seriouslyInjuredPlayers.Count > 0)
+                if (!object.ReferenceEquals(gameData, null) && gameData.GameCondition != GameData.GameType.FRIENDLY_MATCH && seriouslyInjuredPlayers.Count > 0)
                 {
                     InjuryManager.GetInstance.DetermineAndCommitInjury(ref seriouslyInjuredPlayers);
                 }
