@@ -3,18 +3,15 @@ using UnityEngine;
 namespace PELRILOR.Rugby
 {
     /// <summary>
-    /// Five-man lineout positions, laid out as LineoutPositionTunables: slots 0 to 5 are the
-    /// forwards in the line and the last entry (MaxIndex) is the scrum-half.
+    /// Five-man lineout positions: slots 0 to 5 are the forwards in the line and the last the
+    /// scrum-half.
     /// </summary>
-    public class LineoutPositionFiveManTunables : MonoBehaviour
+    public class LineoutPositionFiveManTunables : LineoutPositionTunables
     {
-        public TunablePosition[] ThrowingTeam = Line();
-        public TunablePosition[] OtherTeam = Line();
-        public TunablePosition ThrowingHooker = new TunablePosition { X = -0.5f, Z = 0.0f };
-
-        public int MaxIndex
+        public LineoutPositionFiveManTunables()
         {
-            get { return ThrowingTeam.Length - 1; }
+            ThrowingTeam = Line();
+            OtherTeam = Line();
         }
 
         private static TunablePosition[] Line()
@@ -31,7 +28,7 @@ namespace PELRILOR.Rugby
             };
         }
 
-        public static LineoutPositionFiveManTunables GetInstance()
+        public static new LineoutPositionFiveManTunables GetInstance()
         {
             return TunablesManager.GetInstance().LineoutPositionFiveMan;
         }

@@ -6,13 +6,19 @@ namespace PELRILOR.Rugby
     /// Full lineout positions from the mark on the touch line, by formation slot: x infield from
     /// the touch line, z along it, positive towards the team's own goal. Slots 0 to 7 are the
     /// forwards in their pods, 1 the opposing hooker, 8 the scrum-half; ThrowingHooker is where
-    /// the thrower stands.
+    /// the thrower stands. The five- and two-man lineouts use the same layout with fewer slots,
+    /// the scrum-half's last (MaxIndex).
     /// </summary>
     public class LineoutPositionTunables : MonoBehaviour
     {
         public TunablePosition[] ThrowingTeam = Line(0.5f, 2.0f);
         public TunablePosition[] OtherTeam = Line(0.5f, 2.0f);
         public TunablePosition ThrowingHooker = new TunablePosition { X = -0.5f, Z = 0.0f };
+
+        public int MaxIndex
+        {
+            get { return ThrowingTeam.Length - 1; }
+        }
 
         private static TunablePosition[] Line(float z, float hookerZ)
         {

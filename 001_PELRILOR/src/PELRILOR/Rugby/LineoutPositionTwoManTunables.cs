@@ -3,18 +3,15 @@ using UnityEngine;
 namespace PELRILOR.Rugby
 {
     /// <summary>
-    /// Two-man lineout positions, laid out as LineoutPositionTunables: the entry before MaxIndex
-    /// is the jumping lock and the last (MaxIndex) the scrum-half.
+    /// Two-man lineout positions: the entry before MaxIndex is the jumping lock and the last the
+    /// scrum-half.
     /// </summary>
-    public class LineoutPositionTwoManTunables : MonoBehaviour
+    public class LineoutPositionTwoManTunables : LineoutPositionTunables
     {
-        public TunablePosition[] ThrowingTeam = Line();
-        public TunablePosition[] OtherTeam = Line();
-        public TunablePosition ThrowingHooker = new TunablePosition { X = -0.5f, Z = 0.0f };
-
-        public int MaxIndex
+        public LineoutPositionTwoManTunables()
         {
-            get { return ThrowingTeam.Length - 1; }
+            ThrowingTeam = Line();
+            OtherTeam = Line();
         }
 
         private static TunablePosition[] Line()
@@ -29,7 +26,7 @@ namespace PELRILOR.Rugby
             };
         }
 
-        public static LineoutPositionTwoManTunables GetInstance()
+        public static new LineoutPositionTwoManTunables GetInstance()
         {
             return TunablesManager.GetInstance().LineoutPositionTwoMan;
         }

@@ -98,7 +98,7 @@ namespace PELRILOR.Rugby
             {
                 if (typeof(MonoBehaviour).IsAssignableFrom(field.FieldType) && (MonoBehaviour)field.GetValue(this) == null)
                 {
-                    Component component = GetComponent(field.FieldType);
+                    Component component = System.Array.Find(GetComponents<MonoBehaviour>(), c => c.GetType() == field.FieldType);
                     if (component == null)
                     {
                         component = gameObject.AddComponent(field.FieldType);
