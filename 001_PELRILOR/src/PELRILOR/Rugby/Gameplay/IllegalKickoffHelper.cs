@@ -42,7 +42,7 @@ namespace PELRILOR.Rugby.Gameplay
         if(referee.BallKickedFromStoppage)
         {
           // It's on the ground short of the 10m line, illegal kickoff.
-          if(referee.LastKickType == KickType.Kick && !referee.Ball.IsBeingKicked 
+          if(referee.LastKickType == Kicking.KickType.Kickoff && !referee.Ball.IsBeingKicked 
               && referee.Ball.Position.z * referee.PossessionTeam.TargetDirection < 10f 
               && referee.Ball.HasBounced && !referee.RulesManager.OutOfBoundsHelper.BallOutOfBounds) 
           {
@@ -52,7 +52,7 @@ namespace PELRILOR.Rugby.Gameplay
         else
         {
           // It's held by a player, illegal kickoff.
-          if(referee.LastKickType == KickType.Kick && referee.Ball.IsHeld && Mathf.Abs(referee.Ball.Position.z) < 10f
+          if(referee.LastKickType == Kicking.KickType.Kickoff && referee.Ball.IsHeld && Mathf.Abs(referee.Ball.Position.z) < 10f
               && Mathf.Sign(referee.Ball.Position.z) == referee.PossessionTeam.TargetDirection)
           {
             fail = true;
