@@ -53,10 +53,6 @@ namespace Tests.MatchFlow
 			InjuryManager.CreateInstance();
 			FieldConstants.Initialize();
 			PELRILOR.Rugby.Gameplay.BehaviourTree.BehaviourTreeData.CreateInstance();
-			if (practice)
-			{
-				GameManager.SetGameData(new GameData { GameCondition = GameData.GameType.PRACTICE });
-			}
 
 			new GameObject("TunablesManager").AddComponent<TunablesManager>();
 			AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
@@ -74,6 +70,10 @@ namespace Tests.MatchFlow
 			new GameObject("RugbyGame").AddComponent<RugbyGame>();
 
 			RunUntil(() => GameManager.IsGameLoaded && Referee.State == Referee.GameState.PreGame, 3000);
+			if (practice)
+			{
+				GameManager.GetGameData().GameCondition = GameData.GameType.PRACTICE;
+			}
 		}
 
 		static Team NewTeam(string name)

@@ -117,13 +117,21 @@ namespace PELRILOR.Rugby.Gameplay
         }
 
         /// <summary>
-        /// During a conversion or a kick at goal the clock runs until the kick is over.
+        /// During a conversion or a kick at goal the clock runs while the kick is being taken and
+        /// stops once it is over.
         /// </summary>
         public void UpdateMatchTime(Referee.ConversionState state)
         {
-            if (state != Referee.ConversionState.None && state < Referee.ConversionState.KickIsGood)
+            switch (state)
             {
-                Advance(Time.deltaTime);
+                case Referee.ConversionState.None:
+                case Referee.ConversionState.KickIsGood:
+                case Referee.ConversionState.KickFailed:
+                case Referee.ConversionState.ResetToKickOff:
+                    break;
+                default:
+                    Advance(Time.deltaTime);
+                    break;
             }
         }
 
