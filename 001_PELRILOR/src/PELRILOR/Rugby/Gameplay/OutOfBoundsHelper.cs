@@ -153,7 +153,7 @@ namespace PELRILOR.Rugby.Gameplay
                         PELRILOR.Rugby.Menu.GameHudViewController.Side side = PELRILOR.Rugby.Menu.GameHudViewController.GetInstance().GetPossessionTeamGUISide();
                         // Names PossessionTeam.OtherTeam, which is the carrier's team that went
                         // into touch.
-                        PELRILOR.Rugby.Menu.GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_LINEOUT"), LocalizedTextObject.GetLocalizedText("STR_REF_MSG_BALL_IN_TOUCH", referee.PossessionTeam.OtherTeam.Data.Name), upTime, RefereeMessage.MessageColor.DEFAULT, false);
+                        PELRILOR.Rugby.Menu.GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_LINEOUT"), LocalizedTextObject.GetLocalizedText("STR_REF_MSG_BALL_IN_TOUCH", referee.PossessionTeam.OtherTeam.Data.Name), upTime, Menu.RefereeMessage.MessageColor.DEFAULT, false);
                     }
 					// Practice and extra time leave LineoutTeam unset, and only extra time passes
 					// true.
@@ -248,7 +248,7 @@ namespace PELRILOR.Rugby.Gameplay
 				if (referee.BallKickedFromStoppage && referee.LastKickType != Kicking.KickType.Conversion && !referee.Ball.HasBounced) {
 					float upTime = Tunables.GetInstance ().DefaultRefereeMessageDisplaytime;
 					PELRILOR.Rugby.Menu.GameHudViewController.Side side = PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().GetPossessionTeamGUISide ();
-					PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().SendRefereeMessage (side, LocalizedTextObject.GetLocalizedText ("STR_REF_TITLE_SCRUM"), LocalizedTextObject.GetLocalizedText ("STR_REF_MSG_KICK_INTO_TOUCH", referee.Ball.LastHoldingTeam.Data.Name), upTime, RefereeMessage.MessageColor.DEFAULT, false);
+					PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().SendRefereeMessage (side, LocalizedTextObject.GetLocalizedText ("STR_REF_TITLE_SCRUM"), LocalizedTextObject.GetLocalizedText ("STR_REF_MSG_KICK_INTO_TOUCH", referee.Ball.LastHoldingTeam.Data.Name), upTime, Menu.RefereeMessage.MessageColor.DEFAULT, false);
 
 					if (referee.MatchClock.InExtraTime) {
 						referee.HandleBallOutOfBounds (true);
@@ -270,11 +270,11 @@ namespace PELRILOR.Rugby.Gameplay
                         //if it is a penalty kick that went out, the referee message should indicate that the penalty that kicked team caused the ball to go out in the 22 and quote the same team.
                         if (referee.BallKickedFromPenalty)
                         {
-                            PELRILOR.Rugby.Menu.GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_LINEOUT"), LocalizedTextObject.GetLocalizedText("STR_REF_MSG_BALL_IN_TOUCH", referee.PossessionTeam.Data.Name), upTime, RefereeMessage.MessageColor.DEFAULT, false);
+                            PELRILOR.Rugby.Menu.GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_LINEOUT"), LocalizedTextObject.GetLocalizedText("STR_REF_MSG_BALL_IN_TOUCH", referee.PossessionTeam.Data.Name), upTime, Menu.RefereeMessage.MessageColor.DEFAULT, false);
                         }
                         else
                         {
-                            PELRILOR.Rugby.Menu.GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_LINEOUT"), LocalizedTextObject.GetLocalizedText("STR_REF_MSG_BALL_IN_TOUCH", referee.PossessionTeam.OtherTeam.Data.Name), upTime, RefereeMessage.MessageColor.DEFAULT, false);
+                            PELRILOR.Rugby.Menu.GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_LINEOUT"), LocalizedTextObject.GetLocalizedText("STR_REF_MSG_BALL_IN_TOUCH", referee.PossessionTeam.OtherTeam.Data.Name), upTime, Menu.RefereeMessage.MessageColor.DEFAULT, false);
                         }
                     }
 					if (RugbyGame.IsPracticeMode ()) {
@@ -345,7 +345,7 @@ namespace PELRILOR.Rugby.Gameplay
 			} else if (referee.PossessionTeam.TargetDirection == (int)invertedGoalDirection && !referee.PossessionTeam.NeverLeftOwnEndzone) {
 				float upTime = Tunables.GetInstance ().DefaultRefereeMessageDisplaytime;
 				PELRILOR.Rugby.Menu.GameHudViewController.Side side = PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().GetPossessionTeamGUISide ();
-				PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().SendRefereeMessage (side, LocalizedTextObject.GetLocalizedText ("STR_REF_TITLE_SCRUM"), LocalizedTextObject.GetLocalizedText ("STR_REF_MSG_BALL_DEAD", referee.PossessionTeam.Data.Name), upTime, RefereeMessage.MessageColor.DEFAULT, false);
+				PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().SendRefereeMessage (side, LocalizedTextObject.GetLocalizedText ("STR_REF_TITLE_SCRUM"), LocalizedTextObject.GetLocalizedText ("STR_REF_MSG_BALL_DEAD", referee.PossessionTeam.Data.Name), upTime, Menu.RefereeMessage.MessageColor.DEFAULT, false);
 				
 				if (referee.MatchClock.InExtraTime) {
 					referee.HandleBallOutOfBounds (true);
@@ -378,7 +378,7 @@ namespace PELRILOR.Rugby.Gameplay
 			} else if (referee.PossessionTeam.TargetDirection == (int)invertedGoalDirection && referee.PossessionTeam.NeverLeftOwnEndzone) {
 				float upTime = Tunables.GetInstance ().DefaultRefereeMessageDisplaytime;
 				PELRILOR.Rugby.Menu.GameHudViewController.Side side = PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().GetPossessionTeamGUISide ();
-				PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().SendRefereeMessage (side, LocalizedTextObject.GetLocalizedText ("STR_REF_TITLE_DROP_OUT"), LocalizedTextObject.GetLocalizedText ("STR_REF_MSG_BALL_DEAD", referee.PossessionTeam.Data.Name), upTime, RefereeMessage.MessageColor.DEFAULT, false);
+				PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().SendRefereeMessage (side, LocalizedTextObject.GetLocalizedText ("STR_REF_TITLE_DROP_OUT"), LocalizedTextObject.GetLocalizedText ("STR_REF_MSG_BALL_DEAD", referee.PossessionTeam.Data.Name), upTime, Menu.RefereeMessage.MessageColor.DEFAULT, false);
 
 				if (referee.MatchClock.InExtraTime) {
 					referee.HandleBallOutOfBounds (true);
@@ -406,7 +406,7 @@ namespace PELRILOR.Rugby.Gameplay
 				if (limit && referee.BallKickedPosition != Vector3.down && referee.LastKickType != Kicking.KickType.Conversion) {
 					float upTime = Tunables.GetInstance ().DefaultRefereeMessageDisplaytime;
 					PELRILOR.Rugby.Menu.GameHudViewController.Side side = PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().GetPossessionTeamGUISide ();
-					PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().SendRefereeMessage (side, LocalizedTextObject.GetLocalizedText ("STR_REF_TITLE_SCRUM"), LocalizedTextObject.GetLocalizedText ("STR_REF_MSG_BALL_DEAD", referee.PossessionTeam.Data.Name), upTime, RefereeMessage.MessageColor.DEFAULT, false);
+					PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().SendRefereeMessage (side, LocalizedTextObject.GetLocalizedText ("STR_REF_TITLE_SCRUM"), LocalizedTextObject.GetLocalizedText ("STR_REF_MSG_BALL_DEAD", referee.PossessionTeam.Data.Name), upTime, Menu.RefereeMessage.MessageColor.DEFAULT, false);
 					
 					if (referee.MatchClock.InExtraTime) {
 						referee.HandleBallOutOfBounds (true);
@@ -421,7 +421,7 @@ namespace PELRILOR.Rugby.Gameplay
 				} else {
 					float upTime = Tunables.GetInstance ().DefaultRefereeMessageDisplaytime;
 					PELRILOR.Rugby.Menu.GameHudViewController.Side side = PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().GetPossessionTeamGUISide ();
-					PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().SendRefereeMessage (side, LocalizedTextObject.GetLocalizedText ("STR_REF_TITLE_DROP_OUT"), LocalizedTextObject.GetLocalizedText ("STR_REF_MSG_BALL_DEAD", referee.PossessionTeam.Data.Name), upTime, RefereeMessage.MessageColor.DEFAULT, false);
+					PELRILOR.Rugby.Menu.GameHudViewController.GetInstance ().SendRefereeMessage (side, LocalizedTextObject.GetLocalizedText ("STR_REF_TITLE_DROP_OUT"), LocalizedTextObject.GetLocalizedText ("STR_REF_MSG_BALL_DEAD", referee.PossessionTeam.Data.Name), upTime, Menu.RefereeMessage.MessageColor.DEFAULT, false);
 					
 					if (referee.MatchClock.InExtraTime) {
 						referee.HandleBallOutOfBounds (true);

@@ -382,7 +382,7 @@ namespace PELRILOR.Rugby.Gameplay
 							side = GameHudViewController.GetInstance().GetTeamGUISide(GameSettings.ControllerSettings.AWAY);
 						}
 					}
-					GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_ADVANTAGE"), string.Empty, -1f, RefereeMessage.MessageColor.ADVANTAGE);
+					GameHudViewController.GetInstance().SendRefereeMessage(side, LocalizedTextObject.GetLocalizedText("STR_REF_TITLE_ADVANTAGE"), string.Empty, -1f, Menu.RefereeMessage.MessageColor.ADVANTAGE);
 					GameEventManager.Instance.FireEvent(new AdvantageBegin
 					{
 						AdvantageTeam = AdvantageTeam
