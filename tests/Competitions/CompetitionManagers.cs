@@ -79,16 +79,20 @@ namespace Tests.Competitions
 			Run(Season.CreateCupRoster(FrontEnd.GameMode));
 		}
 
-		// The user's next match played to the given result, as the match leaves it.
-		public GameData Play(int homeScore, int awayScore, int homeTries = 0, int awayTries = 0)
+		// The user's next match played to the given result, as the match leaves it, and the results screen after it.
+		public GameData Play(int homeScore, int awayScore, int homeTries = 0, int awayTries = 0, int homeShootout = -1, int awayShootout = -1)
 		{
 			GameData game = Season.FindNextUserMatch();
 			game.SetHomeScore(homeScore);
 			game.SetAwayScore(awayScore);
 			game.SetHomeTriesFor(homeTries);
 			game.SetAwayTriesFor(awayTries);
+			game.HomeShootoutScore = homeShootout;
+			game.AwayShootoutScore = awayShootout;
 			game.Completed = true;
+			// The results screen records it and simulates the games up to the user's next match.
 			Season.UpdateUserPlayedMatch(game);
+			Season.SimToUserMatch(false);
 			return game;
 		}
 
@@ -97,10 +101,13 @@ namespace Tests.Competitions
 			return Season.GetPoolStandings(teamId).Single(row => row.TeamID == teamId);
 		}
 
-		public static int Count(string sql, int value)
+		public static int Count(string sql, params int[] values)
 		{
 			SQLiteQuery query = new SQLiteQuery(DatabaseManager.GetGameDatabase(), sql);
-			query.Bind(value);
+			foreach (int value in values)
+			{
+				query.Bind(value);
+			}
 			query.Step();
 			int count = query.GetInteger("n");
 			query.Release();

@@ -471,7 +471,8 @@ namespace PELRILOR.Rugby
 
         /// <summary>
         /// The teams that go through, best seed first, by the qualification rule: pool winners,
-        /// then runners-up or the best of the rest, each group ranked as the tables are.
+        /// then runners-up or the best of the rest, each group ranked as the tables are (points,
+        /// then points difference, then points scored).
         /// </summary>
         private List<TeamUIData> GetPlayoffQualifiers()
         {
@@ -485,7 +486,19 @@ namespace PELRILOR.Rugby
                     qualifiers = winners;
                     break;
                 case CompetitionData.PlayoffQualifyType.WINNEERS_AND_RUNNERS_UP:
-                    qualifiers = winners.Concat(Rank(standings.Where(pool => pool.Count > 1).Select(pool => pool[1])));
+                    // Seeded so that each winner first meets a runner-up from another pool where it
+                    // can, the best winner the worst of them (seeds s and places + 1 - s meet).
+                    List<TeamScore> winnerList = winners.ToList();
+                    List<TeamScore> runnersUp = Rank(standings.Where(pool => pool.Count > 1).Select(pool => pool[1])).ToList();
+                    TeamScore[] partners = new TeamScore[runnersUp.Count];
+                    for (int i = 0; i < winnerList.Count && runnersUp.Count > 0; ++i)
+                    {
+                        List<TeamScore> pool = standings.First(table => table.Contains(winnerList[i]));
+                        TeamScore partner = runnersUp.LastOrDefault(score => !pool.Contains(score)) ?? runnersUp.Last();
+                        runnersUp.Remove(partner);
+                        partners[partners.Length - 1 - i] = partner;
+                    }
+                    qualifiers = winnerList.Concat(partners);
                     break;
                 case CompetitionData.PlayoffQualifyType.WINNERS_AND_BEST_SEEDS:
                     qualifiers = winners.Concat(Rank(standings.SelectMany(pool => pool.Skip(1))));

@@ -93,6 +93,12 @@ namespace PELRILOR.Rugby
             // game whose ids match no entry adds nothing.
             for (int gameId = 0; gameId < completedSeasonGameList.Count; ++gameId)
             {
+                // A bye counts as a season game but has no teams to score.
+                if (completedSeasonGameList[gameId].IsBYEGame())
+                {
+                    continue;
+                }
+
                 for (int div = 0; div < teamList.Count; ++div)
                 {
                     for (int rank = 0; rank < teamList[div].Count; ++rank)
