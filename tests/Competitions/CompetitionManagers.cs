@@ -101,6 +101,7 @@ namespace Tests.Competitions
 			return Season.GetPoolStandings(teamId).Single(row => row.TeamID == teamId);
 		}
 
+		// The n of the statement's row (0 for a statement without rows).
 		public static int Count(string sql, params int[] values)
 		{
 			SQLiteQuery query = new SQLiteQuery(DatabaseManager.GetGameDatabase(), sql);
@@ -108,8 +109,7 @@ namespace Tests.Competitions
 			{
 				query.Bind(value);
 			}
-			query.Step();
-			int count = query.GetInteger("n");
+			int count = query.Step() ? query.GetInteger("n") : 0;
 			query.Release();
 			return count;
 		}

@@ -68,5 +68,42 @@ namespace Tests.Competitions
 				Assert.Equal(2, PlayoffsDataManager.GetInstance().GetPlayoffsWinningTeam().id);
 			}
 		}
+		[Fact]
+		public void ASixTeamPlayoffSendsTheTopTwoStraightToTheSemiFinals()
+		{
+			using (CompetitionManagers cup = new CompetitionManagers(FrontEndDataManager.GameModes.TOP14_CUP))
+			{
+				// No user team: the whole season is simulated, single-game knock-out ties included.
+				cup.StartCup();
+				cup.Season.SimToUserMatch(false);
+				int[] seeds = cup.Season.GetStandings().Single().Select(row => row.TeamID).ToArray();
+				List<GameData> playoffs = cup.Season.GetSeasonData().GetPlayoffsGameList();
+				Assert.Equal(new[] { seeds[2], seeds[5] }, Teams(playoffs[0]));
+				Assert.Equal(new[] { seeds[3], seeds[4] }, Teams(playoffs[1]));
+				Assert.Equal(new[] { seeds[0], seeds[1] }, new[] { playoffs[2].HomeTeam.id, playoffs[3].HomeTeam.id });
+				Assert.Equal(new[] { playoffs[0], playoffs[1] }.Select(game => game.GetWinningTeam().id).OrderBy(id => id), new[] { playoffs[2], playoffs[3] }.Select(game => game.AwayTeam.id).OrderBy(id => id));
+				Assert.Equal(new[] { playoffs[2], playoffs[3] }.Select(game => game.GetWinningTeam().id), Teams(playoffs[4]));
+				Assert.Same(playoffs[4].GetWinningTeam(), PlayoffsDataManager.GetInstance().GetPlayoffsWinningTeam());
+			}
+		}
+
+		[Fact]
+		public void AKnockOutCupStartsWithTheTiesAsThePoolSelectionPairsThem()
+		{
+			using (CompetitionManagers cup = new CompetitionManagers(FrontEndDataManager.GameModes.CUSTOM_CUP))
+			{
+				// Eight teams shown in two columns, left row i against right row i (team 7 - i).
+				List<TeamUIData> teams = Enumerable.Range(1, 8).Select(id => new TeamUIData(cup.FrontEnd.GetTeamData(id))).ToList();
+				CompetitionDataManager.GetInstance().GetData().format = CompetitionData.FormatType.PLAYOFFS;
+				cup.Season.SetSettings(8, 1, CompetitionData.PlayoffQualifyType.NONE, CompetitionData.PlayoffTieBreakType.EXTRA_TIME_PLUS_SUDDEN_DEATH, false);
+				cup.Run(cup.Season.CreateSchedule(new List<List<TeamUIData>> { teams }));
+
+				Assert.True(cup.Season.PostSeasonOnly());
+				Assert.True(cup.Season.IsInPlayoffs());
+				List<GameData> firstRound = cup.Season.GetSeasonData().GetPlayoffsGameList().Take(4).ToList();
+				Assert.Equal(new[] { 1, 8, 4, 5, 2, 7, 3, 6 }, firstRound.SelectMany(Teams));
+				Assert.True(firstRound.All(game => game.GameCondition == GameData.GameType.QUARTER_FINAL));
+			}
+		}
 	}
 }

@@ -55,5 +55,63 @@ namespace Tests.Competitions
 				Assert.True(wins >= 8, wins + " wins in 10");
 			}
 		}
+		// Sudden-death scoring chances between the fixture's teams, the away side rated overall as given.
+		static int[] SuddenDeathTries(GameData fixture, int awayOverall)
+		{
+			CompetitionManagers.Count("UPDATE teams SET overall = ? WHERE id = ?", awayOverall, fixture.AwayTeam.id);
+			RugbySimulation simulation = new RugbySimulation();
+			simulation.SimulateGame(fixture, true, null);
+			TeamDataSimulation home = new TeamDataSimulation(fixture.HomeTeam, false), away = new TeamDataSimulation(fixture.AwayTeam, false);
+			simulation.SetHomeTeam(home);
+			simulation.SetAwayTeam(away);
+			simulation.SetUpRosters();
+			UnityEngine.Random.seed = 3;
+			for (int i = 0; i < 1000; i++)
+			{
+				simulation.ProcessSuddenDeathScoringChance();
+			}
+			return new[] { home.GetTriesScored(), away.GetTriesScored() };
+		}
+
+		[Fact]
+		public void InSuddenDeathBothSidesHaveTryChancesThatFollowTheirRatings()
+		{
+			using (CompetitionManagers cup = new CompetitionManagers(FrontEndDataManager.GameModes.WORLD_CUP))
+			{
+				cup.StartCup();
+				GameData fixture = cup.Season.FindNextMatch();
+				CompetitionManagers.Count("UPDATE teams SET overall = 50 WHERE id = ?", fixture.HomeTeam.id);
+				int[] strongAway = SuddenDeathTries(fixture, 90), weakAway = SuddenDeathTries(fixture, 10);
+				Assert.True(strongAway[0] > 0 && weakAway[0] > 0);
+				Assert.True(weakAway[1] > 0);
+				Assert.True(strongAway[1] > weakAway[1] + 20, strongAway[1] + " against " + weakAway[1]);
+			}
+		}
+		[Fact]
+		public void ALastLegWonOnAggregateIsNotTakenToExtraTime()
+		{
+			using (CompetitionManagers cup = new CompetitionManagers(FrontEndDataManager.GameModes.WORLD_CUP))
+			{
+				cup.StartCup();
+				TeamData home = cup.FrontEnd.GetTeamData(1), away = cup.FrontEnd.GetTeamData(2);
+				// A seed with which a game between two close rivals that may be drawn is drawn.
+				int seed = Enumerable.Range(0, 300).First(s =>
+				{
+					UnityEngine.Random.seed = s;
+					GameData game = new GameData(home, away, 0, DateTime.Now, 1, GameData.GameType.SEASON, false, false, false);
+					SimulationManager.GetInstance().SimulateMatch(game, true, null);
+					return game.HomeScore == game.AwayScore;
+				});
+
+				// The same game as the last leg of a tie whose first leg the home side won 50-0: no extra time.
+				GameData firstLeg = new GameData(away, home, 0, DateTime.Now, 1, GameData.GameType.SEMI_FINAL, false, false, false);
+				firstLeg.SetHomeScore(0);
+				firstLeg.SetAwayScore(50);
+				GameData lastLeg = new GameData(home, away, 0, DateTime.Now, 2, GameData.GameType.SEMI_FINAL, true, false, false);
+				UnityEngine.Random.seed = seed;
+				SimulationManager.GetInstance().SimulateMatch(lastLeg, false, firstLeg);
+				Assert.Equal(lastLeg.HomeScore, lastLeg.AwayScore);
+			}
+		}
 	}
 }

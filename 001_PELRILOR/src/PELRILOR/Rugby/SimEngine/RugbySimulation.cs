@@ -96,8 +96,8 @@ namespace PELRILOR.Rugby.SimEngine
 
 				if(!canEndInDraw)
 				{
-					// Overtime is played if either this leg or the aggregate is level.
-					if(homePointsFromGame == awayPointsFromGame || homePointsFromTwoLegs == awayPointsFromTwoLegs)
+					// Overtime is played if the aggregate (a single game's score) is level.
+					if(homePointsFromTwoLegs == awayPointsFromTwoLegs)
 					{
 								// Overtime Active Time
 						GenerateFouls(GameState.OVERTIME);
@@ -120,7 +120,7 @@ namespace PELRILOR.Rugby.SimEngine
 							awayPointsFromTwoLegs	= lastGameFixture.HomeScore + awayPointsFromGame;
 						}
 						
-						if(homePointsFromGame == awayPointsFromGame || homePointsFromTwoLegs == awayPointsFromTwoLegs)
+						if(homePointsFromTwoLegs == awayPointsFromTwoLegs)
 						{
 									// Sudden Death
 							if(!ProcessSuddenDeath())
@@ -967,9 +967,9 @@ namespace PELRILOR.Rugby.SimEngine
 		{
 			bool foundWinner		= false;
 			
-			// The draw is 0..8. Cases 0..4 are home chances and 5..8 are away chances. Only a
+			// The draw is 0..9. Cases 0..4 are home chances and 5..9 are away chances. Only a
 			// success ends sudden death, and a try here is not followed by a conversion.
-			int chance				= Random.Range(0,9);
+			int chance				= Random.Range(0,10);
 
 			switch(chance)
 			{
@@ -1166,7 +1166,7 @@ namespace PELRILOR.Rugby.SimEngine
 					break;
 				case 9:
 		{
-					int awayOverallRating							= awayTeam.GetRugbyTeam().GetTeamAttributes().Overall - awayTeam.GetRugbyTeam().GetTeamAttributes().Overall;
+					int awayOverallRating							= homeTeam.GetRugbyTeam().GetTeamAttributes().Overall - awayTeam.GetRugbyTeam().GetTeamAttributes().Overall;
 
 					int chanceToScore2								= 70 + Mathf.Min(Mathf.Max(-20, awayOverallRating / -2), 20);
 					int chanceForPlayerToScore4						= Random.Range(0,100);
