@@ -219,21 +219,20 @@ namespace PELRILOR.Rugby
             switch (mode)
             {
                 case FrontEndDataManager.GameModes.WORLD_CUP:
-                    tournament = GameData.TournamentType.WORLD_CUP;
-                    cup.format = CompetitionData.FormatType.TOURNAMENT;
-                    cup.numberOfPools = 4;
-                    cup.teamCount = 20;
-                    cup.roundRobinType = CompetitionData.RoundRobinType.SINGLE;
-                    SetPlayoffs(cup, 8, CompetitionData.PlayoffQualifyType.WINNEERS_AND_RUNNERS_UP, true);
-                    break;
                 case FrontEndDataManager.GameModes.EUROPEAN_TROPHY:
-                    tournament = GameData.TournamentType.EUROPEAN_TROPHY;
-                    leagues = new List<TeamData.LeagueInformation> { TeamData.LeagueInformation.AVIVA, TeamData.LeagueInformation.TOP14, TeamData.LeagueInformation.PRO12 };
+                    // Four pools, then quarter-finals; the World Cup's twenty nations also play a
+                    // bronze final, the European clubs are the sixteen best of three leagues.
+                    bool worldCup = (mode == FrontEndDataManager.GameModes.WORLD_CUP);
+                    tournament = worldCup ? GameData.TournamentType.WORLD_CUP : GameData.TournamentType.EUROPEAN_TROPHY;
+                    if (!worldCup)
+                    {
+                        leagues = new List<TeamData.LeagueInformation> { TeamData.LeagueInformation.AVIVA, TeamData.LeagueInformation.TOP14, TeamData.LeagueInformation.PRO12 };
+                    }
                     cup.format = CompetitionData.FormatType.TOURNAMENT;
                     cup.numberOfPools = 4;
-                    cup.teamCount = 16;
+                    cup.teamCount = worldCup ? 20 : 16;
                     cup.roundRobinType = CompetitionData.RoundRobinType.SINGLE;
-                    SetPlayoffs(cup, 8, CompetitionData.PlayoffQualifyType.WINNEERS_AND_RUNNERS_UP, false);
+                    SetPlayoffs(cup, 8, CompetitionData.PlayoffQualifyType.WINNEERS_AND_RUNNERS_UP, worldCup);
                     break;
                 case FrontEndDataManager.GameModes.FOUR_NATIONS_CUP:
                     tournament = GameData.TournamentType.FOUR_NATIONS;

@@ -146,26 +146,17 @@ namespace PELRILOR.Rugby.SimEngine
 
 		public int GetAggressionRating()
 		{
-			int total = 0;
-			for(int i = 0; i < onField.Count; ++i)
-				total += onField[i].GetPlayerAttributes().Aggression;
-			return onField.Count > 0 ? total / onField.Count : 0;
+			return GetAverageOnField(player => player.GetPlayerAttributes().Aggression);
 		}
 
 		public int GetDisciplineRating()
 		{
-			int total = 0;
-			for(int i = 0; i < onField.Count; ++i)
-				total += onField[i].GetPlayerAttributes().Discipline;
-			return onField.Count > 0 ? total / onField.Count : 0;
+			return GetAverageOnField(player => player.GetPlayerAttributes().Discipline);
 		}
 
 		public int GetTempermentRating()
 		{
-			int total = 0;
-			for(int i = 0; i < onField.Count; ++i)
-				total += onField[i].GetPlayerAttributes().Temperament;
-			return onField.Count > 0 ? total / onField.Count : 0;
+			return GetAverageOnField(player => player.GetPlayerAttributes().Temperament);
 		}
 
 		/// <summary>
@@ -264,6 +255,14 @@ namespace PELRILOR.Rugby.SimEngine
 					players.Add(onField[i]);
 			}
 			return players;
+		}
+
+		private int GetAverageOnField(System.Func<PlayerInformation, int> rating)
+		{
+			int total = 0;
+			for(int i = 0; i < onField.Count; ++i)
+				total += rating(onField[i]);
+			return onField.Count > 0 ? total / onField.Count : 0;
 		}
 
 		private PlayerInformation FindOnPitch(int playerId)
