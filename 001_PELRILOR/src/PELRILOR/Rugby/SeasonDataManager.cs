@@ -523,7 +523,7 @@ namespace PELRILOR.Rugby
             {
                 SetPlayoffTie(lastLegs[0], seeds[2], seeds[5]);
                 SetPlayoffTie(lastLegs[1], seeds[3], seeds[4]);
-                // The first round's winners join them at home in the last leg (away when alone).
+                // The two best wait in the semi-finals for the first round's winners.
                 SetPlayoffTie(lastLegs[2], seeds[0], null);
                 SetPlayoffTie(lastLegs[3], seeds[1], null);
                 return;
