@@ -113,8 +113,7 @@ namespace Tests.MatchFlow
 			using (MatchScene scene = MatchScene.Load())
 			{
 				Referee referee = scene.Referee;
-				scene.KickOff();
-				GameEventManager.Instance.FireEvent(new BallKicked { KickType = Kicking.KickType.Kickoff, KickingPlayer = referee.PossessionTeam.KickoffTaker });
+				scene.KickOffIntoOpenPlay();
 				Assert.Equal(Referee.GameState.OpenPlay, referee.State);
 				Team knockedOn = referee.PossessionTeam;
 				Team advantaged = knockedOn.OtherTeam;
@@ -147,8 +146,7 @@ namespace Tests.MatchFlow
 			using (MatchScene scene = MatchScene.Load())
 			{
 				Referee referee = scene.Referee;
-				scene.KickOff();
-				GameEventManager.Instance.FireEvent(new BallKicked { KickType = Kicking.KickType.Kickoff, KickingPlayer = referee.PossessionTeam.KickoffTaker });
+				scene.KickOffIntoOpenPlay();
 				RulesManager rules = referee.RulesManager;
 				foreach (Team team in new[] { referee.HomeTeam, referee.AwayTeam })
 				{
@@ -177,8 +175,7 @@ namespace Tests.MatchFlow
 			using (MatchScene scene = MatchScene.Load())
 			{
 				Referee referee = scene.Referee;
-				scene.KickOff();
-				GameEventManager.Instance.FireEvent(new BallKicked { KickType = Kicking.KickType.Kickoff, KickingPlayer = referee.PossessionTeam.KickoffTaker });
+				scene.KickOffIntoOpenPlay();
 				Team kickers = referee.PossessionTeam;
 				referee.Ball.Position = new Vector3(40, 0, 0);
 				scene.RunUntil(() => referee.State == Referee.GameState.PendingLineout || referee.State == Referee.GameState.Lineout);
@@ -194,8 +191,7 @@ namespace Tests.MatchFlow
 			using (MatchScene scene = MatchScene.Load())
 			{
 				Referee referee = scene.Referee;
-				scene.KickOff();
-				GameEventManager.Instance.FireEvent(new BallKicked { KickType = Kicking.KickType.Kickoff, KickingPlayer = referee.PossessionTeam.KickoffTaker });
+				scene.KickOffIntoOpenPlay();
 				Team offenders = referee.PossessionTeam.OtherTeam;
 				referee.RulesManager.PendingInfringementPosition = new Vector3(0, 0, 20 * offenders.OtherTeam.TargetDirection);
 				referee.RulesManager.SetInfringement(RulesManager.InfringementState.Offside, offenders, true, false);
@@ -250,8 +246,7 @@ namespace Tests.MatchFlow
 			using (MatchScene scene = MatchScene.Load())
 			{
 				Referee referee = scene.Referee;
-				scene.KickOff();
-				GameEventManager.Instance.FireEvent(new BallKicked { KickType = Kicking.KickType.Kickoff, KickingPlayer = referee.PossessionTeam.KickoffTaker });
+				scene.KickOffIntoOpenPlay();
 				Vector3 recorded = new Vector3(3, 0, 10);
 				referee.Ball.Position = recorded;
 				scene.Frames(30);

@@ -117,6 +117,13 @@ namespace Tests.MatchFlow
 			RunUntil(() => Referee.State == Referee.GameState.Kickoff);
 		}
 
+		// The kick-off is taken: open play.
+		public void KickOffIntoOpenPlay()
+		{
+			KickOff();
+			GameEventManager.Instance.FireEvent(new BallKicked { KickType = Kicking.KickType.Kickoff, KickingPlayer = Referee.PossessionTeam.KickoffTaker });
+		}
+
 		// The ball is grounded by a player of the team in possession in the opponents' in-goal.
 		public Player GroundTheBall()
 		{
