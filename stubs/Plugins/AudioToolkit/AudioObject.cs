@@ -69,6 +69,11 @@ public class AudioObject : MonoBehaviour
 		paused = true;
 	}
 
+	/// <summary>Fades the sound in from silence (nothing is heard, so nothing changes).</summary>
+	public void FadeIn(float fadeInTime)
+	{
+	}
+
 	/// <summary>Plays on from where it paused (the fade-in is not heard either).</summary>
 	public void Unpause(float fadeIn)
 	{

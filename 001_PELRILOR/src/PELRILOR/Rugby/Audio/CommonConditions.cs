@@ -1,7 +1,7 @@
-using PELRILOR.Rugby.Gameplay.Kicking;
+using static PELRILOR.Rugby.Gameplay.Kicking;
 using PELRILOR.Rugby.Gameplay;
 using UnityEngine;
-using PELRILOR.Rugby.Gameplay.Referee;
+using static PELRILOR.Rugby.Gameplay.Referee;
 
 namespace PELRILOR.Rugby.Audio
 {

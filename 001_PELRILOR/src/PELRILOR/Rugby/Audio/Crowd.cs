@@ -347,7 +347,7 @@ namespace PELRILOR.Rugby.Audio
 				{
 					// Crowd excitement rises over time (early on, hardly any, later on, considerable amounts)
 					
-                    int halfLength = (referee.MatchClock.matchState == MatchClock.MatchState.FIRST_HALF) ? 2400 : 4800;
+                    int halfLength = (referee.MatchClock.matchState == MatchClock.MatchState.FirstHalf) ? 2400 : 4800;
 
 					this.crowdModifiers[5].Value = AudioHelpers.Instance.ApplyCurve(this.crowdCurveTimeRemaining, AudioHelpers.Instance.GameTime, true, halfLength);
 					

@@ -7,7 +7,6 @@ using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.SystemEvents;
 
-using EventData = PELRILOR.Rugby.Gameplay.Referee.EventData;
 
 namespace PELRILOR.Rugby.Audio {
 /// <summary>
@@ -417,7 +416,7 @@ public class InGameSfxManager : MonoBehaviour {
     	// play nothing.
     	switch(eventData.AnimationTag) {
 			
-			case (int)AudioAnimationEvent.AnimationTag.TACKLE:
+			case (int)AudioAnimationEvent.AnimationTags.TACKLE:
 			{
 				// Uses the same sound and volume as OnTackle.
 				AudioEvent ae = new AudioEvent(AudioItemNames.sfx_group_tackle, transform) { Category = AudioCategories.IngameSfx };
@@ -427,7 +426,7 @@ public class InGameSfxManager : MonoBehaviour {
 			}
 			break;
 			
-			case (int)AudioAnimationEvent.AnimationTag.GROUND:
+			case (int)AudioAnimationEvent.AnimationTags.GROUND:
 			{
 				AudioEvent ae = new AudioEvent(AudioItemNames.sfx_group_ground, transform) { Category = AudioCategories.IngameSfx };
 				ae.Volume = groundImpactVol;

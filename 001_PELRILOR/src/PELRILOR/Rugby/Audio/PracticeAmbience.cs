@@ -5,7 +5,6 @@ using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.Gameplay;
 
-using EventData = PELRILOR.Rugby.Gameplay.Referee.EventData;
 
 namespace PELRILOR.Rugby.Audio {
 	/// <summary>

@@ -1,8 +1,8 @@
-using PELRILOR.Rugby.Gameplay.Kicking;
+using static PELRILOR.Rugby.Gameplay.Kicking;
 using UnityEngine;
 using PELRILOR.Rugby.Gameplay;
-using PELRILOR.Rugby.Gameplay.Referee;
-using PELRILOR.Rugby.Gameplay.CardManager;
+using static PELRILOR.Rugby.Gameplay.Referee;
+using static PELRILOR.Rugby.Gameplay.CardManager;
 
 /// <summary>
 /// Defines condition checks for Referee commentary

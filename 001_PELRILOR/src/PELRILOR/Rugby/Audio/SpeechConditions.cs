@@ -7,7 +7,7 @@ namespace PELRILOR.Rugby.Audio
         bool one;
         bool two;
 
-        public ConditionPair(bool index0, bool index1)
+        public ConditionPair(bool index0, bool index1 = true)
         {
             this.one = index0;
             this.two = index1;

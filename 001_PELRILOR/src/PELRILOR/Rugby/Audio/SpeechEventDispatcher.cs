@@ -2,7 +2,7 @@ using PELRILOR.Rugby.Audio;
 using UnityEngine;
 using PELRILOR.Rugby.Gameplay;
 using System.Collections.Generic;
-using PELRILOR.Rugby.Gameplay.Kicking;
+using static PELRILOR.Rugby.Gameplay.Kicking;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.SystemEvents;
 

@@ -134,7 +134,7 @@ namespace PELRILOR.Rugby.Audio {
 			this.paramList.Insert(0, new object[] {param});
 		}
 
-		public void SetParamOne(object[]  param) {
+		public void SetParamOne(params object[] param) {
 			this.paramList.Insert(0, param);
 		}
 
@@ -162,7 +162,7 @@ namespace PELRILOR.Rugby.Audio {
 			this.paramList.Insert(2, new object[] {param} );
 		}
 
-		public void SetParamThree(object[] param) {
+		public void SetParamThree(params object[] param) {
 			this.paramList.Insert(2, param);
 		}
 

@@ -7,7 +7,6 @@ using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.SystemEvents;
 
-using EventData = PELRILOR.Rugby.Gameplay.Referee.EventData;
 
 namespace PELRILOR.Rugby.Audio {
 /// <summary>

@@ -6,6 +6,16 @@ namespace PELRILOR.Rugby.GameEvents
     /// </summary>
     public class AudioAnimationEvent : Event
     {
+        /// <summary>
+        /// The tags the audio listens for (SpeechEventDispatcher matches TACKLE_IMPACT as 3).
+        /// </summary>
+        public enum AnimationTags
+        {
+            TACKLE = 1,
+            GROUND = 2,
+            TACKLE_IMPACT = 3,
+        }
+
         public int AnimationTag { get; set; }
         public Player AnimationPlayer { get; set; }
     }

@@ -6,7 +6,7 @@ namespace PELRILOR.Rugby.GameEvents
     /// <summary>
     /// Position defaults to the zero vector when the publisher leaves it unset.
     /// </summary>
-    public class TackleStart : Event
+    public class TackleStart : PELRILOR.Event
     {
         public int TacklerId { get; set; }
         public PlayerRole TacklerPositionId { get; set; }

@@ -1,0 +1,67 @@
+namespace PELRILOR.Rugby.Audio
+{
+	/// <summary>
+	/// The audio toolkit's items, by id (ToString gives the audio id). ERROR, the default, and NoOp
+	/// name no sound: AudioPlayer plays nothing for them. The anthems are the national sides'
+	/// (team ids 1 to 20 in the game database), as AudioHelpers.TranslateTeamAnthem finds them.
+	/// </summary>
+	public enum AudioItemNames
+	{
+		ERROR,
+		NoOp,
+		FE_Back,
+		FE_Click,
+		FE_Confirm,
+		FE_Slider,
+		FE_Toggle,
+		FE_Warning,
+		Music_MainMenu,
+		Music_PauseMenu,
+		bed_low_norm,
+		bed_med_norm,
+		bed_high_norm,
+		bed_practice_ambience,
+		crowd_applause_small,
+		crowd_applause_med,
+		crowd_applause_big,
+		crowd_boos,
+		crowd_cheer_small,
+		crowd_cheer_med,
+		crowd_cheer_large,
+		crowd_oh_small,
+		crowd_oh_med,
+		crowd_oh_large,
+		crowd_whistles,
+		sfx_ball_bounce,
+		sfx_ball_post,
+		sfx_catch_gen,
+		sfx_group_ground,
+		sfx_group_tackle,
+		sfx_kick_gen,
+		sfx_player_calls,
+		sfx_whistle_short,
+		sfx_whistle_long,
+		sfx_whistle_end,
+		world_in_union,
+		anthem_1,
+		anthem_2,
+		anthem_3,
+		anthem_4,
+		anthem_5,
+		anthem_6,
+		anthem_7,
+		anthem_8,
+		anthem_9,
+		anthem_10,
+		anthem_11,
+		anthem_12,
+		anthem_13,
+		anthem_14,
+		anthem_15,
+		anthem_16,
+		anthem_17,
+		anthem_18,
+		anthem_19,
+		anthem_20
+	}
+}
