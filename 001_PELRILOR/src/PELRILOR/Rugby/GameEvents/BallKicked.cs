@@ -1,7 +1,7 @@
 namespace PELRILOR.Rugby.GameEvents
 {
     using PELRILOR.Rugby.Gameplay;
-    using PELRILOR.Rugby.Gameplay.Kicking;
+    using static PELRILOR.Rugby.Gameplay.Kicking;
 
     /// <summary>
     /// Event which holds details of the kick which has just been taken.

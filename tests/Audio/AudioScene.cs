@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using PELRILOR;
+using PELRILOR.Rugby;
+using PELRILOR.Rugby.Audio;
+using PELRILOR.Rugby.GameEvents;
+using PELRILOR.Rugby.Gameplay;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Audio
+{
+	// A match scene as far as its audio goes. The managers are those ManagerInitializer makes for a
+	// match (the event manager, the speech trigger cache, AudioHelpers, GameManager with the fixture,
+	// FrontEndDataManager, SpeechBankDefs), the audio objects are the scene's, and RugbyGame finds
+	// the referee by its tag and instantiates AudioManager's match prefab. The referee's own loading
+	// is stopped: the match stands as set here (two teams of 15 with their rosters, the ball, the
+	// clock), with the serialized and private fields that the scene and the match set-up would fill.
+	sealed class AudioScene : IDisposable
+	{
+		public const int HomeTeamId = 1, AwayTeamId = 2, FirstHomePlayer = 101, FirstAwayPlayer = 201;
+
+		public readonly Referee Referee;
+		public readonly Team Home, Away;
+		public readonly Ball Ball;
+		public readonly AudioPlayer AudioPlayer;
+		public readonly GameObject Audio;
+		public SpeechManager Speech { get; private set; }
+
+		public AudioScene(bool awayIsHuman = false)
+		{
+			EngineHost.Reset();
+			GameEventManager.CreateInstance();
+			SpeechTrigger.CreateTriggerCache();
+			AudioHelpers.CreateInstance();
+			AudioManager.RandomNumber = new System.Random(1);
+
+			Home = MakeTeam("Home", HomeTeamId, FirstHomePlayer, 1);
+			Away = MakeTeam("Away", AwayTeamId, FirstAwayPlayer, -1);
+			Home.OtherTeam = Away;
+			Away.OtherTeam = Home;
+
+			GameObject managers = new GameObject("Managers");
+			managers.AddComponent<GameManager>().SetGameData(new GameData(Home.Data, Away.Data, 0, DateTime.Now, 1,
+				GameData.GameType.FRIENDLY_MATCH, false, !awayIsHuman, awayIsHuman));
+			managers.AddComponent<FrontEndDataManager>();
+			managers.AddComponent<SpeechBankDefs>();
+
+			Audio = new GameObject("Audio");
+			AudioManager audioManager = Audio.AddComponent<AudioManager>();
+			AudioPlayer = Audio.AddComponent<AudioPlayer>();
+			GameObject matchAudio = new GameObject("MatchAudio");
+			matchAudio.SetActive(false);
+			audioManager.BackendAudioPrefab = matchAudio;
+			audioManager.PracticeAudioPrefab = matchAudio;
+
+			GameObject ballObject = new GameObject("Ball");
+			ballObject.SetActive(false);
+			ballObject.AddComponent<Rigidbody>();
+			Ball = ballObject.AddComponent<Ball>();
+			Set(Ball, "_cachedTransform", ballObject.transform);
+
+			GameObject refereeObject = new GameObject("Referee");
+			refereeObject.tag = "Referee";
+			Referee = refereeObject.AddComponent<Referee>();
+			Referee.StopAllCoroutines();
+			Referee.HomeTeam = Home;
+			Referee.AwayTeam = Away;
+			Referee.Ball = Ball;
+			Set(Referee, "matchClock", new MatchClock());
+			State = Referee.GameState.OpenPlay;
+			Referee.PossessionTeam = Home;
+
+			new GameObject("RugbyGame").AddComponent<RugbyGame>();
+		}
+
+		static Team MakeTeam(string name, int teamId, int firstPlayerId, int direction)
+		{
+			GameObject teamObject = new GameObject(name);
+			teamObject.SetActive(false);
+			Team team = teamObject.AddComponent<Team>();
+			team.Data = new TeamData { id = teamId, Rank = teamId };
+			team.TargetDirection = direction;
+			Player[] players = new Player[15];
+			for (int i = 0; i < players.Length; i++)
+			{
+				GameObject playerObject = new GameObject(name + i);
+				playerObject.transform.parent = teamObject.transform;
+				Player player = playerObject.AddComponent<Player>();
+				player.PlayerId = firstPlayerId + i;
+				player.Index = i;
+				player.Team = team;
+				player.TargetGoalDirection = direction;
+				players[i] = player;
+				team.Data.Roster.Add(new TeamPlayerLink { player = new PlayerData { id = player.PlayerId } });
+			}
+			Set(team, "players", players);
+			return team;
+		}
+
+		public static void Set(object target, string field, object value)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (info != null)
+				{
+					info.SetValue(target, value);
+					return;
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		/// <summary>The referee's state, set as it stands (no state change is played out).</summary>
+		public Referee.GameState State
+		{
+			get { return Referee.State; }
+			set { Set(Referee, "gameState", value); }
+		}
+
+		public static void Fire<T>(T gameEvent) where T : PELRILOR.Event
+		{
+			GameEventManager.Instance.FireEvent(gameEvent);
+		}
+
+		/// <summary>
+		/// The speech system as the match prefab holds it: SpeechManager and its SpeechContextManager
+		/// (chance rolls off, as the inspector allows), the sample list loaded, and the speech banks
+		/// of the two teams filled when the referee reports Init.
+		/// </summary>
+		public SpeechManager StartSpeech()
+		{
+			GameObject speechObject = new GameObject("Speech");
+			Speech = speechObject.AddComponent<SpeechManager>();
+			SpeechContextManager contextManager = speechObject.AddComponent<SpeechContextManager>();
+			Set(Speech, "speechContextManager", contextManager);
+			Set(contextManager, "ignoreChance", true);
+			EngineHost.RunFrames(15);
+			Fire(new GameStateChange { CurrentState = Referee.GameState.Init, NewState = Referee.GameState.Kickoff });
+			Lines();
+			return Speech;
+		}
+
+		/// <summary>The speech sample playing now (null if none).</summary>
+		public AudioObject Speaking
+		{
+			get { return AudioPlayer.SpeechReference.Get(); }
+		}
+
+		/// <summary>
+		/// Frames until a speech sample plays (at most the given frames) and one more, in which the
+		/// speech system notes it in its history; the sample or null.
+		/// </summary>
+		public AudioObject RunUntilSaid(int frames)
+		{
+			for (int i = 0; i < frames && Speaking == null; i++)
+			{
+				EngineHost.Frame();
+			}
+			EngineHost.Frame();
+			return Speaking;
+		}
+
+		/// <summary>The sample ends, as a played clip does.</summary>
+		public void EndLine(AudioObject line)
+		{
+			if (line != null)
+			{
+				line.Stop();
+				EngineHost.RunFrames(2);
+			}
+		}
+
+		/// <summary>
+		/// The lines said, one after the other, until none follows within half a second: each the
+		/// cue's name and its trigger. Each is checked against its cue: the sample is one of the cue's
+		/// bank (for a multibank cue, with the cue's line style), in the speech category. Each line
+		/// ends when the next frame has noted it, as a played clip does.
+		/// </summary>
+		public List<string> Lines()
+		{
+			List<string> lines = new List<string>();
+			for (AudioObject line = RunUntilSaid(30); line != null; line = RunUntilSaid(30))
+			{
+				SpeechContextHistory said = Speech.ContextHistory[Speech.ContextHistory.Head];
+				Assert.Equal(AudioCategories.Speech.ToString(), line.category.Name);
+				SpeechContext cue = FindCue(said.ContextName);
+				Assert.Equal(said.TriggerName, cue.TriggerName);
+				BankDefEntry sample = Speech.MasterSampleDef.Find(entry => "EN/" + entry.SampleName == line.audioID);
+				Assert.NotNull(sample);
+				Assert.Equal(cue.OutputEvents, sample.BankName);
+				if (cue.OutputEvents.StartsWith("MULTIBANK"))
+				{
+					Assert.Equal(SpeechContextManager.GetOutputParamString(cue.OutputParam), sample.Parameters[1]);
+				}
+				lines.Add(said.TriggerName + " " + said.ContextName);
+				EndLine(line);
+			}
+			return lines;
+		}
+
+		SpeechContext FindCue(string name)
+		{
+			foreach (Context module in new Context[] { new IntroContext(), new PlayByPlayContext(), new PassiveContext(), new RefereeContext(), new TriesContext() })
+			{
+				module.CreateContextConditions(Speech);
+				SpeechContext cue = module.GetContexts().Find(context => context.ContextName == name);
+				if (cue != null)
+				{
+					return cue;
+				}
+			}
+			throw new KeyNotFoundException(name);
+		}
+
+		public void Dispose()
+		{
+			EngineHost.Reset();
+			SpeechLog.Clear();
+			SpeechTrigger.ClearTriggerCache();
+			AudioHelpers.DestroyInstance();
+			GameEventManager.DestroyInstance();
+		}
+	}
+}
