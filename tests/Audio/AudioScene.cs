@@ -61,6 +61,11 @@ namespace Tests.Audio
 			Ball = ballObject.AddComponent<Ball>();
 			Set(Ball, "_cachedTransform", ballObject.transform);
 
+			// The loading screen is in the scene, hidden: its object is inactive.
+			GameObject loadingScreen = new GameObject("StaticLoadingScreen");
+			loadingScreen.SetActive(false);
+			SetStatic(typeof(StaticLoadingScreen), "instance", loadingScreen.AddComponent<StaticLoadingScreen>());
+
 			GameObject refereeObject = new GameObject("Referee");
 			refereeObject.tag = "Referee";
 			Referee = refereeObject.AddComponent<Referee>();
@@ -111,6 +116,11 @@ namespace Tests.Audio
 				}
 			}
 			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		public static void SetStatic(Type type, string field, object value)
+		{
+			type.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
 		}
 
 		/// <summary>The referee's state, set as it stands (no state change is played out).</summary>
@@ -218,6 +228,7 @@ namespace Tests.Audio
 		public void Dispose()
 		{
 			EngineHost.Reset();
+			SetStatic(typeof(StaticLoadingScreen), "instance", null);
 			SpeechLog.Clear();
 			SpeechTrigger.ClearTriggerCache();
 			AudioHelpers.DestroyInstance();
