@@ -13,10 +13,13 @@ namespace Tests.Audio
 {
 	// A match scene as far as its audio goes. The managers are those ManagerInitializer makes for a
 	// match (the event manager, the speech trigger cache, AudioHelpers, GameManager with the fixture,
-	// FrontEndDataManager, SpeechBankDefs), the audio objects are the scene's, and RugbyGame finds
-	// the referee by its tag and instantiates AudioManager's match prefab. The referee's own loading
-	// is stopped: the match stands as set here (two teams of 15 with their rosters, the ball, the
-	// clock), with the serialized and private fields that the scene and the match set-up would fill.
+	// FrontEndDataManager, SpeechBankDefs); the scene's audio object holds AudioManager and
+	// AudioPlayer; RugbyGame finds the referee by its tag and instantiates AudioManager's match audio
+	// prefab (the speech system, the crowd, the match's sound effects), or its practice one. The
+	// prefabs are assets, so their templates wait under an inactive holder, with their inspector
+	// settings. The referee's own loading is stopped: the match stands as set here (two teams of 15
+	// with their rosters, the ball, the clock), with the serialized and private fields that the scene
+	// and the match set-up would fill.
 	sealed class AudioScene : IDisposable
 	{
 		public const int HomeTeamId = 1, AwayTeamId = 2, FirstHomePlayer = 101, FirstAwayPlayer = 201;
@@ -28,7 +31,10 @@ namespace Tests.Audio
 		public readonly GameObject Audio;
 		public SpeechManager Speech { get; private set; }
 
-		public AudioScene(bool awayIsHuman = false)
+		/// <summary>The crowd's bed volume curves (intensity 0 to 1).</summary>
+		public static readonly AnimationCurve LowBed = Line(0f, 1f, 1f, 0f), HighBed = Line(0f, 0f, 1f, 1f);
+
+		public AudioScene(bool awayIsHuman = false, bool practice = false)
 		{
 			EngineHost.Reset();
 			GameEventManager.CreateInstance();
@@ -44,16 +50,16 @@ namespace Tests.Audio
 			GameObject managers = new GameObject("Managers");
 			managers.AddComponent<GameManager>().SetGameData(new GameData(Home.Data, Away.Data, 0, DateTime.Now, 1,
 				GameData.GameType.FRIENDLY_MATCH, false, !awayIsHuman, awayIsHuman));
-			managers.AddComponent<FrontEndDataManager>();
+			managers.AddComponent<FrontEndDataManager>().GameMode = practice ? FrontEndDataManager.GameModes.PRACTICE : FrontEndDataManager.GameModes.NONE;
 			managers.AddComponent<SpeechBankDefs>();
 
 			Audio = new GameObject("Audio");
 			AudioManager audioManager = Audio.AddComponent<AudioManager>();
 			AudioPlayer = Audio.AddComponent<AudioPlayer>();
-			GameObject matchAudio = new GameObject("MatchAudio");
-			matchAudio.SetActive(false);
-			audioManager.BackendAudioPrefab = matchAudio;
-			audioManager.PracticeAudioPrefab = matchAudio;
+			Transform assets = new GameObject("Assets").transform;
+			assets.gameObject.SetActive(false);
+			audioManager.BackendAudioPrefab = MatchAudio(assets);
+			audioManager.PracticeAudioPrefab = PracticeAudio(assets);
 
 			GameObject ballObject = new GameObject("Ball");
 			ballObject.SetActive(false);
@@ -78,6 +84,61 @@ namespace Tests.Audio
 			Referee.PossessionTeam = Home;
 
 			new GameObject("RugbyGame").AddComponent<RugbyGame>();
+			Speech = UnityEngine.Object.FindObjectOfType<SpeechManager>();
+		}
+
+		static AnimationCurve Line(float x0, float y0, float x1, float y1)
+		{
+			return new AnimationCurve(new Keyframe(x0, y0), new Keyframe(x1, y1));
+		}
+
+		static GameObject Child(Transform parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.transform.parent = parent;
+			return child;
+		}
+
+		static GameObject MatchAudio(Transform assets)
+		{
+			GameObject prefab = Child(assets, "MatchAudio");
+
+			GameObject speech = Child(prefab.transform, "Speech");
+			SpeechManager speechManager = speech.AddComponent<SpeechManager>();
+			SpeechContextManager contextManager = speech.AddComponent<SpeechContextManager>();
+			Set(speechManager, "speechContextManager", contextManager);
+			// Chance rolls are off, as the inspector allows, so that the lines are foreseeable.
+			Set(contextManager, "ignoreChance", true);
+
+			Crowd crowd = Child(prefab.transform, "Crowd").AddComponent<Crowd>();
+			Set(crowd, "crowdCurveBallPosition", Line(-50f, 0f, 50f, 30f));
+			Set(crowd, "crowdCurveTimeRemaining", Line(0f, 0f, 1f, 20f));
+			Set(crowd, "crowdCurveScoreDiff", Line(0f, 1f, 30f, 0f));
+			Set(crowd, "crowdIntensityRise", Line(0f, 1f, 100f, 1f));
+			Set(crowd, "crowdIntensityFalloff", Line(0f, 1f, 100f, 1f));
+			Set(crowd, "crowdSpikeFalloff", Line(0f, 0f, 1f, 1f));
+			Set(crowd, "lowCrowdBedVol", LowBed);
+			Set(crowd, "medCrowdBedVol", Line(0f, 0.5f, 1f, 0.5f));
+			Set(crowd, "highCrowdBedVol", HighBed);
+
+			InGameSfx(prefab.transform);
+			return prefab;
+		}
+
+		static GameObject PracticeAudio(Transform assets)
+		{
+			GameObject prefab = Child(assets, "PracticeAudio");
+			Child(prefab.transform, "Ambience").AddComponent<PracticeAmbience>();
+			InGameSfx(prefab.transform);
+			return prefab;
+		}
+
+		static void InGameSfx(Transform prefab)
+		{
+			InGameSfxManager sfx = Child(prefab, "InGameSfx").AddComponent<InGameSfxManager>();
+			Set(sfx, "tackleImpactVolume", 0.8f);
+			Set(sfx, "ballImpactCurve", Line(0f, 0f, 20f, 1f));
+			Set(sfx, "playerCallCurve", Line(0f, 0.5f, 100f, 1f));
 		}
 
 		static Team MakeTeam(string name, int teamId, int firstPlayerId, int direction)
@@ -136,21 +197,14 @@ namespace Tests.Audio
 		}
 
 		/// <summary>
-		/// The speech system as the match prefab holds it: SpeechManager and its SpeechContextManager
-		/// (chance rolls off, as the inspector allows), the sample list loaded, and the speech banks
-		/// of the two teams filled when the referee reports Init.
+		/// The speech system ready: the sample list loaded, and the speech banks of the two teams
+		/// filled when the referee reports Init (the lines that follow it are said).
 		/// </summary>
-		public SpeechManager StartSpeech()
+		public void StartSpeech()
 		{
-			GameObject speechObject = new GameObject("Speech");
-			Speech = speechObject.AddComponent<SpeechManager>();
-			SpeechContextManager contextManager = speechObject.AddComponent<SpeechContextManager>();
-			Set(Speech, "speechContextManager", contextManager);
-			Set(contextManager, "ignoreChance", true);
 			EngineHost.RunFrames(15);
 			Fire(new GameStateChange { CurrentState = Referee.GameState.Init, NewState = Referee.GameState.Kickoff });
 			Lines();
-			return Speech;
 		}
 
 		/// <summary>The speech sample playing now (null if none).</summary>

@@ -8,33 +8,11 @@ using Xunit;
 
 namespace Tests.Audio
 {
-	// The crowd as the match scene holds it, with its inspector curves: the beds start when the game
-	// is ready, their volumes follow the intensity that Crowd builds each frame from its floor, the
+	// The crowd of the match audio prefab, with its inspector curves: the beds start when the game is
+	// ready, their volumes follow the intensity that Crowd builds each frame from its floor, the
 	// ball's position, the clock and the score, plus the spikes that events add and that fade.
 	public class CrowdTests
 	{
-		static AnimationCurve Line(float x0, float y0, float x1, float y1)
-		{
-			return new AnimationCurve(new Keyframe(x0, y0), new Keyframe(x1, y1));
-		}
-
-		static readonly AnimationCurve LowBed = Line(0f, 1f, 1f, 0f), HighBed = Line(0f, 0f, 1f, 1f);
-
-		static Crowd MakeCrowd()
-		{
-			Crowd crowd = new GameObject("Crowd").AddComponent<Crowd>();
-			AudioScene.Set(crowd, "crowdCurveBallPosition", Line(-50f, 0f, 50f, 30f));
-			AudioScene.Set(crowd, "crowdCurveTimeRemaining", Line(0f, 0f, 1f, 20f));
-			AudioScene.Set(crowd, "crowdCurveScoreDiff", Line(0f, 1f, 30f, 0f));
-			AudioScene.Set(crowd, "crowdIntensityRise", Line(0f, 1f, 100f, 1f));
-			AudioScene.Set(crowd, "crowdIntensityFalloff", Line(0f, 1f, 100f, 1f));
-			AudioScene.Set(crowd, "crowdSpikeFalloff", Line(0f, 0f, 1f, 1f));
-			AudioScene.Set(crowd, "lowCrowdBedVol", LowBed);
-			AudioScene.Set(crowd, "medCrowdBedVol", Line(0f, 0.5f, 1f, 0.5f));
-			AudioScene.Set(crowd, "highCrowdBedVol", HighBed);
-			return crowd;
-		}
-
 		static float Intensity
 		{
 			get { return PELRILOR.Rugby.Audio.AudioHelpers.Instance.CrowdExcitementLevel; }
@@ -50,7 +28,6 @@ namespace Tests.Audio
 		{
 			using (AudioScene scene = new AudioScene())
 			{
-				MakeCrowd();
 				AudioScene.Fire(new GameReadyToStart());
 				EngineHost.Frame();
 				AudioObject low = Bed(AudioItemNames.bed_low_norm), high = Bed(AudioItemNames.bed_high_norm);
@@ -67,8 +44,8 @@ namespace Tests.Audio
 				EngineHost.Run(1f);
 				float attacking = Intensity;
 				Assert.InRange(attacking - ownHalf, 20f, 35f);
-				Assert.Equal(LowBed.Evaluate(attacking / 100f), low.volumeItem, 2);
-				Assert.Equal(HighBed.Evaluate(attacking / 100f), high.volumeItem, 2);
+				Assert.Equal(AudioScene.LowBed.Evaluate(attacking / 100f), low.volumeItem, 2);
+				Assert.Equal(AudioScene.HighBed.Evaluate(attacking / 100f), high.volumeItem, 2);
 
 				// Late in the half it rises, less so when the score is far apart.
 				AudioScene.Set(scene.Referee.MatchClock, "totalSeconds", 39f * 60f);
@@ -109,13 +86,23 @@ namespace Tests.Audio
 		{
 			using (AudioScene scene = new AudioScene(awayIsHuman: true))
 			{
-				MakeCrowd();
 				AudioScene.Fire(new GameReadyToStart());
 				EngineHost.Frame();
 				AudioScene.Fire(new ScoreTry { ScorerId = AudioScene.FirstHomePlayer + 10, DidHomeTeamScore = true });
 				EngineHost.Frame();
 				Assert.Equal(new[] { AudioItemNames.crowd_boos.ToString() },
 					AudioController.GetPlayingAudioObjectsInCategory(AudioCategories.CrowdReactions.ToString()).Select(audioObject => audioObject.audioID).Where(id => !id.StartsWith("crowd_applause")).ToArray());
+			}
+		}
+
+		[Fact]
+		public void APracticeHasItsAmbienceInsteadOfACrowd()
+		{
+			using (AudioScene scene = new AudioScene(practice: true))
+			{
+				AudioScene.Fire(new GameReadyToStart());
+				Assert.Equal(new[] { AudioItemNames.bed_practice_ambience.ToString() }, AudioController.GetPlayingAudioObjects().Select(audioObject => audioObject.audioID).ToArray());
+				Assert.Equal(10f, Intensity);
 			}
 		}
 	}

@@ -9,8 +9,8 @@ using Xunit;
 
 namespace Tests.Audio
 {
-	// The match's sound effects as the scene's InGameSfxManager plays them, with its inspector
-	// settings: one-shots on the match events, the stadium PA on the pre-game camera pans, and the
+	// The match's sound effects as the match audio prefab's InGameSfxManager plays them, with its
+	// inspector settings: one-shots on the match events, the stadium PA on the pre-game camera pans, and the
 	// players' calls each frame of a ruck (or maul, or pushing scrum).
 	public class InGameSfxTests
 	{
@@ -25,10 +25,6 @@ namespace Tests.Audio
 			using (AudioScene scene = new AudioScene())
 			{
 				GameManager.GetInstance().GetGameData().TournamentCondition = GameData.TournamentType.WORLD_CUP;
-				InGameSfxManager sfx = new GameObject("InGameSfx").AddComponent<InGameSfxManager>();
-				AudioScene.Set(sfx, "tackleImpactVolume", 0.8f);
-				AudioScene.Set(sfx, "ballImpactCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(20f, 1f)));
-				AudioScene.Set(sfx, "playerCallCurve", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(100f, 1f)));
 				scene.State = Referee.GameState.PreGame;
 				EngineHost.Frame();
 
@@ -80,7 +76,6 @@ namespace Tests.Audio
 		{
 			using (AudioScene scene = new AudioScene())
 			{
-				new GameObject("InGameSfx").AddComponent<InGameSfxManager>();
 				EngineHost.Frame();
 				AudioScene.Fire(new PregameCameraChange { CurrentPan = 1, PanDuration = 6f });
 				AudioScene.Fire(new PresentationFinished { GameState = Referee.GameState.PreGame });
