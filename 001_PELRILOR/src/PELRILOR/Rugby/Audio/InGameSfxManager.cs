@@ -7,7 +7,6 @@ using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.SystemEvents;
 
-
 namespace PELRILOR.Rugby.Audio {
 /// <summary>
 /// Plays on-field match effects in response to game events. The scrum, ruck and maul player calls

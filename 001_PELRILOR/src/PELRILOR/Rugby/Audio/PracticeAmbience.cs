@@ -5,7 +5,6 @@ using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.Gameplay;
 
-
 namespace PELRILOR.Rugby.Audio {
 	/// <summary>
 	/// Starts the practice ambience bed once the game is ready to start. With audio disabled it

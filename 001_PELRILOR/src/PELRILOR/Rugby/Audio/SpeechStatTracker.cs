@@ -9,9 +9,9 @@ namespace PELRILOR.Rugby.Audio
 	/// </summary>
 	public class SpeechStatTracker
 	{
-		public const int NoTeam = -1;
-		public const int HomeTeam = 0;
-		public const int AwayTeam = 1;
+		private const int NoTeam = -1;
+		private const int HomeTeam = 0;
+		private const int AwayTeam = 1;
 
 		private List<SpeechStatData> stats = new List<SpeechStatData>(256);
 

@@ -7,7 +7,6 @@ using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.SystemEvents;
 
-
 namespace PELRILOR.Rugby.Audio {
 /// <summary>
 /// Menu click sounds and menu music. Handlers are not registered in Awake, so AddEventHandlers must
