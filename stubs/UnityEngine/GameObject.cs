@@ -82,6 +82,7 @@ namespace UnityEngine
 				if (GetComponent(required.type) == null) AddComponent(required.type);
 			}
 			Component component = Attach((Component)Activator.CreateInstance(componentType, true));
+			if (!(component is Transform)) FillSerializedNulls(component, 0);
 			MonoBehaviour mb = component as MonoBehaviour;
 			if (mb != null && activeInHierarchy) mb.Activate();
 			return component;
@@ -214,6 +215,28 @@ namespace UnityEngine
 				foreach (FieldInfo field in t.GetFields(flags))
 				{
 					if (engineType || IsSerialized(field)) field.SetValue(target, CloneValue(field.GetValue(source), map, depth));
+				}
+			}
+		}
+
+		/// <summary>As Unity's serializer does for a new component: a null serialized array or list becomes empty, a null serializable class a new instance.</summary>
+		static void FillSerializedNulls(object target, int depth)
+		{
+			const BindingFlags flags = BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+			for (Type t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly && t != typeof(object); t = t.BaseType)
+			{
+				foreach (FieldInfo field in t.GetFields(flags))
+				{
+					Type ft = field.FieldType;
+					if (!IsSerialized(field) || field.GetValue(target) != null || typeof(Object).IsAssignableFrom(ft) || ft == typeof(string) || ft.Assembly == typeof(Object).Assembly) continue;
+					if (ft.IsArray) field.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType) field.SetValue(target, Activator.CreateInstance(ft));
+					else if (depth < 8 && ft.IsClass && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					{
+						object value = Activator.CreateInstance(ft, true);
+						FillSerializedNulls(value, depth + 1);
+						field.SetValue(target, value);
+					}
 				}
 			}
 		}
