@@ -14,7 +14,16 @@ namespace UnityEngine
 		public bool useLightProbes { get; set; }
 		public Transform lightProbeAnchor { get; set; }
 
-		public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } }
+		/// <summary>The material this renderer shares with others (as a prefab's renderers do); setting it drops any own copy.</summary>
+		public Material sharedMaterial
+		{
+			get { return shared.Length > 0 ? shared[0] : null; }
+			set
+			{
+				shared = new[] { value };
+				instanced = false;
+			}
+		}
 		public Material[] sharedMaterials { get { return (Material[])shared.Clone(); } }
 
 		/// <summary>This renderer's own copy of its first material, made on first use; a material set here is its own.</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Gameplay;
@@ -32,6 +33,12 @@ namespace Tests.Presentation
 		{
 			yield return owner.StartCoroutine(routine);
 			done();
+		}
+
+		static Material Shirt(Team team, int number)
+		{
+			Player player = team.Players.First(p => p.GetComponent<PlayerNumbers>().PlayerNumber == number);
+			return player.GetComponentInChildren<SkinnedMeshRenderer>().material;
 		}
 
 		[Fact]
@@ -70,11 +77,12 @@ namespace Tests.Presentation
 			Assert.Equal(new Color(122 / 255f, 0f, 25 / 255f, 1f), home.GetTeamColor());
 			Assert.Equal(new Color(20 / 255f, 20 / 255f, 20 / 255f, 1f), away.GetTeamColor());
 
-			// Shirt 12 shows two digits, shirt 7 one.
-			Material twelve = referee.HomeTeam.Players[11].GetComponentInChildren<SkinnedMeshRenderer>().material;
+			// Each side's shirts are numbered 1 to 15; 12 shows two digits, 7 one.
+			Assert.Equal(Enumerable.Range(1, 15), referee.AwayTeam.Players.Select(p => p.GetComponent<PlayerNumbers>().PlayerNumber).OrderBy(n => n));
+			Material twelve = Shirt(referee.HomeTeam, 12);
 			Assert.Equal(1.14f, twelve.GetFloat("_Number1"), 3);
 			Assert.Equal(2.16f, twelve.GetFloat("_Number2"), 3);
-			Material seven = referee.AwayTeam.Players[6].GetComponentInChildren<SkinnedMeshRenderer>().material;
+			Material seven = Shirt(referee.AwayTeam, 7);
 			Assert.Equal(0f, seven.GetFloat("_Number1"));
 			Assert.Equal(7f, seven.GetFloat("_Number2"));
 		}

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using PELRILOR;
 using PELRILOR.Rugby;
+using PELRILOR.Rugby.AnimationTagging;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.Gameplay;
 using UnityEngine;
@@ -34,9 +35,17 @@ namespace Tests.Presentation
 			Add<ManagerInitializer>("BackendManagers", m => m.GameArea = ManagerInitializer.Area.BackendOnly);
 			// The camera option the settings screen saved.
 			GameManager.GetInstance().GetGameOptions().CurrentCameraSettings = cameraSetting;
+			new GameObject("PlayerAccessories").AddComponent<PlayerAccessories>();
 			Add<AudioManager>("AudioManager", a => { a.BackendAudioPrefab = new GameObject("BackendAudio"); a.PracticeAudioPrefab = a.BackendAudioPrefab; });
 			new GameObject("TunablesManager").AddComponent<TunablesManager>();
 			Add<PlayerTextureLoader>("PlayerTextureLoader", loader => Serialize(loader, "playerModel", PlayerModel()));
+			Add<AnimationTagCollection>("AnimationTags", collection =>
+			{
+				// Where a kick's clip meets the ball and a pickup's clip reaches it.
+				Tag(collection, "KickBall", "Kick.OpenPlayStandingPunt", "ContactBall", new Vector3(0f, 0.3f, 0.6f), 0.5f);
+				Tag(collection, "PickupBall", "Pickup.PickupStandBH", "Pickup", new Vector3(0f, 0.1f, 0.5f), 0.5f);
+				Tag(collection, "PickupBall", "Pickup.PickupScoopSprintQuick", "Pickup", new Vector3(0f, 0.1f, 1.5f), 0.5f);
+			});
 
 			Camera = Add<BroadcastController>("Main Camera", director =>
 			{
@@ -78,6 +87,7 @@ namespace Tests.Presentation
 					b.gameObject.AddComponent<Collider>();
 					b.gameObject.AddComponent<MeshRenderer>();
 					Serialize(b, "_cachedTransform", b.transform);
+					Serialize(b, "ballShadow", Model(b.transform, null));
 					b.BallLandingIndicator = Add<BallLandingIndicator>("BallLandingIndicator", i => Model(i.transform, i.gameObject));
 					b.BallLandingIndicator.Ball = b;
 				});
@@ -92,9 +102,14 @@ namespace Tests.Presentation
 			return referee;
 		}
 
+		// The player's profile (read in while the match loads) has seen the tutorial.
 		public static void RunUntil(Func<bool> done, int maxFrames = 3600)
 		{
-			Tests.SetPieces.SetPieceMatch.RunUntil(done, maxFrames);
+			Tests.SetPieces.SetPieceMatch.RunUntil(() =>
+			{
+				GameManager.GetInstance().GetGameOptions().HasTutorialBeenDisplayed = true;
+				return done();
+			}, maxFrames);
 		}
 
 		public static void End()
@@ -184,10 +199,21 @@ namespace Tests.Presentation
 			Transform lod = new GameObject("Hero_Lod0").transform;
 			lod.parent = deform;
 			GameObject shirt = new GameObject("HeroShirt_Lod0");
-			shirt.AddComponent<SkinnedMeshRenderer>().material = new Material(Shader.Find("Diffuse"));
+			shirt.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
 			shirt.transform.parent = lod;
 			model.SetActive(false);
 			return model;
+		}
+
+		static void Tag(AnimationTagCollection collection, string category, string state, string name, Vector3 point, float time)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = collection.transform;
+			go.transform.position = point;
+			AnimationTag tag = go.AddComponent<AnimationTag>();
+			tag.Category = category;
+			tag.State = state;
+			tag.TimeStamp = time;
 		}
 
 		// Something to show: a renderer with a material (on owner, or a new child of parent).
