@@ -1,6 +1,7 @@
 using UnityEngine;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
+using PELRILOR.Rugby.Menu;
 
 namespace PELRILOR.Rugby.Gameplay
 {
