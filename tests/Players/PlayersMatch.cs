@@ -202,11 +202,7 @@ namespace Tests.Players
 
 		public static void End()
 		{
-			foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
-			{
-				Object.DestroyImmediate(go);
-			}
-			EngineHost.Reset();
+			Tests.SetPieces.SetPieceMatch.End();
 		}
 
 		// Scene objects get their serialized fields before they wake.

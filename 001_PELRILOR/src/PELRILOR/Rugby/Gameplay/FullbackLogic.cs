@@ -49,11 +49,7 @@ namespace PELRILOR.Rugby.Gameplay
             StartPositioning();
             while (!Player.IsHuman)
             {
-                Vector3 pos = Player.Ball.Position;
-                pos.y = 0f;
-                pos.x = Mathf.Clamp(pos.x, -30.82f, 30.82f);
-                pos.z = -49.82f * Player.Team.TargetDirection;
-                MoveTo(pos);
+                MoveTo(LevelWithBall(-49.82f * Player.Team.TargetDirection));
                 yield return null;
             }
         }
@@ -67,11 +63,7 @@ namespace PELRILOR.Rugby.Gameplay
             StartPositioning();
             while (!Player.IsHuman)
             {
-                Vector3 pos = Player.Ball.Position;
-                pos.y = 0f;
-                pos.x = Mathf.Clamp(pos.x, -30.82f, 30.82f);
-                pos.z = Mathf.Clamp(Player.Team.OffsideLine + DefensiveTunables.GetInstance().FullbackDefenseOffset * Player.Team.TargetDirection, -49.82f, 49.82f);
-                MoveTo(pos);
+                MoveTo(LevelWithBall(Mathf.Clamp(Player.Team.OffsideLine + DefensiveTunables.GetInstance().FullbackDefenseOffset * Player.Team.TargetDirection, -49.82f, 49.82f)));
                 yield return null;
             }
         }
@@ -82,6 +74,12 @@ namespace PELRILOR.Rugby.Gameplay
             Player.UnrestrictedFreeMovement = true;
             Player.MovementLogic.LevelOfPathfinding = MovementLogic.PathfindingLevel.AvoidAll;
             Player.MovementLogic.StopAtTarget = true;
+        }
+
+        // On the line at z, across from the ball but not nearer touch than 1 m.
+        private Vector3 LevelWithBall(float z)
+        {
+            return new Vector3(Mathf.Clamp(Player.Ball.Position.x, -30.82f, 30.82f), 0f, z);
         }
 
         private void MoveTo(Vector3 target)
