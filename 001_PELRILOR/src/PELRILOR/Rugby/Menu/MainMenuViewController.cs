@@ -691,7 +691,7 @@ namespace PELRILOR.Rugby.Menu
         {
             hasStartedCup = false;
 
-            if (panelType == WidgetOverlayStack.PanelActivationType.DEACTIVATE_ON_TRANSITION_OFF)
+            if (panelActivationType == WidgetOverlayStack.PanelActivationType.DEACTIVATE_ON_TRANSITION_OFF)
             {
                 this.gameObject.SetActive(true);
             }

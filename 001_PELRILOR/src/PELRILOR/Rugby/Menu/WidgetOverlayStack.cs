@@ -16,6 +16,15 @@ namespace PELRILOR.Rugby.Menu
         /// </summary>
         public const int DEPTH_DIFFERENCE = 100;
 
+        /// <summary>
+        /// What a screen's object does when it is exited (ViewController.panelActivationType).
+        /// </summary>
+        public enum PanelActivationType
+        {
+            STAY_ACTIVE,
+            DEACTIVATE_ON_TRANSITION_OFF
+        }
+
         static WidgetOverlayStack instance = null;	// We keep the WidgetOverlayStack as a singleton for convenient as there usually 1 root anchor where the Overlay is rendered all the time, Awake took care of making sure there only exist 1 at the time.
 
         private List<AsyncWidgetResource> resourceQueue = null;

@@ -1,0 +1,196 @@
+using System.Collections.Generic;
+using InputLib;
+using UnityEngine;
+
+namespace PELRILOR.Rugby.Menu
+{
+    /// <summary>
+    /// Reads the menu inputs of every pad (GameInput's named buttons and axes, which
+    /// GlobalControllerManager maps to pads and keys) and hands each to the screen in focus.
+    /// WidgetOverlayStack gives focus to the screen it puts on top; a screen that takes no input
+    /// (one with no actions registered, like the help bar) passes it to the screen focused before.
+    /// Inside the screen, the selected widget of its WidgetPanel has the first go, then that
+    /// widget's parentWidget chain, then the widgets on the screen's own object.
+    /// </summary>
+    public class GUIControl : MonoBehaviour
+    {
+        private const int MAX_CONTROLLERS = 4;
+
+        private static readonly InputType[] buttonTypes =
+        {
+            InputType.aButton, InputType.bButton, InputType.xButton, InputType.yButton, InputType.startButton,
+            InputType.l1, InputType.l2, InputType.r1, InputType.r2, InputType.r3
+        };
+
+        private static readonly string[] buttonNames =
+        {
+            "aButton", "bButton", "xButton", "yButton", "startButton",
+            "l1Button", "l2Button", "r1Button", "r2Button", "r3Button"
+        };
+
+        /// <summary>
+        /// Screens in the order they were given focus; a null entry stands for SetFocusOnWidget(null),
+        /// which holds all input back until a screen is focused again.
+        /// </summary>
+        private readonly List<Widget> focusHistory = new List<Widget>();
+
+        private readonly Vector2[] lastDPad = new Vector2[MAX_CONTROLLERS];
+        private readonly Vector2[] lastStick = new Vector2[MAX_CONTROLLERS];
+
+        public void SetFocusOnWidget(Widget widget)
+        {
+            if (widget == null)
+            {
+                focusHistory.Add(null);
+                return;
+            }
+
+            focusHistory.RemoveAll(w => w == null || w == widget);
+            focusHistory.Add(widget);
+
+            WidgetPanel panel = widget.GetComponent<WidgetPanel>();
+            if (panel != null)
+            {
+                panel.SelectDefaultWidget();
+            }
+        }
+
+        /// <summary>
+        /// Destroys the widget's object, and it stops taking input at once.
+        /// </summary>
+        public void SafeDestroyWidget(Widget widget)
+        {
+            if (widget != null)
+            {
+                focusHistory.Remove(widget);
+                Destroy(widget.gameObject);
+            }
+        }
+
+        /// <summary>
+        /// The screen the next input goes to, or null.
+        /// </summary>
+        public Widget GetInputScreen()
+        {
+            for (int i = focusHistory.Count - 1; i >= 0; i--)
+            {
+                Widget widget = focusHistory[i];
+                if (object.ReferenceEquals(widget, null))
+                {
+                    return null;
+                }
+
+                if (widget == null)
+                {
+                    focusHistory.RemoveAt(i);
+                    continue;
+                }
+
+                if (widget.gameObject.activeInHierarchy && TakesInput(widget))
+                {
+                    return widget;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Hands one input to the screen in focus. A stick push that nothing takes is offered
+        /// again as a pad push, so the keys on the stick's axes also move through menus that only
+        /// listen to the pad.
+        /// </summary>
+        public void SendInput(InputData data)
+        {
+            Widget screen = GetInputScreen();
+            if (screen == null)
+            {
+                return;
+            }
+
+            if (!SendInput(screen, data) && data.type == InputType.analogStickOne)
+            {
+                data.type = InputType.dPad;
+                SendInput(screen, data);
+            }
+        }
+
+        private static bool SendInput(Widget screen, InputData data)
+        {
+            WidgetPanel panel = screen.GetComponent<WidgetPanel>();
+            if (panel != null)
+            {
+                panel.SelectDefaultWidget();
+
+                // The depth bound stops a parentWidget loop.
+                Widget widget = panel.CurrentSelected;
+                for (int depth = 0; widget != null && depth < 16; depth++)
+                {
+                    if (widget.HandleInput(data))
+                    {
+                        return true;
+                    }
+                    widget = widget.parentWidget;
+                }
+            }
+
+            foreach (Widget widget in screen.GetComponents<Widget>())
+            {
+                if (widget.HandleInput(data))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private static bool TakesInput(Widget screen)
+        {
+            foreach (Widget widget in screen.GetComponentsInChildren<Widget>())
+            {
+                if (widget.HasInputActions)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private void Update()
+        {
+            // Input waits while a loading icon shows or the application flow changes state.
+            bool blocked = StaticLoadingScreen.ShouldLoadingBlockInput();
+
+            for (int i = 0; i < MAX_CONTROLLERS; i++)
+            {
+                SystemControllerIndex controller = new SystemControllerIndex(i);
+
+                Vector2 dPad = new Vector2(GameInput.GetAxis("DPadLeftRight", controller), GameInput.GetAxis("DPadUpDown", controller));
+                Vector2 stick = new Vector2(GameInput.GetAxis("LeftRight", controller), GameInput.GetAxis("UpDown", controller));
+
+                if (!blocked)
+                {
+                    for (int b = 0; b < buttonTypes.Length; b++)
+                    {
+                        if (GameInput.GetButtonDown(buttonNames[b], controller))
+                        {
+                            SendInput(new InputData { type = buttonTypes[b], controllerId = i });
+                        }
+                    }
+
+                    if (dPad != Vector2.zero)
+                    {
+                        SendInput(new InputData { type = InputType.dPad, axis = dPad, oldAxis = lastDPad[i], controllerId = i });
+                    }
+
+                    if (stick != Vector2.zero)
+                    {
+                        SendInput(new InputData { type = InputType.analogStickOne, axis = stick, oldAxis = lastStick[i], controllerId = i });
+                    }
+                }
+
+                lastDPad[i] = dPad;
+                lastStick[i] = stick;
+            }
+        }
+    }
+}
