@@ -30,6 +30,7 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get; private set; }
+		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; }
 		public int layer { get; set; }
 

@@ -1519,7 +1519,7 @@ namespace PELRILOR.Rugby {
                     yield return null;
                 }
 
-                while (SystemUIManager.GetInstance().GetCurrentSystemUIState() == SystemUIManager.UIState.ACTIVE) {
+                while (SystemUIManager.GetInstance().GetCurrentSystemUIState() == SystemUIManager.SystemUIState.Active) {
                     yield return null;
                 }
             }

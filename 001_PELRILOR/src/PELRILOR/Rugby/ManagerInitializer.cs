@@ -4,7 +4,6 @@ using UnityEngine;
 using PELRILOR.Rugby.Menu;
 using PELRILOR.Rugby.ApplicationFlow;
 using PELRILOR.Rugby.Gameplay;
-using PELRILOR.Rugby.Input;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.SimEngine;
 using PELRILOR.Rugby.AdBoards;
@@ -331,9 +330,9 @@ namespace PELRILOR.Rugby
                 FieldConstants.Initialize ();
 
                 // BehaviorTreeData
-                if (!BehaviourTree.BehaviourTreeData.Exists())
+                if (!Gameplay.BehaviourTree.BehaviourTreeData.Exists())
                 {
-                    BehaviourTree.BehaviourTreeData.CreateInstance();
+                    Gameplay.BehaviourTree.BehaviourTreeData.CreateInstance();
                 }
 
                 // FrameUpdateManagerInitialization
@@ -497,7 +496,7 @@ namespace PELRILOR.Rugby
                     Ruck.DestroyInstance();
                     Maul.DestroyInstance();
                     Lineout.DestroyInstance();
-                    BehaviourTree.BehaviourTreeData.DestroyInstance();
+                    Gameplay.BehaviourTree.BehaviourTreeData.DestroyInstance();
                     WeightResult.ClearWeightResultsReferences();
                     SpeechTrigger.ClearTriggerReferences();
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using RIE;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Audio;
 
@@ -238,9 +237,9 @@ namespace PELRILOR.Rugby.Menu
             }
             else
             {
-                // In settings edit mode, A on a VALUE button changes that value; on any other
+                // In settings edit mode, A on the name button edits the name; on any other
                 // button it ends editing.
-                if(settingsViewController.GetCurrentlySelectedButtonType() == CustomCupSettingsViewController.SettingsButtonTypes.VALUE)
+                if(settingsViewController.GetCurrentlySelectedButtonType() == CustomCupSettingsViewController.CompetitionSettings.NAME)
                 {
                     settingsViewController.OnAButton(data);
                 }

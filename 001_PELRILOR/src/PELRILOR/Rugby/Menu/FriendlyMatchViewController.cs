@@ -3,12 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using PELRILOR;
-using PELRILOR.Screen;
 using InputLib;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Audio;
-using PELRILOR.Rugby.Session;
 
 namespace PELRILOR.Rugby.Menu
 {

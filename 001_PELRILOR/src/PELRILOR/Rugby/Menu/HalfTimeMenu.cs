@@ -1,5 +1,4 @@
 using System;
-using PELRILOR.Rugby.UI;
 using UnityEngine;
 
 using PELRILOR.Rugby.Menu;

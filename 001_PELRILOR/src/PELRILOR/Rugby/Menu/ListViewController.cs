@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using PELRILOR.Rugby.GameEvents;
-using TestSupport.CSVLibrary;
 using UnityEngine;
 
 namespace PELRILOR.Rugby.Menu

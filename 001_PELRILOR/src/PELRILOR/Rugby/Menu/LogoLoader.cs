@@ -53,6 +53,19 @@ namespace PELRILOR.Rugby.Menu
         }
 
         /// <summary>
+        /// LoadLogo, then waits until the logo has arrived (or the texture is gone).
+        /// </summary>
+        public IEnumerator LoadLogoAsync(UITexture target, string assetName, LogoLoaderAction.LogoType logoType)
+        {
+            bool loaded = false;
+            LoadLogo(target, assetName, logoType, () => loaded = true);
+            while (!loaded && target != null)
+            {
+                yield return null;
+            }
+        }
+
+        /// <summary>
         /// Clears the texture at once and drops the loads still waiting for it.
         /// </summary>
         public void UnLoadLogo(UITexture target)

@@ -104,8 +104,8 @@ namespace PELRILOR.Rugby.Menu
                 gameOpts.InjuriesEnabled = GameplaySettingsPanel.GetValue(SettingsGamePlayViewController.GameplaySettings.INJURIES);
                 gameOpts.UseDirectionalPassing = GameplaySettingsPanel.GetValue(SettingsGamePlayViewController.GameplaySettings.CLASSIC_CONTROLS);
 
-                // Only END_ON is kept as such; any other camera choice is saved as TOP_DOWN.
-                gameOpts.CurrentCameraSettings = CameraSettingsPanel.GetValue(GameSettings.CameraSettings.END_ON) ? GameSettings.CameraSettings.END_ON : GameSettings.CameraSettings.TOP_DOWN; 
+                // Only END_ON is kept as such; any other camera choice is saved as SIDE_ON.
+                gameOpts.CurrentCameraSettings = CameraSettingsPanel.GetValue(GameSettings.CameraSettings.END_ON) ? GameSettings.CameraSettings.END_ON : GameSettings.CameraSettings.SIDE_ON; 
 
                 gameManager.SetGameOptions(gameOpts);
 
@@ -187,8 +187,8 @@ namespace PELRILOR.Rugby.Menu
                     GameplaySettingsPanel.SetValue(SettingsGamePlayViewController.GameplaySettings.FATIGUE, gameOpts.FatigueEnabled);
                     GameplaySettingsPanel.SetValue(SettingsGamePlayViewController.GameplaySettings.INJURIES, gameOpts.InjuriesEnabled);
                     GameplaySettingsPanel.SetValue(SettingsGamePlayViewController.GameplaySettings.CLASSIC_CONTROLS, gameOpts.UseDirectionalPassing);
-                    // Mirrors the save: anything other than END_ON is shown as TOP_DOWN.
-                    CameraSettingsPanel.SetValue(gameOpts.CurrentCameraSettings == GameSettings.CameraSettings.END_ON ? GameSettings.CameraSettings.END_ON : GameSettings.CameraSettings.TOP_DOWN );
+                    // Mirrors the save: anything other than END_ON is shown as SIDE_ON.
+                    CameraSettingsPanel.SetValue(gameOpts.CurrentCameraSettings == GameSettings.CameraSettings.END_ON ? GameSettings.CameraSettings.END_ON : GameSettings.CameraSettings.SIDE_ON );
                 }
             }
         }

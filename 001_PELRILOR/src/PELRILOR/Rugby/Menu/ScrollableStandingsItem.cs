@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using PELRILOR.Rugby.Resource;
 
 namespace PELRILOR.Rugby.Menu
 {

@@ -4,7 +4,6 @@ namespace PELRILOR.Rugby.Menu
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
-    using PELRILOR.UIEvents;
     using PELRILOR.Rugby.GameEvents;
     using PELRILOR.Rugby.Audio;
 
@@ -144,7 +143,7 @@ namespace PELRILOR.Rugby.Menu
 
         public override IEnumerator OnExit()
         {
-            PELRILOR.UIEvents.GameEventManager.Instance.RemoveEventListener<MatchSimulationEvent>(OnMatchSimulationReceived);
+            PELRILOR.GameEventManager.Instance.RemoveEventListener<MatchSimulationEvent>(OnMatchSimulationReceived);
             isPlayoffsPanelUpdating = false;
 
             yield return WidgetOverlayStack.GetInstance().StartCoroutine(base.OnExit());
@@ -352,17 +351,17 @@ namespace PELRILOR.Rugby.Menu
 
             seasonDataManager = null;
             widgetOverlayStack = null;
-            if (PELRILOR.UIEvents.GameEventManager.Exists())
+            if (PELRILOR.GameEventManager.Exists())
             {
-                PELRILOR.UIEvents.GameEventManager.Instance.RemoveEventListener<MatchSimulationEvent>(OnMatchSimulationReceived);
+                PELRILOR.GameEventManager.Instance.RemoveEventListener<MatchSimulationEvent>(OnMatchSimulationReceived);
             }
         }
 
         private IEnumerator CloseWindowAsync(InputData data)
         {
-            if (PELRILOR.UIEvents.GameEventManager.Exists())
+            if (PELRILOR.GameEventManager.Exists())
             {
-                PELRILOR.UIEvents.GameEventManager.Instance.RemoveEventListener<MatchSimulationEvent>(OnMatchSimulationReceived);
+                PELRILOR.GameEventManager.Instance.RemoveEventListener<MatchSimulationEvent>(OnMatchSimulationReceived);
             }
 
             // Setting this blocks all hub input for the rest of the close. The save passes no
@@ -903,9 +902,9 @@ namespace PELRILOR.Rugby.Menu
                     {
                         SeasonData seasonData = seasonDataManager.GetSeasonData();
                         GameSettings gameSettings = gameManager.GetGameSettings();
-                        // Only SUDDEN_DEATH maps to SuddenDeath. Every other playoff tie-break
-                        // type becomes TwoPointConversion.
-                        GameSettings.TieBreakSettings type = seasonData.PlayoffTieBreak == CompetitionData.PlayoffTieBreakType.SUDDEN_DEATH ? GameSettings.TieBreakSettings.SuddenDeath : GameSettings.TieBreakSettings.TwoPointConversion;
+                        // Only SUDDEN_DEATH maps to sudden death. Every other playoff tie-break
+                        // type becomes extra time plus sudden death.
+                        GameSettings.TieBreakSettings type = seasonData.PlayoffTieBreak == CompetitionData.PlayoffTieBreakType.SUDDEN_DEATH ? GameSettings.TieBreakSettings.TIEBREAK_SETTINGS_SUDDEN_DEATH : GameSettings.TieBreakSettings.TIEBREAK_SETTINGS_EXTRA_TIME_PLUS_SUDDEN_DEATH;
                         gameSettings.CurrentTieBreakSetting = type;
                     }
                 }
@@ -1047,7 +1046,7 @@ namespace PELRILOR.Rugby.Menu
                 case MatchSimulationEvent.SimulationState.Complete:
                     // The listener is removed on Complete, so MatchResults is pushed only once per
                     // simulation.
-                    PELRILOR.UIEvents.GameEventManager.Instance.RemoveEventListener<MatchSimulationEvent>(OnMatchSimulationReceived);
+                    PELRILOR.GameEventManager.Instance.RemoveEventListener<MatchSimulationEvent>(OnMatchSimulationReceived);
                     WidgetOverlayStack.GetInstance().StartCoroutine(TransitionToMatchResults());
                     break;
             }

@@ -2,7 +2,7 @@ using System.Collections;
 
 using UnityEngine;
 
-using TournamentType = GameData.TournamentType;
+using TournamentType = PELRILOR.Rugby.GameData.TournamentType;
 
 namespace PELRILOR.Rugby.Menu
 {

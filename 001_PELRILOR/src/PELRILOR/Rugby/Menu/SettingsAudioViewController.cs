@@ -4,7 +4,6 @@ using PELRILOR.Rugby.Audio;
 
 using PELRILOR.Rugby.GameEvents;
 
-using PELRILOR.Rugby.Localization;
 
 using PELRILOR.Rugby.Menu;
 

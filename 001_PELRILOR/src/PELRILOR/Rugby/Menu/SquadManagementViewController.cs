@@ -13,7 +13,6 @@ using UnityEngine;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.GameEvents;
 using System.Linq;
-using Common.DataTypes;
 using PELRILOR.Rugby.Audio;
 
 namespace PELRILOR.Rugby.Menu

@@ -5,8 +5,6 @@ using PELRILOR.Rugby.Gameplay;
 using System.Collections.Generic;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Audio;
-using PELRILOR.Framework.UnityLibs;
-using PELRILOR.Rugby.Controllers;
 
 namespace PELRILOR.Rugby.Menu
 {

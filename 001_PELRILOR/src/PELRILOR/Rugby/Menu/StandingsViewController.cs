@@ -4,7 +4,6 @@ using UnityEngine;
 
 using PELRILOR.Rugby.ApplicationFlow;
 using PELRILOR.Rugby.GameEvents;
-using PELRILOR.Rugby.GameScore;
 using PELRILOR.Rugby.Audio;
 
 namespace PELRILOR.Rugby.Menu

@@ -1,9 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-using PELRILOR.Rugby.Team;
-using PELRILOR.Rugby.GameLogic;
-using PELRILOR.Rugby.Rosters;
 
 namespace PELRILOR.Rugby.Menu
 {

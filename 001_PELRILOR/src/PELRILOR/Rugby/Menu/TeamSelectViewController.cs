@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using PELRILOR.Rugby.ApplicationFlow;
-using PELRILOR.Rugby.Assets;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
 using UnityEngine;

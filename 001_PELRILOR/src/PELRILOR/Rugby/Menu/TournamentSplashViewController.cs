@@ -1,11 +1,8 @@
 using System.Collections;
 using PELRILOR.Rugby.ApplicationFlow;
-using PELRILOR.Rugby.Assets;
 using PELRILOR.Rugby.Audio;
-using PELRILOR.Rugby.Cloud;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
-using PELRILOR.Rugby.Io;
 using UnityEngine;
 
 namespace PELRILOR.Rugby.Menu

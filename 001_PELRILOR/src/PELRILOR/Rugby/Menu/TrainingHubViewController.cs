@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using PELRILOR.Rugby.ApplicationFlow;
-using PELRILOR.Rugby.Assets;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;

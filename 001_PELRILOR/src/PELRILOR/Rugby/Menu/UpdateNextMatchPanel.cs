@@ -2,12 +2,11 @@ using UnityEngine;
 using System;
 using System.Collections;
 
-using PELRILOR.Rugby.Localization;
 
 
 using PELRILOR.Rugby.Menu;
 
-using WeatherType = PELRILOR.Rugby.Environment.WeatherType;
+using WeatherType = PELRILOR.Rugby.GameSettings.WeatherType;
 
 
 namespace PELRILOR.Rugby.Menu

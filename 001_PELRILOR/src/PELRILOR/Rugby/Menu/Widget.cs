@@ -91,11 +91,18 @@ namespace PELRILOR.Rugby.Menu
         }
 
         /// <summary>
-        /// Replaces the action registered for the input type, if any.
+        /// Replaces the action registered for the input type, if any; a null action removes it.
         /// </summary>
         public void RegisterAction(InputType type, Action<InputData> action)
         {
-            inputActions[type] = action;
+            if (action == null)
+            {
+                inputActions.Remove(type);
+            }
+            else
+            {
+                inputActions[type] = action;
+            }
         }
 
         public void ClearInputActions()
@@ -114,7 +121,7 @@ namespace PELRILOR.Rugby.Menu
         public bool HandleInput(InputData data)
         {
             Action<InputData> action;
-            if (inputActions.TryGetValue(data.type, out action) && action != null)
+            if (inputActions.TryGetValue(data.type, out action))
             {
                 action(data);
                 return true;

@@ -126,7 +126,7 @@ namespace PELRILOR.Rugby.Menu
                 return;
             }
 
-            direction.Normalize();
+            direction = direction.normalized;
             Vector3 from = currentSelected.transform.position;
             Widget closest = null;
             float closestScore = float.MaxValue;
@@ -139,7 +139,7 @@ namespace PELRILOR.Rugby.Menu
                 }
 
                 Vector2 offset = widget.transform.position - from;
-                float along = Vector2.Dot(offset, direction);
+                float along = offset.x * direction.x + offset.y * direction.y;
                 if (along <= 0f)
                 {
                     continue;
