@@ -22,14 +22,9 @@ namespace PELRILOR.Rugby.Menu
             set
             {
                 isActive = value;
-                // The format panel's widget takes the pad only while editing, so the screen's
-                // panel moves the selection otherwise.
-                Widget widget = GetComponent<Widget>();
-                if (widget != null)
-                {
-                    widget.RegisterAction(InputType.dPad, value ? (System.Action<InputData>)OnDPad : null);
-                    widget.RegisterAction(InputType.analogStickOne, value ? (System.Action<InputData>)OnDPad : null);
-                }
+                // The panel's widget takes the pad only while editing, so the screen's panel moves
+                // the selection otherwise.
+                GetComponent<Widget>().RegisterDirectionAction(value ? (System.Action<InputData>)OnDPad : null);
             }
         }
 

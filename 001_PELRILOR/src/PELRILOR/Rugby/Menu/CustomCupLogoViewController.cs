@@ -26,12 +26,7 @@ namespace PELRILOR.Rugby.Menu
             set
             {
                 isActive = value;
-                Widget widget = GetComponent<Widget>();
-                if (widget != null)
-                {
-                    widget.RegisterAction(InputType.dPad, value ? (System.Action<InputData>)OnDPad : null);
-                    widget.RegisterAction(InputType.analogStickOne, value ? (System.Action<InputData>)OnDPad : null);
-                }
+                GetComponent<Widget>().RegisterDirectionAction(value ? (System.Action<InputData>)OnDPad : null);
             }
         }
 

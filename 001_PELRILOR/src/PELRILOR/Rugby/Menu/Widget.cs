@@ -105,6 +105,15 @@ namespace PELRILOR.Rugby.Menu
             }
         }
 
+        /// <summary>
+        /// RegisterAction for both the pad and the first stick.
+        /// </summary>
+        public void RegisterDirectionAction(Action<InputData> action)
+        {
+            RegisterAction(InputType.dPad, action);
+            RegisterAction(InputType.analogStickOne, action);
+        }
+
         public void ClearInputActions()
         {
             inputActions.Clear();
