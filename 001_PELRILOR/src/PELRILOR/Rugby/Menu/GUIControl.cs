@@ -160,36 +160,44 @@ namespace PELRILOR.Rugby.Menu
             // Input waits while a loading icon shows or the application flow changes state.
             bool blocked = StaticLoadingScreen.ShouldLoadingBlockInput();
 
-            for (int i = 0; i < MAX_CONTROLLERS; i++)
+            // Keys count for every controller index, so each input goes out once, for the first
+            // controller that reports it (keys for the first).
+            for (int b = 0; b < buttonTypes.Length; b++)
             {
-                SystemControllerIndex controller = new SystemControllerIndex(i);
-
-                Vector2 dPad = new Vector2(GameInput.GetAxis("DPadLeftRight", controller), GameInput.GetAxis("DPadUpDown", controller));
-                Vector2 stick = new Vector2(GameInput.GetAxis("LeftRight", controller), GameInput.GetAxis("UpDown", controller));
-
-                if (!blocked)
+                for (int i = 0; i < MAX_CONTROLLERS; i++)
                 {
-                    for (int b = 0; b < buttonTypes.Length; b++)
+                    if (GameInput.GetButtonDown(buttonNames[b], new SystemControllerIndex(i)))
                     {
-                        if (GameInput.GetButtonDown(buttonNames[b], controller))
+                        if (!blocked)
                         {
                             SendInput(new InputData { type = buttonTypes[b], controllerId = i });
                         }
-                    }
-
-                    if (dPad != Vector2.zero)
-                    {
-                        SendInput(new InputData { type = InputType.dPad, axis = dPad, oldAxis = lastDPad[i], controllerId = i });
-                    }
-
-                    if (stick != Vector2.zero)
-                    {
-                        SendInput(new InputData { type = InputType.analogStickOne, axis = stick, oldAxis = lastStick[i], controllerId = i });
+                        break;
                     }
                 }
+            }
 
-                lastDPad[i] = dPad;
-                lastStick[i] = stick;
+            SendAxis(InputType.dPad, "DPadLeftRight", "DPadUpDown", lastDPad, blocked);
+            SendAxis(InputType.analogStickOne, "LeftRight", "UpDown", lastStick, blocked);
+        }
+
+        /// <summary>
+        /// Sends the push of the first controller whose axes are off centre, every frame it is held,
+        /// with the controller's push of the frame before as oldAxis.
+        /// </summary>
+        private void SendAxis(InputType type, string xName, string yName, Vector2[] last, bool blocked)
+        {
+            bool sent = false;
+            for (int i = 0; i < MAX_CONTROLLERS; i++)
+            {
+                SystemControllerIndex controller = new SystemControllerIndex(i);
+                Vector2 axis = new Vector2(GameInput.GetAxis(xName, controller), GameInput.GetAxis(yName, controller));
+                if (axis != Vector2.zero && !sent && !blocked)
+                {
+                    SendInput(new InputData { type = type, axis = axis, oldAxis = last[i], controllerId = i });
+                    sent = true;
+                }
+                last[i] = axis;
             }
         }
     }
