@@ -927,7 +927,7 @@ namespace PELRILOR.Rugby.Menu
                 }
             }
             // In case another operation destroyed some panel we won't try to send focus to something that no longer exists
-            if (widgetExistsAt > 0 && widgetExistsAt < panelStack.Count)
+            if (widgetExistsAt >= 0 && widgetExistsAt < panelStack.Count)
             {
                 return panelStack[widgetExistsAt].Widget;
             }
