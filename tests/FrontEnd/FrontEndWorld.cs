@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using System.Reflection;
+using PELRILOR;
+using PELRILOR.Rugby;
+using PELRILOR.Rugby.Menu;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Tests.FrontEnd
+{
+	// A front-end scene as the game joins it: the NGUI root "Anchor", the event manager, the managers
+	// ManagerInitializer adds for the menus, and the overlay stack. Screens are built as their prefab files
+	// would be (a root with the view controller, the widgets its fields bind) and handed to the stack's
+	// cache, which then pushes copies of them.
+	public class FrontEndWorld : IDisposable
+	{
+		public readonly WidgetOverlayStack Stack;
+		public readonly GameObject Managers;
+		readonly GameObject prefabs;
+
+		readonly string savedDataPath = EngineHost.PersistentDataPath;
+		readonly string dataPath = Path.Combine(Path.GetTempPath(), "frontend-" + Guid.NewGuid());
+
+		public FrontEndWorld()
+		{
+			EngineHost.Reset();
+			EngineHost.PersistentDataPath = dataPath;
+			// The root, the managers and the prefabs live through scene loads, as the Static
+			// prefab, the global managers and the prefab files do.
+			Object.DontDestroyOnLoad(new GameObject("Anchor"));
+			GameEventManager.CreateInstance();
+			Managers = new GameObject("Managers");
+			Object.DontDestroyOnLoad(Managers);
+			Managers.AddComponent<GameManager>();
+			Managers.AddComponent<FrontEndDataManager>();
+			Stack = new GameObject("WidgetOverlayStack").AddComponent<WidgetOverlayStack>();
+			// Under an inactive parent the prefabs never wake; the copies the stack makes do.
+			prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			Object.DontDestroyOnLoad(prefabs);
+		}
+
+		public void Dispose()
+		{
+			GenericPopUpViewController.ClearMessageQueue();
+			GenericPopUpViewController.ReleaseGenericPopupPrefab();
+			TutorialViewController.TutorialCompleteCallback = null;
+			EngineHost.Reset();
+			EngineHost.Frame();
+			GameEventManager.DestroyInstance();
+			EngineHost.PersistentDataPath = savedDataPath;
+			if (Directory.Exists(dataPath))
+			{
+				Directory.Delete(dataPath, true);
+			}
+		}
+
+		// A screen prefab: its root holds an NGUI panel and T (and a WidgetPanel when panel is true).
+		public T Screen<T>(RUGBY_SCREENS screen, ViewController.PanelType type = ViewController.PanelType.FULL_SCREEN_PANEL, bool panel = true) where T : ViewController
+		{
+			GameObject root = new GameObject(screen.ToString());
+			root.transform.parent = prefabs.transform;
+			// Every screen draws in an NGUI panel, whose depth the stack raises over the screens below.
+			root.AddComponent<UIPanel>();
+			T view = root.AddComponent<T>();
+			view.panelType = type;
+			if (panel)
+			{
+				root.AddComponent<WidgetPanel>();
+			}
+			Stack.AddWidgetPrefab(screen, root);
+			return view;
+		}
+
+		// A screen whose own behaviour the test does not look at: somewhere the flow can go.
+		public ViewController Placeholder(RUGBY_SCREENS screen, ViewController.PanelType type = ViewController.PanelType.FULL_SCREEN_PANEL)
+		{
+			return Screen<ViewController>(screen, type, false);
+		}
+
+		public static T Child<T>(Component parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent.transform;
+			return go.AddComponent<T>();
+		}
+
+		// Sets a field the prefab binds in the inspector, public or [SerializeField] private.
+		public static void Bind(object target, string field, object value)
+		{
+			FieldInfo info = null;
+			for (Type type = target.GetType(); info == null && type != null; type = type.BaseType)
+			{
+				info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			}
+			info.SetValue(target, value);
+		}
+
+		public void Push(RUGBY_SCREENS screen)
+		{
+			Stack.StartCoroutine(Stack.PushPanel(screen));
+			Frames();
+		}
+
+		public static void Frames(int count = 10)
+		{
+			EngineHost.RunFrames(count);
+		}
+
+		// One menu input, as GUIControl hands it to the screen in focus.
+		public void Press(InputType type, int controller = 0)
+		{
+			Stack.GUIControl.SendInput(new InputData { type = type, controllerId = controller });
+			Frames();
+		}
+
+		public void Move(Vector2 axis, InputType type = InputType.dPad)
+		{
+			Stack.GUIControl.SendInput(new InputData { type = type, axis = axis, oldAxis = Vector2.zero });
+			Frames();
+		}
+
+		public T Top<T>() where T : Component
+		{
+			Widget top = Stack.GetPanelInStack(Stack.GetTopScreen());
+			return top != null ? top.GetComponent<T>() : null;
+		}
+
+		// The generic popup with the parts its view binds; its buttons come from the callout prefab.
+		public GenericPopUpViewController PopUp()
+		{
+			GenericPopUpViewController popUp = Screen<GenericPopUpViewController>(RUGBY_SCREENS.GenericPopUp, ViewController.PanelType.POPUP, false);
+			popUp.TitleLabel = Child<UILabel>(popUp, "Title");
+			popUp.Background = Child<UISprite>(popUp, "Background");
+			popUp.LoadingIconSpinner = new GameObject("Spinner");
+			popUp.LoadingIconSpinner.transform.parent = popUp.transform;
+			GenericPopUpButton button = Child<GenericPopUpButton>(popUp, "ButtonPrefab");
+			button.ButtonTextLabel = Child<UILabel>(button, "Text");
+			button.ButtonTextLabelHighlight = Child<UILabel>(button, "TextHighlight");
+			button.ButtonImages = new UISprite[0];
+			button.ButtonRollOvers = new UIWidget[0];
+			popUp.GenericPopUpButtonPrefab = button.gameObject;
+
+			// The callout prefab the popup loads from Resources at boot.
+			GenericPopUpCallOut callOut = Child<GenericPopUpCallOut>(prefabs.transform, "GenericPopUpCallOut");
+			Bind(callOut, "Image", Child<UISprite>(callOut, "Image"));
+			UILabel text = Child<UILabel>(callOut, "Text");
+			text.gameObject.AddComponent<LocalizedTextObject>();
+			Bind(callOut, "Text", text);
+			typeof(GenericPopUpViewController).GetField("genericPopUpCallOutPrefab", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, callOut.gameObject);
+			return popUp;
+		}
+	}
+}
