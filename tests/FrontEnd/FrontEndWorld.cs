@@ -5,6 +5,7 @@ using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Menu;
 using UnityEngine;
+using Xunit;
 using Object = UnityEngine.Object;
 
 namespace Tests.FrontEnd
@@ -79,11 +80,16 @@ namespace Tests.FrontEnd
 			return Screen<ViewController>(screen, type, false);
 		}
 
-		public static T Child<T>(Component parent, string name) where T : Component
+		public static GameObject Node(Component parent, string name)
 		{
 			GameObject go = new GameObject(name);
 			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
+			return go;
+		}
+
+		public static T Child<T>(Component parent, string name) where T : Component
+		{
+			return Node(parent, name).AddComponent<T>();
 		}
 
 		// Sets a field the prefab binds in the inspector, public or [SerializeField] private.
@@ -127,14 +133,79 @@ namespace Tests.FrontEnd
 			return top != null ? top.GetComponent<T>() : null;
 		}
 
+		// The profile and the roster from the game database, as the title screen loads them.
+		public void LoadRoster()
+		{
+			if (GameDataManager.manager == null)
+			{
+				Managers.AddComponent<GameDataManager>();
+			}
+			FrontEndDataManager.GetInstance().SetupProfileAndRoster(true);
+			for (int i = 0; i < 600 && !FrontEndDataManager.GetInstance().ProfileAndRosterSetupComplete; i++)
+			{
+				EngineHost.Frame();
+			}
+			Assert.True(FrontEndDataManager.GetInstance().ProfileAndRosterSetupComplete);
+		}
+
+		// The flow that Static starts, run up to its title screen (the splash screens on the way).
+		public void StartAtTitle()
+		{
+			foreach (RUGBY_SCREENS screen in new[] { RUGBY_SCREENS.RugbylogoLogoSplash, RUGBY_SCREENS.UnityLogoSplash, RUGBY_SCREENS.PublisherLogoSplash,
+				RUGBY_SCREENS.HBStudiosSplash, RUGBY_SCREENS.LegalSplash, RUGBY_SCREENS.TitleSplash })
+			{
+				Placeholder(screen);
+			}
+			new GameObject("Static").AddComponent<Static>();
+			EngineHost.Run(12f);
+			Assert.Equal(RUGBY_SCREENS.TitleSplash, Stack.GetTopScreen());
+		}
+
+		// The team selector: a 5 by 3 grid of team buttons and the arrows that scroll it.
+		public TeamSelectorViewController TeamSelector()
+		{
+			TeamSelectorViewController selector = Screen<TeamSelectorViewController>(RUGBY_SCREENS.TeamSelector);
+			UIAtlas atlas = Child<UIAtlas>(selector, "Logos");
+			ScrollingGrid grid = Child<ScrollingGrid>(selector, "Grid");
+			grid.TeamButtons = new ScrollingGridItem[15];
+			for (int i = 0; i < grid.TeamButtons.Length; i++)
+			{
+				ScrollingGridItem item = Child<ScrollingGridItem>(grid, "Team" + i);
+				item.gameObject.AddComponent<Button>();
+				item.transform.localPosition = new Vector3(100f * (i / 3), -100f * (i % 3), 0f);
+				item.smallTeamLogo = Child<UISprite>(item, "Logo");
+				item.smallTeamLogo.atlas = atlas;
+				item.NameOn = Child<UILabel>(item, "Name");
+				item.UserIcon = Child<UISprite>(item, "User");
+				item.Background = Child<UISprite>(item, "Background");
+				grid.TeamButtons[i] = item;
+			}
+			selector.mGrid = grid;
+			Bind(selector, "LeftArrow", Node(selector, "LeftArrow"));
+			Bind(selector, "RightArrow", Node(selector, "RightArrow"));
+			Bind(selector, "TeamReplaceButtonCalloutSprites", new GameObject[0]);
+			Bind(selector, "TeamSelectButtonCalloutSprites", new GameObject[0]);
+			return selector;
+		}
+
+		// The loading screen of the Static prefab: the logo it looks up and its background.
+		public StaticLoadingScreen LoadingScreen()
+		{
+			StaticLoadingScreen loadingScreen = new GameObject("StaticLoadingScreen").AddComponent<StaticLoadingScreen>();
+			Object.DontDestroyOnLoad(loadingScreen.gameObject);
+			Child<UITexture>(loadingScreen, "background");
+			Child<UISprite>(loadingScreen, "rugbyLogoSprite");
+			Frames(1);
+			return loadingScreen;
+		}
+
 		// The generic popup with the parts its view binds; its buttons come from the callout prefab.
 		public GenericPopUpViewController PopUp()
 		{
 			GenericPopUpViewController popUp = Screen<GenericPopUpViewController>(RUGBY_SCREENS.GenericPopUp, ViewController.PanelType.POPUP, false);
 			popUp.TitleLabel = Child<UILabel>(popUp, "Title");
 			popUp.Background = Child<UISprite>(popUp, "Background");
-			popUp.LoadingIconSpinner = new GameObject("Spinner");
-			popUp.LoadingIconSpinner.transform.parent = popUp.transform;
+			popUp.LoadingIconSpinner = Node(popUp, "Spinner");
 			GenericPopUpButton button = Child<GenericPopUpButton>(popUp, "ButtonPrefab");
 			button.ButtonTextLabel = Child<UILabel>(button, "Text");
 			button.ButtonTextLabelHighlight = Child<UILabel>(button, "TextHighlight");
