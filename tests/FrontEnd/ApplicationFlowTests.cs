@@ -1,3 +1,4 @@
+using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Menu;
 using UnityEngine;

@@ -87,6 +87,19 @@ namespace Tests.FrontEnd
 			return go;
 		}
 
+		// A descendant of root by name, as a prefab's field finds its part.
+		public static T Part<T>(Component root, string name) where T : Component
+		{
+			foreach (T part in root.GetComponentsInChildren<T>())
+			{
+				if (part.name == name)
+				{
+					return part;
+				}
+			}
+			return null;
+		}
+
 		public static T Child<T>(Component parent, string name) where T : Component
 		{
 			return Node(parent, name).AddComponent<T>();

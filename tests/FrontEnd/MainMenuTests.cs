@@ -21,7 +21,7 @@ namespace Tests.FrontEnd
 		void Choose(string entry)
 		{
 			Widget main = world.Stack.GetPanelInStack(RUGBY_SCREENS.Main);
-			main.GetComponent<WidgetPanel>().CurrentSelected = main.transform.Find(entry).GetComponent<Widget>();
+			main.GetComponent<WidgetPanel>().CurrentSelected = FrontEndWorld.Part<Widget>(main, entry);
 			world.Press(InputType.aButton);
 		}
 

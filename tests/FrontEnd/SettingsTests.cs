@@ -45,7 +45,7 @@ namespace Tests.FrontEnd
 		void Edit(string panel, params Vector2[] moves)
 		{
 			Widget settings = world.Stack.GetPanelInStack(RUGBY_SCREENS.Settings);
-			settings.GetComponent<WidgetPanel>().CurrentSelected = settings.transform.Find(panel).GetComponent<Widget>();
+			settings.GetComponent<WidgetPanel>().CurrentSelected = FrontEndWorld.Part<Widget>(settings, panel);
 			world.Press(InputType.aButton);
 			foreach (Vector2 move in moves)
 			{
@@ -77,7 +77,7 @@ namespace Tests.FrontEnd
 			Edit("GameplaySettingsPanel", new Vector2(1f, 0f));
 			Edit("CameraSettingsPanel", new Vector2(-1f, 0f));
 			Widget live = world.Stack.GetPanelInStack(RUGBY_SCREENS.Settings);
-			live.GetComponent<WidgetPanel>().CurrentSelected = live.transform.Find("AudioSettingsPanel").GetComponent<Widget>();
+			live.GetComponent<WidgetPanel>().CurrentSelected = FrontEndWorld.Part<Widget>(live, "AudioSettingsPanel");
 			world.Press(InputType.aButton);
 			for (int i = 0; i < 60; i++)
 			{

@@ -21,7 +21,7 @@ namespace Tests.FrontEnd
 		void Choose(RUGBY_SCREENS screen, string button)
 		{
 			Widget live = world.Stack.GetPanelInStack(screen);
-			live.GetComponent<WidgetPanel>().CurrentSelected = live.transform.Find(button).GetComponent<Widget>();
+			live.GetComponent<WidgetPanel>().CurrentSelected = FrontEndWorld.Part<Widget>(live, button);
 			world.Press(InputType.aButton);
 		}
 
