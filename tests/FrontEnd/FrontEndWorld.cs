@@ -87,6 +87,52 @@ namespace Tests.FrontEnd
 			return go;
 		}
 
+		// Gives every part a view binds and does not have yet its own child, as a prefab file does:
+		// GameObjects (a Button on those named as buttons, which the views register on), UI toolkit
+		// widgets (labels with their LocalizedTextObject), the game's own panels (filled the same
+		// way), and empty arrays.
+		public static T Fill<T>(T view) where T : Component
+		{
+			for (Type type = view.GetType(); type != null && type.Assembly == typeof(Widget).Assembly; type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if ((field.IsPrivate && !field.IsDefined(typeof(SerializeField), false)) || field.GetValue(view) != null)
+					{
+						continue;
+					}
+					Type part = field.FieldType;
+					if (part == typeof(GameObject))
+					{
+						GameObject go = Node(view, field.Name);
+						if (field.Name.EndsWith("Button", StringComparison.OrdinalIgnoreCase))
+						{
+							go.AddComponent<Button>();
+						}
+						field.SetValue(view, go);
+					}
+					else if (part.IsArray && typeof(Object).IsAssignableFrom(part.GetElementType()))
+					{
+						field.SetValue(view, Array.CreateInstance(part.GetElementType(), 0));
+					}
+					else if (typeof(MonoBehaviour).IsAssignableFrom(part) && !part.IsAbstract && !typeof(Widget).IsAssignableFrom(part))
+					{
+						Component component = Node(view, field.Name).AddComponent(part);
+						if (component is UILabel)
+						{
+							component.gameObject.AddComponent<LocalizedTextObject>();
+						}
+						else if (part.Assembly == typeof(Widget).Assembly)
+						{
+							Fill(component);
+						}
+						field.SetValue(view, component);
+					}
+				}
+			}
+			return view;
+		}
+
 		// A descendant of root by name, as a prefab's field finds its part.
 		public static T Part<T>(Component root, string name) where T : Component
 		{
