@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using PELRILOR;
@@ -205,6 +206,26 @@ namespace Tests.FrontEnd
 				EngineHost.Frame();
 			}
 			Assert.True(FrontEndDataManager.GetInstance().ProfileAndRosterSetupComplete);
+		}
+
+		// A World Cup whose first team is the user's, drawn as the cup set-up draws it.
+		public void DrawWorldCup()
+		{
+			Managers.AddComponent<CompetitionDataManager>();
+			Managers.AddComponent<SeasonDataManager>();
+			Managers.AddComponent<PlayoffsDataManager>();
+			Managers.AddComponent<SimulationManager>();
+			LoadRoster();
+			FrontEndDataManager.GetInstance().GameMode = FrontEndDataManager.GameModes.WORLD_CUP;
+			List<TeamUIData> teams = new List<TeamUIData>();
+			foreach (TeamData team in FrontEndDataManager.GetInstance().GetTeamDataListForLeague(TeamData.LeagueInformation.INTERNATIONAL))
+			{
+				teams.Add(new TeamUIData(team));
+			}
+			teams[0].ToggleUserControlledTeam();
+			SeasonDataManager.GetInstance().UpdateTeamUIListWithUserControlledTeam(teams);
+			SeasonDataManager.GetInstance().StartCoroutine(SeasonDataManager.GetInstance().CreateCupRoster(FrontEndDataManager.GameModes.WORLD_CUP));
+			EngineHost.Run(2f);
 		}
 
 		// The flow that Static starts, run up to its title screen (the splash screens on the way).

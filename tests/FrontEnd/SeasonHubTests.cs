@@ -27,33 +27,13 @@ namespace Tests.FrontEnd
 			world.Press(InputType.aButton);
 		}
 
-		// A World Cup whose first team is the user's, drawn as the cup set-up draws it.
-		static void DrawWorldCup()
-		{
-			FrontEndDataManager.GetInstance().GameMode = FrontEndDataManager.GameModes.WORLD_CUP;
-			List<TeamUIData> teams = new List<TeamUIData>();
-			foreach (TeamData team in FrontEndDataManager.GetInstance().GetTeamDataListForLeague(TeamData.LeagueInformation.INTERNATIONAL))
-			{
-				teams.Add(new TeamUIData(team));
-			}
-			teams[0].ToggleUserControlledTeam();
-			SeasonDataManager.GetInstance().UpdateTeamUIListWithUserControlledTeam(teams);
-			SeasonDataManager.GetInstance().StartCoroutine(SeasonDataManager.GetInstance().CreateCupRoster(FrontEndDataManager.GameModes.WORLD_CUP));
-			EngineHost.Run(2f);
-		}
-
 		[Fact]
 		public void HubEntriesLeadToTheirScreensAndASimulatedMatchToItsResults()
 		{
-			world.Managers.AddComponent<CompetitionDataManager>();
-			world.Managers.AddComponent<SeasonDataManager>();
-			world.Managers.AddComponent<PlayoffsDataManager>();
-			world.Managers.AddComponent<SimulationManager>();
 			UserManager.CreateInstance();
-			world.LoadRoster();
+			world.DrawWorldCup();
 			world.LoadingScreen();
 			world.PopUp();
-			DrawWorldCup();
 			FrontEndWorld.Fill(world.Screen<SeasonHubViewController>(RUGBY_SCREENS.SeasonHub));
 			world.Placeholder(RUGBY_SCREENS.HelpBar, ViewController.PanelType.SCREEN);
 			world.Placeholder(RUGBY_SCREENS.Background, ViewController.PanelType.BACKGROUND);
