@@ -90,8 +90,8 @@ namespace Tests.FrontEnd
 
 		// Gives every part a view binds and does not have yet its own child, as a prefab file does:
 		// GameObjects (a Button on those named as buttons, which the views register on), UI toolkit
-		// widgets (labels with their LocalizedTextObject), the game's own panels (filled the same
-		// way), and empty arrays.
+		// widgets (labels with their LocalizedTextObject), the game's own panels and views (filled
+		// the same way), and empty arrays.
 		public static T Fill<T>(T view) where T : Component
 		{
 			for (Type type = view.GetType(); type != null && type.Assembly == typeof(Widget).Assembly; type = type.BaseType)
@@ -116,7 +116,7 @@ namespace Tests.FrontEnd
 					{
 						field.SetValue(view, Array.CreateInstance(part.GetElementType(), 0));
 					}
-					else if (typeof(MonoBehaviour).IsAssignableFrom(part) && !part.IsAbstract && !typeof(Widget).IsAssignableFrom(part))
+					else if (typeof(MonoBehaviour).IsAssignableFrom(part) && !part.IsAbstract && part != typeof(Widget) && part != typeof(ViewController))
 					{
 						Component component = Node(view, field.Name).AddComponent(part);
 						if (component is UILabel)
