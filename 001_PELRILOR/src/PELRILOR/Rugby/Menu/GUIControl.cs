@@ -16,6 +16,11 @@ namespace PELRILOR.Rugby.Menu
     {
         private const int MAX_CONTROLLERS = 4;
 
+        /// <summary>
+        /// As the pad sticks are bound to the named axes LeftRight and UpDown.
+        /// </summary>
+        private const float STICK_DEAD_ZONE = 0.2f;
+
         private static readonly InputType[] buttonTypes =
         {
             InputType.aButton, InputType.bButton, InputType.xButton, InputType.yButton, InputType.startButton,
@@ -183,22 +188,62 @@ namespace PELRILOR.Rugby.Menu
 
         /// <summary>
         /// Sends the push of the first controller whose axes are off centre, every frame it is held,
-        /// with the controller's push of the frame before as oldAxis.
+        /// with the controller's push of the frame before as oldAxis. Each pad is read on its own;
+        /// the named axes (keys, and any pad) stand for the first controller when no pad is off centre.
         /// </summary>
         private void SendAxis(InputType type, string xName, string yName, Vector2[] last, bool blocked)
         {
+            Vector2[] axes = new Vector2[MAX_CONTROLLERS];
+            bool anyPad = false;
+            for (int i = 0; i < MAX_CONTROLLERS; i++)
+            {
+                axes[i] = ReadPad(type, i);
+                anyPad |= axes[i] != Vector2.zero;
+            }
+            if (!anyPad)
+            {
+                axes[0] = new Vector2(GameInput.GetAxis(xName), GameInput.GetAxis(yName));
+            }
+
             bool sent = false;
             for (int i = 0; i < MAX_CONTROLLERS; i++)
             {
-                SystemControllerIndex controller = new SystemControllerIndex(i);
-                Vector2 axis = new Vector2(GameInput.GetAxis(xName, controller), GameInput.GetAxis(yName, controller));
-                if (axis != Vector2.zero && !sent && !blocked)
+                if (axes[i] != Vector2.zero && !sent && !blocked)
                 {
-                    SendInput(new InputData { type = type, axis = axis, oldAxis = last[i], controllerId = i });
+                    SendInput(new InputData { type = type, axis = axes[i], oldAxis = last[i], controllerId = i });
                     sent = true;
                 }
-                last[i] = axis;
+                last[i] = axes[i];
             }
+        }
+
+        /// <summary>
+        /// The d-pad (-1, 0 or 1 a side) or the left stick (zero inside STICK_DEAD_ZONE) of pad i;
+        /// zero for a pad that is missing or not connected.
+        /// </summary>
+        private static Vector2 ReadPad(InputType type, int i)
+        {
+            GamePadDevice device = GameInput.Controller;
+            if (device == null || i >= device.NumberOfControllers)
+            {
+                return Vector2.zero;
+            }
+            IPadState pad = device.GetState(i);
+            if (pad == null || !pad.IsConnected)
+            {
+                return Vector2.zero;
+            }
+            if (type == InputType.dPad)
+            {
+                return new Vector2(Held(pad.DPad.Right) - Held(pad.DPad.Left), Held(pad.DPad.Up) - Held(pad.DPad.Down));
+            }
+            GamePadState.Stick stick = pad.ThumbSticks.Left;
+            return new Vector2(Mathf.Abs(stick.X) < STICK_DEAD_ZONE ? 0f : stick.X, Mathf.Abs(stick.Y) < STICK_DEAD_ZONE ? 0f : stick.Y);
+        }
+
+        private static float Held(ButtonState state)
+        {
+            return state == ButtonState.Down || state == ButtonState.Pressed ? 1f : 0f;
         }
     }
 }
