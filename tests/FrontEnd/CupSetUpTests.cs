@@ -18,13 +18,6 @@ namespace Tests.FrontEnd
 			world.Dispose();
 		}
 
-		void Choose(RUGBY_SCREENS screen, string widget)
-		{
-			Widget live = world.Stack.GetPanelInStack(screen);
-			live.GetComponent<WidgetPanel>().CurrentSelected = FrontEndWorld.Part<Widget>(live, widget);
-			world.Press(InputType.aButton);
-		}
-
 		[Fact]
 		public void WorldCupSplashPicksTheUserTeamsAndOpensTheSeasonHub()
 		{
@@ -117,11 +110,11 @@ namespace Tests.FrontEnd
 			world.Push(RUGBY_SCREENS.CustomCup);
 
 			// Format: from tournament on to league; logo: the next logo in the next colour.
-			Choose(RUGBY_SCREENS.CustomCup, "FormatPanel");
+			world.Choose(RUGBY_SCREENS.CustomCup, "FormatPanel");
 			world.Move(new Vector2(1f, 0f));
 			world.Press(InputType.bButton);
 			Assert.Equal(CompetitionData.FormatType.LEAGUE, CustomCupViewController.CompetitionFormat);
-			Choose(RUGBY_SCREENS.CustomCup, "LogoPanel");
+			world.Choose(RUGBY_SCREENS.CustomCup, "LogoPanel");
 			world.Move(new Vector2(1f, 0f));
 			world.Move(-Vector2.up);
 			world.Press(InputType.bButton);

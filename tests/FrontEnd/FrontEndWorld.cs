@@ -181,6 +181,14 @@ namespace Tests.FrontEnd
 			Frames();
 		}
 
+		// Selects the named widget of a screen in the stack and presses A on it.
+		public void Choose(RUGBY_SCREENS screen, string widget)
+		{
+			Widget live = Stack.GetPanelInStack(screen);
+			live.GetComponent<WidgetPanel>().CurrentSelected = Part<Widget>(live, widget);
+			Press(InputType.aButton);
+		}
+
 		public void Move(Vector2 axis, InputType type = InputType.dPad)
 		{
 			Stack.GUIControl.SendInput(new InputData { type = type, axis = axis, oldAxis = Vector2.zero });

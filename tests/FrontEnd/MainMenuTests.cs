@@ -20,9 +20,7 @@ namespace Tests.FrontEnd
 
 		void Choose(string entry)
 		{
-			Widget main = world.Stack.GetPanelInStack(RUGBY_SCREENS.Main);
-			main.GetComponent<WidgetPanel>().CurrentSelected = FrontEndWorld.Part<Widget>(main, entry);
-			world.Press(InputType.aButton);
+			world.Choose(RUGBY_SCREENS.Main, entry);
 		}
 
 		[Fact]

@@ -22,9 +22,7 @@ namespace Tests.FrontEnd
 
 		void Choose(string button)
 		{
-			Widget hub = world.Stack.GetPanelInStack(RUGBY_SCREENS.SeasonHub);
-			hub.GetComponent<WidgetPanel>().CurrentSelected = FrontEndWorld.Part<Widget>(hub, button);
-			world.Press(InputType.aButton);
+			world.Choose(RUGBY_SCREENS.SeasonHub, button);
 		}
 
 		[Fact]

@@ -16,13 +16,6 @@ namespace Tests.FrontEnd
 			world.Dispose();
 		}
 
-		void Choose(RUGBY_SCREENS screen, string button)
-		{
-			Widget live = world.Stack.GetPanelInStack(screen);
-			live.GetComponent<WidgetPanel>().CurrentSelected = FrontEndWorld.Part<Widget>(live, button);
-			world.Press(InputType.aButton);
-		}
-
 		// Picks the second team of the selector; the squad screens then work on it.
 		TeamData PickTeam()
 		{
@@ -47,7 +40,7 @@ namespace Tests.FrontEnd
 			FrontEndDataManager frontEnd = FrontEndDataManager.GetInstance();
 
 			// Edit player: the squad screen opens on the team picked, to edit its players.
-			Choose(RUGBY_SCREENS.SquadsHub, "editPlayerButton");
+			world.Choose(RUGBY_SCREENS.SquadsHub, "editPlayerButton");
 			TeamData edited = PickTeam();
 			Assert.Equal(RUGBY_SCREENS.SquadManagement, world.Stack.GetTopScreen());
 			Assert.Equal(edited.id, frontEnd.squadManagementData.CurrentTeamID);
@@ -60,11 +53,11 @@ namespace Tests.FrontEnd
 
 			// Squad management: the mode choice shows the team; captain and kickers opens the squad
 			// screen in that mode, B goes back to the selector.
-			Choose(RUGBY_SCREENS.SquadsHub, "squadManagementButton");
+			world.Choose(RUGBY_SCREENS.SquadsHub, "squadManagementButton");
 			TeamData managed = PickTeam();
 			Assert.Equal(RUGBY_SCREENS.SquadManagementModeSelect, world.Stack.GetTopScreen());
 			Assert.Equal(managed.GetTeamName(), FrontEndWorld.Part<UILabel>(world.Stack.GetPanelInStack(RUGBY_SCREENS.SquadManagementModeSelect), "TeamName").text);
-			Choose(RUGBY_SCREENS.SquadManagementModeSelect, "CaptainsAndKickersButton");
+			world.Choose(RUGBY_SCREENS.SquadManagementModeSelect, "CaptainsAndKickersButton");
 			Assert.Equal(RUGBY_SCREENS.SquadManagement, world.Stack.GetTopScreen());
 			Assert.Equal(SquadManagementViewController.ScreenType.CaptainsAndKickers, frontEnd.squadManagementData.ScreenType);
 			Assert.Equal(managed.id, frontEnd.squadManagementData.CurrentTeamID);
@@ -80,7 +73,7 @@ namespace Tests.FrontEnd
 			int shippedCaptain = team.CaptainId;
 			team.CaptainId = team.ViceCaptainId;
 			frontEnd.UpdateTeams(team);
-			Choose(RUGBY_SCREENS.SquadsHub, "resetAllSquadsButton");
+			world.Choose(RUGBY_SCREENS.SquadsHub, "resetAllSquadsButton");
 			Assert.True(GenericPopUpViewController.IsPopupShowing("STR_RESET_CONFIRMATION"));
 			world.Press(InputType.aButton);
 			EngineHost.Run(5f);

@@ -18,13 +18,6 @@ namespace Tests.FrontEnd
 			world.Dispose();
 		}
 
-		void Choose(RUGBY_SCREENS screen, string button)
-		{
-			Widget live = world.Stack.GetPanelInStack(screen);
-			live.GetComponent<WidgetPanel>().CurrentSelected = FrontEndWorld.Part<Widget>(live, button);
-			world.Press(InputType.aButton);
-		}
-
 		[Fact]
 		public void TheHubOpensControlsAndTutorialsAndStartsPractice()
 		{
@@ -41,11 +34,11 @@ namespace Tests.FrontEnd
 			world.Push(RUGBY_SCREENS.TrainingHub);
 
 			// Controls and tutorials open over the hub; B closes the tutorial and the help bar returns.
-			Choose(RUGBY_SCREENS.TrainingHub, "Controls");
+			world.Choose(RUGBY_SCREENS.TrainingHub, "Controls");
 			Assert.Equal(RUGBY_SCREENS.Controls, world.Stack.GetTopScreen());
 			world.Stack.PopPanel(RUGBY_SCREENS.Controls);
 			FrontEndWorld.Frames();
-			Choose(RUGBY_SCREENS.TrainingHub, "Tutorials");
+			world.Choose(RUGBY_SCREENS.TrainingHub, "Tutorials");
 			Assert.Equal(RUGBY_SCREENS.Tutorial00, world.Stack.GetTopScreen());
 			world.Press(InputType.bButton);
 			Assert.True(world.Stack.IsPanelInStack(RUGBY_SCREENS.HelpBar));
@@ -53,7 +46,7 @@ namespace Tests.FrontEnd
 
 			// Practice: the team picked plays both sides, the pad that picked leads, and the
 			// practice match loads.
-			Choose(RUGBY_SCREENS.TrainingHub, "Practice");
+			world.Choose(RUGBY_SCREENS.TrainingHub, "Practice");
 			Assert.Equal(RUGBY_SCREENS.TeamSelector, world.Stack.GetTopScreen());
 			world.Press(InputType.aButton, 2);
 			FrontEndWorld.Frames();
@@ -85,13 +78,13 @@ namespace Tests.FrontEnd
 			GameEventManager.Instance.AddEventListener<StartDrill>(e => events.Add("drill " + e.NewDrillType));
 			GameEventManager.Instance.AddEventListener<ResumeGameplay>(e => events.Add("resume"));
 
-			Choose(RUGBY_SCREENS.TrainingInGameMenu, "SettingsButton");
+			world.Choose(RUGBY_SCREENS.TrainingInGameMenu, "SettingsButton");
 			Assert.Equal(RUGBY_SCREENS.Settings, world.Stack.GetTopScreen());
 			world.Stack.PopPanel(RUGBY_SCREENS.Settings);
 			FrontEndWorld.Frames();
 
 			// The drill starts before play resumes, and the menu and its scrim close.
-			Choose(RUGBY_SCREENS.TrainingInGameMenu, "ScrumsButton");
+			world.Choose(RUGBY_SCREENS.TrainingInGameMenu, "ScrumsButton");
 			Assert.Equal(new[] { "drill " + PracticeReferee.DrillType.SCRUM, "resume" }, events);
 			Assert.False(world.Stack.IsPanelInStack(RUGBY_SCREENS.TrainingInGameMenu));
 			Assert.False(world.Stack.IsPanelInStack(RUGBY_SCREENS.BackEndScrim));
