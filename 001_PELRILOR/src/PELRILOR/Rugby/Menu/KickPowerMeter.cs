@@ -1,10 +1,10 @@
 using UnityEngine;
 
-namespace PELRILOR.Rugby
+namespace PELRILOR.Rugby.Menu
 {
     /// <summary>
     /// A kicker's power bar on the HUD. The power (0 to 1) fills the bar; a timer, when set, hides
-    /// the meter again once it runs out. In PELRILOR.Rugby: the HUD (Menu) and the info bar (Gameplay) both hold one.
+    /// the meter again once it runs out.
     /// </summary>
     public class KickPowerMeter : MonoBehaviour
     {
