@@ -14,7 +14,16 @@ namespace UnityEngine
 		public bool useLightProbes { get; set; }
 		public Transform lightProbeAnchor { get; set; }
 
-		public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } }
+		/// <summary>The material this renderer shares with others (as a prefab's renderers do); setting it drops any own copy.</summary>
+		public Material sharedMaterial
+		{
+			get { return shared.Length > 0 ? shared[0] : null; }
+			set
+			{
+				shared = new[] { value };
+				instanced = false;
+			}
+		}
 		public Material[] sharedMaterials { get { return (Material[])shared.Clone(); } }
 
 		/// <summary>This renderer's own copy of its first material, made on first use; a material set here is its own.</summary>
@@ -112,6 +121,12 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> properties;
+
+		public Material(Shader shader)
+		{
+			this.shader = shader;
+			properties = new Dictionary<string, object>();
+		}
 
 		public Material(Material source)
 		{
@@ -316,6 +331,7 @@ namespace UnityEngine
 	public static class Graphics
 	{
 		public static void Blit(Texture source, RenderTexture dest) { }
+		public static void Blit(Texture source, RenderTexture dest, Material mat) { }
 		public static void SetRenderTarget(RenderTexture rt) { }
 	}
 
