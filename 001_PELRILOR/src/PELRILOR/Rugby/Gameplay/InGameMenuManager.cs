@@ -127,7 +127,7 @@ namespace PELRILOR.Rugby.Gameplay
                 GameSettings.ControllerSettings[] status = GameManager.GetInstance().GetGameSettings().GetControllerStatus();
                 GameSettings.ControllerSettings compareControllerSetting =
                     FrontEndDataManager.GetInstance().squadManagementData.CurrentTeamID == RefereePointer.HomeTeam.Data.id ? 
-                        GameSettings.ControllerSettings.Team1 : GameSettings.ControllerSettings.Team2;
+                        GameSettings.ControllerSettings.HOME : GameSettings.ControllerSettings.AWAY;
                 List<int> playerIDsToLock = new List<int>();
                 // The loop index is a game controller index. SetInputLocks receives system
                 // indices, so each one is converted first.
