@@ -92,9 +92,10 @@ namespace Tests.FrontEnd
 			cup.LogoPanel = FrontEndWorld.Child<CustomCupLogoViewController>(cup, "LogoPanel").gameObject;
 			CustomCupSettingsViewController settings = FrontEndWorld.Child<CustomCupSettingsViewController>(cup, "SettingsPanel");
 			cup.SettingsPanel = settings.gameObject;
+			GameObject[] panels = { cup.FormatPanel, cup.LogoPanel, cup.SettingsPanel };
 			for (int i = 0; i < 3; i++)
 			{
-				GameObject panel = FrontEndWorld.Part<Transform>(cup, new[] { "FormatPanel", "LogoPanel", "SettingsPanel" }[i]).gameObject;
+				GameObject panel = panels[i];
 				panel.AddComponent<Button>();
 				panel.transform.localPosition = new Vector3(300f * i, 0f, 0f);
 			}

@@ -5,6 +5,7 @@ using System.Reflection;
 using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Menu;
+using PELRILOR.Rugby.SimEngine;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -12,7 +13,8 @@ using Object = UnityEngine.Object;
 namespace Tests.FrontEnd
 {
 	// A front-end scene as the game joins it: the NGUI root "Anchor", the event manager, the managers
-	// ManagerInitializer adds for the menus, and the overlay stack. Screens are built as their prefab files
+	// ManagerInitializer adds for the menus (the data managers, the controller, card and injury
+	// managers), and the overlay stack. Screens are built as their prefab files
 	// would be (a root with the view controller, the widgets its fields bind) and handed to the stack's
 	// cache, which then pushes copies of them.
 	public class FrontEndWorld : IDisposable
@@ -31,11 +33,17 @@ namespace Tests.FrontEnd
 			// The root, the managers and the prefabs live through scene loads, as the Static
 			// prefab, the global managers and the prefab files do.
 			Object.DontDestroyOnLoad(new GameObject("Anchor"));
+			Language.Setup();
 			GameEventManager.CreateInstance();
 			Managers = new GameObject("Managers");
 			Object.DontDestroyOnLoad(Managers);
 			Managers.AddComponent<GameManager>();
+			Managers.AddComponent<GameDataManager>();
 			Managers.AddComponent<FrontEndDataManager>();
+			GlobalControllerManager.Create();
+			GlobalControllerManager.GetInstance().Init();
+			PELRILOR.Rugby.Gameplay.CardManager.CreateInstance();
+			PELRILOR.Rugby.Gameplay.InjuryManager.CreateInstance();
 			Stack = new GameObject("WidgetOverlayStack").AddComponent<WidgetOverlayStack>();
 			// Under an inactive parent the prefabs never wake; the copies the stack makes do.
 			prefabs = new GameObject("Prefabs");
@@ -50,6 +58,9 @@ namespace Tests.FrontEnd
 			TutorialViewController.TutorialCompleteCallback = null;
 			EngineHost.Reset();
 			EngineHost.Frame();
+			GlobalControllerManager.Destroy();
+			PELRILOR.Rugby.Gameplay.CardManager.DestroyInstance();
+			PELRILOR.Rugby.Gameplay.InjuryManager.DestroyInstance();
 			GameEventManager.DestroyInstance();
 			EngineHost.PersistentDataPath = savedDataPath;
 			if (Directory.Exists(dataPath))
@@ -89,7 +100,7 @@ namespace Tests.FrontEnd
 		}
 
 		// Gives every part a view binds and does not have yet its own child, as a prefab file does:
-		// GameObjects (a Button on those named as buttons, which the views register on), UI toolkit
+		// GameObjects and Widgets (a Button on those named as buttons, which the views register on), UI toolkit
 		// widgets (labels with their LocalizedTextObject), the game's own panels and views (filled
 		// the same way), and empty arrays.
 		public static T Fill<T>(T view) where T : Component
@@ -115,6 +126,11 @@ namespace Tests.FrontEnd
 					else if (part.IsArray && typeof(Object).IsAssignableFrom(part.GetElementType()))
 					{
 						field.SetValue(view, Array.CreateInstance(part.GetElementType(), 0));
+					}
+					else if (part == typeof(Widget) && field.Name != "parentWidget")
+					{
+						// A selectable part the view registers its actions on.
+						field.SetValue(view, Node(view, field.Name).AddComponent(field.Name.EndsWith("Button", StringComparison.OrdinalIgnoreCase) ? typeof(Button) : typeof(Widget)));
 					}
 					else if (typeof(MonoBehaviour).IsAssignableFrom(part) && !part.IsAbstract && part != typeof(Widget) && part != typeof(ViewController))
 					{
@@ -204,10 +220,6 @@ namespace Tests.FrontEnd
 		// The profile and the roster from the game database, as the title screen loads them.
 		public void LoadRoster()
 		{
-			if (GameDataManager.manager == null)
-			{
-				Managers.AddComponent<GameDataManager>();
-			}
 			FrontEndDataManager.GetInstance().SetupProfileAndRoster(true);
 			for (int i = 0; i < 600 && !FrontEndDataManager.GetInstance().ProfileAndRosterSetupComplete; i++)
 			{

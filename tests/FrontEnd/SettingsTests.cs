@@ -1,4 +1,3 @@
-using System.Collections;
 using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
@@ -57,11 +56,8 @@ namespace Tests.FrontEnd
 		[Fact]
 		public void PanelsChangeTheOptionsAndBSavesThemToTheProfile()
 		{
-			world.Managers.AddComponent<GameDataManager>();
-			IEnumerator open = DatabaseManager.InitUserProfileDatabase(() => { });
-			while (open.MoveNext())
-			{
-			}
+			// The profile the title sets up, which the settings are saved to.
+			world.LoadRoster();
 			SettingsViewController settings = world.Screen<SettingsViewController>(RUGBY_SCREENS.Settings);
 			Panel<SettingsVisualViewController>(settings, "VisualSettingsPanel", EditableBar.EditableBarType.Toggle, 5);
 			Panel<SettingsAudioViewController>(settings, "AudioSettingsPanel", EditableBar.EditableBarType.Percentage, 3);
