@@ -38,9 +38,10 @@ namespace Tests.FrontEnd
 			world.Push(RUGBY_SCREENS.TournamentSplash);
 			Assert.True(world.Stack.IsPanelInStack(RUGBY_SCREENS.AnimatedBackground));
 
-			// A opens the selector over the World Cup background.
+			// A opens the selector over the World Cup background, under the help bar; the selector
+			// takes the input.
 			world.Press(InputType.aButton);
-			Assert.Equal(RUGBY_SCREENS.TeamSelector, world.Stack.GetTopScreen());
+			Assert.Same(world.Stack.GetPanelInStack(RUGBY_SCREENS.TeamSelector), world.Stack.GUIControl.GetInputScreen());
 			Assert.True(world.Stack.IsPanelInStack(RUGBY_SCREENS.WorldCupBackground));
 
 			// Going on with no team of the user's is refused.

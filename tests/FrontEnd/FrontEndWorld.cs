@@ -100,9 +100,10 @@ namespace Tests.FrontEnd
 		}
 
 		// Gives every part a view binds and does not have yet its own child, as a prefab file does:
-		// GameObjects and Widgets (a Button on those named as buttons, which the views register on), UI toolkit
-		// widgets (labels with their LocalizedTextObject), the game's own panels and views (filled
-		// the same way), and empty arrays.
+		// GameObjects and Widgets (a Button on those named as buttons, which the views register
+		// on), UI toolkit widgets (labels with a LocalizedTextObject that leaves the text the view
+		// sets alone at start), the game's own panels and views (filled the same way), and empty
+		// arrays.
 		public static T Fill<T>(T view) where T : Component
 		{
 			for (Type type = view.GetType(); type != null && type.Assembly == typeof(Widget).Assembly; type = type.BaseType)
@@ -137,7 +138,7 @@ namespace Tests.FrontEnd
 						Component component = Node(view, field.Name).AddComponent(part);
 						if (component is UILabel)
 						{
-							component.gameObject.AddComponent<LocalizedTextObject>();
+							component.gameObject.AddComponent<LocalizedTextObject>().LocalizeOnStart = false;
 						}
 						else if (part.Assembly == typeof(Widget).Assembly)
 						{

@@ -17,9 +17,7 @@ namespace Tests.FrontEnd
 		public void HelpBarShowsTheUserAndItsMessagesInTurn()
 		{
 			PELRILOR.UserManager.CreateInstance();
-			HelpBarViewController prefab = FrontEndWorld.Fill(world.Screen<HelpBarViewController>(RUGBY_SCREENS.HelpBar, ViewController.PanelType.SCREEN, false));
-			// A user's name is no string ID: its label is not localized on start.
-			prefab.UserNameLabel.GetComponent<PELRILOR.Rugby.LocalizedTextObject>().LocalizeOnStart = false;
+			FrontEndWorld.Fill(world.Screen<HelpBarViewController>(RUGBY_SCREENS.HelpBar, ViewController.PanelType.SCREEN, false));
 			world.Push(RUGBY_SCREENS.HelpBar);
 			HelpBarViewController helpBar = world.Top<HelpBarViewController>();
 			Assert.Equal(PELRILOR.UserManager.GetInstance().GetPrimaryUser().displayName, helpBar.UserNameLabel.text);

@@ -37,6 +37,12 @@ namespace Tests.FrontEnd
 			FrontEndWorld.Fill(standings);
 			PlayerStatsViewController stats = world.Screen<PlayerStatsViewController>(RUGBY_SCREENS.Stats);
 			stats.playerInformation = Rows<ScrollablePlayerStatsItem>(stats, 8);
+			// A highlight for each of the eleven columns, from NO to RC.
+			stats.columnHighlight = new UISprite[11];
+			for (int i = 0; i < stats.columnHighlight.Length; i++)
+			{
+				stats.columnHighlight[i] = FrontEndWorld.Child<UISprite>(stats, "Column" + i);
+			}
 			FrontEndWorld.Fill(stats);
 
 			// The standings open on the first pool, its leader on top; R1 turns to the next pool.
