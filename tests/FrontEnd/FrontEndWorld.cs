@@ -30,6 +30,8 @@ namespace Tests.FrontEnd
 		{
 			EngineHost.Reset();
 			EngineHost.PersistentDataPath = dataPath;
+			// No pads: a device an earlier test left would still hold its last readings.
+			InputLib.GameInput.Controller = null;
 			// The root, the managers and the prefabs live through scene loads, as the Static
 			// prefab, the global managers and the prefab files do.
 			Object.DontDestroyOnLoad(new GameObject("Anchor"));
