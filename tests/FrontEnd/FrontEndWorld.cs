@@ -12,10 +12,10 @@ using Object = UnityEngine.Object;
 
 namespace Tests.FrontEnd
 {
-	// A front-end scene as the game joins it: the NGUI root "Anchor", the event manager, the managers
-	// ManagerInitializer adds for the menus (the data managers, the controller, card and injury
-	// managers), and the overlay stack. Screens are built as their prefab files
-	// would be (a root with the view controller, the widgets its fields bind) and handed to the stack's
+	// A front-end scene as the game joins it: the NGUI root "Anchor", the event manager, what
+	// ManagerInitializer sets up for the menus (the strings, the data managers, the controller, card
+	// and injury managers), and the overlay stack. Screens are built as their prefab files would be
+	// (a root with the view controller, the widgets its fields bind) and handed to the stack's
 	// cache, which then pushes copies of them.
 	public class FrontEndWorld : IDisposable
 	{
