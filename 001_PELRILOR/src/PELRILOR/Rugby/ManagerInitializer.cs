@@ -330,9 +330,9 @@ namespace PELRILOR.Rugby
                 FieldConstants.Initialize ();
 
                 // BehaviorTreeData
-                if (!BehaviourTree.BehaviourTreeData.Exists())
+                if (!Gameplay.BehaviourTree.BehaviourTreeData.Exists())
                 {
-                    BehaviourTree.BehaviourTreeData.CreateInstance();
+                    Gameplay.BehaviourTree.BehaviourTreeData.CreateInstance();
                 }
 
                 // FrameUpdateManagerInitialization
@@ -496,7 +496,7 @@ namespace PELRILOR.Rugby
                     Ruck.DestroyInstance();
                     Maul.DestroyInstance();
                     Lineout.DestroyInstance();
-                    BehaviourTree.BehaviourTreeData.DestroyInstance();
+                    Gameplay.BehaviourTree.BehaviourTreeData.DestroyInstance();
                     WeightResult.ClearWeightResultsReferences();
                     SpeechTrigger.ClearTriggerReferences();
 

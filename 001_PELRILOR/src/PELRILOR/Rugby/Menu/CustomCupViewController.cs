@@ -237,9 +237,9 @@ namespace PELRILOR.Rugby.Menu
             }
             else
             {
-                // In settings edit mode, A on a VALUE button changes that value; on any other
+                // In settings edit mode, A on the name button edits the name; on any other
                 // button it ends editing.
-                if(settingsViewController.GetCurrentlySelectedButtonType() == CustomCupSettingsViewController.SettingsButtonTypes.VALUE)
+                if(settingsViewController.GetCurrentlySelectedButtonType() == CustomCupSettingsViewController.CompetitionSettings.NAME)
                 {
                     settingsViewController.OnAButton(data);
                 }

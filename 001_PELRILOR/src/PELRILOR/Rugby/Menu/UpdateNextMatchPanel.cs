@@ -6,7 +6,7 @@ using System.Collections;
 
 using PELRILOR.Rugby.Menu;
 
-using WeatherType = PELRILOR.Rugby.Environment.WeatherType;
+using WeatherType = PELRILOR.Rugby.GameSettings.WeatherType;
 
 
 namespace PELRILOR.Rugby.Menu
