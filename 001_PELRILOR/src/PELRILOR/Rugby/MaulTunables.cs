@@ -53,8 +53,9 @@ namespace PELRILOR.Rugby
         public float CPUAttackBoostEasy = 0.1f;
         public float CPUAttackBoostMedium = 0.2f;
         public float CPUAttackBoostHard = 0.3f;
-        public float AttackingPlayerBoost = 10.0f;
-        public float DefensePlayerBoost = 10.0f;
+        // One entry per maul size past MinimumMaulPlayers (MaulTeam.GetEnergyBoost).
+        public float[] AttackingPlayerBoost = { 10.0f, 10.0f, 10.0f, 10.0f, 10.0f };
+        public float[] DefensePlayerBoost = { 10.0f, 10.0f, 10.0f, 10.0f, 10.0f };
         public float MaulStartBoostDuration = 1.0f;
 
         public float ChanceOfPenaltyForCollapsingMaul = 0.7f;

@@ -4,7 +4,6 @@ using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
 using InputLib;
 using UnityEngine;
-using TF = PELRILOR.Rugby.PartBoneAnimator.TransformNameMapping;
 
 namespace PELRILOR.Rugby.Gameplay
 {
