@@ -5,6 +5,7 @@ using System.IO;
 using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
+using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Menu;
 using UnityEngine;
 using Xunit;
