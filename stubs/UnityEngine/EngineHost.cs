@@ -41,6 +41,10 @@ namespace UnityEngine
 
 		public static bool HasRunningCoroutines(MonoBehaviour behaviour) { return Coroutine.AnyRunning(behaviour); }
 
+		/// <summary>An engine asset (a prefab...) that Resources.Load finds at the path, as the project's asset files would give it; Reset
+		/// clears it. A prefab kept under an inactive parent stays asleep; the copies Instantiate makes of it wake.</summary>
+		public static void SetAsset(string path, Object asset) { Resources.assets[path] = asset; }
+
 		/// <summary>For stand-ins in other assemblies that hand back a finished load (e.g. a toolkit's InitializeAsync).</summary>
 		public static ResourceRequest FinishedRequest(Object asset) { return new ResourceRequest { asset = asset, isDone = true }; }
 

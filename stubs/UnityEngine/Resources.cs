@@ -1,4 +1,5 @@
-// A plain stand-in for the Unity engine, not the real one: loads the text assets under the Resources folder; every other asset is absent.
+// A plain stand-in for the Unity engine, not the real one: loads the text assets under the Resources folder, and the assets the host
+// puts at a path (EngineHost.SetAsset, for a prefab a test builds); every other asset is absent.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,12 +11,20 @@ namespace UnityEngine
 	{
 		static readonly string[] textExtensions = { ".txt", ".html", ".htm", ".xml", ".bytes", ".json", ".csv", ".yaml", ".fnt" };
 		static readonly Dictionary<string, TextAsset> loaded = new Dictionary<string, TextAsset>(StringComparer.OrdinalIgnoreCase);
+		internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
-		/// <summary>The TextAsset for a text file at that path (no extension, any case) under EngineHost.ResourcesFolder; otherwise null.</summary>
+		/// <summary>An asset the host put at that path (a prefab asked for by a component type gives that component), or the TextAsset
+		/// for a text file at that path (no extension, any case) under EngineHost.ResourcesFolder; otherwise null.</summary>
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			Object placed;
+			if (assets.TryGetValue(path, out placed) && placed != null)
+			{
+				GameObject prefab = placed as GameObject;
+				return systemTypeInstance.IsInstanceOfType(placed) ? placed : prefab != null && typeof(Component).IsAssignableFrom(systemTypeInstance) ? prefab.GetComponent(systemTypeInstance) : null;
+			}
 			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
 			TextAsset asset;
 			if (loaded.TryGetValue(path, out asset) && asset != null) return asset;
@@ -50,7 +59,7 @@ namespace UnityEngine
 				&& textExtensions.Contains(Path.GetExtension(f).ToLowerInvariant()));
 		}
 
-		internal static void Reset() { loaded.Clear(); }
+		internal static void Reset() { loaded.Clear(); assets.Clear(); }
 	}
 
 	public class TextAsset : Object

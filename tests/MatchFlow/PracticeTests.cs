@@ -1,6 +1,7 @@
 using PELRILOR;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
+using Tests.Match;
 using Xunit;
 
 namespace Tests.MatchFlow
@@ -12,9 +13,9 @@ namespace Tests.MatchFlow
 		[Fact]
 		public void EachDrillStartsAndResets()
 		{
-			using (MatchScene scene = MatchScene.Load(practice: true))
+			using (MatchWorld world = MatchWorld.Start(practice: true))
 			{
-				PracticeReferee referee = (PracticeReferee)scene.Referee;
+				PracticeReferee referee = (PracticeReferee)world.Referee;
 				Assert.True(RugbyGame.IsPracticeMode());
 				Assert.True(PracticeReferee.IsCurrentDrillOfType(PracticeReferee.DrillType.FREEPLAY));
 
@@ -30,13 +31,13 @@ namespace Tests.MatchFlow
 				foreach (var drill in drills)
 				{
 					GameEventManager.Instance.FireEvent(new StartDrill { NewDrillType = drill.Drill });
-					scene.RunUntil(() => referee.State == drill.State);
+					world.RunUntil(() => referee.State == drill.State);
 					Assert.Equal(drill.Drill, referee.CurrentDrillType);
 					Assert.Same(referee.HomeTeam, referee.PossessionTeam);
 				}
 
 				referee.ResetCurrentDrillWithTransition();
-				scene.RunUntil(() => referee.State == Referee.GameState.Kickoff);
+				world.RunUntil(() => referee.State == Referee.GameState.Kickoff);
 				Assert.Equal(PracticeReferee.DrillType.FREEPLAY, referee.CurrentDrillType);
 			}
 		}

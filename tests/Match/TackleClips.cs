@@ -1,7 +1,7 @@
 using PELRILOR.Rugby.Gameplay;
 using UnityEngine;
 
-namespace Tests.Players
+namespace Tests.Match
 {
 	// Tackle clips as the tackle editor records them, in a database a team holds: a front and a
 	// side tackle with their struggle, take-down and escape continuations, a dive tackle, and the
