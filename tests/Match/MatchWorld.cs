@@ -106,7 +106,8 @@ namespace Tests.Match
 			{
 				SerializedDefaults(tunables);
 			}
-			Add<PlayerTextureLoader>("PlayerTextureLoader", loader => Serialize(loader, "playerModel", PlayerModel()));
+			EngineHost.SetAsset("Players/PlayerModel", PlayerModel());
+			Add<PlayerTextureLoader>("PlayerTextureLoader", loader => loader.PlayerModelHigh = loader.PlayerModelMedium = loader.PlayerModelLow = "Players/PlayerModel");
 			Add<AnimationTagCollection>("AnimationTags", Tags);
 			Add<AudioManager>("AudioManager", a =>
 			{
@@ -146,11 +147,21 @@ namespace Tests.Match
 				{
 					eachFrame();
 				}
-				EngineHost.Frame(FrameSeconds);
+				Frame();
 			}
 			if (!done())
 			{
 				throw new TimeoutException("The match did not get there in " + maxFrames + " frames" + (Referee != null ? "; state " + Referee.State : "") + ". Errors: " + ErrorSummary());
+			}
+		}
+
+		// One frame; an error or exception the engine logged in it fails the test.
+		public void Frame()
+		{
+			EngineHost.Frame(FrameSeconds);
+			if (Errors.Count > 0)
+			{
+				throw new InvalidOperationException("The match logged: " + ErrorSummary());
 			}
 		}
 
@@ -163,7 +174,7 @@ namespace Tests.Match
 				{
 					player.BehaviourLogic.WaitForActionsToFinish = true;
 				}
-				EngineHost.Frame(FrameSeconds);
+				Frame();
 			}
 		}
 
@@ -176,6 +187,17 @@ namespace Tests.Match
 			Kick(kicker);
 			RunUntil(() => Referee.State == Referee.GameState.OpenPlay, 60);
 			return kicker;
+		}
+
+		// The team's full back waits where the kick comes down (the clips give no running) and
+		// gathers it, on the full or off the bounce. Gives him.
+		public Player Gather(Team team)
+		{
+			Player fullBack = team.GetPlayerByCurrentRole(PlayerRole.FullBack);
+			Place(fullBack, Ball.GetNextBounce());
+			fullBack.BehaviourLogic.WaitForActionsToFinish = false;
+			RunUntil(() => Ball.HoldingPlayer == fullBack, 300, () => { Catching(fullBack); PickingUp(); });
+			return fullBack;
 		}
 
 		// The kicker's clip reaches the ball: it drops, bounces (drop kicks) and is met.
@@ -369,11 +391,22 @@ namespace Tests.Match
 				panel.AddComponent<TweenAlpha>();
 			}
 			Model(view.radar.PlayerDots.gameObject).AddComponent<MeshFilter>();
+			// The score clock's two card slots of each colour on each side.
+			ScoreClockViewController clock = view.ScoreClock;
+			clock.leftYellowCards = CardSlots(clock, "LeftYellow");
+			clock.leftRedCards = CardSlots(clock, "LeftRed");
+			clock.rightYellowCards = CardSlots(clock, "RightYellow");
+			clock.rightRedCards = CardSlots(clock, "RightRed");
 			FormationMeterManager meters = FrontEndWorld.Fill(FrontEndWorld.Child<FormationMeterManager>(hud.transform, "FormationMeters"));
 			meters.FormationMeter.gameObject.AddComponent<UIPanel>();
 			meters.RuckClock.gameObject.AddComponent<UIPanel>();
 			FrontEndWorld.Fill(FrontEndWorld.Child<ButtonPromptManager>(hud.transform, "ButtonPrompts"));
 			return hud;
+		}
+
+		static UISprite[] CardSlots(Component clock, string name)
+		{
+			return new[] { FrontEndWorld.Child<UISprite>(clock, name + "0"), FrontEndWorld.Child<UISprite>(clock, name + "1") };
 		}
 
 		Team TeamObject(string name, int targetDirection)
@@ -471,7 +504,8 @@ namespace Tests.Match
 		}
 
 		// The transition bars' animator controller (an engine asset), in code: each "Transition"
-		// trigger moves the bars between covering the screen and their start.
+		// trigger moves the bars between covering the screen and their start (not while the
+		// animator is stopped).
 		sealed class TransitionBars : MonoBehaviour
 		{
 			static readonly int Transition = Animator.StringToHash("Transition");
@@ -484,7 +518,7 @@ namespace Tests.Match
 
 			void Update()
 			{
-				if (animator.GetBool(Transition))
+				if (animator.GetBool(Transition) && animator.speed > 0f)
 				{
 					animator.ResetTrigger(Transition);
 					animator.Play(animator.GetCurrentAnimatorStateInfo(0).IsName("OnScreenIdle") ? "StartIdle" : "OnScreenIdle");

@@ -47,14 +47,19 @@ namespace Tests.MatchFlow
 			return team == referee.HomeTeam ? referee.HomeTeamScore : referee.AwayTeamScore;
 		}
 
-		// The stoppage after the clock has run out ends the period.
+		// The period's kick-off is gathered and play goes on until the clock has run out; then the
+		// carrier steps into touch, and that stoppage ends the period.
 		static void PlayOutThePeriod(MatchWorld world)
 		{
-			world.RunUntil(() => world.Referee.MatchClock.InExtraTime, 2000);
-			world.Referee.HandleBallOutOfBounds(true);
+			Referee referee = world.Referee;
+			world.KickOff();
+			Player carrier = world.Gather(referee.PossessionTeam.OtherTeam);
+			world.RunUntil(() => referee.MatchClock.InExtraTime, 1200);
+			MatchWorld.Place(carrier, new Vector3(33f, 0f, carrier.Position.z));
+			world.RunUntil(() => referee.MatchClock.HalfSignaled, 120);
 		}
 
-		[Fact(Skip = "being ported onto MatchWorld")]
+		[Fact]
 		public void KickOffScoresHalvesAndFullTime()
 		{
 			using (MatchWorld world = MatchWorld.Start())
@@ -92,7 +97,7 @@ namespace Tests.MatchFlow
 				Assert.Equal(-attackingDirection, attackers.TargetDirection);
 
 				referee.ResumeFromHalftime();
-				Assert.Equal(Referee.GameState.Kickoff, referee.State);
+				world.RunUntil(() => referee.State == Referee.GameState.Kickoff);
 				Assert.False(referee.MatchClock.IsFirstHalf);
 				PlayOutThePeriod(world);
 				world.RunUntil(() => referee.State == Referee.GameState.Fulltime);
@@ -103,7 +108,7 @@ namespace Tests.MatchFlow
 
 		// A level cup tie with extra time and sudden death plays on after full time, and the
 		// first score in sudden death ends it.
-		[Fact(Skip = "being ported onto MatchWorld")]
+		[Fact]
 		public void LevelCupTieGoesToExtraTimeThenSuddenDeath()
 		{
 			GameSettings settings = new GameSettings { CurrentTieBreakSetting = GameSettings.TieBreakSettings.TIEBREAK_SETTINGS_EXTRA_TIME_PLUS_SUDDEN_DEATH };
@@ -112,7 +117,6 @@ namespace Tests.MatchFlow
 				Referee referee = world.Referee;
 				var extraTimes = world.Record<ExtraTime>();
 				var completes = world.Record<MatchComplete>();
-				world.KickOff();
 				PlayOutThePeriod(world);
 				world.RunUntil(() => referee.State == Referee.GameState.Halftime);
 				referee.ResumeFromHalftime();
@@ -132,6 +136,7 @@ namespace Tests.MatchFlow
 				Assert.False(referee.IsGameOver());
 
 				referee.ResumeFromSecondExtraTime();
+				world.RunUntil(() => referee.State == Referee.GameState.Kickoff);
 				Assert.Equal(MatchClock.MatchState.SuddenDeath, referee.MatchClock.matchState);
 				Team scorers = referee.PossessionTeam;
 				referee.DropGoalDetected(scorers.Players[9], 25);
@@ -205,17 +210,25 @@ namespace Tests.MatchFlow
 
 		// A ball kicked out on the full from outside the 22 comes back to where it was kicked,
 		// and the lineout goes to the other side.
-		[Fact(Skip = "being ported onto MatchWorld")]
+		[Fact]
 		public void OutOfBoundsGivesTheOtherSideTheLineout()
 		{
 			using (MatchWorld world = MatchWorld.Start())
 			{
 				Referee referee = world.Referee;
 				world.KickOff();
-				Team kickers = referee.PossessionTeam;
-				referee.Ball.Position = new Vector3(40, 0, 0);
-				world.RunUntil(() => referee.State == Referee.GameState.PendingLineout || referee.State == Referee.GameState.Lineout);
+				// The kick-off is gathered; the full back kicks for touch from 25 m out of his line.
+				Team kickers = referee.PossessionTeam.OtherTeam;
+				Player kicker = kickers.GetPlayerByCurrentRole(PlayerRole.FullBack);
+				float kickedFrom = -25f * kickers.TargetDirection;
+				MatchWorld.Place(kicker, new Vector3(20f, 0f, kickedFrom));
+				kicker.HoldBall(false);
+				kicker.SetAction(kicker.KickLogic.KickBall(Kicking.KickType.ForTouch));
+				world.Kick(kicker);
+				world.RunUntil(() => referee.State == Referee.GameState.Lineout && referee.Ball.IsHeld, 300);
 				Assert.Same(kickers.OtherTeam, referee.LineoutTeam);
+				Assert.Same(kickers.OtherTeam, referee.Ball.HoldingPlayer.Team);
+				Assert.InRange(referee.Ball.Position.z, kickedFrom - 1.5f, kickedFrom + 1.5f);
 			}
 		}
 
@@ -244,7 +257,7 @@ namespace Tests.MatchFlow
 
 		// Repeated infringements earn a yellow card (the first is let off); the player sits out ten
 		// match minutes. A hard tackle's serious injury takes the player off for a substitute.
-		[Fact(Skip = "being ported onto MatchWorld")]
+		[Fact]
 		public void CardSinBinAndInjurySubstitution()
 		{
 			using (MatchWorld world = MatchWorld.Start())
@@ -277,22 +290,22 @@ namespace Tests.MatchFlow
 		}
 
 		// Frames are recorded during play and the instant replay after a try plays them back.
-		[Fact(Skip = "being ported onto MatchWorld")]
+		[Fact]
 		public void InstantReplayAfterATry()
 		{
 			using (MatchWorld world = MatchWorld.Start())
 			{
 				Referee referee = world.Referee;
 				world.KickOff();
-				Vector3 recorded = new Vector3(3, 0, 10);
-				referee.Ball.Position = recorded;
+				world.Frames(10);
+				Vector3 recorded = referee.Ball.Position;
 				world.Frames(30);
 
 				GroundTheBall(world);
-				world.Frames(5);
-				ReplayManager.Instance.StartPlayback(ReplayManager.PlaybackMode.InstantReplay);
-				Assert.True(ReplayManager.Instance.IsShowingReplay());
-				world.RunUntil(() => referee.Ball.Position == recorded, 300);
+				world.RunUntil(() => ReplayManager.Instance.IsShowingReplay(), 300);
+				float closest = float.MaxValue;
+				world.RunUntil(() => !ReplayManager.Instance.IsShowingReplay(), 300, () => closest = Mathf.Min(closest, Vector3.Distance(referee.Ball.Position, recorded)));
+				Assert.True(closest < 0.5f, "the replayed ball came within " + closest + " m of where it flew");
 			}
 		}
 	}

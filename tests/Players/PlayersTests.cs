@@ -33,7 +33,7 @@ namespace Tests.Players
 			{
 				// The behaviour tree would replace the action (and movement's settings) with its own.
 				player.BehaviourLogic.WaitForActionsToFinish = player.Actions.Count > 0;
-				EngineHost.Frame(MatchWorld.FrameSeconds);
+				world.Frame();
 				foreach (Player other in others)
 				{
 					closest = Mathf.Min(closest, player.Position.DistXZ(other.Position));
@@ -71,7 +71,7 @@ namespace Tests.Players
 			}
 		}
 
-		[Fact(Skip = "being ported onto MatchWorld")]
+		[Fact]
 		public void PlayerRunsToHisTargetAroundTeamMatesAndOpponents()
 		{
 			Referee referee = world.Referee;
@@ -90,7 +90,7 @@ namespace Tests.Players
 			Assert.True(closest > 0.5f, "came within " + closest + " of another player");
 		}
 
-		[Fact(Skip = "being ported onto MatchWorld")]
+		[Fact]
 		public void PassGoesToTheNextPlayerInTheLineAndIsCaught()
 		{
 			Referee referee = world.Referee;
@@ -120,7 +120,7 @@ namespace Tests.Players
 			Assert.Same(receiver, team.Passline.HeadPlayer);
 		}
 
-		[Fact(Skip = "being ported onto MatchWorld")]
+		[Fact]
 		public void TackleIsChosenByAngleAndSpeedAndTheCarrierGoesDown()
 		{
 			Referee referee = world.Referee;
@@ -145,7 +145,7 @@ namespace Tests.Players
 			Assert.True(referee.State == Referee.GameState.Ruck || carrier.TackleLogic.CurrentTacklePlaybackInfo.escaped);
 		}
 
-		[Fact(Skip = "being ported onto MatchWorld")]
+		[Fact]
 		public void KicksAimWhereTheBallComesDownAndThePuntFliesThere()
 		{
 			Referee referee = world.Referee;
@@ -172,7 +172,7 @@ namespace Tests.Players
 			Assert.True(landing.z - kicker.Position.z > 30f && Mathf.Abs(landing.x) < 31.82f, "the punt comes down at " + landing);
 		}
 
-		[Fact(Skip = "being ported onto MatchWorld")]
+		[Fact]
 		public void KickedBallBouncesIsPickedUpAndGoesOutWithItsCarrier()
 		{
 			Referee referee = world.Referee;

@@ -3,13 +3,14 @@ using UnityEngine;
 namespace PELRILOR.Rugby
 {
     /// <summary>
-    /// Switches for trying things out during development, made on first use. The defaults are the
+    /// Switches for trying things out during development, there from the start (the replay manager
+    /// records only the objects that register while they exist). The defaults are the
     /// game as it ships: replays, animator replays and hand IK on, everything else off. The
     /// referee turns player breath and particles on for night matches.
     /// </summary>
     public class DebugFlags
     {
-        private static DebugFlags instance = null;
+        private static DebugFlags instance = new DebugFlags();
 
         public bool EnableReplays = true;
         public bool EnableMecanimReplays = true;

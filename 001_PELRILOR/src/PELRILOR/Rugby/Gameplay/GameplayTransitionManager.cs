@@ -57,6 +57,16 @@ namespace PELRILOR.Rugby.Gameplay
                 return;
             }
 
+            // The transition playing stays first in the queue until it ends. A task asked for again
+            // before it has run (an update asks each frame until then) is not played twice.
+            foreach (GameplayTransition waiting in instance.pending)
+            {
+                if (Equals(waiting.HiddenTask, onHidden))
+                {
+                    return;
+                }
+            }
+
             T transition = new T();
             transition.HiddenTask = onHidden;
             instance.pending.Enqueue(transition);
@@ -83,7 +93,7 @@ namespace PELRILOR.Rugby.Gameplay
         {
             while (pending.Count > 0)
             {
-                GameplayTransition transition = pending.Dequeue();
+                GameplayTransition transition = pending.Peek();
                 CurrentState = GameplayTransitionState.FirstHalf;
                 transition.Awake();
                 GameEventManager.Instance.FireEvent<GameplayTransitionStarted>(new GameplayTransitionStarted());
@@ -92,6 +102,7 @@ namespace PELRILOR.Rugby.Gameplay
 
                 transition.RunHiddenTask();
                 transition.OnDestroy();
+                pending.Dequeue();
                 CurrentState = GameplayTransitionState.None;
                 GameEventManager.Instance.FireEvent<GameplayTransitionComplete>(new GameplayTransitionComplete());
             }

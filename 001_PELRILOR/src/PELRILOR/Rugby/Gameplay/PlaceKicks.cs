@@ -59,20 +59,25 @@ namespace PELRILOR.Rugby.Gameplay
         }
 
         /// <summary>
-        /// After a try the ball goes on the tee at the next action position and the teams line up.
+        /// After a try the ball goes on the tee at the next action position and the teams line up,
+        /// behind a wipe that waits while the try's instant replay plays (the set-up ends it).
         /// A human team places the ball first (PositionBall); the CPU's kicker places it at once.
         /// </summary>
         public void EnterConversionState()
         {
             kickAtGoal = false;
             ConversionState = Referee.ConversionState.Init;
-            Referee.Ball.SetupForConversion(Referee.NextActionPosition);
-            Referee.TeleportToConversionLineup();
-            ConversionState = Referee.ConversionState.Setup;
-            if (!Referee.PossessionTeam.IsHumanControlled)
+            GameplayTransitionManager.StartTransition<DiagonalBarTransition>(() =>
             {
-                ConversionState = Referee.ConversionState.PlaceBall;
-            }
+                Referee.Ball.SetupForConversion(Referee.NextActionPosition);
+                Referee.TeleportToConversionLineup();
+                ConversionState = Referee.ConversionState.Setup;
+                if (!Referee.PossessionTeam.IsHumanControlled)
+                {
+                    ConversionState = Referee.ConversionState.PlaceBall;
+                }
+                GameEventManager.Instance.FireEvent<GameplayTransitionHiddenTaskDone>(new GameplayTransitionHiddenTaskDone());
+            });
         }
 
         /// <summary>
