@@ -17,6 +17,7 @@ namespace Tests.Shared
 			GameObject managers = new GameObject("Managers");
 			try
 			{
+				managers.AddComponent<GameDataManager>();
 				FrontEndDataManager frontEnd = managers.AddComponent<FrontEndDataManager>();
 				GameDatabaseTests.InitGameDatabase();
 				frontEnd.StartCoroutine(frontEnd.LoadTeams());
