@@ -43,7 +43,11 @@ namespace Tests.Data
 			Language.Setup();
 			GameEventManager.CreateInstance();
 			new GameObject("Anchor");
-			new GameObject("Overlay").AddComponent<WidgetOverlayStack>();
+			// The popup's prefab: without it the stack waits for ever at its first popup and shows no second one.
+			GameObject popUp = new GameObject("GenericPopUp");
+			popUp.SetActive(false);
+			Tests.FrontEnd.FrontEndWorld.Fill(popUp.AddComponent<GenericPopUpViewController>()).panelType = ViewController.PanelType.POPUP;
+			new GameObject("Overlay").AddComponent<WidgetOverlayStack>().AddWidgetPrefab(RUGBY_SCREENS.GenericPopUp, popUp);
 			GameObject managers = new GameObject("Managers");
 			managers.AddComponent<GameManager>();
 			managers.AddComponent<GameDataManager>();
