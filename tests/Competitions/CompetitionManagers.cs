@@ -79,19 +79,21 @@ namespace Tests.Competitions
 			Run(Season.CreateCupRoster(FrontEnd.GameMode));
 		}
 
-		// The user's next match played to the given result, as the match leaves it, and the results screen after it.
+		// The user's next match played to the given result, and the results screen after it. The season hub hands the
+		// fixture to the GameManager; at full time the referee hands it the teams' stats and marks the fixture completed
+		// (a shootout score no match code writes, so it is set by hand).
 		public GameData Play(int homeScore, int awayScore, int homeTries = 0, int awayTries = 0, int homeShootout = -1, int awayShootout = -1)
 		{
-			GameData game = Season.FindNextUserMatch();
-			game.SetHomeScore(homeScore);
-			game.SetAwayScore(awayScore);
-			game.SetHomeTriesFor(homeTries);
-			game.SetAwayTriesFor(awayTries);
+			GameManager manager = GameManager.GetInstance();
+			manager.SetGameData(Season.FindNextUserMatch());
+			manager.SetHomeGameStats(new TeamGameStats { TeamScore = homeScore, NumOfTries = homeTries });
+			manager.SetAwayGameStats(new TeamGameStats { TeamScore = awayScore, NumOfTries = awayTries });
+			GameData game = manager.GetGameData();
 			game.HomeShootoutScore = homeShootout;
 			game.AwayShootoutScore = awayShootout;
 			game.Completed = true;
 			// The results screen records it and simulates the games up to the user's next match.
-			Season.UpdateUserPlayedMatch(game);
+			Season.UpdateUserPlayedMatch(manager.GetGameData());
 			Season.SimToUserMatch(false);
 			return game;
 		}

@@ -88,14 +88,28 @@ namespace PELRILOR
             gameOptions = options;
         }
 
+        /// <summary>
+        /// The referee's result for the home side; its score and tries go to the fixture, where
+        /// the season and the results screen read them.
+        /// </summary>
         public void SetHomeGameStats(TeamGameStats stats)
         {
             homeGameStats = stats;
+            if (gameData != null)
+            {
+                gameData.SetHomeScore(stats.TeamScore);
+                gameData.SetHomeTriesFor(stats.NumOfTries);
+            }
         }
 
         public void SetAwayGameStats(TeamGameStats stats)
         {
             awayGameStats = stats;
+            if (gameData != null)
+            {
+                gameData.SetAwayScore(stats.TeamScore);
+                gameData.SetAwayTriesFor(stats.NumOfTries);
+            }
         }
 
         /// <summary>
