@@ -17,7 +17,7 @@ namespace Tests.Competitions
 	{
 		readonly string folder = Path.Combine(Path.GetTempPath(), "competitions-" + Guid.NewGuid());
 		readonly string savedPersistentPath = EngineHost.PersistentDataPath;
-		public readonly GameObject Managers = new GameObject("Managers");
+		public readonly GameObject Managers;
 		public readonly FrontEndDataManager FrontEnd;
 		public readonly SeasonDataManager Season;
 		public readonly List<PELRILOR.Event> Events = new List<PELRILOR.Event>();
@@ -28,6 +28,8 @@ namespace Tests.Competitions
 			EngineHost.PersistentDataPath = folder;
 			Directory.CreateDirectory(folder);
 			GameEventManager.CreateInstance();
+			// Made after the reset: one made before it is destroyed at once, and the managers added to it would outlive the test.
+			Managers = new GameObject("Managers");
 			Managers.AddComponent<GameManager>();
 			Managers.AddComponent<GameDataManager>();
 			FrontEnd = Managers.AddComponent<FrontEndDataManager>();
