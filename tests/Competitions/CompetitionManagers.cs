@@ -17,7 +17,7 @@ namespace Tests.Competitions
 	{
 		readonly string folder = Path.Combine(Path.GetTempPath(), "competitions-" + Guid.NewGuid());
 		readonly string savedPersistentPath = EngineHost.PersistentDataPath;
-		public readonly GameObject Managers = new GameObject("Managers");
+		public readonly GameObject Managers;
 		public readonly FrontEndDataManager FrontEnd;
 		public readonly SeasonDataManager Season;
 		public readonly List<PELRILOR.Event> Events = new List<PELRILOR.Event>();
@@ -25,6 +25,7 @@ namespace Tests.Competitions
 		public CompetitionManagers(FrontEndDataManager.GameModes mode)
 		{
 			EngineHost.Reset();
+			Managers = new GameObject("Managers");
 			EngineHost.PersistentDataPath = folder;
 			Directory.CreateDirectory(folder);
 			GameEventManager.CreateInstance();
