@@ -25,11 +25,10 @@ namespace Tests.Competitions
 		public CompetitionManagers(FrontEndDataManager.GameModes mode)
 		{
 			EngineHost.Reset();
+			Managers = new GameObject("Managers");
 			EngineHost.PersistentDataPath = folder;
 			Directory.CreateDirectory(folder);
 			GameEventManager.CreateInstance();
-			// Made after the reset: one made before it is destroyed at once, and the managers added to it would outlive the test.
-			Managers = new GameObject("Managers");
 			Managers.AddComponent<GameManager>();
 			Managers.AddComponent<GameDataManager>();
 			FrontEnd = Managers.AddComponent<FrontEndDataManager>();
