@@ -197,7 +197,8 @@ namespace UnityEngine
 			return clone;
 		}
 
-		/// <summary>Copies what Unity serializes from each original component to its clone; references into the tree point at the clones.</summary>
+		/// <summary>Copies what Unity serializes from each original component to its clone; references into the tree point at the clones. An engine
+		/// component keeps its own run-time state (its readonly tables: an animator's states and parameters).</summary>
 		internal static void CopyComponentFields(Dictionary<Object, Object> map)
 		{
 			foreach (KeyValuePair<Object, Object> pair in map)
@@ -215,7 +216,7 @@ namespace UnityEngine
 				bool engineType = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo field in t.GetFields(flags))
 				{
-					if (engineType || IsSerialized(field)) field.SetValue(target, CloneValue(field.GetValue(source), map, depth));
+					if ((engineType && !field.IsInitOnly) || IsSerialized(field)) field.SetValue(target, CloneValue(field.GetValue(source), map, depth));
 				}
 			}
 		}

@@ -97,6 +97,9 @@ namespace Tests.Match
 			new GameObject("Pitch") { tag = "Ground" }.AddComponent<Collider>();
 			new GameObject("GoalPostCollider1").transform.position = new Vector3(0f, 0f, FieldConstants.GoalLineZ);
 			new GameObject("GoalPostCollider2").transform.position = new Vector3(0f, 0f, -FieldConstants.GoalLineZ);
+			// The offside lines painted behind a ruck.
+			Model(new GameObject("OffsideLineTop"));
+			Model(new GameObject("OffsideLineBottom"));
 			new GameObject("InGameMenus").AddComponent<InGameMenuManager>();
 			// What the additive scene "Transition04" gives: the diagonal bars and their camera.
 			new GameObject("TransitionBars").AddComponent<TransitionBars>();
@@ -106,7 +109,7 @@ namespace Tests.Match
 			{
 				SerializedDefaults(tunables);
 			}
-			EngineHost.SetAsset("Players/PlayerModel", PlayerModel());
+			EngineHost.SetAsset("Players/PlayerModel", PlayerModel(Prefab("PlayerModel")));
 			Add<PlayerTextureLoader>("PlayerTextureLoader", loader => loader.PlayerModelHigh = loader.PlayerModelMedium = loader.PlayerModelLow = "Players/PlayerModel");
 			Add<AnimationTagCollection>("AnimationTags", Tags);
 			Add<AudioManager>("AudioManager", a =>
@@ -463,10 +466,9 @@ namespace Tests.Match
 
 		// The player model the texture loader hands out (the art's placeholder): an animated body
 		// with the bones the code finds, and a deform root holding the first level of detail with
-		// its shirt.
-		GameObject PlayerModel()
+		// its shirt; built on model.
+		public static GameObject PlayerModel(GameObject model)
 		{
-			GameObject model = Prefab("PlayerModel");
 			model.AddComponent<Animator>();
 			Bone(model.transform, HumanBodyBones.Head, new Vector3(0f, 1.75f, 0f));
 			Bone(model.transform, HumanBodyBones.Chest, new Vector3(0f, 1.3f, 0f));

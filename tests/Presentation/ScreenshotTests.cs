@@ -4,6 +4,7 @@ using System.Linq;
 using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Gameplay;
+using Tests.Match;
 using Tests.AI;
 using UnityEngine;
 using Xunit;
@@ -53,8 +54,8 @@ namespace Tests.Presentation
 			recorderObject.SetActive(false);
 			recorderObject.AddComponent<ScreenshotCreator>();
 			ScreenRecorder recorder = recorderObject.AddComponent<ScreenRecorder>();
-			PresentationMatch.Serialize(recorder, "screenSize", new Vector2(64f, 32f));
-			PresentationMatch.Serialize(recorder, "format", ScreenshotCreator.EncodeFormat.PNG);
+			MatchWorld.Serialize(recorder, "screenSize", new Vector2(64f, 32f));
+			MatchWorld.Serialize(recorder, "format", ScreenshotCreator.EncodeFormat.PNG);
 			recorderObject.SetActive(true);
 			EngineHost.Frame();
 

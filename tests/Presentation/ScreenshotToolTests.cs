@@ -4,6 +4,7 @@ using System.Linq;
 using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Gameplay;
+using Tests.Match;
 using PELRILOR.Rugby.ScreenshotTool;
 using UnityEngine;
 using Xunit;
@@ -47,7 +48,9 @@ namespace Tests.Presentation
 			new GameObject("PlayerAccessories").AddComponent<PlayerAccessories>();
 			GameObject loader = new GameObject("PlayerTextureLoader");
 			loader.SetActive(false);
-			PresentationMatch.Serialize(loader.AddComponent<PlayerTextureLoader>(), "playerModel", PresentationMatch.PlayerModel());
+			GameObject model = MatchWorld.PlayerModel(new GameObject("PlayerModel"));
+			model.SetActive(false);
+			MatchWorld.Serialize(loader.AddComponent<PlayerTextureLoader>(), "playerModel", model);
 			loader.SetActive(true);
 
 			GameObject photo = new GameObject("Photo");

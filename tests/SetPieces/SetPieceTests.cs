@@ -3,6 +3,7 @@ using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
+using Tests.Match;
 using UnityEngine;
 using Xunit;
 
@@ -16,81 +17,105 @@ namespace Tests.SetPieces
 		[Fact]
 		public void ScrumPacksEngagePushAndTheBallComesOutToTheWinnerTurnedOver()
 		{
-			Referee referee = SetPieceMatch.Start();
-			try
+			using (MatchWorld world = MatchWorld.Start())
 			{
+				Referee referee = world.Referee;
+				world.KickOff();
 				Team home = referee.HomeTeam, away = referee.AwayTeam;
 				Scrum scrum = Scrum.GetInstance();
 				ScrumTunables.GetInstance().ChanceForIncidentalCollapse = 0f;
 				scrum.SetupScrum(new Vector3(0f, 0f, 10f), home);
-				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.Scrum);
+				world.RunUntil(() => referee.State == Referee.GameState.Scrum);
+				world.Frame();
 
-				// Both packs bind, eight a side, the home side putting in.
+				// Both packs bind (their players' actions start), eight a side, the home side putting in.
 				Assert.Equal(8, home.Players.Count(p => p.State == Player.PlayerState.ScrumPlayer));
 				Assert.Equal(8, away.Players.Count(p => p.State == Player.PlayerState.ScrumPlayer));
 				Assert.Same(home, referee.PossessionTeam);
 
-				// The feed engages the packs and they push on their stamina.
-				home.ScrumTeam.ScrumFeedBall();
-				referee.Ball.SetHeldOverride(null);
-				referee.Ball.Position = scrum.ScrumPosition;
-				EngineHost.Frame();
+				// The scrum half's clips play their part: the one that readies the feed ends in his
+				// idle, the feed lets the ball go. The feed engages the packs and they push on their
+				// stamina while the ball rolls in to the hookers.
+				Player feeder = home.GetPlayerByCurrentRole(PlayerRole.ScrumHalf);
+				world.RunUntil(() => scrum.AllowScrumHook, 600, () =>
+				{
+					if (feeder.Animator.IsInAnimState(PlayerAnimator.ScrumPrepareToFeedBall))
+					{
+						feeder.Animator.Play(PlayerAnimator.ScrumHalfIdle);
+					}
+					if (feeder.Animator.IsInAnimState(PlayerAnimator.ScrumHalfFeedBall))
+					{
+						feeder.BallReleasedEvent();
+					}
+				});
+				Assert.True(scrum.ScrumBallFed);
 				Assert.Equal(Scrum.ScrumState.Pushing, scrum.State);
-				Assert.True(scrum.AllowScrumHook);
 
 				// The away hooker strikes against the head; the ball comes out at the back of the
 				// pack on top and is turned over if that is the away pack.
 				away.ScrumTeam.HookBall();
-				SetPieceMatch.RunUntil(() => scrum.AllowScrumEnd);
+				world.RunUntil(() => scrum.AllowScrumEnd);
 				Assert.True(home.ScrumTeam.Stamina < 100f && away.ScrumTeam.Stamina < 100f);
 				Team winner = scrum.ClearWinningTeam;
 				Assert.Same(winner, referee.PossessionTeam);
 				Assert.Same(winner, scrum.LastScrumTeamPossession);
 				Assert.True(scrum.AllowScrumHalfPickUp);
 
-				// The winning scrum half plays the ball and the scrum ends in open play.
-				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.OpenPlay);
+				// The winning scrum half plays the ball and the scrum ends in open play. He is put
+				// where the ball comes out (the clips give no running); his pass clip takes the ball
+				// and lets it go.
+				Player scrumHalf = winner.GetPlayerByCurrentRole(PlayerRole.ScrumHalf);
+				world.RunUntil(() => referee.State == Referee.GameState.OpenPlay, 600, () =>
+				{
+					if (scrumHalf.ScrumLogic.ScrumCanGatherBall)
+					{
+						scrumHalf.Position = winner.ScrumTeam.GetScrumHalfPosition();
+					}
+					if (scrumHalf.Animator.GetBool(PlayerAnimator.ScrumHalfPass))
+					{
+						scrumHalf.Animator.ResetTrigger(PlayerAnimator.ScrumHalfPass);
+						scrumHalf.HoldBallEvent();
+					}
+					else if (scrumHalf.HasBall)
+					{
+						scrumHalf.ReleaseBallEvent();
+					}
+				});
+				Assert.Same(winner, world.Ball.HoldingPlayer.Team);
 				Assert.Equal(Scrum.ScrumState.NotInScrum, scrum.State);
-			}
-			finally
-			{
-				SetPieceMatch.End();
 			}
 		}
 
 		[Fact]
 		public void ScrumCollapsedByNoSideIsSetAgainWithTheSamePutIn()
 		{
-			Referee referee = SetPieceMatch.Start();
-			try
+			using (MatchWorld world = MatchWorld.Start())
 			{
+				Referee referee = world.Referee;
 				Team away = referee.AwayTeam;
 				Scrum scrum = Scrum.GetInstance();
 				scrum.SetupScrum(new Vector3(5f, 0f, -20f), away);
-				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.Scrum);
+				world.RunUntil(() => referee.State == Referee.GameState.Scrum);
 
 				// An incidental collapse is nobody's penalty: the referee waits in
 				// ScrumInfringement, then the same side puts in at the same spot.
 				scrum.CollapseScrum(null);
 				Assert.Equal(Scrum.ScrumState.ScrumCollapsed, scrum.State);
-				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.ScrumInfringement);
-				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.Scrum);
+				world.RunUntil(() => referee.State == Referee.GameState.ScrumInfringement);
+				world.RunUntil(() => referee.State == Referee.GameState.Scrum);
 				Assert.Same(away, referee.PossessionTeam);
 				Assert.Equal(new Vector3(5f, 0f, -20f), scrum.ScrumPosition);
 				Assert.Equal(Scrum.ScrumState.NotInScrum, scrum.State);
-			}
-			finally
-			{
-				SetPieceMatch.End();
 			}
 		}
 
 		[Fact]
 		public void RuckPlayersJoinTheClockCountsAndAStealTurnsItOverUntilTheBallIsPickedUp()
 		{
-			Referee referee = SetPieceMatch.Start();
-			try
+			using (MatchWorld world = MatchWorld.Start())
 			{
+				Referee referee = world.Referee;
+				world.KickOff();
 				Team home = referee.HomeTeam, away = referee.AwayTeam;
 				Player tacklee = home.GetPlayerByCurrentRole(PlayerRole.NumberEight);
 				referee.Ball.SetHeldOverride(tacklee);
@@ -99,7 +124,7 @@ namespace Tests.SetPieces
 				Assert.Equal(Referee.GameState.Ruck, referee.State);
 				Assert.Equal(RuckTunables.GetInstance().MinRuckSize, home.RuckTeam.PlayersInRuck);
 				float clock = referee.FormationReferee.RuckHoldPenaltyCounter;
-				SetPieceMatch.RunUntil(() => Ruck.GetInstance().TotalRuckTime > 0.5f);
+				world.RunUntil(() => Ruck.GetInstance().TotalRuckTime > 0.5f);
 				Assert.True(referee.FormationReferee.RuckHoldPenaltyCounter < clock);
 
 				// A full steal meter wins the ball against the head.
@@ -116,18 +141,15 @@ namespace Tests.SetPieces
 				Assert.Equal(0, home.RuckTeam.PlayersInRuck);
 				Assert.Equal(0, away.RuckTeam.PlayersInRuck);
 			}
-			finally
-			{
-				SetPieceMatch.End();
-			}
 		}
 
 		[Fact]
 		public void MaulFormsFromACaughtBallPushesAndEndsAsItsReasonSays()
 		{
-			Referee referee = SetPieceMatch.Start();
-			try
+			using (MatchWorld world = MatchWorld.Start())
 			{
+				Referee referee = world.Referee;
+				world.KickOff();
 				Team home = referee.HomeTeam;
 				Maul.EndMaulReason reason = Maul.EndMaulReason.None;
 				GameEventManager.Instance.AddEventListener<MaulEnded>(e => reason = e.EndReason);
@@ -145,34 +167,30 @@ namespace Tests.SetPieces
 				Assert.True(home.MaulTeam.IsMauling && home.OtherTeam.MaulTeam.IsMauling);
 				Assert.True(home.MaulTeam.PlayersInMaul >= 2);
 
-				SetPieceMatch.RunUntil(() => Maul.GetInstance().AllowMaulPush);
-				SetPieceMatch.RunUntil(() => Maul.GetInstance().TotalMaulTime > 0.5f);
+				world.RunUntil(() => Maul.GetInstance().AllowMaulPush);
+				world.RunUntil(() => Maul.GetInstance().TotalMaulTime > 0.5f);
 				Assert.True(home.MaulTeam.Stamina < MaulTunables.GetInstance().MaxiumEnergy);
 
 				// An incidental collapse, charged to no side, leaves the ball unplayable.
 				Maul.GetInstance().CollapseMaul(null);
 				Assert.Equal(Maul.EndMaulReason.BallUnplayable, reason);
 			}
-			finally
-			{
-				SetPieceMatch.End();
-			}
 		}
 
 		[Fact]
 		public void LineoutThrowToTheCalledJumperIsStolenTappedDownAndEnds()
 		{
-			Referee referee = SetPieceMatch.Start();
-			try
+			using (MatchWorld world = MatchWorld.Start())
 			{
+				Referee referee = world.Referee;
 				Team home = referee.HomeTeam, away = referee.AwayTeam;
 				LineoutCatch caught = null;
 				GameEventManager.Instance.AddEventListener<LineoutCatch>(e => caught = e);
 				referee.LineoutTeam = home;
 				referee.RulesManager.OutOfBoundsHelper.OutOfBoundsPosition = new Vector3(31.82f, 0f, 0f);
 				referee.HandleBallOutOfBounds(false);
-				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.Lineout);
-				EngineHost.RunFrames(5);
+				world.RunUntil(() => referee.State == Referee.GameState.Lineout);
+				world.Frames(5);
 				Assert.Equal(LineoutState.WaitingForThrow, Lineout.GetInstance().State);
 				Assert.Same(home, referee.PossessionTeam);
 
@@ -180,37 +198,33 @@ namespace Tests.SetPieces
 				Player hooker = home.GetPlayerByCurrentRole(PlayerRole.Hooker);
 				home.LineoutTeam.TargetBackThrow();
 				hooker.SetAction(hooker.LineoutLogic.AILineOutThrow(LineoutTeam.LineoutThrowTarget.Back));
-				SetPieceMatch.RunUntil(() => Lineout.GetInstance().HasStartedThrow);
+				world.RunUntil(() => Lineout.GetInstance().HasStartedThrow);
 				hooker.ShouldReleaseBall = true;
-				SetPieceMatch.RunUntil(() => Lineout.GetInstance().State == LineoutState.HasBeenThrown);
+				world.RunUntil(() => Lineout.GetInstance().State == LineoutState.HasBeenThrown);
 
 				// The away back jumper steals it and taps it down to the home scrum half.
 				away.LineoutTeam.TargetBackThrow();
 				Player jumper = away.LineoutTeam.GetPlayerAtFormationIndex(LineoutLogic.BackLineoutIndex);
 				jumper.LineoutLogic.DoLineoutCatch();
-				EngineHost.Frame();
+				world.Frame();
 				Assert.True(caught.IsSteal);
 				Assert.Equal(LineoutState.HasBeenCaughtByFrontPod, Lineout.GetInstance().State);
 				jumper.LineoutCatchPassEvent();
-				EngineHost.Frame();
+				world.Frame();
 				Assert.Equal(LineoutState.HasBeenThrownToScrumHalf, Lineout.GetInstance().State);
 
 				away.GetPlayerByCurrentRole(PlayerRole.ScrumHalf).LineoutLogic.DoLineoutCatch();
-				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.OpenPlay);
+				world.RunUntil(() => referee.State == Referee.GameState.OpenPlay);
 				Assert.Equal(LineoutState.Finished, Lineout.GetInstance().State);
-			}
-			finally
-			{
-				SetPieceMatch.End();
 			}
 		}
 
 		[Fact]
 		public void QuickLineoutCaughtByATeamMateGoesStraightToOpenPlay()
 		{
-			Referee referee = SetPieceMatch.Start();
-			try
+			using (MatchWorld world = MatchWorld.Start())
 			{
+				Referee referee = world.Referee;
 				Team home = referee.HomeTeam;
 				Player taker = home.GetPlayerByCurrentRole(PlayerRole.LeftWing);
 				home.QuickLineoutTaker = taker;
@@ -222,17 +236,13 @@ namespace Tests.SetPieces
 				// Any pass reports the throw; only the quick throw-in counts, once the ball is away.
 				Lineout.GetInstance().StartThrow();
 				taker.ReleaseBall();
-				EngineHost.Frame();
+				world.Frame();
 				Assert.Equal(LineoutState.HasBeenThrown, Lineout.GetInstance().State);
 
 				// A quick lineout has no jumpers: the first catch ends it.
 				home.GetPlayerByCurrentRole(PlayerRole.RightWing).HoldBall(false);
-				SetPieceMatch.RunUntil(() => referee.State == Referee.GameState.OpenPlay);
+				world.RunUntil(() => referee.State == Referee.GameState.OpenPlay);
 				Assert.Equal(LineoutState.Finished, Lineout.GetInstance().State);
-			}
-			finally
-			{
-				SetPieceMatch.End();
 			}
 		}
 	}
