@@ -24,7 +24,7 @@ namespace Tests.MatchFlow
 		}
 
 		// The place kicker goes through his steps and the ball flies over the bar (or wide).
-		static void KickAtGoal(MatchWorld world, bool between)
+		internal static void KickAtGoal(MatchWorld world, bool between)
 		{
 			Referee referee = world.Referee;
 			world.RunUntil(() => referee.ConversionKickState == Referee.ConversionState.PlaceBall ||
@@ -49,7 +49,7 @@ namespace Tests.MatchFlow
 
 		// The period's kick-off is gathered and play goes on until the clock has run out; then the
 		// carrier steps into touch, and that stoppage ends the period.
-		static void PlayOutThePeriod(MatchWorld world)
+		internal static void PlayOutThePeriod(MatchWorld world)
 		{
 			Referee referee = world.Referee;
 			world.KickOff();

@@ -3,6 +3,7 @@ using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using Tests.Match;
+using Tests.MatchFlow;
 using UnityEngine;
 using Xunit;
 
@@ -42,6 +43,17 @@ namespace Tests.Presentation
 				Assert.True(camera.transform.forward.x < 0f);
 				Assert.True(Mathf.Abs(camera.transform.forward.z) < 0.01f);
 
+				// A penalty kick at goal: the camera frames the ball being placed, then the kick,
+				// then follows the ball; after the goal the restart is a kick-off again.
+				var transitions = world.Record<CameraTransition>();
+				referee.RulesManager.InfringementPosition = new Vector3(0f, 0f, 25f * referee.PossessionTeam.TargetDirection);
+				referee.ResetToKickAtGoal(referee.PossessionTeam);
+				world.RunUntil(() => camera.State == BroadcastController.CameraState.Conversion);
+				MatchFlowTests.KickAtGoal(world, true);
+				world.RunUntil(() => camera.State == BroadcastController.CameraState.StoppageKick);
+				Assert.Equal(new[] { CameraTransition.TransitionType.TransitionToConversionSetup, CameraTransition.TransitionType.TransitionToGoalKick,
+					CameraTransition.TransitionType.TransitionToBallKickedAtGoal, CameraTransition.TransitionType.TransitionToKickoff }, transitions.ConvertAll(t => t.Type));
+
 				// The end of the first half (the match clock's signal) swaps ends and pans round the
 				// ground.
 				GameEventManager.Instance.FireEvent(new Halftime());
@@ -50,10 +62,13 @@ namespace Tests.Presentation
 				world.Frame();
 				Assert.Equal(new Vector2(40f, 10f), new Vector2(camera.transform.position.x, camera.transform.position.y));
 
-				// Full time with a winner ends the match on the game-over pans.
+				// The second half played out with a winner: full time ends the match on the
+				// game-over pans.
 				referee.HomeTeamScore = 5;
-				GameEventManager.Instance.FireEvent(new Fulltime());
+				referee.ResumeFromHalftime();
+				MatchFlowTests.PlayOutThePeriod(world);
 				world.RunUntil(() => camera.State == BroadcastController.CameraState.GameOver);
+				Assert.Equal(Referee.GameState.Fulltime, referee.State);
 			}
 		}
 

@@ -143,6 +143,24 @@ namespace Tests.SetPieces
 			}
 		}
 
+		// The animator controller's part in a maul: a player given a slot goes through the slot's
+		// enter clip into its idle; the front of the side in possession comes straight from its catch.
+		static void MaulClips(Referee referee)
+		{
+			foreach (Team team in new[] { referee.HomeTeam, referee.AwayTeam })
+			{
+				foreach (Player player in team.Players)
+				{
+					FormationPlayer slot = team.MaulTeam.GetPlayerInFormation(player);
+					if (slot != null && player.State == Player.PlayerState.MaulPlayer && !player.Animator.IsInMaulingState() &&
+						(player.Animator.IsInEnteringMaulState() || team.HasPossession && slot.Index <= MaulPlayer.RightBindIndex))
+					{
+						player.Animator.Play(slot.IdleAnimation);
+					}
+				}
+			}
+		}
+
 		[Fact]
 		public void MaulFormsFromACaughtBallPushesAndEndsAsItsReasonSays()
 		{
@@ -167,8 +185,8 @@ namespace Tests.SetPieces
 				Assert.True(home.MaulTeam.IsMauling && home.OtherTeam.MaulTeam.IsMauling);
 				Assert.True(home.MaulTeam.PlayersInMaul >= 2);
 
-				world.RunUntil(() => Maul.GetInstance().AllowMaulPush);
-				world.RunUntil(() => Maul.GetInstance().TotalMaulTime > 0.5f);
+				world.RunUntil(() => Maul.GetInstance().AllowMaulPush, 600, () => MaulClips(referee));
+				world.RunUntil(() => Maul.GetInstance().TotalMaulTime > 0.5f, 600, () => MaulClips(referee));
 				Assert.True(home.MaulTeam.Stamina < MaulTunables.GetInstance().MaxiumEnergy);
 
 				// An incidental collapse, charged to no side, leaves the ball unplayable.

@@ -72,6 +72,7 @@ namespace PELRILOR.Rugby.Gameplay
                 Referee.Ball.SetupForConversion(Referee.NextActionPosition);
                 Referee.TeleportToConversionLineup();
                 ConversionState = Referee.ConversionState.Setup;
+                TransitionCamera(CameraTransition.TransitionType.TransitionToConversionSetup);
                 if (!Referee.PossessionTeam.IsHumanControlled)
                 {
                     ConversionState = Referee.ConversionState.PlaceBall;
@@ -90,6 +91,7 @@ namespace PELRILOR.Rugby.Gameplay
             ConversionState = Referee.ConversionState.SetupKickAtGoal;
             Referee.Ball.SetupForConversion(Referee.NextActionPosition);
             Referee.TeleportToKickAtGoal(Referee.NextActionPosition);
+            TransitionCamera(CameraTransition.TransitionType.TransitionToConversionSetup);
         }
 
         public void ExitState()
@@ -111,15 +113,25 @@ namespace PELRILOR.Rugby.Gameplay
                     if (conversionState == Referee.ConversionState.PlaceBall)
                     {
                         ConversionState = Referee.ConversionState.ReadyToKickBall;
+                        TransitionCamera(CameraTransition.TransitionType.TransitionToGoalKick);
                     }
                     break;
                 case PlaceKickSignal.Kicked:
                     if (conversionState == Referee.ConversionState.ReadyToKickBall)
                     {
                         ConversionState = Referee.ConversionState.BallIsKicked;
+                        TransitionCamera(CameraTransition.TransitionType.TransitionToBallKickedAtGoal);
                     }
                     break;
             }
+        }
+
+        /// <summary>
+        /// The TV camera frames each step of the kick: the ball being placed, the kick, the flight.
+        /// </summary>
+        private static void TransitionCamera(CameraTransition.TransitionType type)
+        {
+            GameEventManager.Instance.FireEvent<CameraTransition>(new CameraTransition { Type = type });
         }
 
         private void OnKickAtGoalDecided(bool isGood)
