@@ -98,6 +98,9 @@ namespace Tests.Match
 			new GameObject("GoalPostCollider1").transform.position = new Vector3(0f, 0f, FieldConstants.GoalLineZ);
 			new GameObject("GoalPostCollider2").transform.position = new Vector3(0f, 0f, -FieldConstants.GoalLineZ);
 			new GameObject("InGameMenus").AddComponent<InGameMenuManager>();
+			// The pitch's offside lines, shown at rucks and mauls.
+			Model(new GameObject("OffsideLineTop"));
+			Model(new GameObject("OffsideLineBottom"));
 			// What the additive scene "Transition04" gives: the diagonal bars and their camera.
 			new GameObject("TransitionBars").AddComponent<TransitionBars>();
 			new GameObject("TransitionSceneCamera").AddComponent<Camera>();
@@ -213,11 +216,13 @@ namespace Tests.Match
 			RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.Invalid, 60, hold);
 		}
 
-		// Puts a player on the spot, standing, his own logic held off.
+		// Puts a player on the spot, standing (his animator back in its movement state, which a
+		// clip the stand-in never ends may have left), his own logic held off.
 		public static void Place(Player player, Vector3 position)
 		{
 			player.BehaviourLogic.WaitForActionsToFinish = true;
 			player.ClearActions();
+			player.Animator.Play(PlayerAnimator.MovementState);
 			player.Position = position;
 			player.MovementLogic.Target = position;
 			player.MovementLogic.ForwardSpeed = 0f;
@@ -238,13 +243,16 @@ namespace Tests.Match
 			}
 		}
 
-		// The controller's part in a catch: once the catch is triggered the arms play the catch.
+		// The catch clip's part: once the catch is triggered the arms play the catch, and the right
+		// hand reaches for the catcher's hand target as far as its weight says (the art's IK).
 		public static void Catching(Player catcher)
 		{
 			if (catcher.Animator.GetBool(PlayerAnimator.MaskCatch))
 			{
 				catcher.Animator.Play(PlayerAnimator.MaskedCatchState, (int)PlayerAnimator.Layers.ARMS, 0f);
 			}
+			Transform hand = catcher.RightHand;
+			hand.localPosition = Vector3.Lerp(RightHandRest, hand.parent.InverseTransformPoint(catcher.RightHandTarget), catcher.RightHandWeight);
 		}
 
 		// The events of the type fired from now on.
@@ -267,6 +275,8 @@ namespace Tests.Match
 		{
 			EngineHost.Reset();
 			EngineHost.Frame();
+			// As the process starts: the match scene set these (RugbyGame, the back-end managers).
+			ManagerInitializer.enteredTitleScene = ManagerInitializer.enteredSplashScreens = ManagerInitializer.managersInitialized = false;
 			DatabaseManager.CleanupGameDatabase();
 			DatabaseManager.CleanupProfileDatabase();
 			EngineHost.PersistentDataPath = savedDataPath;
@@ -461,6 +471,8 @@ namespace Tests.Match
 			tag.TimeStamp = time;
 		}
 
+		static readonly Vector3 RightHandRest = new Vector3(0.3f, 1.1f, 0.2f);
+
 		// The player model the texture loader hands out (the art's placeholder): an animated body
 		// with the bones the code finds, and a deform root holding the first level of detail with
 		// its shirt.
@@ -470,7 +482,7 @@ namespace Tests.Match
 			model.AddComponent<Animator>();
 			Bone(model.transform, HumanBodyBones.Head, new Vector3(0f, 1.75f, 0f));
 			Bone(model.transform, HumanBodyBones.Chest, new Vector3(0f, 1.3f, 0f));
-			Bone(model.transform, HumanBodyBones.RightHand, new Vector3(0.3f, 1.1f, 0.2f));
+			Bone(model.transform, HumanBodyBones.RightHand, RightHandRest);
 			Bone(model.transform, HumanBodyBones.LeftHand, new Vector3(-0.3f, 1.1f, 0.2f));
 			Bone(model.transform, HumanBodyBones.RightFoot, new Vector3(0.15f, 0.05f, 0f));
 			Bone(model.transform, HumanBodyBones.LeftFoot, new Vector3(-0.15f, 0.05f, 0f));

@@ -19,8 +19,8 @@ namespace Tests.Players
 			world.Dispose();
 		}
 
-		// Runs the player's action, moving him by his own speed (the clips give no root motion),
-		// and gives the nearest he came to any of the others.
+		// Runs the player's action to its end, moving him by his own speed (the clips give no root
+		// motion), and gives the nearest he came to any of the others.
 		float Run(Player player, System.Collections.IEnumerator action, int frames, params Player[] others)
 		{
 			// As the behaviour logic readies movement for an action, but moving by speed, not clips.
@@ -29,10 +29,10 @@ namespace Tests.Players
 			player.MovementLogic.IgnoreAnimationForMovement = true;
 			player.SetAction(action);
 			float closest = float.MaxValue;
-			for (int i = 0; i < frames; i++)
+			for (int i = 0; i < frames && player.Actions.Count > 0; i++)
 			{
 				// The behaviour tree would replace the action (and movement's settings) with its own.
-				player.BehaviourLogic.WaitForActionsToFinish = player.Actions.Count > 0;
+				player.BehaviourLogic.WaitForActionsToFinish = true;
 				world.Frame();
 				foreach (Player other in others)
 				{
@@ -76,13 +76,15 @@ namespace Tests.Players
 		{
 			Referee referee = world.Referee;
 			world.KickOff();
+			world.Gather(referee.PossessionTeam.OtherTeam);
+			// A channel out wide, clear of the packs where the kick-off left them.
 			Player runner = referee.HomeTeam.GetPlayerByCurrentRole(PlayerRole.InsideCentre);
 			Player teamMate = referee.HomeTeam.GetPlayerByCurrentRole(PlayerRole.OutsideCentre);
 			Player opponent = referee.AwayTeam.GetPlayerByCurrentRole(PlayerRole.InsideCentre);
-			MatchWorld.Place(runner, new Vector3(0f, 0f, -20f));
-			MatchWorld.Place(teamMate, new Vector3(0f, 0f, -15f));
-			MatchWorld.Place(opponent, new Vector3(0.2f, 0f, -10f));
-			Vector3 target = new Vector3(0f, 0f, -2f);
+			MatchWorld.Place(runner, new Vector3(-12f, 0f, -20f));
+			MatchWorld.Place(teamMate, new Vector3(-12f, 0f, -15f));
+			MatchWorld.Place(opponent, new Vector3(-11.8f, 0f, -10f));
+			Vector3 target = new Vector3(-12f, 0f, -2f);
 
 			float closest = Run(runner, runner.MovementLogic.MoveToPointAction(target), 240, teamMate, opponent);
 
@@ -94,13 +96,15 @@ namespace Tests.Players
 		public void PassGoesToTheNextPlayerInTheLineAndIsCaught()
 		{
 			Referee referee = world.Referee;
-			Team team = referee.HomeTeam;
 			world.KickOff();
-			Player passer = team.GetPlayerByCurrentRole(PlayerRole.ScrumHalf);
+			// The full back gathers the kick-off and passes to his left, in a channel clear of the
+			// packs; left is -x for a side attacking +z.
+			Player passer = world.Gather(referee.PossessionTeam.OtherTeam);
+			Team team = passer.Team;
+			int ahead = team.TargetDirection;
 			Player receiver = team.GetPlayerByCurrentRole(PlayerRole.InsideCentre);
-			MatchWorld.Place(passer, new Vector3(0f, 0f, -20f));
-			MatchWorld.Place(receiver, new Vector3(-6f, 0f, -21f));
-			passer.HoldBall(false);
+			MatchWorld.Place(passer, new Vector3(-12f * ahead, 0f, -20f * ahead));
+			MatchWorld.Place(receiver, new Vector3(-18f * ahead, 0f, -21f * ahead));
 			team.Passline.ResetAll();
 			team.Passline.SetHeadPlayer(passer);
 			team.Passline.InsertPasslinePlayer(receiver, team.Passline.HeadIndex);
@@ -125,11 +129,12 @@ namespace Tests.Players
 		{
 			Referee referee = world.Referee;
 			world.KickOff();
-			Player carrier = referee.HomeTeam.GetPlayerByCurrentRole(PlayerRole.FlyHalf);
-			Player tackler = referee.AwayTeam.GetPlayerByCurrentRole(PlayerRole.FlyHalf);
-			MatchWorld.Place(carrier, new Vector3(0f, 0f, 0f));
-			MatchWorld.Place(tackler, new Vector3(0f, 0f, 1f));
-			carrier.HoldBall(false);
+			// The full back who gathers the kick-off is met head on, a metre ahead of him.
+			Player carrier = world.Gather(referee.PossessionTeam.OtherTeam);
+			Player tackler = carrier.Team.OtherTeam.GetPlayerByCurrentRole(PlayerRole.FlyHalf);
+			int ahead = carrier.Team.TargetDirection;
+			MatchWorld.Place(carrier, new Vector3(-12f, 0f, -20f * ahead));
+			MatchWorld.Place(tackler, new Vector3(-12f, 0f, -19f * ahead));
 
 			TacklePlaybackInfo info = tackler.TackleLogic.TackleDB.GetTackleInfo(tackler, carrier);
 
@@ -152,16 +157,18 @@ namespace Tests.Players
 			Player kicker = world.KickOff();
 			Assert.Equal(Kicking.KickType.Kickoff, referee.LastKickType);
 			Assert.False(Kicking.IsMarkEligibleKickType);
-			MatchWorld.Place(kicker, new Vector3(10f, 0f, -20f));
+			// Down the field is the way the kicker's side attacks.
+			int ahead = kicker.Team.TargetDirection;
+			MatchWorld.Place(kicker, new Vector3(10f, 0f, -20f * ahead));
 
 			foreach (Kicking.KickType kick in new[] { Kicking.KickType.Punt, Kicking.KickType.Grubber, Kicking.KickType.Chip, Kicking.KickType.UpUnder, Kicking.KickType.ScrumHalfBox })
 			{
 				Vector3 target = Kicking.GetKickTarget(kick, kicker);
-				Assert.True(Mathf.Abs(target.x) <= 26.82f && target.z > kicker.Position.z, kick + " aims at " + target);
+				Assert.True(Mathf.Abs(target.x) <= 26.82f && (target.z - kicker.Position.z) * ahead > 0f, kick + " aims at " + target);
 			}
 			Vector3 touch = Kicking.GetKickForTouchTargetNoWind(BallTunables.GetInstance().ForTouchKickVelocity, kicker);
-			Assert.True(touch.x > 31.82f && touch.z > kicker.Position.z, "for touch at " + touch);
-			Assert.Equal(new Vector3(0f, 3f, 49.82f), Kicking.GetKickTarget(Kicking.KickType.DropGoal, kicker));
+			Assert.True(touch.x > 31.82f && (touch.z - kicker.Position.z) * ahead > 0f, "for touch at " + touch);
+			Assert.Equal(new Vector3(0f, 3f, 49.82f * ahead), Kicking.GetKickTarget(Kicking.KickType.DropGoal, kicker));
 
 			kicker.HoldBall(false);
 			kicker.SetAction(kicker.KickLogic.KickBall(Kicking.KickType.Punt));
@@ -169,7 +176,7 @@ namespace Tests.Players
 			Assert.Equal(Kicking.KickType.Punt, referee.LastKickType);
 			Assert.True(Kicking.IsMarkEligibleKickType);
 			Vector3 landing = referee.Ball.GetNextBounce();
-			Assert.True(landing.z - kicker.Position.z > 30f && Mathf.Abs(landing.x) < 31.82f, "the punt comes down at " + landing);
+			Assert.True((landing.z - kicker.Position.z) * ahead > 30f && Mathf.Abs(landing.x) < 31.82f, "the punt comes down at " + landing);
 		}
 
 		[Fact]
@@ -178,14 +185,10 @@ namespace Tests.Players
 			Referee referee = world.Referee;
 			Ball ball = referee.Ball;
 			world.KickOff();
-			Player catcher = referee.AwayTeam.GetPlayerByCurrentRole(PlayerRole.FullBack);
-			Vector3 bounce = ball.GetNextBounce();
-			MatchWorld.Place(catcher, bounce + new Vector3(0f, 0f, 2f));
-
 			world.RunUntil(() => ball.HasBounced, 300);
 			Assert.False(Kicking.IsMarkEligibleKickType);
-			world.RunUntil(() => ball.IsHeld, 300, () => world.PickingUp());
-			Player carrier = ball.HoldingPlayer;
+			// Off the bounce, the receiving full back gathers it where it comes down again.
+			Player carrier = world.Gather(referee.PossessionTeam.OtherTeam);
 			Assert.Same(carrier, carrier.Team.Passline.HeadPlayer);
 
 			MatchWorld.Place(carrier, new Vector3(33f, 0f, carrier.Position.z));
