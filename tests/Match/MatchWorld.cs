@@ -97,9 +97,6 @@ namespace Tests.Match
 			new GameObject("Pitch") { tag = "Ground" }.AddComponent<Collider>();
 			new GameObject("GoalPostCollider1").transform.position = new Vector3(0f, 0f, FieldConstants.GoalLineZ);
 			new GameObject("GoalPostCollider2").transform.position = new Vector3(0f, 0f, -FieldConstants.GoalLineZ);
-			// The offside lines painted behind a ruck.
-			Model(new GameObject("OffsideLineTop"));
-			Model(new GameObject("OffsideLineBottom"));
 			new GameObject("InGameMenus").AddComponent<InGameMenuManager>();
 			// The pitch's offside lines, shown at rucks and mauls.
 			Model(new GameObject("OffsideLineTop"));
