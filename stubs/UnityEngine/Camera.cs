@@ -44,9 +44,15 @@ namespace UnityEngine
 		{
 			get
 			{
-				foreach (Camera camera in FindObjectsOfType<Camera>())
-					if (camera.enabled && camera.gameObject.activeInHierarchy && camera.CompareTag("MainCamera"))
-						return camera;
+				foreach (GameObject go in EngineHost.gameObjects)
+				{
+					if (go.tag != "MainCamera" || !go.activeInHierarchy) continue;
+					foreach (Component component in go.components)
+					{
+						Camera camera = component as Camera;
+						if (camera != null && camera.enabled) return camera;
+					}
+				}
 				return null;
 			}
 		}
