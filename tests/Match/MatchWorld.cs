@@ -17,13 +17,16 @@ namespace Tests.Match
 {
 	// A match scene as the game loads it, and the match it starts. The scene holds what the started
 	// code looks up and never makes: the UI sound manager, the back-end ManagerInitializer, the main
-	// camera, the pitch (the "Ground" the ball bounces on), the goal posts, the tunables, the player
-	// accessories, the texture loader with the player model, the animation tags, the audio manager,
-	// the in-game menus, the referee (tagged "Referee") with its teams, ball and prefabs, and
-	// RugbyGame. Prefabs are engine assets: each is built here as the least its prefab file gives
-	// (the gameplay GUI root the initializer loads, the HUD the referee pushes, the indicators, the
-	// player model), kept asleep under an inactive root. The referee starts the match itself; the
-	// test runs frames until a condition holds, and Dispose ends it.
+	// camera with its TV director, the pitch (the "Ground" the ball bounces on) and its offside
+	// lines, the goal posts, the in-game menus, what the "Transition04" scene gives (the wipe's bars
+	// and camera), the tunables, the player accessories, the texture loader, the animation tags, the
+	// audio manager, the referee (tagged "Referee") with its teams, ball and prefabs, and RugbyGame.
+	// The front end has left a friendly of the first two international sides. Prefabs are engine
+	// assets: each is built here as the least its prefab file gives (the gameplay GUI root the
+	// initializer loads, the HUD the referee pushes, the player model, the indicators), asleep under
+	// an inactive root. The referee starts the match itself; a test runs frames until a condition
+	// holds (an error the engine logs fails it at once), plays the parts of the clips the stand-in
+	// has not (a kick meeting the ball, a catch, a pickup), and Dispose ends the match.
 	internal sealed class MatchWorld : IDisposable
 	{
 		public const float FrameSeconds = 1f / 30;
@@ -438,7 +441,6 @@ namespace Tests.Match
 				b.gameObject.AddComponent<Rigidbody>();
 				b.gameObject.AddComponent<Collider>();
 				b.gameObject.AddComponent<MeshRenderer>();
-				Serialize(b, "_cachedTransform", b.transform);
 				Serialize(b, "ballShadow", Model(b.transform));
 				b.BallLandingIndicator = Add<BallLandingIndicator>("BallLandingIndicator", i => Model(i.gameObject));
 				b.BallLandingIndicator.Ball = b;

@@ -269,6 +269,7 @@ namespace PELRILOR.Rugby.Gameplay
         }
         public void Awake()
         {
+            _cachedTransform = transform;
             HoldingPlayer = null;
             IsBeingKicked = false;
             IsBeingPassed = false;
