@@ -305,21 +305,6 @@ namespace Tests.Match
 			return component;
 		}
 
-		// A field the scene sets, as the serializer would.
-		public static void Serialize(object target, string field, object value)
-		{
-			for (Type type = target.GetType(); type != null; type = type.BaseType)
-			{
-				FieldInfo info = type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-				if (info != null)
-				{
-					info.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
 		// The settings objects a scene file holds for a component: every serialized field of a
 		// [Serializable] class, and every element of an array of them, that the code left empty.
 		public static void SerializedDefaults(object target)
@@ -370,11 +355,11 @@ namespace Tests.Match
 				int i = 0;
 				foreach (object pan in (System.Collections.IEnumerable)pans.GetType().GetField("cameraPans", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pans))
 				{
-					Serialize(pan, "panDuration", 1f);
-					Serialize(pan, "startPosition", new Vector3(40f, 10f, -30f + 20f * i));
-					Serialize(pan, "endPosition", new Vector3(40f, 10f, -20f + 20f * i));
-					Serialize(pan, "startRotation", new Vector3(15f, -90f, 0f));
-					Serialize(pan, "endRotation", new Vector3(15f, -90f, 0f));
+					FrontEndWorld.Bind(pan, "panDuration", 1f);
+					FrontEndWorld.Bind(pan, "startPosition", new Vector3(40f, 10f, -30f + 20f * i));
+					FrontEndWorld.Bind(pan, "endPosition", new Vector3(40f, 10f, -20f + 20f * i));
+					FrontEndWorld.Bind(pan, "startRotation", new Vector3(15f, -90f, 0f));
+					FrontEndWorld.Bind(pan, "endRotation", new Vector3(15f, -90f, 0f));
 					i++;
 				}
 			}
@@ -428,8 +413,8 @@ namespace Tests.Match
 			go.SetActive(false);
 			go.AddComponent<TeamJersey>();
 			Team team = go.AddComponent<Team>();
-			Serialize(team, "tackleAnimationDatabse", TackleClips.Database());
-			Serialize(team, "targetDirection", targetDirection);
+			FrontEndWorld.Bind(team, "tackleAnimationDatabse", TackleClips.Database());
+			FrontEndWorld.Bind(team, "targetDirection", targetDirection);
 			go.SetActive(true);
 			return team;
 		}
@@ -441,7 +426,7 @@ namespace Tests.Match
 				b.gameObject.AddComponent<Rigidbody>();
 				b.gameObject.AddComponent<Collider>();
 				b.gameObject.AddComponent<MeshRenderer>();
-				Serialize(b, "ballShadow", Model(b.transform));
+				FrontEndWorld.Bind(b, "ballShadow", Model(b.transform));
 				b.BallLandingIndicator = Add<BallLandingIndicator>("BallLandingIndicator", i => Model(i.gameObject));
 				b.BallLandingIndicator.Ball = b;
 			});
