@@ -157,7 +157,7 @@ namespace Tests.Match
 			}
 			if (!done())
 			{
-				throw new TimeoutException("The match did not get there in " + maxFrames + " frames" + (Referee != null ? "; state " + Referee.State : "") + ". Errors: " + ErrorSummary());
+				throw new TimeoutException("The match did not get there in " + maxFrames + " frames" + (Referee != null ? "; state " + Referee.State : ""));
 			}
 		}
 
@@ -266,8 +266,8 @@ namespace Tests.Match
 			return fired;
 		}
 
-		// The errors logged so far, each cut to its first lines, for a failing assertion to show.
-		public string ErrorSummary()
+		// The errors logged, each cut to its first lines.
+		string ErrorSummary()
 		{
 			return string.Join(" | ", Errors.ConvertAll(e => string.Join(" ", e.Split('\n'), 0, Math.Min(4, e.Split('\n').Length))).ToArray());
 		}

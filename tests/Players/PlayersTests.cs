@@ -118,7 +118,7 @@ namespace Tests.Players
 			passer.ReleaseBallEvent();
 			world.Frames(2, passer);
 			Assert.Same(receiver, referee.Ball.PassInfo.IntendedCatcher);
-			Assert.True(passer != referee.Ball.HoldingPlayer, world.ErrorSummary());
+			Assert.NotSame(passer, referee.Ball.HoldingPlayer);
 
 			world.RunUntil(() => referee.Ball.HoldingPlayer == receiver, 120, () => MatchWorld.Catching(receiver));
 			Assert.Same(receiver, team.Passline.HeadPlayer);
