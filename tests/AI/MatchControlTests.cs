@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using InputLib;
 using PELRILOR;
@@ -6,165 +5,255 @@ using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Gameplay.BehaviourTree;
+using Tests.Match;
 using UnityEngine;
 using Xunit;
 
 namespace Tests.AI
 {
-	// A match as the game scene holds it: a Referee tagged "Referee" with its teams and ball, and
-	// RugbyGame, which makes the ControllerManager; the pads are the engine's joysticks. Waits on
-	// the match classes (Referee, Team, Player and the missing classes they use) being in the build.
-	static class AIMatch
+	// The match's AI and control on MatchWorld: the pads are the engine's joysticks, plugged in
+	// before the referee and RugbyGame (which makes the ControllerManager) wake, and assigned to
+	// the sides in the match settings as the side-select screen leaves them.
+	public class MatchControlTests : System.IDisposable
 	{
 		const string Pad = "Controller (Xbox 360 For Windows)";
 
-		public static Referee Start(params GameSettings.ControllerSettings[] pads)
-		{
-			EngineHost.Reset();
-			GameEventManager.CreateInstance();
-			GameManager gameManager = new GameObject("GameManager").AddComponent<GameManager>();
-			var statuses = new GameSettings.ControllerSettings[GameSettings.MAX_CONTROLLERS];
-			pads.CopyTo(statuses, 0);
-			gameManager.GetGameSettings().SetControllerStatus(statuses);
-			gameManager.IsGameLoaded = true;
-
-			InputLibTests.StartInput(Enumerable.Repeat(Pad, pads.Length).ToArray());
-			GlobalControllerManager.Destroy();
-			GlobalControllerManager.Create();
-			GlobalControllerManager.GetInstance().Init();
-
-			GameObject refereeObject = new GameObject("Referee");
-			refereeObject.tag = "Referee";
-			Referee referee = refereeObject.AddComponent<Referee>();
-			referee.HomeTeam = new GameObject("HomeTeam").AddComponent<Team>();
-			referee.AwayTeam = new GameObject("AwayTeam").AddComponent<Team>();
-			referee.Ball = new GameObject("Ball").AddComponent<Ball>();
-			new GameObject("RugbyGame").AddComponent<RugbyGame>();
-			RunUntil(() => referee.State == Referee.GameState.Kickoff);
-			return referee;
-		}
-
-		public static void RunUntil(System.Func<bool> done, int frames = 1800)
-		{
-			for (int i = 0; i < frames && !done(); i++) EngineHost.Frame();
-		}
-
-		public static void Hold(string input, bool held)
-		{
-			EngineHost.SetButton(input + "_1", held);
-			EngineHost.Frame();
-		}
-	}
-
-	public class MatchControlTests : System.IDisposable
-	{
 		public void Dispose()
 		{
-			GlobalControllerManager.Destroy();
-			PeripheralManager.Destroy();
-			GameEventManager.DestroyInstance();
-			EngineHost.Reset();
+			// No pads for the next test: a device made now finds none.
+			GamePadDeviceFactory.GetInstance().SetDefaultDevice(GamePadDeviceFactory.GetInstance().GamePadDevice.Name);
+			GameInput.Controller = null;
+		}
+
+		static MatchWorld Start(params GameSettings.ControllerSettings[] pads)
+		{
+			GameSettings settings = new GameSettings();
+			var statuses = new GameSettings.ControllerSettings[GameSettings.MAX_CONTROLLERS];
+			pads.CopyTo(statuses, 0);
+			settings.SetControllerStatus(statuses);
+			return MatchWorld.Start(settings, false, world => InputLibTests.StartInput(Enumerable.Repeat(Pad, pads.Length).ToArray()));
+		}
+
+		// A pad button pressed and let go, a frame each.
+		static void Tap(MatchWorld world, string button, int pad = 1)
+		{
+			EngineHost.SetButton(button + "_" + pad, true);
+			world.Frame();
+			EngineHost.SetButton(button + "_" + pad, false);
+			world.Frame();
+		}
+
+		static void Frames(MatchWorld world, int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				world.Frame();
+			}
 		}
 
 		[Fact]
 		public void CpuSearchTakesTheHeaviestChildAtEachStepAndRunsItsAction()
 		{
-			Referee referee = AIMatch.Start();
-			referee.ResetToKickoff(referee.HomeTeam);
-			AIMatch.RunUntil(() => referee.State == Referee.GameState.Kickoff);
-
-			foreach (Player player in referee.HomeTeam.Players.Concat(referee.AwayTeam.Players))
+			using (MatchWorld world = MatchWorld.Start())
 			{
-				BehaviourLogic logic = player.BehaviourLogic;
-				logic.EndBehaviour();
-				logic.FindBehaviour();
-				Root root = logic.BehaviourTree;
-				BehaviourNode parent = root.Tree;
-				foreach (BehaviourNode chosen in root.Chosen)
+				Referee referee = world.Referee;
+				world.RunUntil(() => referee.State == Referee.GameState.Kickoff && world.Ball.HoldingPlayer != null);
+				foreach (Player player in referee.HomeTeam.Players.Concat(referee.AwayTeam.Players))
 				{
-					if (parent.Children != null)
+					BehaviourLogic logic = player.BehaviourLogic;
+					logic.EndBehaviour();
+					logic.FindBehaviour();
+					Root root = logic.BehaviourTree;
+					BehaviourNode parent = root.Tree;
+					foreach (BehaviourNode chosen in root.Chosen)
 					{
-						float best = parent.Children().Where(c => c != null && c.Weight != null).Max(c => c.Weight(root.Context).Weight);
-						Assert.Equal(best, chosen.Weight(root.Context).Weight, 3);
+						if (parent.Children != null)
+						{
+							float best = parent.Children().Where(c => c != null && c.Weight != null).Max(c => c.Weight(root.Context).Weight);
+							Assert.Equal(best, chosen.Weight(root.Context).Weight, 3);
+						}
+						parent = chosen;
 					}
-					parent = chosen;
 				}
+				// The kicker's search finds the kick-off, and its action starts his kick.
+				Player kicker = world.Ball.HoldingPlayer;
+				Assert.Contains(kicker.BehaviourLogic.BehaviourTree.Chosen, node => node.Name == "KickoffTree");
+				world.RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.StartingKick);
 			}
-			Root kicker = referee.HomeTeam.KickoffTaker.BehaviourLogic.BehaviourTree;
-			Assert.Contains(kicker.Chosen, node => node.Name == "KickoffTree");
-			Assert.NotNull(referee.HomeTeam.KickoffTaker.BehaviourLogic.CurrentBehaviourNode);
 		}
 
+		// At a scrum a CPU side takes its attack tactic from the attack tunables for its field
+		// position and the formation, or its defence from the defence tunables; a human side keeps
+		// the tactic it chose. The CPU side calls the kicking play only when its tunables give one.
 		[Fact]
-		public void CpuTeamCallsAKickingPlayOnlyWhenItsTunablesGiveOne()
+		public void CpuTeamsChooseTheirTacticsAndKickingPlayFromTheTunables()
 		{
-			Referee referee = AIMatch.Start(GameSettings.ControllerSettings.AWAY);
-			Team cpu = referee.HomeTeam;
-			referee.ResetToScrum();
-			AIMatch.RunUntil(() => referee.State == Referee.GameState.Scrum);
-			Assert.False(cpu.TacticLogic.HasDecidedOnTactic);
-			Assert.NotEqual(Team.OffensiveTactic.Kick, cpu.OffenseTactic);
+			using (MatchWorld world = Start(GameSettings.ControllerSettings.AWAY))
+			{
+				Referee referee = world.Referee;
+				Team cpu = referee.HomeTeam, human = referee.AwayTeam;
+				world.RunUntil(() => referee.State == Referee.GameState.Kickoff);
+				TunablesManager tunables = TunablesManager.GetInstance();
+				AttackTacticChoiceTunables attack = tunables.GetAttackTacticChoiceTunables(cpu);
+				foreach (var zone in new[] { attack.FormationOwn22, attack.FormationOwnHalf, attack.FormationOpponentHalf, attack.FormationOpponent22 })
+				{
+					zone.Scrum.Expansive = zone.Scrum.PickAndGo = 0f;
+					zone.Scrum.CrashBall = 1f;
+				}
+				DefenseTacticChoiceTunables defence = tunables.GetDefenseTacticChoiceTunables(cpu);
+				foreach (var zone in new[] { defence.Own22, defence.OwnHalf, defence.OpponentHalf, defence.Opponent22 })
+				{
+					zone.Drift = 0f;
+					zone.ManonMan = 1f;
+				}
+				Team.DefensiveTactic humanDefence = human.DefenseTactic;
+				Team.OffensiveTactic humanAttack = human.OffenseTactic;
 
-			AttackTacticChoiceTunables tunables = TunablesManager.GetInstance().GetAttackTacticChoiceTunables(cpu);
-			foreach (var zone in new[] { tunables.KickForTouchOwn22, tunables.KickForTouchOwnHalf, tunables.KickForTouchOpponentHalf, tunables.KickForTouchOpponent22 })
-				foreach (var band in new[] { zone.TimeEarly, zone.TimeMedium, zone.TimeLate, zone.TimeAdded })
-					band.WinningTight = band.WinningClose = band.LosingTight = band.LosingClose = 1f;
-			Assert.True(cpu.TacticLogic.ChooseTacticPlay());
-			Assert.True(cpu.TacticLogic.HasDecidedOnTactic && cpu.TacticLogic.PlayChosen);
-			Assert.Equal(Team.OffensiveTactic.Kick, cpu.OffenseTactic);
-			Assert.True(cpu.GetPlayerByCurrentRole(PlayerRole.ScrumHalf).BehaviourLogic.WaitForActionsToFinish);
+				referee.PossessionTeam = cpu;
+				referee.ResetToScrum();
+				world.RunUntil(() => referee.State == Referee.GameState.Scrum);
+				Assert.Equal(Team.OffensiveTactic.CrashBall, cpu.OffenseTactic);
+				Assert.Equal(humanDefence, human.DefenseTactic);
 
-			// The human side chooses its own play.
-			Assert.False(referee.AwayTeam.TacticLogic.ChooseTacticPlay());
-			Assert.False(referee.AwayTeam.TacticLogic.PlayChosen);
+				// Level scores count as losing tight: the chance of a kick for touch in that band,
+				// with no drop goal.
+				System.Action<float> kickChance = chance =>
+				{
+					foreach (var zone in new[] { attack.KickForTouchOwn22, attack.KickForTouchOwnHalf, attack.KickForTouchOpponentHalf, attack.KickForTouchOpponent22 })
+					{
+						zone.TimeEarly.LosingTight = zone.TimeMedium.LosingTight = zone.TimeLate.LosingTight = zone.TimeAdded.LosingTight = chance;
+					}
+					foreach (var zone in new[] { attack.DropGoalOpponentHalf, attack.DropGoalOpponent22 })
+					{
+						zone.TimeEarly.LosingTight = zone.TimeMedium.LosingTight = zone.TimeLate.LosingTight = zone.TimeAdded.LosingTight = 0f;
+					}
+				};
+				Assert.False(cpu.TacticLogic.HasDecidedOnTactic);
+				kickChance(0f);
+				Assert.False(cpu.TacticLogic.ChooseTacticPlay());
+				Assert.True(cpu.TacticLogic.HasDecidedOnTactic && !cpu.TacticLogic.PlayChosen);
+				kickChance(1f);
+				Assert.True(cpu.TacticLogic.ChooseTacticPlay());
+				Assert.True(cpu.TacticLogic.PlayChosen);
+				Assert.Equal(Team.OffensiveTactic.Kick, cpu.OffenseTactic);
+				Assert.True(cpu.GetPlayerByCurrentRole(PlayerRole.ScrumHalf).BehaviourLogic.WaitForActionsToFinish);
+				Assert.False(human.TacticLogic.ChooseTacticPlay());
+
+				// The scrum ends in open play; at the next the human side puts in.
+				GameEventManager.Instance.FireEvent(new ScrumEnded());
+				referee.PossessionTeam = human;
+				referee.ResetToScrum();
+				world.RunUntil(() => referee.State == Referee.GameState.Scrum);
+				Assert.Equal(Team.DefensiveTactic.ManOnMan, cpu.DefenseTactic);
+				Assert.Equal(humanAttack, human.OffenseTactic);
+			}
+		}
+
+		// A pad on each side plays its player: A charges the kick-off and lets it fly; on the other
+		// side the left stick runs the catcher, a flick of the right stick makes a special move and
+		// the right trigger passes; then A sends a chaser diving at the carrier.
+		[Fact]
+		public void PadsRunKickTacklePassAndMakeSpecialMovesForTheirPlayers()
+		{
+			using (MatchWorld world = Start(GameSettings.ControllerSettings.HOME, GameSettings.ControllerSettings.AWAY))
+			{
+				Referee referee = world.Referee;
+				world.RunUntil(() => referee.State == Referee.GameState.Kickoff && world.Ball.HoldingPlayer != null);
+				Team kickers = referee.PossessionTeam;
+				int kickPad = kickers == referee.HomeTeam ? 1 : 2, catchPad = 3 - kickPad;
+				UserController kickUser = kickers.TeamControllerManager.GetUserController(new SystemControllerIndex(kickPad - 1));
+				Player kicker = world.Ball.HoldingPlayer;
+				Assert.Same(kicker, kickUser.Player);
+				EngineHost.SetButton("button 0_" + kickPad, true);
+				Frames(world, 5);
+				EngineHost.SetButton("button 0_" + kickPad, false);
+				world.RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.StartingKick, 5);
+				world.Kick(kicker);
+				Assert.Same(kicker, world.Ball.KickedBy);
+
+				Player carrier = world.Gather(kickers.OtherTeam);
+				UserController catchUser = carrier.Team.TeamControllerManager.GetUserController(new SystemControllerIndex(catchPad - 1));
+				Assert.Same(carrier, catchUser.Player);
+				EngineHost.SetAxis("X axis_" + catchPad, 1f);
+				Frames(world, 3);
+				Assert.True(Vector3.Angle(Camera.main.transform.right, carrier.MovementLogic.MoveVector) < 1f && carrier.MovementLogic.ForwardSpeed > 0f);
+				EngineHost.SetAxis("X axis_" + catchPad, 0f);
+				world.Frame();
+				EngineHost.SetAxis("4th axis_" + catchPad, 1f);
+				world.Frame();
+				EngineHost.SetAxis("4th axis_" + catchPad, 0f);
+				world.RunUntil(() => carrier.State == Player.PlayerState.SpecialMove, 5);
+
+				// The number 10 takes the ball and passes when the trigger is let go.
+				Player passer = carrier.Team.Players[9];
+				world.Ball.SetHeldOverride(passer);
+				world.Frame();
+				Assert.Same(passer, catchUser.Player);
+				EngineHost.SetAxis("10th axis_" + catchPad, 1f);
+				Frames(world, 3);
+				EngineHost.SetAxis("10th axis_" + catchPad, 0f);
+				world.RunUntil(() => passer.PassCatchLogic.HasPassBeenTriggered, 5);
+
+				// L1 takes the chaser nearest the ball; A dives at the carrier.
+				Player tackler = kickers.Players.Where(p => p.CanBeUserControlled()).OrderBy(p => p.Position.DistXZSqr(passer.Position)).First();
+				MatchWorld.Place(tackler, passer.Position + 2f * (tackler.Position - passer.Position).normalized);
+				Tap(world, "button 4", kickPad);
+				Assert.Same(tackler, kickUser.Player);
+				EngineHost.SetButton("button 0_" + kickPad, true);
+				world.RunUntil(() => tackler.TackleLogic.IsTackling, 5);
+			}
 		}
 
 		[Fact]
 		public void PadSwitchesTheControlledPlayerByButtonAndByStick()
 		{
-			Referee referee = AIMatch.Start(GameSettings.ControllerSettings.HOME);
-			referee.ResetToKickoff(referee.AwayTeam);
-			AIMatch.RunUntil(() => referee.State == Referee.GameState.Kickoff);
-			UserController user = referee.HomeTeam.TeamControllerManager.GetUserController(new SystemControllerIndex(0));
-			Assert.Equal(UserController.ControlState.Kickoff, user.State);
-			Assert.True(user.Player.IsHuman);
+			using (MatchWorld world = Start(GameSettings.ControllerSettings.HOME))
+			{
+				Referee referee = world.Referee;
+				world.KickOff();
+				Team human = referee.HomeTeam;
+				UserController user = human.TeamControllerManager.GetUserController(new SystemControllerIndex(0));
+				Assert.True(user.Player.IsHuman);
 
-			Player closest = referee.HomeTeam.Players.OrderBy(p => p.Position.DistXZSqr(referee.Ball.Position)).First(p => p.CanBeUserControlled());
-			AIMatch.Hold("button 4", true);
-			AIMatch.Hold("button 4", false);
-			Assert.Same(closest, user.Player);
+				// L1 takes the player nearest where the kicked ball comes down.
+				Player closest = human.Players.Where(p => p.CanBeUserControlled()).OrderBy(p => p.Position.DistXZSqr(world.Ball.GetNextBounce())).First();
+				Assert.NotSame(closest, user.Player);
+				Tap(world, "button 4");
+				Assert.Same(closest, user.Player);
 
-			// A flick of the right stick from the centre takes the nearest team-mate that way.
-			Player before = user.Player;
-			EngineHost.SetAxis("4th axis_1", before.Position.x > 0f ? -1f : 1f);
-			AIMatch.RunUntil(() => !ReferenceEquals(user.Player, before), 10);
-			EngineHost.SetAxis("4th axis_1", 0f);
-			Assert.NotSame(before, user.Player);
-			Assert.True(user.Player.IsHuman && !before.IsHuman);
+				// A flick of the right stick from the centre takes the nearest team-mate that way.
+				Player before = user.Player;
+				EngineHost.SetAxis("4th axis_1", before.Position.x > 0f ? -1f : 1f);
+				world.RunUntil(() => !ReferenceEquals(user.Player, before), 10);
+				EngineHost.SetAxis("4th axis_1", 0f);
+				Assert.True(user.Player.IsHuman && !before.IsHuman);
+			}
 		}
 
 		[Fact]
 		public void PadsGoToTheirSidesAreMovedInThePauseMenuAndAnUnpluggedOnePausesForSideSelect()
 		{
-			Referee referee = AIMatch.Start(GameSettings.ControllerSettings.HOME, GameSettings.ControllerSettings.AWAY);
-			TeamControllerManager home = referee.HomeTeam.TeamControllerManager, away = referee.AwayTeam.TeamControllerManager;
-			SystemControllerIndex pad0 = new SystemControllerIndex(0), pad1 = new SystemControllerIndex(1);
-			Assert.True(home.ContainsController(pad0) && away.ContainsController(pad1));
-
-			GameEventManager.Instance.FireEvent(new ControllerAssignmentChanged
+			using (MatchWorld world = Start(GameSettings.ControllerSettings.HOME, GameSettings.ControllerSettings.AWAY))
 			{
-				ControllerStatuses = new[] { GameSettings.ControllerSettings.AWAY, GameSettings.ControllerSettings.AWAY, GameSettings.ControllerSettings.UNASSIGNED, GameSettings.ControllerSettings.UNASSIGNED },
-				NewActiveControllerMap = new[] { pad0, pad1 },
-			});
-			Assert.False(home.IsHumanControlled);
-			Assert.True(away.ContainsController(pad0) && away.ContainsController(pad1));
+				Referee referee = world.Referee;
+				TeamControllerManager home = referee.HomeTeam.TeamControllerManager, away = referee.AwayTeam.TeamControllerManager;
+				SystemControllerIndex pad0 = new SystemControllerIndex(0), pad1 = new SystemControllerIndex(1);
+				Assert.True(home.ContainsController(pad0) && away.ContainsController(pad1));
 
-			var pauses = new List<PauseGameplay>();
-			GameEventManager.Instance.AddEventListener<PauseGameplay>(pauses.Add);
-			EngineHost.SetJoystickNames("Controller (Xbox 360 For Windows)", "");
-			EngineHost.Frame();
-			Assert.False(away.ContainsController(pad1));
-			Assert.True(pauses.Single().ShowSideSelect);
+				GameEventManager.Instance.FireEvent(new ControllerAssignmentChanged
+				{
+					ControllerStatuses = new[] { GameSettings.ControllerSettings.AWAY, GameSettings.ControllerSettings.AWAY, GameSettings.ControllerSettings.UNASSIGNED, GameSettings.ControllerSettings.UNASSIGNED },
+					NewActiveControllerMap = new[] { pad0, pad1 },
+				});
+				Assert.False(home.IsHumanControlled);
+				Assert.True(away.ContainsController(pad0) && away.ContainsController(pad1));
+
+				var pauses = world.Record<PauseGameplay>();
+				EngineHost.SetJoystickNames(Pad, "");
+				world.Frame();
+				Assert.False(away.ContainsController(pad1));
+				Assert.True(pauses.Single().ShowSideSelect);
+			}
 		}
 	}
 }

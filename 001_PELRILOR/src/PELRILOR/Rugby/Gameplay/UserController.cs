@@ -5,8 +5,9 @@ namespace PELRILOR.Rugby.Gameplay
 {
 	/// <summary>
 	/// One human user of a team: the pad (Id), the player it controls, that player's indicator and
-	/// the pad's rumble. ControlState picks the InputController that reads the pad, made the first
-	/// time the state is entered and kept until OnDestroy. A disabled slot reads no input.
+	/// the pad's rumble. ControlState picks the InputController that reads the pad; all of them are
+	/// made at the first state change (when a pad is bound), so each hears the game-state changes
+	/// that set it up, and kept until OnDestroy. A disabled slot reads no input.
 	/// </summary>
 	public class UserController
 	{
@@ -114,13 +115,14 @@ namespace PELRILOR.Rugby.Gameplay
 				activeController.Enabled = false;
 			}
 			State = newState;
-			InputController controller;
-			if (!inputControllers.TryGetValue(newState, out controller))
+			if (inputControllers.Count == 0)
 			{
-				controller = CreateInputController(newState);
-				inputControllers.Add(newState, controller);
+				foreach (ControlState state in System.Enum.GetValues(typeof(ControlState)))
+				{
+					inputControllers.Add(state, CreateInputController(state));
+				}
 			}
-			activeController = controller;
+			activeController = inputControllers[newState];
 			activeController.Enabled = true;
 		}
 
