@@ -1,3 +1,5 @@
+using System.Linq;
+using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Menu;
 using UnityEngine;
@@ -5,7 +7,8 @@ using Xunit;
 
 namespace Tests.FrontEnd
 {
-	// The season's tables: the standings pool by pool, and the players' stats team by team.
+	// The season's tables: the standings pool by pool, the players' stats team by team, the fixtures
+	// and results round by round, and the hub's pool table and leading scorers.
 	public class SeasonTablesTests : System.IDisposable
 	{
 		readonly FrontEndWorld world = new FrontEndWorld();
@@ -13,6 +16,7 @@ namespace Tests.FrontEnd
 		public void Dispose()
 		{
 			world.Dispose();
+			UserManager.DestroyInstance();
 		}
 
 		// The rows a table view binds, each with the parts it fills.
@@ -63,6 +67,58 @@ namespace Tests.FrontEnd
 			Assert.False(string.IsNullOrEmpty(FrontEndWorld.Part<UILabel>(statsTable, "PlayerName").text));
 			world.Press(InputType.r1);
 			Assert.NotEqual(firstTeam, team.text);
+		}
+
+		// Up to the user's second match: the fixtures open on pool A with its results, R1 turns to
+		// pool B; the hub's table shows the user's pool and its scorer rows the leading try scorers.
+		[Fact]
+		public void FixturesResultsPoolTableAndLeadingScorersShowThePlayedRound()
+		{
+			UserManager.CreateInstance();
+			world.DrawWorldCup();
+			SeasonDataManager season = SeasonDataManager.GetInstance();
+			season.SimToUserMatch(true);
+			season.SimToUserMatch(false);
+			FixturesAndResultsViewController fixtures = world.Screen<FixturesAndResultsViewController>(RUGBY_SCREENS.FixturesAndResults);
+			fixtures.fixtureList = Rows<ScrollableFixtureItem>(fixtures, 4);
+			FrontEndWorld.Fill(fixtures);
+
+			world.Push(RUGBY_SCREENS.FixturesAndResults);
+			Widget screen = world.Stack.GetPanelInStack(RUGBY_SCREENS.FixturesAndResults);
+			ScrollableFixtureItem first = screen.GetComponent<FixturesAndResultsViewController>().fixtureList[0];
+			SeasonData seasonData = season.GetSeasonData();
+			GameData[] poolGames = season.GetScheduledGameList().Where(g => g.IsSeasonGame() && g.HomeTeam != null && g.AwayTeam != null).OrderBy(g => g.Date).ToArray();
+			GameData firstA = poolGames.First(g => seasonData.GetPoolLetterForTeam(g.HomeTeam.Name) == 'A');
+			Assert.Equal(firstA.HomeTeam.GetTeamName(), first.HomeTeam.text);
+			Assert.Equal(firstA.AwayTeam.GetTeamName(), first.AwayTeam.text);
+			Assert.Equal(firstA.HomeScore + " - " + firstA.AwayScore, first.Result.text);
+			Assert.True(firstA.Completed);
+			world.Press(InputType.r1);
+			Assert.Equal(poolGames.First(g => seasonData.GetPoolLetterForTeam(g.HomeTeam.Name) == 'B').HomeTeam.GetTeamName(), first.HomeTeam.text);
+			world.Stack.PopPanel(RUGBY_SCREENS.FixturesAndResults);
+			FrontEndWorld.Frames();
+
+			SeasonHubViewController hub = world.Screen<SeasonHubViewController>(RUGBY_SCREENS.SeasonHub);
+			hub.LeagueTablePanel = FrontEndWorld.Child<LeagueStatsPanel>(hub, "LeagueTable");
+			hub.LeagueTablePanel.LeagueStatsList = Rows<LeagueStatsViewController>(hub.LeagueTablePanel, 5);
+			FrontEndWorld.Fill(hub.LeagueTablePanel);
+			hub.LeadingScorerList = Rows<LeadingScorerViewController>(hub, 6);
+			FrontEndWorld.Fill(hub);
+			world.LoadingScreen();
+			world.PopUp();
+			world.Placeholder(RUGBY_SCREENS.HelpBar, ViewController.PanelType.SCREEN);
+			world.Placeholder(RUGBY_SCREENS.Background, ViewController.PanelType.BACKGROUND);
+			world.Push(RUGBY_SCREENS.SeasonHub);
+			Widget live = world.Stack.GetPanelInStack(RUGBY_SCREENS.SeasonHub);
+			GameData userGame = season.FindNextUserMatch();
+			TeamData userTeam = userGame.IsHomeTeamHumanControlled ? userGame.HomeTeam : userGame.AwayTeam;
+			TeamScore leader = season.GetPoolStandings(userTeam.id)[0];
+			Assert.Equal(leader.TeamName.ToUpper(), FrontEndWorld.Part<UILabel>(live.GetComponent<SeasonHubViewController>().LeagueTablePanel, "TeamName").text);
+			var tryScorers = season.GetLeadingTryScorers(6);
+			Assert.NotEmpty(tryScorers);
+			LeadingScorerViewController top = live.GetComponent<SeasonHubViewController>().LeadingScorerList[0];
+			Assert.Equal(tryScorers[0].PlayerName.ToUpper(), FrontEndWorld.Part<UILabel>(top, "PlayerName").text);
+			Assert.Equal(tryScorers[0].Tries.ToString(), FrontEndWorld.Part<UILabel>(top, "Points").text);
 		}
 	}
 }
