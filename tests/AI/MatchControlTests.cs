@@ -20,12 +20,17 @@ namespace Tests.AI
 
 		public void Dispose()
 		{
-			// No pads for the next test: a device made now finds none.
+			Unplug();
+		}
+
+		// No pads for the next test: a device made now finds none.
+		internal static void Unplug()
+		{
 			GamePadDeviceFactory.GetInstance().SetDefaultDevice(GamePadDeviceFactory.GetInstance().GamePadDevice.Name);
 			GameInput.Controller = null;
 		}
 
-		static MatchWorld Start(params GameSettings.ControllerSettings[] pads)
+		internal static MatchWorld Start(params GameSettings.ControllerSettings[] pads)
 		{
 			GameSettings settings = new GameSettings();
 			var statuses = new GameSettings.ControllerSettings[GameSettings.MAX_CONTROLLERS];
@@ -35,7 +40,7 @@ namespace Tests.AI
 		}
 
 		// A pad button pressed and let go, a frame each.
-		static void Tap(MatchWorld world, string button, int pad = 1)
+		internal static void Tap(MatchWorld world, string button, int pad = 1)
 		{
 			EngineHost.SetButton(button + "_" + pad, true);
 			world.Frame();
@@ -43,7 +48,7 @@ namespace Tests.AI
 			world.Frame();
 		}
 
-		static void Frames(MatchWorld world, int count)
+		internal static void Frames(MatchWorld world, int count)
 		{
 			for (int i = 0; i < count; i++)
 			{

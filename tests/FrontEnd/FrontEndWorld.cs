@@ -53,6 +53,15 @@ namespace Tests.FrontEnd
 			Object.DontDestroyOnLoad(prefabs);
 		}
 
+		// Screen prefabs for the stack of a scene made elsewhere (a match); nothing is reset, and
+		// the scene's own end takes them away.
+		public FrontEndWorld(WidgetOverlayStack stack)
+		{
+			Stack = stack;
+			prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+		}
+
 		public void Dispose()
 		{
 			GenericPopUpViewController.ClearMessageQueue();
