@@ -104,5 +104,49 @@ namespace Tests.FrontEnd
 				Assert.True(yellows[0].enabled);
 			}
 		}
+
+		static bool Shown(FrontEndWorld menus, HalfTimeMenuOptionData.HalfTimeMenuButtonType option)
+		{
+			return menus.Stack.GetPanelInStack(RUGBY_SCREENS.Pause).GetComponent<HalfTimeMenuViewController>().Buttons.Single(b => b.Type == option).gameObject.activeSelf;
+		}
+
+		// Start on the pad opens the pause menu with every option and B resumes; at half time the
+		// menu comes up without tutorial and restart, its select-sides option opens the side
+		// selection, which A leaves back to the menu, and resume starts the second half.
+		[Fact]
+		public void PauseHalfTimeAndSelectSidesMenus()
+		{
+			using (MatchWorld world = MatchControlTests.Start(GameSettings.ControllerSettings.HOME))
+			{
+				Referee referee = world.Referee;
+				FrontEndWorld menus = Menus();
+				world.RunUntil(() => referee.State == Referee.GameState.Kickoff && world.Ball.IsHeld);
+				MatchControlTests.Tap(world, "button 7");
+				world.RunUntil(() => menus.Stack.GetTopScreen() == RUGBY_SCREENS.Pause);
+				Assert.True(Shown(menus, HalfTimeMenuOptionData.HalfTimeMenuButtonType.TUTORIAL) && Shown(menus, HalfTimeMenuOptionData.HalfTimeMenuButtonType.RESTART_MATCH));
+				Assert.True(menus.Stack.IsPanelInStack(RUGBY_SCREENS.BackEndScrim) && menus.Stack.IsPanelInStack(RUGBY_SCREENS.HelpBar));
+				var resumes = world.Record<ResumeGameplay>();
+				menus.Press(InputType.bButton);
+				Assert.Single(resumes);
+				Assert.False(menus.Stack.IsPanelInStack(RUGBY_SCREENS.Pause) || menus.Stack.IsPanelInStack(RUGBY_SCREENS.BackEndScrim));
+
+				// The kick-off is gathered and play goes on past the half; the carrier steps into touch.
+				world.KickOff();
+				Player carrier = world.Gather(referee.PossessionTeam.OtherTeam);
+				world.RunUntil(() => referee.MatchClock.InExtraTime, 1200);
+				MatchWorld.Place(carrier, new Vector3(33f, 0f, carrier.Position.z));
+				world.RunUntil(() => referee.State == Referee.GameState.Halftime, 300);
+				world.RunUntil(() => menus.Stack.GetTopScreen() == RUGBY_SCREENS.Pause, 300);
+				Assert.False(Shown(menus, HalfTimeMenuOptionData.HalfTimeMenuButtonType.TUTORIAL) || Shown(menus, HalfTimeMenuOptionData.HalfTimeMenuButtonType.RESTART_MATCH));
+				menus.Choose(RUGBY_SCREENS.Pause, HalfTimeMenuOptionData.HalfTimeMenuButtonType.SELECT_SIDES.ToString());
+				world.RunUntil(() => menus.Stack.GetTopScreen() == RUGBY_SCREENS.SelectSides, 60);
+				Assert.False(menus.Stack.IsPanelInStack(RUGBY_SCREENS.Pause));
+				menus.Press(InputType.aButton);
+				world.RunUntil(() => menus.Stack.GetTopScreen() == RUGBY_SCREENS.Pause, 60);
+				Assert.False(menus.Stack.IsPanelInStack(RUGBY_SCREENS.SelectSides));
+				menus.Choose(RUGBY_SCREENS.Pause, HalfTimeMenuOptionData.HalfTimeMenuButtonType.RESUME.ToString());
+				world.RunUntil(() => referee.State == Referee.GameState.Kickoff && !referee.MatchClock.IsFirstHalf, 300);
+			}
+		}
 	}
 }
