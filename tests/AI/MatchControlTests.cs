@@ -5,6 +5,8 @@ using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Gameplay.BehaviourTree;
+using PELRILOR.Rugby.Menu;
+using Tests.FrontEnd;
 using Tests.Match;
 using UnityEngine;
 using Xunit;
@@ -235,29 +237,41 @@ namespace Tests.AI
 			}
 		}
 
+		// The pads go to the sides the match settings give them. In the pause menu's side
+		// selection the second pad moves its icon from away to home; confirmed, both play home.
+		// Unplugged mid-match, a pad's loss brings up the side selection with its message.
 		[Fact]
-		public void PadsGoToTheirSidesAreMovedInThePauseMenuAndAnUnpluggedOnePausesForSideSelect()
+		public void PadsGoToTheirSidesAreMovedInThePauseMenuAndAnUnpluggedOneBringsUpItsMessage()
 		{
 			using (MatchWorld world = Start(GameSettings.ControllerSettings.HOME, GameSettings.ControllerSettings.AWAY))
 			{
 				Referee referee = world.Referee;
+				FrontEndWorld menus = InMatchTests.Menus();
 				TeamControllerManager home = referee.HomeTeam.TeamControllerManager, away = referee.AwayTeam.TeamControllerManager;
 				SystemControllerIndex pad0 = new SystemControllerIndex(0), pad1 = new SystemControllerIndex(1);
+				world.RunUntil(() => referee.State == Referee.GameState.Kickoff);
 				Assert.True(home.ContainsController(pad0) && away.ContainsController(pad1));
 
-				GameEventManager.Instance.FireEvent(new ControllerAssignmentChanged
-				{
-					ControllerStatuses = new[] { GameSettings.ControllerSettings.AWAY, GameSettings.ControllerSettings.AWAY, GameSettings.ControllerSettings.UNASSIGNED, GameSettings.ControllerSettings.UNASSIGNED },
-					NewActiveControllerMap = new[] { pad0, pad1 },
-				});
-				Assert.False(home.IsHumanControlled);
-				Assert.True(away.ContainsController(pad0) && away.ContainsController(pad1));
-
-				var pauses = world.Record<PauseGameplay>();
-				EngineHost.SetJoystickNames(Pad, "");
+				Tap(world, "button 7");
+				world.RunUntil(() => menus.Stack.GetTopScreen() == RUGBY_SCREENS.Pause);
+				menus.Choose(RUGBY_SCREENS.Pause, HalfTimeMenuOptionData.HalfTimeMenuButtonType.SELECT_SIDES.ToString());
+				world.RunUntil(() => menus.Stack.GetTopScreen() == RUGBY_SCREENS.SelectSides, 60);
+				menus.Stack.GUIControl.SendInput(new InputData { type = InputType.dPad, axis = new Vector2(-1f, 0f), oldAxis = Vector2.zero, controllerId = 1 });
 				world.Frame();
-				Assert.False(away.ContainsController(pad1));
-				Assert.True(pauses.Single().ShowSideSelect);
+				menus.Stack.GUIControl.SendInput(new InputData { type = InputType.dPad, axis = new Vector2(-1f, 0f), oldAxis = Vector2.zero, controllerId = 1 });
+				world.Frame();
+				menus.Press(InputType.aButton, 1);
+				Assert.True(home.ContainsController(pad0) && home.ContainsController(pad1));
+				Assert.False(away.IsHumanControlled);
+				Assert.Equal(GameSettings.ControllerSettings.HOME, GameManager.GetInstance().GetGameSettings().GetControllerStatus()[1]);
+				menus.Press(InputType.bButton);
+				Assert.False(menus.Stack.IsPanelInStack(RUGBY_SCREENS.Pause));
+
+				EngineHost.SetJoystickNames(Pad, "");
+				world.RunUntil(() => GenericPopUpViewController.IsPopupShowing("STR_POPUP_CONTROLLERDISCONNECT"), 60);
+				Assert.False(home.ContainsController(pad1));
+				Assert.True(menus.Stack.IsPanelInStack(RUGBY_SCREENS.SelectSides));
+				Assert.Equal(LocalizedTextObject.GetLocalizedText("STR_POPUP_CONTROLLERDISCONNECT", "2"), menus.Top<GenericPopUpViewController>().TitleLabel.text);
 			}
 		}
 	}
