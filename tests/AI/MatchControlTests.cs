@@ -91,7 +91,8 @@ namespace Tests.AI
 
 		// At a scrum a CPU side takes its attack tactic from the attack tunables for its field
 		// position and the formation, or its defence from the defence tunables; a human side keeps
-		// the tactic it chose. The CPU side calls the kicking play only when its tunables give one.
+		// the tactic it chose. The CPU side calls the kicking play only when its tunables give one,
+		// and at a lineout takes the lineout's weights.
 		[Fact]
 		public void CpuTeamsChooseTheirTacticsAndKickingPlayFromTheTunables()
 		{
@@ -153,6 +154,19 @@ namespace Tests.AI
 				world.RunUntil(() => referee.State == Referee.GameState.Scrum);
 				Assert.Equal(Team.DefensiveTactic.ManOnMan, cpu.DefenseTactic);
 				Assert.Equal(humanAttack, human.OffenseTactic);
+
+				// At its lineout the CPU side takes the lineout weights.
+				foreach (var zone in new[] { attack.FormationOwn22, attack.FormationOwnHalf, attack.FormationOpponentHalf, attack.FormationOpponent22 })
+				{
+					zone.Lineout.Expansive = zone.Lineout.CrashBall = 0f;
+					zone.Lineout.PickAndGo = 1f;
+				}
+				GameEventManager.Instance.FireEvent(new ScrumEnded());
+				referee.LineoutTeam = cpu;
+				referee.ResetToLineout();
+				world.RunUntil(() => referee.State == Referee.GameState.Lineout && world.Ball.HoldingPlayer != null);
+				Assert.Same(cpu, referee.PossessionTeam);
+				Assert.Equal(Team.OffensiveTactic.PickAndGo, cpu.OffenseTactic);
 			}
 		}
 
