@@ -58,6 +58,30 @@ namespace Tests.AI
 			}
 		}
 
+		// Each CPU player searches the tree anew: at every step the child taken weighs the most.
+		static void SearchesTakeTheHeaviestChild(Referee referee)
+		{
+			foreach (Player player in referee.HomeTeam.Players.Concat(referee.AwayTeam.Players))
+			{
+				BehaviourLogic logic = player.BehaviourLogic;
+				logic.EndBehaviour();
+				logic.FindBehaviour();
+				Root root = logic.BehaviourTree;
+				BehaviourNode parent = root.Tree;
+				foreach (BehaviourNode chosen in root.Chosen)
+				{
+					if (parent.Children != null)
+					{
+						float best = parent.Children().Where(c => c != null && c.Weight != null).Max(c => c.Weight(root.Context).Weight);
+						Assert.Equal(best, chosen.Weight(root.Context).Weight, 3);
+					}
+					parent = chosen;
+				}
+			}
+		}
+
+		// At the kick-off (the kicker, the chasers and the receivers) and in open play after the
+		// kick is gathered (the carrier, his support, the defence).
 		[Fact]
 		public void CpuSearchTakesTheHeaviestChildAtEachStepAndRunsItsAction()
 		{
@@ -65,27 +89,14 @@ namespace Tests.AI
 			{
 				Referee referee = world.Referee;
 				world.RunUntil(() => referee.State == Referee.GameState.Kickoff && world.Ball.HoldingPlayer != null);
-				foreach (Player player in referee.HomeTeam.Players.Concat(referee.AwayTeam.Players))
-				{
-					BehaviourLogic logic = player.BehaviourLogic;
-					logic.EndBehaviour();
-					logic.FindBehaviour();
-					Root root = logic.BehaviourTree;
-					BehaviourNode parent = root.Tree;
-					foreach (BehaviourNode chosen in root.Chosen)
-					{
-						if (parent.Children != null)
-						{
-							float best = parent.Children().Where(c => c != null && c.Weight != null).Max(c => c.Weight(root.Context).Weight);
-							Assert.Equal(best, chosen.Weight(root.Context).Weight, 3);
-						}
-						parent = chosen;
-					}
-				}
+				SearchesTakeTheHeaviestChild(referee);
 				// The kicker's search finds the kick-off, and its action starts his kick.
 				Player kicker = world.Ball.HoldingPlayer;
 				Assert.Contains(kicker.BehaviourLogic.BehaviourTree.Chosen, node => node.Name == "KickoffTree");
-				world.RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.StartingKick);
+				world.Kick(kicker);
+				world.RunUntil(() => referee.State == Referee.GameState.OpenPlay, 60);
+				world.Gather(referee.PossessionTeam.OtherTeam);
+				SearchesTakeTheHeaviestChild(referee);
 			}
 		}
 
