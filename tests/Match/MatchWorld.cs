@@ -78,7 +78,7 @@ namespace Tests.Match
 			prefabs.SetActive(false);
 			EngineHost.SetAsset("GUIPrefabs/StaticGameplay", GuiRoot());
 
-			Add<UiSfxManager>("UiSfxManager", sfx => Serialize(sfx, "audioPlayer", sfx.gameObject.AddComponent<AudioPlayer>()));
+			Add<UiSfxManager>("UiSfxManager", sfx => FrontEndWorld.Bind(sfx, "audioPlayer", sfx.gameObject.AddComponent<AudioPlayer>()));
 			Add<ManagerInitializer>("BackendManagers", m => m.GameArea = ManagerInitializer.Area.BackendOnly);
 			EngineHost.SetAsset(WidgetOverlayStack.GetInstance().GetResourcePath(RUGBY_SCREENS.GameHud), Hud());
 			// As the front end leaves it: the profile and roster loaded, a friendly (or a training

@@ -54,8 +54,8 @@ namespace Tests.Presentation
 			recorderObject.SetActive(false);
 			recorderObject.AddComponent<ScreenshotCreator>();
 			ScreenRecorder recorder = recorderObject.AddComponent<ScreenRecorder>();
-			MatchWorld.Serialize(recorder, "screenSize", new Vector2(64f, 32f));
-			MatchWorld.Serialize(recorder, "format", ScreenshotCreator.EncodeFormat.PNG);
+			Tests.FrontEnd.FrontEndWorld.Bind(recorder, "screenSize", new Vector2(64f, 32f));
+			Tests.FrontEnd.FrontEndWorld.Bind(recorder, "format", ScreenshotCreator.EncodeFormat.PNG);
 			recorderObject.SetActive(true);
 			EngineHost.Frame();
 

@@ -50,7 +50,7 @@ namespace Tests.Presentation
 			loader.SetActive(false);
 			GameObject model = MatchWorld.PlayerModel(new GameObject("PlayerModel"));
 			model.SetActive(false);
-			MatchWorld.Serialize(loader.AddComponent<PlayerTextureLoader>(), "playerModel", model);
+			Tests.FrontEnd.FrontEndWorld.Bind(loader.AddComponent<PlayerTextureLoader>(), "playerModel", model);
 			loader.SetActive(true);
 
 			GameObject photo = new GameObject("Photo");
