@@ -58,17 +58,17 @@ namespace Tests.AI
 			}
 		}
 
-		// Each CPU player searches the tree anew: at every step the child taken weighs the most.
+		// Each CPU player searches the tree as it stands (before any behaviour found starts): at
+		// every step the child taken weighs the most.
 		static void SearchesTakeTheHeaviestChild(Referee referee)
 		{
 			foreach (Player player in referee.HomeTeam.Players.Concat(referee.AwayTeam.Players))
 			{
-				BehaviourLogic logic = player.BehaviourLogic;
-				logic.EndBehaviour();
-				logic.FindBehaviour();
-				Root root = logic.BehaviourTree;
+				Root root = player.BehaviourLogic.BehaviourTree;
+				WeightResult.ResetCache();
+				Assert.NotNull(root.FindBestBehaviour());
 				BehaviourNode parent = root.Tree;
-				foreach (BehaviourNode chosen in root.Chosen)
+				foreach (BehaviourNode chosen in root.Recent)
 				{
 					if (parent.Children != null)
 					{
@@ -90,9 +90,9 @@ namespace Tests.AI
 				Referee referee = world.Referee;
 				world.RunUntil(() => referee.State == Referee.GameState.Kickoff && world.Ball.HoldingPlayer != null);
 				SearchesTakeTheHeaviestChild(referee);
-				// The kicker's search finds the kick-off, and its action starts his kick.
+				// The kicker's search finds the kick-off, and the game runs it: its action starts his kick.
 				Player kicker = world.Ball.HoldingPlayer;
-				Assert.Contains(kicker.BehaviourLogic.BehaviourTree.Chosen, node => node.Name == "KickoffTree");
+				Assert.Contains(kicker.BehaviourLogic.BehaviourTree.Recent, node => node.Name == "KickoffTree");
 				world.Kick(kicker);
 				world.RunUntil(() => referee.State == Referee.GameState.OpenPlay, 60);
 				world.Gather(referee.PossessionTeam.OtherTeam);
