@@ -53,8 +53,6 @@ namespace UnityEngine
 			this.routine = routine;
 		}
 
-		internal static int RunningCount { get { return running.Count; } }
-
 		internal static bool AnyRunning(MonoBehaviour owner) { return running.Any(c => ReferenceEquals(c.owner, owner)); }
 
 		/// <summary>Runs the routine to its first yield at once.</summary>

@@ -36,9 +36,6 @@ namespace UnityEngine
 		/// <summary>Every LoadLevelAsync / LoadLevelAdditiveAsync request, in order: "LoadLevelAsync Title".</summary>
 		public static IList<string> LevelRequests { get { return levelRequests.AsReadOnly(); } }
 
-		/// <summary>Coroutines started and not ended (one waiting on a stopped coroutine counts).</summary>
-		public static int RunningCoroutineCount { get { return Coroutine.RunningCount; } }
-
 		public static bool HasRunningCoroutines(MonoBehaviour behaviour) { return Coroutine.AnyRunning(behaviour); }
 
 		/// <summary>An engine asset (a prefab...) that Resources.Load finds at the path, as the project's asset files would give it; Reset
