@@ -52,7 +52,7 @@ namespace UnityEngine
 		internal static event Action<float> AnimationHook;
 
 		/// <summary>One frame: Starts, fixed steps (FixedUpdate), Update, coroutines, animation, LateUpdate, deferred destroys,
-		/// OnGUI (Layout, any MouseDown fed this frame, Repaint), end-of-frame coroutines, scene loads, destroys.</summary>
+		/// OnGUI (Layout, Repaint), end-of-frame coroutines, scene loads, destroys.</summary>
 		public static void Frame(float seconds = 1f / 60)
 		{
 			Time.frameCount++;
@@ -130,28 +130,12 @@ namespace UnityEngine
 			if (held ? Input.keys.Add(key) : Input.keys.Remove(key)) (held ? Input.keysDown : Input.keysUp).Add(key);
 		}
 
-		/// <summary>The same for a mouse button (0 left, 1 right, 2 middle); a press also reaches OnGUI as a MouseDown event.</summary>
-		public static void SetMouseButton(int button, bool held)
-		{
-			if (held ? Input.buttons.Add(button) : Input.buttons.Remove(button)) (held ? Input.buttonsDown : Input.buttonsUp).Add(button);
-		}
-
-		/// <summary>In pixels from the bottom left, as Input.mousePosition.</summary>
-		public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
-
 		public static void SetAxis(string axisName, float value) { Input.axes[axisName] = value; }
 
 		public static void SetButton(string buttonName, bool held)
 		{
 			if (held) Input.namedButtons.Add(buttonName);
 			else Input.namedButtons.Remove(buttonName);
-		}
-
-		/// <summary>The touches Input.GetTouch reports until set again.</summary>
-		public static void SetTouches(params Touch[] touches)
-		{
-			Input.touches.Clear();
-			Input.touches.AddRange(touches);
 		}
 
 		public static void SetJoystickNames(params string[] names) { Input.joystickNames = (string[])names.Clone(); }
@@ -230,17 +214,9 @@ namespace UnityEngine
 
 		static void SendGUI()
 		{
-			var events = new List<Event> { new Event { type = EventType.Layout } };
-			Vector3 mouse = Input.mousePosition;
-			foreach (int button in Input.buttonsDown.OrderBy(b => b))
+			foreach (EventType type in new[] { EventType.Layout, EventType.Repaint })
 			{
-				events.Add(new Event { type = EventType.MouseDown, button = button, mousePosition = new Vector2(mouse.x, Screen.height - mouse.y) });
-				events.Add(new Event { type = EventType.Layout });
-			}
-			events.Add(new Event { type = EventType.Repaint });
-			foreach (Event e in events)
-			{
-				Event.current = e;
+				Event.current = new Event { type = type };
 				Send("OnGUI");
 			}
 			Event.current = null;

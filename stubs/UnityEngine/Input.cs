@@ -44,23 +44,22 @@ namespace UnityEngine
 	public static class Input
 	{
 		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
-		internal static readonly HashSet<int> buttons = new HashSet<int>(), buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
 		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static readonly HashSet<string> namedButtons = new HashSet<string>();
-		internal static readonly List<Touch> touches = new List<Touch>();
 		internal static string[] joystickNames = new string[0];
 
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
-		public static bool GetMouseButton(int button) { return buttons.Contains(button); }
-		public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
-		public static bool GetMouseButtonUp(int button) { return buttonsUp.Contains(button); }
-		public static Vector3 mousePosition { get; internal set; }
+		// No mouse and no touch screen.
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return false; }
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
 
-		public static int touchCount { get { return touches.Count; } }
-		public static Touch GetTouch(int index) { return touches[index]; }
+		public static int touchCount { get { return 0; } }
+		public static Touch GetTouch(int index) { throw new System.ArgumentOutOfRangeException("index"); }
 
 		public static float GetAxisRaw(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
 		public static bool GetButton(string buttonName) { return namedButtons.Contains(buttonName); }
@@ -71,20 +70,15 @@ namespace UnityEngine
 		{
 			keysDown.Clear();
 			keysUp.Clear();
-			buttonsDown.Clear();
-			buttonsUp.Clear();
 		}
 
 		internal static void Reset()
 		{
 			EndFrame();
 			keys.Clear();
-			buttons.Clear();
 			axes.Clear();
 			namedButtons.Clear();
-			touches.Clear();
 			joystickNames = new string[0];
-			mousePosition = Vector3.zero;
 		}
 	}
 }
