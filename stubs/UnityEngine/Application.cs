@@ -33,9 +33,6 @@ namespace UnityEngine
 		public static string unityVersion { get { return "4.6.0f1"; } }
 		public static bool runInBackground { get; set; }
 
-		/// <summary>The folder beside the program (there is no player data folder).</summary>
-		public static string dataPath { get { return System.AppContext.BaseDirectory; } }
-
 		/// <summary>A writable folder, created on first use: EngineHost.PersistentDataPath.</summary>
 		public static string persistentDataPath { get { return Directory.CreateDirectory(EngineHost.PersistentDataPath).FullName; } }
 

@@ -68,8 +68,6 @@ namespace UnityEngine
 
 		internal TextAsset(byte[] data) { this.data = data; }
 
-		public byte[] bytes { get { return data; } }
-
 		/// <summary>The bytes read as UTF-8 (a byte order mark is dropped).</summary>
 		public string text { get { using (var reader = new StreamReader(new MemoryStream(data), System.Text.Encoding.UTF8, true)) return reader.ReadToEnd(); } }
 	}

@@ -67,22 +67,7 @@ public class AudioController : MonoBehaviour
 		GetCategory(name).Volume = volume;
 	}
 
-	public static AudioObject Play(string audioID)
-	{
-		return Play(audioID, null, Vector3.zero);
-	}
-
 	public static AudioObject Play(string audioID, Transform parentObj)
-	{
-		return Play(audioID, parentObj, Vector3.zero);
-	}
-
-	public static AudioObject Play(string audioID, Vector3 worldPosition)
-	{
-		return Play(audioID, null, worldPosition);
-	}
-
-	static AudioObject Play(string audioID, Transform parent, Vector3 position)
 	{
 		if (Instance.DisableAudio)
 		{
@@ -94,14 +79,10 @@ public class AudioController : MonoBehaviour
 			return null;
 		}
 		GameObject go = new GameObject("AudioObject " + audioID);
-		if (parent != null)
+		if (parentObj != null)
 		{
-			go.transform.parent = parent;
+			go.transform.parent = parentObj;
 			go.transform.localPosition = Vector3.zero;
-		}
-		else
-		{
-			go.transform.position = position;
 		}
 		AudioObject audioObject = go.AddComponent<AudioObject>();
 		audioObject.audioID = audioID;

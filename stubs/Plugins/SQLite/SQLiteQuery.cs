@@ -38,11 +38,6 @@ public class SQLiteQuery
 		BindNext(v != null ? (object)v : DBNull.Value);
 	}
 
-	public void Bind(double v)
-	{
-		BindNext(v);
-	}
-
 	public bool Step()
 	{
 		if (ended || command == null)
