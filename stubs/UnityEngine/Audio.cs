@@ -12,8 +12,6 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		/// <summary>Seconds; no sound data is loaded, so none.</summary>
-		public float length { get { return 0f; } }
 	}
 
 	public static class AudioSettings

@@ -1,8 +1,8 @@
 // A plain stand-in for the audio toolkit's AudioObject, not the real one: nothing is heard. It
-// records what plays (id, category, volume, pitch) and keeps time: a sound whose clip length is
-// known finishes after that much playing time (from its scheduled DSP time on, pauses not
-// counted); a sound with no known length plays until it is stopped. Stopping or finishing calls
-// completelyPlayedDelegate and destroys the object.
+// records what plays (id, category, volume, pitch); no clip length is known (no sound data is
+// loaded), so a sound plays until it is stopped, at once or after a fade-out that runs from its
+// scheduled DSP time on, pauses not counted. Stopping calls completelyPlayedDelegate and destroys
+// the object.
 using UnityEngine;
 
 public class AudioObject : MonoBehaviour
@@ -20,7 +20,6 @@ public class AudioObject : MonoBehaviour
 
 	internal bool finished;
 	bool paused;
-	float playTime;
 	float fadeTime;      // seconds left of a fade-out
 	bool fadeToPause;    // the running fade-out ends in a pause rather than a stop
 
@@ -90,10 +89,9 @@ public class AudioObject : MonoBehaviour
 		{
 			return;
 		}
-		float dt = AudioController.systemDeltaTime;
 		if (fadeTime > 0f)
 		{
-			fadeTime -= dt;
+			fadeTime -= AudioController.systemDeltaTime;
 			if (fadeTime <= 0f)
 			{
 				fadeTime = 0f;
@@ -103,14 +101,7 @@ public class AudioObject : MonoBehaviour
 					return;
 				}
 				Finish();
-				return;
 			}
-		}
-		playTime += dt * pitch;
-		float clipLength = subItem.Clip != null ? subItem.Clip.length : 0f;
-		if (clipLength > 0f && playTime >= clipLength)
-		{
-			Finish();
 		}
 	}
 
