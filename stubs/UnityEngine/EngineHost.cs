@@ -42,7 +42,7 @@ namespace UnityEngine
 		/// clears it. A prefab kept under an inactive parent stays asleep; the copies Instantiate makes of it wake.</summary>
 		public static void SetAsset(string path, Object asset) { Resources.assets[path] = asset; }
 
-		/// <summary>For stand-ins in other assemblies that hand back a finished load (e.g. a toolkit's InitializeAsync).</summary>
+		/// <summary>A load already done, holding its asset (Resources.LoadAsync; a toolkit's InitializeAsync in another assembly).</summary>
 		public static ResourceRequest FinishedRequest(Object asset) { return new ResourceRequest { asset = asset, isDone = true }; }
 
 		/// <summary>Once per fixed step, before the FixedUpdate messages (physics goes here).</summary>

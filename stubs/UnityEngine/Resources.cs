@@ -36,7 +36,7 @@ namespace UnityEngine
 		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
 
 		/// <summary>Done at once; the asset is what Load gives.</summary>
-		public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { asset = Load(path, type), isDone = true }; }
+		public static ResourceRequest LoadAsync(string path, Type type) { return EngineHost.FinishedRequest(Load(path, type)); }
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 
