@@ -22,12 +22,11 @@ namespace UnityEngine
 		/// <summary>Set by Application.Quit; Run and RunFrames stop after that frame.</summary>
 		public static bool QuitRequested { get; internal set; }
 
-		/// <summary>Where Resources.Load looks; by default the first "001_PELRILOR/Resources" found walking up from the current
+		/// <summary>Where Resources.Load looks: the first "001_PELRILOR/Resources" found walking up from the current
 		/// folder, then from the program's folder (null if none).</summary>
 		public static string ResourcesFolder
 		{
 			get { return resourcesFolder ?? (resourcesFolder = FindUp(Directory.GetCurrentDirectory()) ?? FindUp(AppContext.BaseDirectory)); }
-			set { resourcesFolder = value; Resources.Reset(); }
 		}
 
 		/// <summary>Behind Application.persistentDataPath; by default a folder under the system's temp folder.</summary>

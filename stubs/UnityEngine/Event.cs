@@ -15,8 +15,9 @@ namespace UnityEngine
 		public static Event current { get; internal set; }
 
 		public EventType type { get; internal set; }
-		public int button { get; internal set; }
-		public Vector2 mousePosition { get; internal set; }
+		// There is no mouse: no event has a button or a position.
+		public int button { get; }
+		public Vector2 mousePosition { get; }
 		public bool isMouse { get { return type == EventType.MouseDown; } }
 	}
 }
