@@ -22,12 +22,11 @@ namespace UnityEngine
 		/// <summary>Set by Application.Quit; Run and RunFrames stop after that frame.</summary>
 		public static bool QuitRequested { get; internal set; }
 
-		/// <summary>Where Resources.Load looks; by default the first "001_PELRILOR/Resources" found walking up from the current
+		/// <summary>Where Resources.Load looks: the first "001_PELRILOR/Resources" found walking up from the current
 		/// folder, then from the program's folder (null if none).</summary>
 		public static string ResourcesFolder
 		{
 			get { return resourcesFolder ?? (resourcesFolder = FindUp(Directory.GetCurrentDirectory()) ?? FindUp(AppContext.BaseDirectory)); }
-			set { resourcesFolder = value; Resources.Reset(); }
 		}
 
 		/// <summary>Behind Application.persistentDataPath; by default a folder under the system's temp folder.</summary>
@@ -36,16 +35,13 @@ namespace UnityEngine
 		/// <summary>Every LoadLevelAsync / LoadLevelAdditiveAsync request, in order: "LoadLevelAsync Title".</summary>
 		public static IList<string> LevelRequests { get { return levelRequests.AsReadOnly(); } }
 
-		/// <summary>Coroutines started and not ended (one waiting on a stopped coroutine counts).</summary>
-		public static int RunningCoroutineCount { get { return Coroutine.RunningCount; } }
-
 		public static bool HasRunningCoroutines(MonoBehaviour behaviour) { return Coroutine.AnyRunning(behaviour); }
 
 		/// <summary>An engine asset (a prefab...) that Resources.Load finds at the path, as the project's asset files would give it; Reset
 		/// clears it. A prefab kept under an inactive parent stays asleep; the copies Instantiate makes of it wake.</summary>
 		public static void SetAsset(string path, Object asset) { Resources.assets[path] = asset; }
 
-		/// <summary>For stand-ins in other assemblies that hand back a finished load (e.g. a toolkit's InitializeAsync).</summary>
+		/// <summary>A load already done, holding its asset (Resources.LoadAsync; a toolkit's InitializeAsync in another assembly).</summary>
 		public static ResourceRequest FinishedRequest(Object asset) { return new ResourceRequest { asset = asset, isDone = true }; }
 
 		/// <summary>Once per fixed step, before the FixedUpdate messages (physics goes here).</summary>
@@ -55,7 +51,7 @@ namespace UnityEngine
 		internal static event Action<float> AnimationHook;
 
 		/// <summary>One frame: Starts, fixed steps (FixedUpdate), Update, coroutines, animation, LateUpdate, deferred destroys,
-		/// OnGUI (Layout, any MouseDown fed this frame, Repaint), end-of-frame coroutines, scene loads, destroys.</summary>
+		/// OnGUI (Layout, Repaint), end-of-frame coroutines, scene loads, destroys.</summary>
 		public static void Frame(float seconds = 1f / 60)
 		{
 			Time.frameCount++;
@@ -133,28 +129,12 @@ namespace UnityEngine
 			if (held ? Input.keys.Add(key) : Input.keys.Remove(key)) (held ? Input.keysDown : Input.keysUp).Add(key);
 		}
 
-		/// <summary>The same for a mouse button (0 left, 1 right, 2 middle); a press also reaches OnGUI as a MouseDown event.</summary>
-		public static void SetMouseButton(int button, bool held)
-		{
-			if (held ? Input.buttons.Add(button) : Input.buttons.Remove(button)) (held ? Input.buttonsDown : Input.buttonsUp).Add(button);
-		}
-
-		/// <summary>In pixels from the bottom left, as Input.mousePosition.</summary>
-		public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
-
 		public static void SetAxis(string axisName, float value) { Input.axes[axisName] = value; }
 
 		public static void SetButton(string buttonName, bool held)
 		{
 			if (held) Input.namedButtons.Add(buttonName);
 			else Input.namedButtons.Remove(buttonName);
-		}
-
-		/// <summary>The touches Input.GetTouch reports until set again.</summary>
-		public static void SetTouches(params Touch[] touches)
-		{
-			Input.touches.Clear();
-			Input.touches.AddRange(touches);
 		}
 
 		public static void SetJoystickNames(params string[] names) { Input.joystickNames = (string[])names.Clone(); }
@@ -233,17 +213,9 @@ namespace UnityEngine
 
 		static void SendGUI()
 		{
-			var events = new List<Event> { new Event { type = EventType.Layout } };
-			Vector3 mouse = Input.mousePosition;
-			foreach (int button in Input.buttonsDown.OrderBy(b => b))
+			foreach (EventType type in new[] { EventType.Layout, EventType.Repaint })
 			{
-				events.Add(new Event { type = EventType.MouseDown, button = button, mousePosition = new Vector2(mouse.x, Screen.height - mouse.y) });
-				events.Add(new Event { type = EventType.Layout });
-			}
-			events.Add(new Event { type = EventType.Repaint });
-			foreach (Event e in events)
-			{
-				Event.current = e;
+				Event.current = new Event { type = type };
 				Send("OnGUI");
 			}
 			Event.current = null;

@@ -36,7 +36,7 @@ namespace UnityEngine
 		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
 
 		/// <summary>Done at once; the asset is what Load gives.</summary>
-		public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { asset = Load(path, type), isDone = true }; }
+		public static ResourceRequest LoadAsync(string path, Type type) { return EngineHost.FinishedRequest(Load(path, type)); }
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 
@@ -67,8 +67,6 @@ namespace UnityEngine
 		readonly byte[] data;
 
 		internal TextAsset(byte[] data) { this.data = data; }
-
-		public byte[] bytes { get { return data; } }
 
 		/// <summary>The bytes read as UTF-8 (a byte order mark is dropped).</summary>
 		public string text { get { using (var reader = new StreamReader(new MemoryStream(data), System.Text.Encoding.UTF8, true)) return reader.ReadToEnd(); } }
