@@ -189,14 +189,7 @@ namespace PELRILOR.Rugby.Gameplay
 			aim.x = Mathf.Clamp(aim.x + across * direction, -(TouchlineX - InsideTouchlineDistance), TouchlineX - InsideTouchlineDistance);
 			float sideways = aim.x - kicker.Position.x;
 			aim.z += Mathf.Sqrt(Mathf.Max(distance * distance - sideways * sideways, 0f)) * direction;
-			return AimInsideField(aim);
-		}
-
-		private static Vector3 AimInsideField(Vector3 aim)
-		{
-			aim.x = Mathf.Clamp(aim.x, -(TouchlineX - InsideTouchlineDistance), TouchlineX - InsideTouchlineDistance);
-			aim.y = 0f;
-			return aim;
+			return aim.Flattened();
 		}
 
 		private static float NearerTouchline(float x)
@@ -285,10 +278,11 @@ namespace PELRILOR.Rugby.Gameplay
 			Vector3 start = ball.Position.Flattened();
 			Vector3 direction = (target - start).Flattened().normalized;
 			Vector3 wind = GameManager.GetInstance().GetGameSettings().Wind;
+			Vector3 launchVelocity = ball.GetAdjustedVelocity(velocity, direction);
 			Vector3 catchPosition = Vector3.zero;
 			float catchTime = 0f;
-			Vector3 withoutWind = ball.Predictor.Predict(start, ball.GetAdjustedVelocity(velocity, direction), Vector3.zero, PredictTimeStep, Vector2.zero, CatchHeight, ref catchPosition, ref catchTime, false);
-			Vector3 withWind = ball.Predictor.Predict(start, ball.GetAdjustedVelocity(velocity, direction), Vector3.zero, PredictTimeStep, wind.xz(), CatchHeight, ref catchPosition, ref catchTime, false);
+			Vector3 withoutWind = ball.Predictor.Predict(start, launchVelocity, Vector3.zero, PredictTimeStep, Vector2.zero, CatchHeight, ref catchPosition, ref catchTime, false);
+			Vector3 withWind = ball.Predictor.Predict(start, launchVelocity, Vector3.zero, PredictTimeStep, wind.xz(), CatchHeight, ref catchPosition, ref catchTime, false);
 			Vector3 drift = (withWind - withoutWind).Flattened();
 			return target - drift;
 		}
