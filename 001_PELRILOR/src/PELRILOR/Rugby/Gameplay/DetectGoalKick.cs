@@ -11,8 +11,6 @@ namespace PELRILOR.Rugby.Gameplay
     /// </summary>
     public class DetectGoalKick : MonoBehaviour
     {
-        public const float CrossbarHeight = 3.0f;
-
         public static event Action<bool> KickAtGoalDecided;
 
         private Referee referee;
@@ -73,7 +71,7 @@ namespace PELRILOR.Rugby.Gameplay
             }
             float t = (goalLine - from.z) / (to.z - from.z);
             Vector3 crossing = Vector3.Lerp(from, to, t);
-            isGood = Mathf.Abs(crossing.x) < FieldConstants.GoalPostX && crossing.y > CrossbarHeight;
+            isGood = Mathf.Abs(crossing.x) < FieldConstants.GoalPostX && crossing.y > FieldConstants.CrossbarHeight;
             return true;
         }
     }

@@ -12,6 +12,7 @@ namespace PELRILOR.Rugby.Gameplay
         public const float GoalLineZ = 49.82f;
         public const float GoalPostX = 2.8f;
         public const float GoalPostRadius = 0.3f;
+        public const float CrossbarHeight = 3.0f;
 
         public class FieldStructures
         {

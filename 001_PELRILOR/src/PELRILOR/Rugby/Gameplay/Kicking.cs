@@ -40,8 +40,6 @@ namespace PELRILOR.Rugby.Gameplay
 		public const KickLogic.KickStage GroundPass = KickLogic.KickStage.Invalid;
 
 		private const float TouchlineX = 31.82f;
-		private const float TryLineZ = 49.82f;
-		private const float CrossbarHeight = 3f;
 		/// <summary>How far over the touchline a kick for touch aims.</summary>
 		private const float OverTouchlineDistance = 2f;
 		/// <summary>How far inside the touchlines an open-play kick aims at most.</summary>
@@ -148,7 +146,7 @@ namespace PELRILOR.Rugby.Gameplay
 			{
 			case KickType.Conversion:
 			case KickType.DropGoal:
-				return new Vector3(0f, CrossbarHeight, TryLineZ * kicker.TargetGoalDirection);
+				return new Vector3(0f, FieldConstants.CrossbarHeight, FieldConstants.GoalLineZ * kicker.TargetGoalDirection);
 			case KickType.ForTouch:
 				return GetKickForTouchTargetNoWind(tunables.ForTouchKickVelocity, kicker);
 			case KickType.Chip:
@@ -239,7 +237,7 @@ namespace PELRILOR.Rugby.Gameplay
 			float touchX = NearerTouchline(position.x);
 			float across = Mathf.Abs(touchX - position.x);
 			float down = distance > across ? Mathf.Sqrt(distance * distance - across * across) : 0f;
-			return new Vector3(touchX, 0f, Mathf.Clamp(position.z + down * kicker.TargetGoalDirection, -TryLineZ, TryLineZ));
+			return new Vector3(touchX, 0f, Mathf.Clamp(position.z + down * kicker.TargetGoalDirection, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ));
 		}
 
 		/// <summary>
@@ -256,7 +254,7 @@ namespace PELRILOR.Rugby.Gameplay
 		public static Vector3 GetKickDownFieldTargetNoWind(Vector3 velocity, Player kicker)
 		{
 			Vector3 target = kicker.Position.Flattened();
-			target.z = Mathf.Clamp(target.z + GetKickDistance(velocity) * kicker.TargetGoalDirection, -TryLineZ, TryLineZ);
+			target.z = Mathf.Clamp(target.z + GetKickDistance(velocity) * kicker.TargetGoalDirection, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ);
 			return target;
 		}
 
