@@ -16,14 +16,11 @@ namespace PELRILOR.Rugby.Gameplay
             Red,
         }
 
+        /// <summary>
+        /// The offences that can earn a card; only illegal rucking is judged for one.
+        /// </summary>
         public enum PenaltyType
         {
-            CollapsingMaul,
-            CollapsingScrum,
-            DangerousTackle,
-            FoulPlayRuck,
-            HandlingBallInRuck,
-            NotReleasingTackle,
             RuckIllegalRucking,
         }
 
@@ -55,45 +52,11 @@ namespace PELRILOR.Rugby.Gameplay
                 return tunables.ForceRedCard ? CardType.Red : CardType.Yellow;
             }
 
-            float cardChance;
-            float yellowChance;
-            switch (penalty)
-            {
-                case PenaltyType.CollapsingMaul:
-                    cardChance = tunables.CardChanceCollapsingMaul;
-                    yellowChance = tunables.YellowCardChanceCollapsingMaul;
-                    break;
-                case PenaltyType.CollapsingScrum:
-                    cardChance = tunables.CardChanceCollapsingScrum;
-                    yellowChance = tunables.YellowCardChanceCollapsingScrum;
-                    break;
-                case PenaltyType.DangerousTackle:
-                    cardChance = tunables.CardChanceDangerousTackle;
-                    yellowChance = tunables.YellowCardChanceDangerousTackle;
-                    break;
-                case PenaltyType.FoulPlayRuck:
-                    cardChance = tunables.CardChanceFoulPlayRuck;
-                    yellowChance = tunables.YellowCardChanceFoulPlayRuck;
-                    break;
-                case PenaltyType.HandlingBallInRuck:
-                    cardChance = tunables.CardChanceHandlingBallInRuck;
-                    yellowChance = tunables.YellowCardChanceHandlingBallInRuck;
-                    break;
-                case PenaltyType.NotReleasingTackle:
-                    cardChance = tunables.CardChanceNotReleasingTackle;
-                    yellowChance = tunables.YellowCardChanceNotReleasingTackle;
-                    break;
-                default:
-                    cardChance = tunables.CardChanceIllegalRucking;
-                    yellowChance = tunables.YellowCardChanceIllegalRucking;
-                    break;
-            }
-
-            if (Random.value >= cardChance)
+            if (Random.value >= tunables.CardChanceIllegalRucking)
             {
                 return CardType.None;
             }
-            return Random.value < yellowChance ? CardType.Yellow : CardType.Red;
+            return Random.value < tunables.YellowCardChanceIllegalRucking ? CardType.Yellow : CardType.Red;
         }
     }
 }
