@@ -56,9 +56,7 @@ namespace PELRILOR.Rugby
             TextAsset sql = request.asset as TextAsset;
             if (sql != null)
             {
-                SQLiteQuery script = new SQLiteQuery(db, sql.text);
-                script.Step();
-                script.Release();
+                Execute(db, sql.text);
             }
             else
             {
@@ -162,17 +160,56 @@ namespace PELRILOR.Rugby
             }
         }
 
+        /// <summary>
+        /// Runs one statement (or script) with its values bound in order (numbers, flags as 0 or
+        /// 1, texts); the statement is freed even when it fails.
+        /// </summary>
+        public static void Execute(SQLiteDB db, string sql, params object[] values)
+        {
+            SQLiteQuery query = new SQLiteQuery(db, sql);
+            try
+            {
+                foreach (object value in values)
+                {
+                    if (value is string)
+                    {
+                        query.Bind((string)value);
+                    }
+                    else if (value is bool)
+                    {
+                        query.Bind((bool)value ? 1 : 0);
+                    }
+                    else
+                    {
+                        query.Bind((int)value);
+                    }
+                }
+                query.Step();
+            }
+            finally
+            {
+                query.Release();
+            }
+        }
+
+        public static bool HasTable(SQLiteDB db, string table)
+        {
+            SQLiteQuery query = new SQLiteQuery(db, "SELECT COUNT(*) AS count FROM sqlite_master WHERE type = 'table' AND name = ?;");
+            query.Bind(table);
+            try
+            {
+                return query.Step() && query.GetInteger("count") > 0;
+            }
+            finally
+            {
+                query.Release();
+            }
+        }
+
         private static void WriteDatabaseVersion(SQLiteDB db, int version, string name)
         {
-            SQLiteQuery create = new SQLiteQuery(db, "CREATE TABLE IF NOT EXISTS database_version (name TEXT PRIMARY KEY, version INTEGER NOT NULL);");
-            create.Step();
-            create.Release();
-
-            SQLiteQuery write = new SQLiteQuery(db, "INSERT OR REPLACE INTO database_version (name, version) VALUES (?, ?);");
-            write.Bind(name);
-            write.Bind(version);
-            write.Step();
-            write.Release();
+            Execute(db, "CREATE TABLE IF NOT EXISTS database_version (name TEXT PRIMARY KEY, version INTEGER NOT NULL);");
+            Execute(db, "INSERT OR REPLACE INTO database_version (name, version) VALUES (?, ?);", name, version);
         }
     }
 }

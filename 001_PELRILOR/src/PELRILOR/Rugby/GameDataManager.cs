@@ -250,7 +250,7 @@ namespace PELRILOR.Rugby
         public static IEnumerator CreateUserProfile(string name)
         {
             SQLiteDB db = DatabaseManager.GetUserProfileDatabase();
-            Run(db, "CREATE TABLE IF NOT EXISTS " + SETTINGS_TABLE + " (username TEXT NOT NULL, section TEXT NOT NULL, name TEXT NOT NULL, value TEXT," +
+            DatabaseManager.Execute(db, "CREATE TABLE IF NOT EXISTS " + SETTINGS_TABLE + " (username TEXT NOT NULL, section TEXT NOT NULL, name TEXT NOT NULL, value TEXT," +
                     " PRIMARY KEY (username, section, name));");
             WriteUserSettingsToDB(name);
             ProfileHasData = true;
@@ -273,7 +273,7 @@ namespace PELRILOR.Rugby
             {
                 try
                 {
-                    ProfileHasData = HasSettingsTable(db) && CountRows(db, "SELECT COUNT(*) AS count FROM " + SETTINGS_TABLE + ";") > 0;
+                    ProfileHasData = DatabaseManager.HasTable(db, SETTINGS_TABLE) && CountRows(db, "SELECT COUNT(*) AS count FROM " + SETTINGS_TABLE + ";") > 0;
                 }
                 catch (Exception)
                 {
@@ -303,7 +303,7 @@ namespace PELRILOR.Rugby
         public static void WriteUserSettingsToDB(string name)
         {
             SQLiteDB db = DatabaseManager.GetUserProfileDatabase();
-            if (db == null || !HasSettingsTable(db))
+            if (db == null || !DatabaseManager.HasTable(db, SETTINGS_TABLE))
             {
                 return;
             }
@@ -328,7 +328,7 @@ namespace PELRILOR.Rugby
         /// </summary>
         public static void LoadUserSettingsFromDB(string name, SQLiteDB db)
         {
-            if (db == null || !HasSettingsTable(db))
+            if (db == null || !DatabaseManager.HasTable(db, SETTINGS_TABLE))
             {
                 return;
             }
@@ -352,7 +352,7 @@ namespace PELRILOR.Rugby
         {
             SQLiteDB db = DatabaseManager.GetUserProfileDatabase();
             CompetitionDataManager competitions = CompetitionDataManager.GetInstance();
-            if (db == null || competitions == null || !HasSettingsTable(db))
+            if (db == null || competitions == null || !DatabaseManager.HasTable(db, SETTINGS_TABLE))
             {
                 return;
             }
@@ -374,20 +374,6 @@ namespace PELRILOR.Rugby
             }
         }
 
-        private static bool HasSettingsTable(SQLiteDB db)
-        {
-            SQLiteQuery query = new SQLiteQuery(db, "SELECT COUNT(*) AS count FROM sqlite_master WHERE type = 'table' AND name = ?;");
-            query.Bind(SETTINGS_TABLE);
-            try
-            {
-                return query.Step() && query.GetInteger("count") > 0;
-            }
-            finally
-            {
-                query.Release();
-            }
-        }
-
         private static int CountRows(SQLiteDB db, string sql)
         {
             SQLiteQuery query = new SQLiteQuery(db, sql);
@@ -401,24 +387,11 @@ namespace PELRILOR.Rugby
             }
         }
 
-        private static void Run(SQLiteDB db, string sql)
-        {
-            SQLiteQuery query = new SQLiteQuery(db, sql);
-            query.Step();
-            query.Release();
-        }
-
         private static void WriteRows(SQLiteDB db, string user, string section, Dictionary<string, string> values)
         {
             foreach (KeyValuePair<string, string> pair in values)
             {
-                SQLiteQuery query = new SQLiteQuery(db, "INSERT OR REPLACE INTO " + SETTINGS_TABLE + " (username, section, name, value) VALUES (?, ?, ?, ?);");
-                query.Bind(user);
-                query.Bind(section);
-                query.Bind(pair.Key);
-                query.Bind(pair.Value);
-                query.Step();
-                query.Release();
+                DatabaseManager.Execute(db, "INSERT OR REPLACE INTO " + SETTINGS_TABLE + " (username, section, name, value) VALUES (?, ?, ?, ?);", user, section, pair.Key, pair.Value);
             }
         }
 

@@ -872,9 +872,9 @@ namespace PELRILOR.Rugby
         public void SaveSeasonSettings()
         {
             SQLiteDB db = DatabaseManager.GetGameDatabase();
-            Run(db, SETTINGS_TABLE);
-            Run(db, "DELETE FROM season_settings;");
-            Run(db, "INSERT INTO season_settings (name, date, playoffplaces, playofflegs, playoffqualify, playofftiebreak, hasbronzefinal) VALUES (?, ?, ?, ?, ?, ?, ?);",
+            DatabaseManager.Execute(db, SETTINGS_TABLE);
+            DatabaseManager.Execute(db, "DELETE FROM season_settings;");
+            DatabaseManager.Execute(db, "INSERT INTO season_settings (name, date, playoffplaces, playofflegs, playoffqualify, playofftiebreak, hasbronzefinal) VALUES (?, ?, ?, ?, ?, ?, ?);",
                 seasonData.Name, seasonData.Date.ToString(DATE_FORMAT, CultureInfo.InvariantCulture), seasonData.PlayoffPlaces, seasonData.PlayoffLegs,
                 (int)seasonData.PlayoffQualify, (int)seasonData.PlayoffTieBreak, seasonData.HasBronzeFinal);
         }
@@ -885,14 +885,14 @@ namespace PELRILOR.Rugby
         public void SaveTeamPools()
         {
             SQLiteDB db = DatabaseManager.GetGameDatabase();
-            Run(db, POOLS_TABLE);
-            Run(db, "DELETE FROM season_pools;");
+            DatabaseManager.Execute(db, POOLS_TABLE);
+            DatabaseManager.Execute(db, "DELETE FROM season_pools;");
             for (int pool = 0; pool < seasonData.TeamsUIList.Count; ++pool)
             {
                 for (int slot = 0; slot < seasonData.TeamsUIList[pool].Count; ++slot)
                 {
                     TeamUIData team = seasonData.TeamsUIList[pool][slot];
-                    Run(db, "INSERT INTO season_pools (pool, slot, teamid, userteam) VALUES (?, ?, ?, ?);", pool, slot, team.GetTeamID(), team.mIsUserTeam);
+                    DatabaseManager.Execute(db, "INSERT INTO season_pools (pool, slot, teamid, userteam) VALUES (?, ?, ?, ?);", pool, slot, team.GetTeamID(), team.mIsUserTeam);
                 }
             }
         }
@@ -903,20 +903,20 @@ namespace PELRILOR.Rugby
         public void SaveFixtures()
         {
             SQLiteDB db = DatabaseManager.GetGameDatabase();
-            Run(db, FIXTURES_TABLE);
-            Run(db, "BEGIN;");
-            Run(db, "DELETE FROM season_fixtures;");
+            DatabaseManager.Execute(db, FIXTURES_TABLE);
+            DatabaseManager.Execute(db, "BEGIN;");
+            DatabaseManager.Execute(db, "DELETE FROM season_fixtures;");
             for (int i = 0; i < seasonData.Schedule.Count; ++i)
             {
                 GameData game = seasonData.Schedule[i];
-                Run(db, "INSERT INTO season_fixtures (slot, date, week, gametype, tournament, homeid, awayid, stadiumid, homescore, awayscore, homeshootout," +
+                DatabaseManager.Execute(db, "INSERT INTO season_fixtures (slot, date, week, gametype, tournament, homeid, awayid, stadiumid, homescore, awayscore, homeshootout," +
                     " awayshootout, hometries, awaytries, completed, lastleg, homehuman, awayhuman) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?);",
                     i, game.Date.ToString(DATE_FORMAT, CultureInfo.InvariantCulture), game.Week, (int)game.GameCondition, (int)game.TournamentCondition,
                     (game.HomeTeam != null) ? game.HomeTeam.id : -1, (game.AwayTeam != null) ? game.AwayTeam.id : -1, game.StadiumID,
                     game.HomeScore, game.AwayScore, game.HomeShootoutScore, game.AwayShootoutScore, game.GetHomeTriesFor(), game.GetAwayTriesFor(),
                     game.Completed, game.LastLeg, game.IsHomeTeamHumanControlled, game.IsAwayTeamHumanControlled);
             }
-            Run(db, "COMMIT;");
+            DatabaseManager.Execute(db, "COMMIT;");
         }
 
         /// <summary>
@@ -931,9 +931,9 @@ namespace PELRILOR.Rugby
             if (GameDataManager.StorageAvailable)
             {
                 // The save's tables are read into the game database's tables of the same names.
-                Run(db, SETTINGS_TABLE);
-                Run(db, POOLS_TABLE);
-                Run(db, FIXTURES_TABLE);
+                DatabaseManager.Execute(db, SETTINGS_TABLE);
+                DatabaseManager.Execute(db, POOLS_TABLE);
+                DatabaseManager.Execute(db, FIXTURES_TABLE);
                 yield return StartCoroutine(GameDataManager.LoadGameDatabaseFileForMode(db, frontEnd.GetSlotIdForMode()));
             }
             yield return StartCoroutine(frontEnd.LoadTeams());
@@ -958,7 +958,7 @@ namespace PELRILOR.Rugby
         {
             SQLiteDB db = DatabaseManager.GetGameDatabase();
             seasonData = new SeasonData();
-            if (!HasTable(db, "season_fixtures"))
+            if (!DatabaseManager.HasTable(db, "season_fixtures"))
             {
                 return;
             }
@@ -1032,45 +1032,11 @@ namespace PELRILOR.Rugby
         public void InsertPlayersIntoStatsTable()
         {
             SQLiteDB db = DatabaseManager.GetGameDatabase();
-            Run(db, "DELETE FROM player_stats;");
+            DatabaseManager.Execute(db, "DELETE FROM player_stats;");
             foreach (TeamData team in GetTeamList())
             {
-                Run(db, "INSERT OR IGNORE INTO player_stats (playerid) SELECT playerid FROM team_player_links WHERE teamid = ?;", team.id);
+                DatabaseManager.Execute(db, "INSERT OR IGNORE INTO player_stats (playerid) SELECT playerid FROM team_player_links WHERE teamid = ?;", team.id);
             }
-        }
-
-        private static bool HasTable(SQLiteDB db, string table)
-        {
-            SQLiteQuery query = new SQLiteQuery(db, "SELECT COUNT(*) AS count FROM sqlite_master WHERE type = 'table' AND name = ?;");
-            query.Bind(table);
-            bool exists = query.Step() && query.GetInteger("count") > 0;
-            query.Release();
-            return exists;
-        }
-
-        /// <summary>
-        /// Runs one statement with its values bound in order (numbers, flags as 0 or 1, texts).
-        /// </summary>
-        private static void Run(SQLiteDB db, string sql, params object[] values)
-        {
-            SQLiteQuery query = new SQLiteQuery(db, sql);
-            foreach (object value in values)
-            {
-                if (value is string)
-                {
-                    query.Bind((string)value);
-                }
-                else if (value is bool)
-                {
-                    query.Bind((bool)value ? 1 : 0);
-                }
-                else
-                {
-                    query.Bind((int)value);
-                }
-            }
-            query.Step();
-            query.Release();
         }
 
         #endregion

@@ -52,7 +52,7 @@ namespace PELRILOR.Rugby
             try
             {
                 File.Delete(temporaryPath);
-                Run(db, "VACUUM INTO ?;", temporaryPath);
+                DatabaseManager.Execute(db, "VACUUM INTO ?;", temporaryPath);
                 File.Delete(path);
                 File.Move(temporaryPath, path);
             }
@@ -134,7 +134,7 @@ namespace PELRILOR.Rugby
 
         private static LoadCompleteResult CopyTables(SQLiteDB db, string path)
         {
-            Run(db, "ATTACH DATABASE ? AS saved;", path);
+            DatabaseManager.Execute(db, "ATTACH DATABASE ? AS saved;", path);
             try
             {
                 List<string> tables = new List<string>();
@@ -168,35 +168,18 @@ namespace PELRILOR.Rugby
 
                 try
                 {
-                    Run(db, script.ToString(), null);
+                    DatabaseManager.Execute(db, script.ToString());
                 }
                 catch (Exception)
                 {
-                    Run(db, "ROLLBACK;", null);
+                    DatabaseManager.Execute(db, "ROLLBACK;");
                     throw;
                 }
                 return LoadCompleteResult.SUCCESS;
             }
             finally
             {
-                Run(db, "DETACH DATABASE saved;", null);
-            }
-        }
-
-        private static void Run(SQLiteDB db, string sql, string parameter)
-        {
-            SQLiteQuery query = new SQLiteQuery(db, sql);
-            try
-            {
-                if (parameter != null)
-                {
-                    query.Bind(parameter);
-                }
-                query.Step();
-            }
-            finally
-            {
-                query.Release();
+                DatabaseManager.Execute(db, "DETACH DATABASE saved;");
             }
         }
 
