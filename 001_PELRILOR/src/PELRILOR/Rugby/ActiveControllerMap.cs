@@ -5,9 +5,7 @@ namespace PELRILOR.Rugby
     /// </summary>
     public class ActiveControllerMap
     {
-        private const int SLOT_COUNT = 4;
-
-        private readonly SystemControllerIndex[] systemIndices = new SystemControllerIndex[SLOT_COUNT];
+        private readonly SystemControllerIndex[] systemIndices = new SystemControllerIndex[GameSettings.MAX_CONTROLLERS];
 
         public ActiveControllerMap()
         {
