@@ -12,11 +12,6 @@ namespace PELRILOR.Rugby
 	public partial class BroadcastController
 	{
 		/// <summary>
-		/// The try line, from halfway.
-		/// </summary>
-		private const float TryLineDistance = 49.82f;
-
-		/// <summary>
 		/// The side-on pose without limits: cameraDistance (negative) in front of the look point in
 		/// x, at the gameplay elevation, with the look's z.
 		/// </summary>
@@ -36,7 +31,7 @@ namespace PELRILOR.Rugby
 		{
 			lookAtTarget.x = Mathf.Clamp(lookAtTarget.x, gamePlayParams.ballFarLimit, gamePlayParams.ballNearLimit);
 
-			float zLimit = TryLineDistance - gamePlayParams.endZoneLimit;
+			float zLimit = FieldConstants.GoalLineZ - gamePlayParams.endZoneLimit;
 			if (lookAtTarget.z <= -zLimit)
 			{
 				lookAtTarget.z = -zLimit;
