@@ -27,8 +27,6 @@ namespace PELRILOR.Rugby.Audio
 		/// Pitch lines (z from halfway towards the goal the team attacks; x from the middle).
 		/// </summary>
 		private const float Opposition22Z = 28.0f;
-		private const float GoalLineZ = 49.82f;
-		private const float GoalPostX = 2.8f;
 		private const float MaxDropKickAngle = 30.0f;
 
 		private static AudioHelpers instance;
@@ -310,7 +308,7 @@ namespace PELRILOR.Rugby.Audio
 			}
 
 			Vector3 upField = new Vector3(0f, 0f, targetDirection);
-			Vector3 toPosts = new Vector3(-kickedPosition.x, 0f, GoalLineZ * targetDirection - kickedPosition.z);
+			Vector3 toPosts = new Vector3(-kickedPosition.x, 0f, FieldConstants.GoalLineZ * targetDirection - kickedPosition.z);
 			Vector3 facing = Util.GetUnitVectorAtAngle(facingRadians);
 			if (Vector3.Angle(upField, toPosts) >= MaxDropKickAngle || Vector3.Angle(upField, facing) >= MaxDropKickAngle)
 			{
@@ -318,7 +316,7 @@ namespace PELRILOR.Rugby.Audio
 			}
 
 			float xAtGoalLine = kickedPosition.x + facing.x * (toPosts.z / facing.z);
-			return Mathf.Abs(xAtGoalLine) < GoalPostX;
+			return Mathf.Abs(xAtGoalLine) < FieldConstants.GoalPostX;
 		}
 
 		#endregion

@@ -13,12 +13,11 @@ namespace PELRILOR.Rugby.Audio
 	public class PlayByPlayConditions : CommonConditions
 	{
 		/// <summary>
-		/// Pitch lines: the touchlines and dead-ball lines, the goal lines, and the band before the
-		/// goal line counted as close to it.
+		/// Pitch lines: the touchlines and dead-ball lines, and the band before the goal line
+		/// (FieldConstants.GoalLineZ) counted as close to it.
 		/// </summary>
 		private const float TouchLineX = 31.82f;
 		private const float DeadBallLineZ = 64.15f;
-		private const float GoalLineZ = 49.82f;
 		private const float CloseToGoalLineZ = 40.0f;
 		/// <summary>
 		/// A tackle within this many metres either side of the gain line is near it.
@@ -170,7 +169,7 @@ namespace PELRILOR.Rugby.Audio
 			SpeechTriggerData customData = context.Trigger.CustomData;
 			if (customData != null)
 			{
-				result = Mathf.Abs(customData.TacklePosition.z) < GoalLineZ;
+				result = Mathf.Abs(customData.TacklePosition.z) < FieldConstants.GoalLineZ;
 			}
 			return new ConditionPair(result, true);
 		}
@@ -185,7 +184,7 @@ namespace PELRILOR.Rugby.Audio
 			if (customData != null)
 			{
 				float z = customData.TacklePosition.z * audioHelpers.referee.PossessionTeam.TargetDirection;
-				result = z > CloseToGoalLineZ && z < GoalLineZ;
+				result = z > CloseToGoalLineZ && z < FieldConstants.GoalLineZ;
 			}
 			return new ConditionPair(result, true);
 		}
