@@ -259,29 +259,16 @@ namespace PELRILOR.Rugby.Audio
 		/// </summary>
 		public Team GetPlayerTeam(int playerId)
 		{
-			if (HasPlayer(referee.HomeTeam, playerId))
+			if (IsPlayerHome(playerId))
 			{
 				return referee.HomeTeam;
 			}
-			return HasPlayer(referee.AwayTeam, playerId) ? referee.AwayTeam : null;
+			return referee.AwayTeam.GetPlayerByPlayerID(playerId) != null ? referee.AwayTeam : null;
 		}
 
 		public bool IsPlayerHome(int playerId)
 		{
-			return HasPlayer(referee.HomeTeam, playerId);
-		}
-
-		private static bool HasPlayer(Team team, int playerId)
-		{
-			Player[] players = team.Players;
-			for (int i = 0; i < players.Length; i++)
-			{
-				if (players[i] != null && players[i].PlayerId == playerId)
-				{
-					return true;
-				}
-			}
-			return false;
+			return referee.HomeTeam.GetPlayerByPlayerID(playerId) != null;
 		}
 
 		private static GameData GetGameData()
