@@ -194,8 +194,9 @@ namespace PELRILOR.Rugby.Audio {
             if (kicker != null) {
                 // Get the stats from the tracker (kept per team: the kicker's team's kicks).
                 int kickerPlayerId = kicker.PlayerId;
-                float goalKickSuccessCount = audioHelpers.SpeechStatTracker.GetStat(audioHelpers.SpeechStatTracker.GetTeam(kickerPlayerId), SpeechStatData.SpeechStat.GoalKickSuccess);
-                float goalKickFailCount = audioHelpers.SpeechStatTracker.GetStat(audioHelpers.SpeechStatTracker.GetTeam(kickerPlayerId), SpeechStatData.SpeechStat.GoalKickFail);
+                int kickerTeam = audioHelpers.SpeechStatTracker.GetTeam(kickerPlayerId);
+                float goalKickSuccessCount = audioHelpers.SpeechStatTracker.GetStat(kickerTeam, SpeechStatData.SpeechStat.GoalKickSuccess);
+                float goalKickFailCount = audioHelpers.SpeechStatTracker.GetStat(kickerTeam, SpeechStatData.SpeechStat.GoalKickFail);
                 float totalGoalKickAttempts = goalKickSuccessCount + goalKickFailCount;
                 // Exactly one recorded attempt counts as the first, so this kick must already be
                 // in the tracker totals when this runs. With no CustomData or no kicker the result
@@ -663,8 +664,9 @@ namespace PELRILOR.Rugby.Audio {
             if (kicker != null) {
                 // Get the stats from the tracker (kept per team: the kicker's team's kicks).
                 int kickerPlayerId = kicker.PlayerId;
-                float goalKickSuccessCount = audioHelpers.SpeechStatTracker.GetStat(audioHelpers.SpeechStatTracker.GetTeam(kickerPlayerId), SpeechStatData.SpeechStat.GoalKickSuccess);
-                float goalKickFailCount = audioHelpers.SpeechStatTracker.GetStat(audioHelpers.SpeechStatTracker.GetTeam(kickerPlayerId), SpeechStatData.SpeechStat.GoalKickFail);
+                int kickerTeam = audioHelpers.SpeechStatTracker.GetTeam(kickerPlayerId);
+                float goalKickSuccessCount = audioHelpers.SpeechStatTracker.GetStat(kickerTeam, SpeechStatData.SpeechStat.GoalKickSuccess);
+                float goalKickFailCount = audioHelpers.SpeechStatTracker.GetStat(kickerTeam, SpeechStatData.SpeechStat.GoalKickFail);
                 float totalGoalKickAttempts = goalKickSuccessCount + goalKickFailCount;
                 // The attempt guard also prevents division by zero. Example: 1 of 3 gives 0.33 and
                 // passes; 2 of 4 gives 0.5 and fails.
@@ -704,8 +706,9 @@ namespace PELRILOR.Rugby.Audio {
             if (kicker != null) {    
                 // Get the stats from the tracker (kept per team: the kicker's team's kicks).
                 int kickerPlayerId = kicker.PlayerId;
-                float goalKickSuccessCount = audioHelpers.SpeechStatTracker.GetStat(audioHelpers.SpeechStatTracker.GetTeam(kickerPlayerId), SpeechStatData.SpeechStat.GoalKickSuccess);
-                float goalKickFailCount = audioHelpers.SpeechStatTracker.GetStat(audioHelpers.SpeechStatTracker.GetTeam(kickerPlayerId), SpeechStatData.SpeechStat.GoalKickFail);
+                int kickerTeam = audioHelpers.SpeechStatTracker.GetTeam(kickerPlayerId);
+                float goalKickSuccessCount = audioHelpers.SpeechStatTracker.GetStat(kickerTeam, SpeechStatData.SpeechStat.GoalKickSuccess);
+                float goalKickFailCount = audioHelpers.SpeechStatTracker.GetStat(kickerTeam, SpeechStatData.SpeechStat.GoalKickFail);
                 float totalGoalKickAttempts = goalKickSuccessCount + goalKickFailCount;
                 // Needs at least three attempts with none missed. With no CustomData or no kicker
                 // the result is false.
