@@ -162,10 +162,7 @@ namespace PELRILOR.Rugby.Menu
         /// </summary>
         private void OnSquadManagement(InputData data)
         {
-            GameSettings gameSettings = GameManager.GetInstance().GetGameSettings();
-            GameControllerIndex gameIndex = gameSettings.GetGameIndexForSystemIndex(new SystemControllerIndex(data.controllerId));
-            bool away = gameIndex.IsValid() && gameSettings.GetControllerStatus(gameIndex) == GameSettings.ControllerSettings.AWAY;
-            Team team = away ? Referee.AwayTeam : Referee.HomeTeam;
+            Team team = IsAwayPad(data) ? Referee.AwayTeam : Referee.HomeTeam;
 
             GameEventManager.Instance.FireEvent(new UISFXEvent { SFXType = UiSfxManager.UIEventType.Accept });
             Referee.GameMenuManager.SpawnSquadManagementModeSelectMenu(team.Data.id, data.controllerId);
@@ -241,12 +238,16 @@ namespace PELRILOR.Rugby.Menu
             }
             else
             {
-                GameSettings gameSettings = GameManager.GetInstance().GetGameSettings();
-                GameControllerIndex gameIndex = gameSettings.GetGameIndexForSystemIndex(new SystemControllerIndex(data.controllerId));
-                bool homeQuit = !gameIndex.IsValid() || gameSettings.GetControllerStatus(gameIndex) != GameSettings.ControllerSettings.AWAY;
-                Referee.ForfeitTournamentMatch(homeQuit);
+                Referee.ForfeitTournamentMatch(!IsAwayPad(data));
                 Referee.QuitToSeasonMenu();
             }
+        }
+
+        private static bool IsAwayPad(InputData data)
+        {
+            GameSettings gameSettings = GameManager.GetInstance().GetGameSettings();
+            GameControllerIndex gameIndex = gameSettings.GetGameIndexForSystemIndex(new SystemControllerIndex(data.controllerId));
+            return gameIndex.IsValid() && gameSettings.GetControllerStatus(gameIndex) == GameSettings.ControllerSettings.AWAY;
         }
 
         private static void Confirm(string message, System.Action<InputData> onYes)
