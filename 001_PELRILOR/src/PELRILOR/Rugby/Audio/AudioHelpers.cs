@@ -27,8 +27,6 @@ namespace PELRILOR.Rugby.Audio
 		/// Pitch lines (z from halfway towards the goal the team attacks; x from the middle).
 		/// </summary>
 		private const float Opposition22Z = 28.0f;
-		private const float GoalLineZ = 49.82f;
-		private const float GoalPostX = 2.8f;
 		private const float MaxDropKickAngle = 30.0f;
 
 		private static AudioHelpers instance;
@@ -261,29 +259,16 @@ namespace PELRILOR.Rugby.Audio
 		/// </summary>
 		public Team GetPlayerTeam(int playerId)
 		{
-			if (HasPlayer(referee.HomeTeam, playerId))
+			if (IsPlayerHome(playerId))
 			{
 				return referee.HomeTeam;
 			}
-			return HasPlayer(referee.AwayTeam, playerId) ? referee.AwayTeam : null;
+			return referee.AwayTeam.GetPlayerByPlayerID(playerId) != null ? referee.AwayTeam : null;
 		}
 
 		public bool IsPlayerHome(int playerId)
 		{
-			return HasPlayer(referee.HomeTeam, playerId);
-		}
-
-		private static bool HasPlayer(Team team, int playerId)
-		{
-			Player[] players = team.Players;
-			for (int i = 0; i < players.Length; i++)
-			{
-				if (players[i] != null && players[i].PlayerId == playerId)
-				{
-					return true;
-				}
-			}
-			return false;
+			return referee.HomeTeam.GetPlayerByPlayerID(playerId) != null;
 		}
 
 		private static GameData GetGameData()
@@ -310,7 +295,7 @@ namespace PELRILOR.Rugby.Audio
 			}
 
 			Vector3 upField = new Vector3(0f, 0f, targetDirection);
-			Vector3 toPosts = new Vector3(-kickedPosition.x, 0f, GoalLineZ * targetDirection - kickedPosition.z);
+			Vector3 toPosts = new Vector3(-kickedPosition.x, 0f, FieldConstants.GoalLineZ * targetDirection - kickedPosition.z);
 			Vector3 facing = Util.GetUnitVectorAtAngle(facingRadians);
 			if (Vector3.Angle(upField, toPosts) >= MaxDropKickAngle || Vector3.Angle(upField, facing) >= MaxDropKickAngle)
 			{
@@ -318,7 +303,7 @@ namespace PELRILOR.Rugby.Audio
 			}
 
 			float xAtGoalLine = kickedPosition.x + facing.x * (toPosts.z / facing.z);
-			return Mathf.Abs(xAtGoalLine) < GoalPostX;
+			return Mathf.Abs(xAtGoalLine) < FieldConstants.GoalPostX;
 		}
 
 		#endregion
