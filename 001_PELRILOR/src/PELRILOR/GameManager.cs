@@ -24,9 +24,6 @@ namespace PELRILOR
         private GameSettings gameSettings = new GameSettings();
         private GameOptions gameOptions = new GameOptions();
 
-        private TeamGameStats homeGameStats = null;
-        private TeamGameStats awayGameStats = null;
-
         public bool IsGameLoading { get; set; }
         public bool IsGameLoaded { get; set; }
 
@@ -94,7 +91,6 @@ namespace PELRILOR
         /// </summary>
         public void SetHomeGameStats(TeamGameStats stats)
         {
-            homeGameStats = stats;
             if (gameData != null)
             {
                 gameData.SetHomeScore(stats.TeamScore);
@@ -104,7 +100,6 @@ namespace PELRILOR
 
         public void SetAwayGameStats(TeamGameStats stats)
         {
-            awayGameStats = stats;
             if (gameData != null)
             {
                 gameData.SetAwayScore(stats.TeamScore);
@@ -120,8 +115,6 @@ namespace PELRILOR
         {
             gameData = null;
             gameSettings = new GameSettings();
-            homeGameStats = null;
-            awayGameStats = null;
             IsGameLoading = false;
             IsGameLoaded = false;
         }
