@@ -78,23 +78,15 @@ namespace PELRILOR.Rugby.SimEngine
 			switch(eventCode)
 			{
 				case 1:
-					player = PickWeighted(players, eventCode);
-					break;
-				case 4:
-					player = FindOnPitch(rugbyTeam.GetTeamData().LongGoalKickerId);
-					if(player == null)
-						player = GetBestGoalKicker(players);
-					break;
-				case 6:
-					for(int i = 0; i < players.Count; ++i)
-					{
-						if(player == null || players[i].GetKickingRating() > player.GetKickingRating())
-							player = players[i];
-					}
-					break;
 				case 10:
 				case 11:
 					player = PickWeighted(players, eventCode);
+					break;
+				case 4:
+					player = GetGoalKicker(rugbyTeam.GetTeamData().LongGoalKickerId);
+					break;
+				case 6:
+					player = GetBest(players, candidate => candidate.GetKickingRating());
 					break;
 				default:
 					player = players[Random.Range(0, players.Count)];
@@ -123,10 +115,7 @@ namespace PELRILOR.Rugby.SimEngine
 		/// </summary>
 		public PlayerInformation GetShortGoalKicker()
 		{
-			PlayerInformation kicker = FindOnPitch(rugbyTeam.GetTeamData().ShortGoalKickerId);
-			if(kicker == null)
-				kicker = GetBestGoalKicker(GetPlayersOnPitch());
-			return kicker;
+			return GetGoalKicker(rugbyTeam.GetTeamData().ShortGoalKickerId);
 		}
 
 		/// <summary>
@@ -276,12 +265,26 @@ namespace PELRILOR.Rugby.SimEngine
 			return null;
 		}
 
-		private PlayerInformation GetBestGoalKicker(List<PlayerInformation> players)
+		/// <summary>
+		/// The kicker named by the team while he is on the pitch, else the best goal kicker there.
+		/// </summary>
+		private PlayerInformation GetGoalKicker(int kickerId)
+		{
+			PlayerInformation kicker = FindOnPitch(kickerId);
+			if(kicker == null)
+				kicker = GetBest(GetPlayersOnPitch(), candidate => candidate.GetPlayerAttributes().GoalKicking);
+			return kicker;
+		}
+
+		/// <summary>
+		/// The first of the players with the highest rating; null for none.
+		/// </summary>
+		private PlayerInformation GetBest(List<PlayerInformation> players, System.Func<PlayerInformation, int> rating)
 		{
 			PlayerInformation best = null;
 			for(int i = 0; i < players.Count; ++i)
 			{
-				if(best == null || players[i].GetPlayerAttributes().GoalKicking > best.GetPlayerAttributes().GoalKicking)
+				if(best == null || rating(players[i]) > rating(best))
 					best = players[i];
 			}
 			return best;
