@@ -50,14 +50,6 @@ namespace Tests.AI
 			world.Frame();
 		}
 
-		internal static void Frames(MatchWorld world, int count)
-		{
-			for (int i = 0; i < count; i++)
-			{
-				world.Frame();
-			}
-		}
-
 		// Each CPU player searches the tree as it stands (before any behaviour found starts): at
 		// every step the child taken weighs the most.
 		static void SearchesTakeTheHeaviestChild(Referee referee)
@@ -197,7 +189,7 @@ namespace Tests.AI
 				Player kicker = world.Ball.HoldingPlayer;
 				Assert.Same(kicker, kickUser.Player);
 				EngineHost.SetButton("button 0_" + kickPad, true);
-				Frames(world, 5);
+				world.Frames(5);
 				EngineHost.SetButton("button 0_" + kickPad, false);
 				world.RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.StartingKick, 5);
 				world.Kick(kicker);
@@ -207,7 +199,7 @@ namespace Tests.AI
 				UserController catchUser = carrier.Team.TeamControllerManager.GetUserController(new SystemControllerIndex(catchPad - 1));
 				Assert.Same(carrier, catchUser.Player);
 				EngineHost.SetAxis("X axis_" + catchPad, 1f);
-				Frames(world, 3);
+				world.Frames(3);
 				Assert.True(Vector3.Angle(Camera.main.transform.right, carrier.MovementLogic.MoveVector) < 1f && carrier.MovementLogic.ForwardSpeed > 0f);
 				EngineHost.SetAxis("X axis_" + catchPad, 0f);
 				world.Frame();
@@ -222,7 +214,7 @@ namespace Tests.AI
 				world.Frame();
 				Assert.Same(passer, catchUser.Player);
 				EngineHost.SetAxis("10th axis_" + catchPad, 1f);
-				Frames(world, 3);
+				world.Frames(3);
 				EngineHost.SetAxis("10th axis_" + catchPad, 0f);
 				world.RunUntil(() => passer.PassCatchLogic.HasPassBeenTriggered, 5);
 

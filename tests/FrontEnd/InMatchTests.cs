@@ -69,7 +69,7 @@ namespace Tests.FrontEnd
 
 				Player kicker = world.Ball.HoldingPlayer;
 				EngineHost.SetButton("button 0_" + kickPad, true);
-				MatchControlTests.Frames(world, 5);
+				world.Frames(5);
 				Assert.True(hud.IsKickPowerHUDEnabled(side));
 				EngineHost.SetButton("button 0_" + kickPad, false);
 				world.RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.StartingKick, 5);
