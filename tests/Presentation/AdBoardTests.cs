@@ -9,7 +9,6 @@ using PELRILOR.Rugby.Gameplay;
 using Tests.Shared;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Tests.Presentation
 {
@@ -29,13 +28,9 @@ namespace Tests.Presentation
 
 		public void Dispose()
 		{
-			foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
-			{
-				Object.DestroyImmediate(go);
-			}
+			EngineHost.Reset();
 			GameEventManager.DestroyInstance();
 			DatabaseManager.CleanupGameDatabase();
-			EngineHost.Reset();
 			EngineHost.PersistentDataPath = savedPersistentPath;
 			Directory.Delete(folder, true);
 		}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PELRILOR;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Tests.Presentation
 {
@@ -18,10 +17,6 @@ namespace Tests.Presentation
 
 		public void Dispose()
 		{
-			foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
-			{
-				Object.DestroyImmediate(go);
-			}
 			EngineHost.Reset();
 		}
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Tests.Presentation
 {
@@ -19,12 +18,8 @@ namespace Tests.Presentation
 
 		public void Dispose()
 		{
-			foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
-			{
-				Object.DestroyImmediate(go);
-			}
-			statics.Restore();
 			EngineHost.Reset();
+			statics.Restore();
 		}
 
 		[Fact]

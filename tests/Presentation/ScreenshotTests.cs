@@ -8,7 +8,6 @@ using Tests.Match;
 using Tests.AI;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Tests.Presentation
 {
@@ -29,13 +28,9 @@ namespace Tests.Presentation
 
 		public void Dispose()
 		{
-			foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
-			{
-				Object.DestroyImmediate(go);
-			}
+			EngineHost.Reset();
 			PeripheralManager.Destroy();
 			GameEventManager.DestroyInstance();
-			EngineHost.Reset();
 			Directory.SetCurrentDirectory(savedDirectory);
 			Directory.Delete(folder, true);
 		}

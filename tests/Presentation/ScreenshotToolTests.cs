@@ -8,7 +8,6 @@ using Tests.Match;
 using PELRILOR.Rugby.ScreenshotTool;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Tests.Presentation
 {
@@ -27,12 +26,8 @@ namespace Tests.Presentation
 
 		public void Dispose()
 		{
-			foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
-			{
-				Object.DestroyImmediate(go);
-			}
-			DatabaseManager.CleanupGameDatabase();
 			EngineHost.Reset();
+			DatabaseManager.CleanupGameDatabase();
 			EngineHost.PersistentDataPath = savedPersistentPath;
 			Directory.Delete(folder, true);
 		}

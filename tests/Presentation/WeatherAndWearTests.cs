@@ -6,7 +6,6 @@ using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Tests.Presentation
 {
@@ -24,13 +23,9 @@ namespace Tests.Presentation
 
 		public void Dispose()
 		{
-			foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
-			{
-				Object.DestroyImmediate(go);
-			}
+			EngineHost.Reset();
 			GameEventManager.DestroyInstance();
 			statics.Restore();
-			EngineHost.Reset();
 		}
 
 		// A rate as the prefab's inspector holds it.
