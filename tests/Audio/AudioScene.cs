@@ -6,6 +6,7 @@ using PELRILOR.Rugby;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
+using Tests.FrontEnd;
 using UnityEngine;
 using Xunit;
 
@@ -65,7 +66,7 @@ namespace Tests.Audio
 			ballObject.SetActive(false);
 			ballObject.AddComponent<Rigidbody>();
 			Ball = ballObject.AddComponent<Ball>();
-			Set(Ball, "_cachedTransform", ballObject.transform);
+			FrontEndWorld.Bind(Ball, "_cachedTransform", ballObject.transform);
 
 			// The loading screen is in the scene, hidden: its object is inactive.
 			GameObject loadingScreen = new GameObject("StaticLoadingScreen");
@@ -79,7 +80,7 @@ namespace Tests.Audio
 			Referee.HomeTeam = Home;
 			Referee.AwayTeam = Away;
 			Referee.Ball = Ball;
-			Set(Referee, "matchClock", new MatchClock());
+			FrontEndWorld.Bind(Referee, "matchClock", new MatchClock());
 			State = Referee.GameState.OpenPlay;
 			Referee.PossessionTeam = Home;
 
@@ -92,34 +93,27 @@ namespace Tests.Audio
 			return new AnimationCurve(new Keyframe(x0, y0), new Keyframe(x1, y1));
 		}
 
-		static GameObject Child(Transform parent, string name)
-		{
-			GameObject child = new GameObject(name);
-			child.transform.parent = parent;
-			return child;
-		}
-
 		static GameObject MatchAudio(Transform assets)
 		{
-			GameObject prefab = Child(assets, "MatchAudio");
+			GameObject prefab = FrontEndWorld.Node(assets, "MatchAudio");
 
-			GameObject speech = Child(prefab.transform, "Speech");
+			GameObject speech = FrontEndWorld.Node(prefab.transform, "Speech");
 			SpeechManager speechManager = speech.AddComponent<SpeechManager>();
 			SpeechContextManager contextManager = speech.AddComponent<SpeechContextManager>();
-			Set(speechManager, "speechContextManager", contextManager);
+			FrontEndWorld.Bind(speechManager, "speechContextManager", contextManager);
 			// Chance rolls are off, as the inspector allows, so that the lines are foreseeable.
-			Set(contextManager, "ignoreChance", true);
+			FrontEndWorld.Bind(contextManager, "ignoreChance", true);
 
-			Crowd crowd = Child(prefab.transform, "Crowd").AddComponent<Crowd>();
-			Set(crowd, "crowdCurveBallPosition", Line(-50f, 0f, 50f, 30f));
-			Set(crowd, "crowdCurveTimeRemaining", Line(0f, 0f, 1f, 20f));
-			Set(crowd, "crowdCurveScoreDiff", Line(0f, 1f, 30f, 0f));
-			Set(crowd, "crowdIntensityRise", Line(0f, 1f, 100f, 1f));
-			Set(crowd, "crowdIntensityFalloff", Line(0f, 1f, 100f, 1f));
-			Set(crowd, "crowdSpikeFalloff", Line(0f, 0f, 1f, 1f));
-			Set(crowd, "lowCrowdBedVol", LowBed);
-			Set(crowd, "medCrowdBedVol", Line(0f, 0.5f, 1f, 0.5f));
-			Set(crowd, "highCrowdBedVol", HighBed);
+			Crowd crowd = FrontEndWorld.Node(prefab.transform, "Crowd").AddComponent<Crowd>();
+			FrontEndWorld.Bind(crowd, "crowdCurveBallPosition", Line(-50f, 0f, 50f, 30f));
+			FrontEndWorld.Bind(crowd, "crowdCurveTimeRemaining", Line(0f, 0f, 1f, 20f));
+			FrontEndWorld.Bind(crowd, "crowdCurveScoreDiff", Line(0f, 1f, 30f, 0f));
+			FrontEndWorld.Bind(crowd, "crowdIntensityRise", Line(0f, 1f, 100f, 1f));
+			FrontEndWorld.Bind(crowd, "crowdIntensityFalloff", Line(0f, 1f, 100f, 1f));
+			FrontEndWorld.Bind(crowd, "crowdSpikeFalloff", Line(0f, 0f, 1f, 1f));
+			FrontEndWorld.Bind(crowd, "lowCrowdBedVol", LowBed);
+			FrontEndWorld.Bind(crowd, "medCrowdBedVol", Line(0f, 0.5f, 1f, 0.5f));
+			FrontEndWorld.Bind(crowd, "highCrowdBedVol", HighBed);
 
 			InGameSfx(prefab.transform);
 			return prefab;
@@ -127,18 +121,18 @@ namespace Tests.Audio
 
 		static GameObject PracticeAudio(Transform assets)
 		{
-			GameObject prefab = Child(assets, "PracticeAudio");
-			Child(prefab.transform, "Ambience").AddComponent<PracticeAmbience>();
+			GameObject prefab = FrontEndWorld.Node(assets, "PracticeAudio");
+			FrontEndWorld.Node(prefab.transform, "Ambience").AddComponent<PracticeAmbience>();
 			InGameSfx(prefab.transform);
 			return prefab;
 		}
 
 		static void InGameSfx(Transform prefab)
 		{
-			InGameSfxManager sfx = Child(prefab, "InGameSfx").AddComponent<InGameSfxManager>();
-			Set(sfx, "tackleImpactVolume", 0.8f);
-			Set(sfx, "ballImpactCurve", Line(0f, 0f, 20f, 1f));
-			Set(sfx, "playerCallCurve", Line(0f, 0.5f, 100f, 1f));
+			InGameSfxManager sfx = FrontEndWorld.Node(prefab, "InGameSfx").AddComponent<InGameSfxManager>();
+			FrontEndWorld.Bind(sfx, "tackleImpactVolume", 0.8f);
+			FrontEndWorld.Bind(sfx, "ballImpactCurve", Line(0f, 0f, 20f, 1f));
+			FrontEndWorld.Bind(sfx, "playerCallCurve", Line(0f, 0.5f, 100f, 1f));
 		}
 
 		static Team MakeTeam(string name, int teamId, int firstPlayerId, int direction)
@@ -161,22 +155,8 @@ namespace Tests.Audio
 				players[i] = player;
 				team.Data.Roster.Add(new TeamPlayerLink { player = new PlayerData { id = player.PlayerId } });
 			}
-			Set(team, "players", players);
+			FrontEndWorld.Bind(team, "players", players);
 			return team;
-		}
-
-		public static void Set(object target, string field, object value)
-		{
-			for (Type type = target.GetType(); type != null; type = type.BaseType)
-			{
-				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (info != null)
-				{
-					info.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 
 		public static void SetStatic(Type type, string field, object value)
@@ -188,7 +168,7 @@ namespace Tests.Audio
 		public Referee.GameState State
 		{
 			get { return Referee.State; }
-			set { Set(Referee, "gameState", value); }
+			set { FrontEndWorld.Bind(Referee, "gameState", value); }
 		}
 
 		public static void Fire<T>(T gameEvent) where T : PELRILOR.Event

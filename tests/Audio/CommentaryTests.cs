@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
+using Tests.FrontEnd;
 using UnityEngine;
 using Xunit;
 
@@ -63,7 +64,7 @@ namespace Tests.Audio
 
 				// Late in the first half with the score close, the passive tick (every second of open
 				// play) has the colour commentator talk about it, once speech has been silent a second.
-				AudioScene.Set(scene.Referee.MatchClock, "totalSeconds", 36f * 60f);
+				FrontEndWorld.Bind(scene.Referee.MatchClock, "totalSeconds", 36f * 60f);
 				scene.Referee.HomeTeamScore = 3;
 				EngineHost.Run(1.5f);
 				Assert.Equal(new[] { "Passive C_SCORE_CLOSE" }, scene.Lines());

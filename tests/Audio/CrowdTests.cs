@@ -3,6 +3,7 @@ using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.SystemEvents;
+using Tests.FrontEnd;
 using UnityEngine;
 using Xunit;
 
@@ -48,7 +49,7 @@ namespace Tests.Audio
 				Assert.Equal(AudioScene.HighBed.Evaluate(attacking / 100f), high.volumeItem, 2);
 
 				// Late in the half it rises, less so when the score is far apart.
-				AudioScene.Set(scene.Referee.MatchClock, "totalSeconds", 39f * 60f);
+				FrontEndWorld.Bind(scene.Referee.MatchClock, "totalSeconds", 39f * 60f);
 				EngineHost.Run(1f);
 				Assert.InRange(Intensity - attacking, 15f, 25f);
 				scene.Referee.HomeTeamScore = 15;

@@ -5,6 +5,7 @@ using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Menu;
 using PELRILOR.SystemEvents;
+using Tests.FrontEnd;
 using UnityEngine;
 using Xunit;
 
@@ -37,9 +38,9 @@ namespace Tests.Audio
 				new GameObject("Managers").AddComponent<GameManager>();
 				GameObject audio = new GameObject("Audio");
 				UiSfxManager menus = audio.AddComponent<UiSfxManager>();
-				AudioScene.Set(menus, "audioPlayer", audio.AddComponent<AudioPlayer>());
-				AudioScene.Set(menus, "musicFadeOutTime", 1f);
-				AudioScene.Set(menus, "upClickPitchShift", 1.2f);
+				FrontEndWorld.Bind(menus, "audioPlayer", audio.AddComponent<AudioPlayer>());
+				FrontEndWorld.Bind(menus, "musicFadeOutTime", 1f);
+				FrontEndWorld.Bind(menus, "upClickPitchShift", 1.2f);
 				menus.AddEventHandlers();
 
 				Fire(UiSfxManager.UIEventType.MusicStart);
@@ -86,16 +87,16 @@ namespace Tests.Audio
 					bars[i] = new GameObject("Bar" + i);
 					bars[i].SetActive(false);
 					EditableBar bar = bars[i].AddComponent<EditableBar>();
-					AudioScene.Set(bar, "type", EditableBar.EditableBarType.Percentage);
+					FrontEndWorld.Bind(bar, "type", EditableBar.EditableBarType.Percentage);
 					bar.Stat = i;
 					bar.Percentage = 0.5f;
 				}
-				AudioScene.Set(settings, "buttons", bars);
+				FrontEndWorld.Bind(settings, "buttons", bars);
 				InputData right = new InputData { axis = new Vector2(1f, 0f), oldAxis = new Vector2(1f, 0f) };
 				settings.OnDpad(right);
 				Assert.Equal(settings.GetValue(SettingsAudioViewController.AudioSettings.COMMENTARY), AudioController.GetCategory(AudioCategories.USER_SPEECH.ToString()).Volume);
 				Assert.True(AudioController.GetCategory(AudioCategories.USER_SPEECH.ToString()).Volume > 0.5f);
-				AudioScene.Set(settings, "buttonIndex", 2);
+				FrontEndWorld.Bind(settings, "buttonIndex", 2);
 				settings.SetValue(SettingsAudioViewController.AudioSettings.MUSIC, 0f);
 				settings.OnDpad(new InputData { axis = new Vector2(-1f, 0f), oldAxis = new Vector2(-1f, 0f) });
 				Assert.Equal(0f, AudioController.GetCategory(AudioCategories.USER_MUSIC.ToString()).Volume);
