@@ -495,7 +495,7 @@ namespace Tests.Match
 			return Model(model);
 		}
 
-		static GameObject Model(GameObject owner)
+		public static GameObject Model(GameObject owner)
 		{
 			owner.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
 			return owner;

@@ -4,6 +4,7 @@ using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
+using Tests.Match;
 using UnityEngine;
 using Xunit;
 
@@ -50,13 +51,6 @@ namespace Tests.Presentation
 			return rate;
 		}
 
-		static GameObject Shape(string name)
-		{
-			GameObject shape = new GameObject(name);
-			shape.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
-			return shape;
-		}
-
 		[Fact]
 		public void RainFollowsTheCameraMovesAndThePitchWearsWhereTacklesAreMade()
 		{
@@ -69,7 +63,7 @@ namespace Tests.Presentation
 			GameManager.GetInstance().GetGameSettings().GenerateWeather(GameSettings.WeatherType.CONDITIONS_RAIN);
 
 			// The rain box: one set-up for the goal-kick camera, one for the rest.
-			GameObject rain = Shape("Rain");
+			GameObject rain = MatchWorld.Model(new GameObject("Rain"));
 			rain.SetActive(false);
 			rain.AddComponent<MeshFilter>();
 			WeatherParticles weather = rain.AddComponent<WeatherParticles>();
@@ -77,13 +71,13 @@ namespace Tests.Presentation
 			rain.SetActive(true);
 
 			// The pitch and its wear: a dirt camera drawing stamps into the pitch's wear texture.
-			GameObject pitch = Shape("Pitch");
+			GameObject pitch = MatchWorld.Model(new GameObject("Pitch"));
 			pitch.tag = "RugbyPitch";
 			GameObject wearObject = new GameObject("FieldDegradation");
 			wearObject.SetActive(false);
 			FieldDegradation wear = wearObject.AddComponent<FieldDegradation>();
 			wear.DirtCamera = new GameObject("DirtCamera").AddComponent<Camera>();
-			wear.DegradationShape = Shape("Stamp");
+			wear.DegradationShape = MatchWorld.Model(new GameObject("Stamp"));
 			wear.GenerateOffscreenTarget = true;
 			wear.DryDegradation = wear.DryDegradation10 = Rate(1f);
 			wear.WetDegradation = wear.WetDegradation10 = Rate(1f);
