@@ -7,6 +7,7 @@ using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Menu;
+using Tests.Shared;
 using UnityEngine;
 using Xunit;
 
@@ -101,15 +102,6 @@ namespace Tests.Data
 			after();
 		}
 
-		static int Count(string sql)
-		{
-			SQLiteQuery query = new SQLiteQuery(DatabaseManager.GetGameDatabase(), sql);
-			query.Step();
-			int count = query.GetInteger("n");
-			query.Release();
-			return count;
-		}
-
 		static string SlotPath(int slot)
 		{
 			return GameDataManager.GetUserProfileDataPath() + GameDataManager.GetFileNameForSlot(slot);
@@ -127,24 +119,24 @@ namespace Tests.Data
 		{
 			SetupProfileAndRoster();
 
-			Assert.Equal(Count("SELECT COUNT(*) AS n FROM teams"), frontEnd.GetTeamDataList().Count);
+			Assert.Equal(GameDatabaseTests.Count("SELECT COUNT(*) AS n FROM teams"), frontEnd.GetTeamDataList().Count);
 			TeamData team = frontEnd.GetTeamData(1);
 			Assert.Equal(Language.Get("STR_TEAM_" + team.LocalizedName), team.Name);
 			Assert.NotEqual("STR_TEAM_" + team.LocalizedName, team.Name);
-			Assert.Equal(Count("SELECT COUNT(*) AS n FROM team_player_links WHERE teamid=1"), team.Roster.Count);
+			Assert.Equal(GameDatabaseTests.Count("SELECT COUNT(*) AS n FROM team_player_links WHERE teamid=1"), team.Roster.Count);
 			Assert.Equal("PR", team.Roster[0].position.shortname);
-			Assert.Equal(Count("SELECT jerseynumber AS n FROM team_player_links WHERE teamid=1 AND positionid=2"), team.Roster[1].jerseyNumber);
+			Assert.Equal(GameDatabaseTests.Count("SELECT jerseynumber AS n FROM team_player_links WHERE teamid=1 AND positionid=2"), team.Roster[1].jerseyNumber);
 			Assert.Equal(team.CaptainId, team.Captain.id);
 			Assert.True(team.Overall > 0);
 
 			// Leagues from team_league_links, the stadium, the strategy and the lookups.
-			Assert.Equal(Count("SELECT COUNT(*) AS n FROM team_league_links WHERE leagueid=9"),
+			Assert.Equal(GameDatabaseTests.Count("SELECT COUNT(*) AS n FROM team_league_links WHERE leagueid=9"),
 				frontEnd.GetTeamDataListForLeague(TeamData.LeagueInformation.WORLD_CUP).Count);
 			Assert.Equal(6, frontEnd.GetTeamDataLists().Count);
 			StadiumData stadium = frontEnd.GetStadiumData(team.StadiumDataId);
-			Assert.Equal(Count("SELECT g.height AS n FROM stadiums s JOIN goalposts g ON g.id = s.goalpostid WHERE s.id=" + team.StadiumDataId), stadium.Height);
+			Assert.Equal(GameDatabaseTests.Count("SELECT g.height AS n FROM stadiums s JOIN goalposts g ON g.id = s.goalpostid WHERE s.id=" + team.StadiumDataId), stadium.Height);
 			Assert.Equal(team.Rank, frontEnd.GetTeamStrategy(1).Rank);
-			Assert.Equal(Count("SELECT overall AS n FROM teams WHERE id=1"), frontEnd.GetTeamAttributesFromDatabase(1).Overall);
+			Assert.Equal(GameDatabaseTests.Count("SELECT overall AS n FROM teams WHERE id=1"), frontEnd.GetTeamAttributesFromDatabase(1).Overall);
 		}
 
 		[Fact]
@@ -153,8 +145,8 @@ namespace Tests.Data
 			SetupProfileAndRoster();
 			TeamData team = frontEnd.GetTeamData(1);
 			TeamPlayerLink hooker = team.Roster[1], prop = team.Roster[2];
-			int hookerJersey = Count("SELECT jerseynumber AS n FROM team_player_links WHERE playerid=" + hooker.player.id);
-			int propJersey = Count("SELECT jerseynumber AS n FROM team_player_links WHERE playerid=" + prop.player.id);
+			int hookerJersey = GameDatabaseTests.Count("SELECT jerseynumber AS n FROM team_player_links WHERE playerid=" + hooker.player.id);
+			int propJersey = GameDatabaseTests.Count("SELECT jerseynumber AS n FROM team_player_links WHERE playerid=" + prop.player.id);
 			int propPlace = prop.position.id;
 
 			// The edit player screen, then the squad screen swapping two players, then a new captain.

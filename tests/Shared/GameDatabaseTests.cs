@@ -34,7 +34,7 @@ namespace Tests.Shared
 			Assert.True(done);
 		}
 
-		static int Count(string sql)
+		internal static int Count(string sql)
 		{
 			SQLiteQuery query = new SQLiteQuery(DatabaseManager.GetGameDatabase(), sql);
 			Assert.True(query.Step());
