@@ -12,7 +12,8 @@ namespace Tests.Shared
 		static void WithLoadedTeams(System.Action<FrontEndDataManager> check)
 		{
 			string savedPersistentPath = EngineHost.PersistentDataPath;
-			EngineHost.PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shared-teams-" + System.Guid.NewGuid());
+			string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shared-teams-" + System.Guid.NewGuid());
+			EngineHost.PersistentDataPath = folder;
 			GameEventManager.CreateInstance();
 			GameObject managers = new GameObject("Managers");
 			try
@@ -29,6 +30,7 @@ namespace Tests.Shared
 				Object.DestroyImmediate(managers);
 				GameEventManager.DestroyInstance();
 				EngineHost.PersistentDataPath = savedPersistentPath;
+				System.IO.Directory.Delete(folder, true);
 			}
 		}
 
