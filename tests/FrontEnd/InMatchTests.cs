@@ -6,7 +6,6 @@ using PELRILOR.Rugby.Gameplay;
 using PELRILOR.Rugby.Menu;
 using Tests.AI;
 using Tests.Match;
-using Tests.MatchFlow;
 using UnityEngine;
 using Xunit;
 
@@ -132,7 +131,10 @@ namespace Tests.FrontEnd
 				Assert.False(menus.Stack.IsPanelInStack(RUGBY_SCREENS.Pause) || menus.Stack.IsPanelInStack(RUGBY_SCREENS.BackEndScrim));
 
 				// The kick-off is gathered and play goes on past the half; the carrier steps into touch.
-				MatchFlowTests.PlayOutThePeriod(world);
+				world.KickOff();
+				Player carrier = world.Gather(referee.PossessionTeam.OtherTeam);
+				world.RunUntil(() => referee.MatchClock.InExtraTime, 1200);
+				MatchWorld.Place(carrier, new Vector3(33f, 0f, carrier.Position.z));
 				world.RunUntil(() => referee.State == Referee.GameState.Halftime, 300);
 				world.RunUntil(() => menus.Stack.GetTopScreen() == RUGBY_SCREENS.Pause, 300);
 				Assert.False(Shown(menus, HalfTimeMenuOptionData.HalfTimeMenuButtonType.TUTORIAL) || Shown(menus, HalfTimeMenuOptionData.HalfTimeMenuButtonType.RESTART_MATCH));
