@@ -171,23 +171,15 @@ namespace PELRILOR
                 return;
             }
 
-            SQLiteQuery query = new SQLiteQuery(db,
+            DatabaseManager.Execute(db,
                 "UPDATE player_stats SET tries = tries + ?, conversions_succeeded = conversions_succeeded + ?, conversions = conversions + ?," +
                 " penalty_goals_succeeded = penalty_goals_succeeded + ?, penalty_goals = penalty_goals + ?," +
                 " drop_goals_succeeded = drop_goals_succeeded + ?, drop_goals = drop_goals + ?," +
-                " redcards = redcards + ?, yellowcards = yellowcards + ? WHERE playerid = ?;");
-            query.Bind(stats.NumberOfTries);
-            query.Bind(stats.NumberOfConversionsSucceeded);
-            query.Bind(stats.NumberOfConversions);
-            query.Bind(stats.NumberOfPenaltyGoalsSucceeded);
-            query.Bind(stats.NumberOfPenaltyGoals);
-            query.Bind(stats.NumberOfSuccessfulDropGoals);
-            query.Bind(stats.NumberOfDropGoals);
-            query.Bind(stats.NumberOfRedCards);
-            query.Bind(stats.NumberOfYellowCards);
-            query.Bind(player.PlayerId);
-            query.Step();
-            query.Release();
+                " redcards = redcards + ?, yellowcards = yellowcards + ? WHERE playerid = ?;",
+                stats.NumberOfTries, stats.NumberOfConversionsSucceeded, stats.NumberOfConversions,
+                stats.NumberOfPenaltyGoalsSucceeded, stats.NumberOfPenaltyGoals,
+                stats.NumberOfSuccessfulDropGoals, stats.NumberOfDropGoals,
+                stats.NumberOfRedCards, stats.NumberOfYellowCards, player.PlayerId);
         }
 
         /// <summary>
