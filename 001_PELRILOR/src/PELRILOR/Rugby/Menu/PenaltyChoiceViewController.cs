@@ -105,7 +105,7 @@ namespace PELRILOR.Rugby.Menu
                     referee.ResetToPunt(CurrentTeam);
                     break;
                 case Team.PenaltyChoice.Scrum:
-                    referee.SetupScrum(CurrentTeam);
+                    Scrum.GetInstance().SetupScrum(referee.RulesManager.InfringementPosition, CurrentTeam);
                     break;
                 default:
                     referee.ResetToRun(CurrentTeam);
