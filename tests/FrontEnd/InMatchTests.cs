@@ -21,8 +21,8 @@ namespace Tests.FrontEnd
 		}
 
 		// The in-match menus as their prefabs give them, for the match's overlay stack: the popup,
-		// the scrim and help bar, the pause and half-time menu with a button for each option, and
-		// the side selection with the four pads' icons.
+		// the scrim and help bar, the pause and half-time menu with a button for each option, the
+		// side selection with the four pads' icons, and the penalty choice with its four buttons.
 		internal static FrontEndWorld Menus()
 		{
 			FrontEndWorld menus = new FrontEndWorld(WidgetOverlayStack.GetInstance());
@@ -47,6 +47,7 @@ namespace Tests.FrontEnd
 			}
 			FrontEndWorld.Bind(sides, "ControllerSelectButton", icons);
 			FrontEndWorld.Fill(sides);
+			FrontEndWorld.Fill(menus.Screen<PenaltyChoiceViewController>(RUGBY_SCREENS.PenaltyChoice, ViewController.PanelType.POPUP));
 			return menus;
 		}
 
@@ -146,6 +147,30 @@ namespace Tests.FrontEnd
 				Assert.False(menus.Stack.IsPanelInStack(RUGBY_SCREENS.SelectSides));
 				menus.Choose(RUGBY_SCREENS.Pause, HalfTimeMenuOptionData.HalfTimeMenuButtonType.RESUME.ToString());
 				world.RunUntil(() => referee.State == Referee.GameState.Kickoff && !referee.MatchClock.IsFirstHalf, 300);
+			}
+		}
+
+		// A penalty to the side with the pad brings up its choice; the scrum picked there forms at
+		// the infringement with that side putting in.
+		[Fact]
+		public void HumanPenaltyChoiceOfAScrumSetsItAtTheInfringement()
+		{
+			using (MatchWorld world = MatchControlTests.Start(GameSettings.ControllerSettings.HOME))
+			{
+				Referee referee = world.Referee;
+				FrontEndWorld menus = Menus();
+				world.KickOff();
+				Team human = referee.HomeTeam;
+				referee.RulesManager.PendingInfringementPosition = new Vector3(5f, 0f, 20f * human.TargetDirection);
+				referee.RulesManager.SetInfringement(RulesManager.InfringementState.Offside, human.OtherTeam, true, false);
+				world.RunUntil(() => menus.Stack.GetTopScreen() == RUGBY_SCREENS.PenaltyChoice && menus.Top<PenaltyChoiceViewController>().CurrentTeam == human, 900);
+				Assert.Equal(Referee.GameState.Penalty, referee.State);
+				Vector3 mark = referee.RulesManager.InfringementPosition;
+				menus.Choose(RUGBY_SCREENS.PenaltyChoice, "ScrumButton");
+				world.RunUntil(() => referee.State == Referee.GameState.Scrum, 300);
+				Assert.Equal(new Vector3(mark.x, 0f, mark.z), Scrum.GetInstance().ScrumPosition);
+				Assert.Same(human, Scrum.GetInstance().LastScrumTeamPossession);
+				Assert.False(menus.Stack.IsPanelInStack(RUGBY_SCREENS.PenaltyChoice));
 			}
 		}
 	}
