@@ -1,5 +1,6 @@
 using PELRILOR;
 using PELRILOR.Rugby;
+using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Menu;
 using UnityEngine;
@@ -41,6 +42,27 @@ namespace Tests.FrontEnd
 			return panel;
 		}
 
+		// The settings screen with its four panels, as its prefab holds them.
+		void Settings()
+		{
+			SettingsViewController settings = world.Screen<SettingsViewController>(RUGBY_SCREENS.Settings);
+			Panel<SettingsVisualViewController>(settings, "VisualSettingsPanel", EditableBar.EditableBarType.Toggle, 5);
+			Panel<SettingsAudioViewController>(settings, "AudioSettingsPanel", EditableBar.EditableBarType.Percentage, 3);
+			Panel<SettingsCameraViewController>(settings, "CameraSettingsPanel", EditableBar.EditableBarType.CheckBox, 2);
+			Panel<SettingsGamePlayViewController>(settings, "GameplaySettingsPanel", EditableBar.EditableBarType.Toggle, 6);
+			world.Push(RUGBY_SCREENS.Settings);
+		}
+
+		// Left held on the focused bar for a number of frames.
+		void HoldLeft(int frames)
+		{
+			for (int i = 0; i < frames; i++)
+			{
+				world.Stack.GUIControl.SendInput(new InputData { type = InputType.dPad, axis = new Vector2(-1f, 0f), oldAxis = new Vector2(-1f, 0f) });
+				EngineHost.Frame();
+			}
+		}
+
 		void Edit(string panel, params Vector2[] moves)
 		{
 			Widget settings = world.Stack.GetPanelInStack(RUGBY_SCREENS.Settings);
@@ -58,28 +80,17 @@ namespace Tests.FrontEnd
 		{
 			// The profile the title sets up, which the settings are saved to.
 			world.LoadRoster();
-			SettingsViewController settings = world.Screen<SettingsViewController>(RUGBY_SCREENS.Settings);
-			Panel<SettingsVisualViewController>(settings, "VisualSettingsPanel", EditableBar.EditableBarType.Toggle, 5);
-			Panel<SettingsAudioViewController>(settings, "AudioSettingsPanel", EditableBar.EditableBarType.Percentage, 3);
-			Panel<SettingsCameraViewController>(settings, "CameraSettingsPanel", EditableBar.EditableBarType.CheckBox, 2);
-			Panel<SettingsGamePlayViewController>(settings, "GameplaySettingsPanel", EditableBar.EditableBarType.Toggle, 6);
 			bool changed = false;
 			GameEventManager.Instance.AddEventListener<SettingsChanged>(e => changed = true);
-			world.Push(RUGBY_SCREENS.Settings);
+			Settings();
 
 			// Offside markers off, knock-ons off, the end-on camera, and the commentary turned down
 			// while left is held.
 			Edit("VisualSettingsPanel", new Vector2(1f, 0f));
 			Edit("GameplaySettingsPanel", new Vector2(1f, 0f));
 			Edit("CameraSettingsPanel", new Vector2(-1f, 0f));
-			Widget live = world.Stack.GetPanelInStack(RUGBY_SCREENS.Settings);
-			live.GetComponent<WidgetPanel>().CurrentSelected = FrontEndWorld.Part<Widget>(live, "AudioSettingsPanel");
-			world.Press(InputType.aButton);
-			for (int i = 0; i < 60; i++)
-			{
-				world.Stack.GUIControl.SendInput(new InputData { type = InputType.dPad, axis = new Vector2(-1f, 0f), oldAxis = new Vector2(-1f, 0f) });
-				EngineHost.Frame();
-			}
+			world.Choose(RUGBY_SCREENS.Settings, "AudioSettingsPanel");
+			HoldLeft(60);
 			world.Press(InputType.bButton);
 
 			// B from the panel choice saves, tells the game and leaves.
@@ -100,6 +111,36 @@ namespace Tests.FrontEnd
 			GameDataManager.LoadUserSettingsFromDB(FrontEndDataManager.GetInstance().GetUserName(), DatabaseManager.GetUserProfileDatabase());
 			Assert.False(GameManager.GetInstance().GetGameOptions().OffsideMarkersEnabled);
 			Assert.Equal(GameSettings.CameraSettings.END_ON, GameManager.GetInstance().GetGameOptions().CurrentCameraSettings);
+		}
+
+		[Fact]
+		public void SavedVolumesAreAppliedWhenTheProfileIsReadBack()
+		{
+			world.LoadRoster();
+			Settings();
+
+			// The commentary a little down, the SFX off, the music a little down; B saves them.
+			world.Choose(RUGBY_SCREENS.Settings, "AudioSettingsPanel");
+			HoldLeft(20);
+			world.Move(new Vector2(0f, -1f));
+			HoldLeft(200);
+			world.Move(new Vector2(0f, -1f));
+			HoldLeft(40);
+			world.Press(InputType.bButton);
+			world.Press(InputType.bButton);
+			EngineHost.Run(2f);
+
+			// A restart: a new audio controller at full volume, fresh options, and the profile read
+			// back as the title loads it.
+			Object.DestroyImmediate(AudioController.Instance.gameObject);
+			GameManager.GetInstance().SetGameOptions(new GameOptions());
+			world.LoadRoster();
+			GameOptions options = GameManager.GetInstance().GetGameOptions();
+			Assert.InRange(options.MusicVolume, 0.5f, 0.99f);
+			Assert.Equal(options.MusicVolume, AudioController.GetCategory(AudioCategories.USER_MUSIC.ToString()).Volume);
+			Assert.Equal(0f, AudioController.GetCategory(AudioCategories.USER_SFX.ToString()).Volume);
+			Assert.InRange(options.CommentaryVolume, 0.5f, 0.99f);
+			Assert.Equal(options.CommentaryVolume, AudioController.GetCategory(AudioCategories.USER_SPEECH.ToString()).Volume);
 		}
 	}
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using PELRILOR.Rugby.Audio;
 using PELRILOR.Rugby.GameEvents;
 using UnityEngine;
 
@@ -338,6 +339,9 @@ namespace PELRILOR.Rugby
                 GameOptions options = GameManager.GetInstance().GetGameOptions();
                 SetValues(options, ReadRows(db, name, OPTIONS_SECTION));
                 GameManager.GetInstance().SetGameOptions(options);
+                AudioController.SetCategoryVolume(AudioCategories.USER_SPEECH.ToString(), options.CommentaryVolume);
+                AudioController.SetCategoryVolume(AudioCategories.USER_SFX.ToString(), options.SFXVolume);
+                AudioController.SetCategoryVolume(AudioCategories.USER_MUSIC.ToString(), options.MusicVolume);
             }
             if (AchievementManager.Exists())
             {
