@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using PELRILOR;
 using PELRILOR.Rugby;
+using PELRILOR.Rugby.Audio;
+using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Menu;
 using UnityEngine;
 using Xunit;
@@ -32,13 +35,26 @@ namespace Tests.FrontEnd
 			return rows;
 		}
 
+		// The standings screen with five rows, and the fixtures screen with four.
+		void Standings()
+		{
+			StandingsViewController standings = world.Screen<StandingsViewController>(RUGBY_SCREENS.Standings);
+			standings.standingsList = Rows<ScrollableStandingsItem>(standings, 5);
+			FrontEndWorld.Fill(standings);
+		}
+
+		void Fixtures()
+		{
+			FixturesAndResultsViewController fixtures = world.Screen<FixturesAndResultsViewController>(RUGBY_SCREENS.FixturesAndResults);
+			fixtures.fixtureList = Rows<ScrollableFixtureItem>(fixtures, 4);
+			FrontEndWorld.Fill(fixtures);
+		}
+
 		[Fact]
 		public void StandingsAndPlayerStatsShowTheSeasonAndPageThroughIt()
 		{
 			world.DrawWorldCup();
-			StandingsViewController standings = world.Screen<StandingsViewController>(RUGBY_SCREENS.Standings);
-			standings.standingsList = Rows<ScrollableStandingsItem>(standings, 5);
-			FrontEndWorld.Fill(standings);
+			Standings();
 			PlayerStatsViewController stats = world.Screen<PlayerStatsViewController>(RUGBY_SCREENS.Stats);
 			stats.playerInformation = Rows<ScrollablePlayerStatsItem>(stats, 8);
 			// A highlight for each of the eleven columns, from NO to RC.
@@ -69,6 +85,35 @@ namespace Tests.FrontEnd
 			Assert.NotEqual(firstTeam, team.text);
 		}
 
+		// From the hub's entry, B on the fixtures or the standings plays the back sound and goes back
+		// to the hub.
+		[Theory]
+		[InlineData(RUGBY_SCREENS.FixturesAndResults, "fixturesAndResultsButton")]
+		[InlineData(RUGBY_SCREENS.Standings, "standingsButton")]
+		public void BOnAHubTableGoesBackToTheHub(RUGBY_SCREENS screen, string button)
+		{
+			UserManager.CreateInstance();
+			world.DrawWorldCup();
+			Fixtures();
+			Standings();
+			FrontEndWorld.Fill(world.Screen<SeasonHubViewController>(RUGBY_SCREENS.SeasonHub));
+			world.LoadingScreen();
+			world.PopUp();
+			world.Placeholder(RUGBY_SCREENS.HelpBar, ViewController.PanelType.SCREEN);
+			world.Placeholder(RUGBY_SCREENS.Background, ViewController.PanelType.BACKGROUND);
+			world.Push(RUGBY_SCREENS.SeasonHub);
+			EngineHost.Run(1f);
+
+			world.Choose(RUGBY_SCREENS.SeasonHub, button);
+			Assert.Equal(screen, world.Stack.GetTopScreen());
+			List<UiSfxManager.UIEventType> sounds = new List<UiSfxManager.UIEventType>();
+			GameEventManager.Instance.AddEventListener<UISFXEvent>(e => sounds.Add(e.SFXType));
+			world.Press(InputType.bButton);
+			Assert.Contains(UiSfxManager.UIEventType.Back, sounds);
+			Assert.False(world.Stack.IsPanelInStack(screen));
+			Assert.Same(world.Stack.GetPanelInStack(RUGBY_SCREENS.SeasonHub), world.Stack.GUIControl.GetInputScreen());
+		}
+
 		// Up to the user's second match: the fixtures open on pool A with its results, R1 turns to
 		// pool B; the hub's table shows the user's pool and its scorer rows the leading try scorers.
 		[Fact]
@@ -79,9 +124,7 @@ namespace Tests.FrontEnd
 			SeasonDataManager season = SeasonDataManager.GetInstance();
 			season.SimToUserMatch(true);
 			season.SimToUserMatch(false);
-			FixturesAndResultsViewController fixtures = world.Screen<FixturesAndResultsViewController>(RUGBY_SCREENS.FixturesAndResults);
-			fixtures.fixtureList = Rows<ScrollableFixtureItem>(fixtures, 4);
-			FrontEndWorld.Fill(fixtures);
+			Fixtures();
 
 			world.Push(RUGBY_SCREENS.FixturesAndResults);
 			Widget screen = world.Stack.GetPanelInStack(RUGBY_SCREENS.FixturesAndResults);

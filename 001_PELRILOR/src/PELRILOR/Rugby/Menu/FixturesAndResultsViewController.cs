@@ -80,6 +80,7 @@ namespace PELRILOR.Rugby.Menu
 
 			container.RegisterAction(InputType.l1, OnLButton);
 			container.RegisterAction(InputType.r1, OnRButton);
+			container.RegisterAction(InputType.bButton, OnBButton);
 
 			yield break;
 		}
@@ -573,6 +574,12 @@ namespace PELRILOR.Rugby.Menu
 			PopulateFixtureList();
 
 			GameEventManager.Instance.FireEvent(new GameEvents.UISFXEvent { SFXType = Audio.UiSfxManager.UIEventType.Toggle });
+		}
+
+		public void OnBButton(InputData data)
+		{
+			GameEventManager.Instance.FireEvent(new GameEvents.UISFXEvent { SFXType = Audio.UiSfxManager.UIEventType.Back });
+			WidgetOverlayStack.GetInstance().PopPanel(RUGBY_SCREENS.FixturesAndResults);
 		}
 
 		/// <summary>

@@ -204,6 +204,7 @@ namespace PELRILOR.Rugby.Menu
 			widget.RegisterAction(InputType.dPad, OnDPAD);
             widget.RegisterAction(InputType.l1, OnLButton);
             widget.RegisterAction(InputType.r1, OnRButton);
+            widget.RegisterAction(InputType.bButton, OnBButton);
 			
 			WidgetPanel widgetPanel = GetComponent<WidgetPanel>();
 			widgetPanel.RegisterAction(InputType.dPad, widgetPanel.SelectClosestWidget);
@@ -255,6 +256,12 @@ namespace PELRILOR.Rugby.Menu
 
             UpdatePoolLabel();
             PopulateList();
+        }
+
+        public void OnBButton( InputData data )
+        {
+            GameEventManager.Instance.FireEvent<UISFXEvent>( new UISFXEvent() { SFXType = UiSfxManager.UIEventType.Back } );
+            WidgetOverlayStack.GetInstance().PopPanel( RUGBY_SCREENS.Standings );
         }
 
 		/// <summary>
