@@ -232,6 +232,30 @@ namespace Tests.MatchFlow
 			}
 		}
 
+		// A player in front of the carrier is offside: gathering the ball the carrier lets go gives
+		// the other side a penalty where he was put offside.
+		[Fact]
+		public void OffsidePlayerGatheringTheBallGivesAPenalty()
+		{
+			using (MatchWorld world = MatchWorld.Start())
+			{
+				Referee referee = world.Referee;
+				world.KickOff();
+				Player carrier = world.Gather(referee.PossessionTeam.OtherTeam);
+				Team offenders = carrier.Team;
+				Player offside = offenders.Players[12];
+				MatchWorld.Place(offside, carrier.Position + new Vector3(0, 0, 4 * offenders.TargetDirection));
+				world.Frames(1, carrier, offside);
+				Assert.True(offside.IsOffside);
+				Vector3 line = carrier.Position;
+				carrier.ReleaseBall(false);
+				offside.HoldBall(false);
+				world.RunUntil(() => referee.State == Referee.GameState.Penalty);
+				Assert.Same(offenders.OtherTeam, referee.PossessionTeam);
+				Assert.Equal(line, referee.RulesManager.InfringementPosition);
+			}
+		}
+
 		// A CPU side awarded a penalty makes its own choice: a kick at goal, a kick to touch, a tap
 		// or a scrum. A human side's choice comes from the menu.
 		[Fact]

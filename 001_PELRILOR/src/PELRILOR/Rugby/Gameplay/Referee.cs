@@ -714,6 +714,7 @@ namespace PELRILOR.Rugby.Gameplay
                 RulesTunables.GetInstance().AwardAdvantage = false;
                 RulesTunables.GetInstance().EnforceInfringements = false;
                 RulesTunables.GetInstance().IllegalKickoffs = false;
+                RulesTunables.GetInstance().CheckForOffsides = false;
             }
             else
             {
@@ -735,6 +736,7 @@ namespace PELRILOR.Rugby.Gameplay
                 RulesTunables.GetInstance().AwardAdvantage = true;
                 RulesTunables.GetInstance().EnforceInfringements = true;
                 RulesTunables.GetInstance().IllegalKickoffs = true;
+                RulesTunables.GetInstance().CheckForOffsides = true;
             }
         }
 
