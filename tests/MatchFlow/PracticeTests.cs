@@ -41,5 +41,32 @@ namespace Tests.MatchFlow
 				Assert.Equal(PracticeReferee.DrillType.FREEPLAY, referee.CurrentDrillType);
 			}
 		}
+
+		// Practice opens with free play, which goes on as a match: a try, the conversion, then the
+		// other side's kick-off. A place kick drill kicked over starts again where a match would
+		// kick off.
+		[Fact]
+		public void FreePlayGoesOnAndADrillStartsAgainWhenItsPlayIsOver()
+		{
+			using (MatchWorld world = MatchWorld.Start(practice: true))
+			{
+				PracticeReferee referee = (PracticeReferee)world.Referee;
+				world.KickOff();
+				MatchFlowTests.GroundTheBall(world);
+				Assert.Equal(Referee.GameState.PostTry, referee.State);
+				world.RunUntil(() => referee.State == Referee.GameState.Conversion);
+				Team scorers = referee.PossessionTeam;
+				MatchFlowTests.KickAtGoal(world, true);
+				world.RunUntil(() => referee.State == Referee.GameState.Kickoff);
+				Assert.Same(scorers.OtherTeam, referee.PossessionTeam);
+
+				GameEventManager.Instance.FireEvent(new StartDrill { NewDrillType = PracticeReferee.DrillType.PLACE_KICK });
+				world.RunUntil(() => referee.State == Referee.GameState.PenaltyKickForGoal);
+				MatchFlowTests.KickAtGoal(world, true);
+				Assert.Equal(Referee.ConversionState.ResetToKickOff, referee.ConversionKickState);
+				MatchFlowTests.KickAtGoal(world, true);
+				Assert.Equal(Referee.GameState.PenaltyKickForGoal, referee.State);
+			}
+		}
 	}
 }

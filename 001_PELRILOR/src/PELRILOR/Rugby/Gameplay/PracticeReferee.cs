@@ -62,6 +62,65 @@ namespace PELRILOR.Rugby.Gameplay
             RulesManager.Initialize();
         }
 
+        /// <summary>
+        /// A drill's play that would go on to the match's own restart starts the drill again
+        /// instead; free play goes on as a match.
+        /// </summary>
+        private bool ResetDrillInsteadOfRestart()
+        {
+            if (CurrentDrillType == DrillType.FREEPLAY)
+            {
+                return false;
+            }
+            ResetCurrentDrillWithTransition();
+            return true;
+        }
+
+        protected override IEnumerator DelayConversionReset(float delay)
+        {
+            if (CurrentDrillType == DrillType.FREEPLAY)
+            {
+                yield return StartCoroutine(base.DelayConversionReset(delay));
+            }
+            else
+            {
+                yield return new WaitForSeconds(delay);
+                ResetCurrentDrillWithTransition();
+            }
+        }
+
+        protected override void ScoreTry(Player player)
+        {
+            if (!ResetDrillInsteadOfRestart())
+            {
+                base.ScoreTry(player);
+            }
+        }
+
+        public override void DropGoalDetected(Player player, float distance)
+        {
+            if (!ResetDrillInsteadOfRestart())
+            {
+                base.DropGoalDetected(player, distance);
+            }
+        }
+
+        public override void HandleBallOutOfBounds(bool endHalf)
+        {
+            if (!ResetDrillInsteadOfRestart())
+            {
+                base.HandleBallOutOfBounds(endHalf);
+            }
+        }
+
+        protected override void OnBallGroundedInOwnGoal(Player groundingPlayer)
+        {
+            if (!ResetDrillInsteadOfRestart())
+            {
+                base.OnBallGroundedInOwnGoal(groundingPlayer);
+            }
+        }
+
         public void ResetCurrentDrillWithTransition()
         {
             GameplayTransitionManager.StartTransition<DiagonalBarTransition>(() =>
@@ -104,6 +163,9 @@ namespace PELRILOR.Rugby.Gameplay
                     ResetToLineout();
                     break;
                 case DrillType.PLACE_KICK:
+                    // A kick kicked over leaves the state at PenaltyKickForGoal; open play between
+                    // kicks, as after a miss, lets the next kick enter it again.
+                    State = GameState.OpenPlay;
                     RulesManager.InfringementPosition = new Vector3(0.0f, 0.0f, (FieldConstants.GoalLineZ - PlaceKickDistance) * HomeTeam.TargetDirection);
                     ResetToKickAtGoal(HomeTeam);
                     break;
