@@ -12,7 +12,7 @@ namespace Tests.MatchFlow
 	public class MatchFlowTests
 	{
 		// The ball is grounded by a player of the team in possession in the opponents' in-goal.
-		static Player GroundTheBall(MatchWorld world)
+		internal static Player GroundTheBall(MatchWorld world)
 		{
 			Team team = world.Referee.PossessionTeam;
 			Player scorer = team.Players[10];
@@ -229,6 +229,30 @@ namespace Tests.MatchFlow
 				Assert.Same(kickers.OtherTeam, referee.LineoutTeam);
 				Assert.Same(kickers.OtherTeam, referee.Ball.HoldingPlayer.Team);
 				Assert.InRange(referee.Ball.Position.z, kickedFrom - 1.5f, kickedFrom + 1.5f);
+			}
+		}
+
+		// A player in front of the carrier is offside: gathering the ball the carrier lets go gives
+		// the other side a penalty where he was put offside.
+		[Fact]
+		public void OffsidePlayerGatheringTheBallGivesAPenalty()
+		{
+			using (MatchWorld world = MatchWorld.Start())
+			{
+				Referee referee = world.Referee;
+				world.KickOff();
+				Player carrier = world.Gather(referee.PossessionTeam.OtherTeam);
+				Team offenders = carrier.Team;
+				Player offside = offenders.Players[12];
+				MatchWorld.Place(offside, carrier.Position + new Vector3(0, 0, 4 * offenders.TargetDirection));
+				world.Frames(1, carrier, offside);
+				Assert.True(offside.IsOffside);
+				Vector3 line = carrier.Position;
+				carrier.ReleaseBall(false);
+				offside.HoldBall(false);
+				world.RunUntil(() => referee.State == Referee.GameState.Penalty);
+				Assert.Same(offenders.OtherTeam, referee.PossessionTeam);
+				Assert.Equal(line, referee.RulesManager.InfringementPosition);
 			}
 		}
 
