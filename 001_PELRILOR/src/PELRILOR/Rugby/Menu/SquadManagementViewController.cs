@@ -809,6 +809,7 @@ namespace PELRILOR.Rugby.Menu
                         buttonDataList.Add(new CallOutButtonData()
                         {
                             ButtonText = "STR_POPUP_OTION_UNDO",
+                            InputButton = InputType.yButton,
                             ButtonCallback = UndoChanges,
                         });
                         GenericPopUpViewController.ShowNewPopUp(buttonDataList, GenericPopUpViewController.ButtonAlignment.Vertical, "STR_POPUP_EDITPLAYER_EXITCONFIRM");
