@@ -2,11 +2,12 @@ using PELRILOR.Rugby;
 using PELRILOR.Rugby.Menu;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests.FrontEnd
 {
 	// The squads hub: a team picked for player editing or for squad management (through the mode
-	// choice), and all squads reset from the shipped roster.
+	// choice), all squads reset from the shipped roster, and a player edited and saved.
 	public class SquadsTests : System.IDisposable
 	{
 		readonly FrontEndWorld world = new FrontEndWorld();
@@ -26,14 +27,57 @@ namespace Tests.FrontEnd
 			return team;
 		}
 
-		[Fact]
-		public void HubOpensTheSquadScreensForATeamAndResetWritesTheShippedRosterBack()
+		// The squads hub over the roster, with the popup and the team selector it opens.
+		void Hub()
 		{
 			world.LoadRoster();
 			world.LoadingScreen();
 			world.PopUp();
 			world.TeamSelector();
 			FrontEndWorld.Fill(world.Screen<SquadsHubViewController>(RUGBY_SCREENS.SquadsHub));
+		}
+
+		// A row prefab of a scrolling list: T filled, on a Button, outside any screen.
+		static GameObject Row<T>(GameObject prefabs) where T : Component
+		{
+			GameObject row = FrontEndWorld.Node(prefabs.transform, typeof(T).Name);
+			row.AddComponent<Button>();
+			FrontEndWorld.Fill(row.AddComponent<T>());
+			return row;
+		}
+
+		// A scrolling list's slider, and the NGUI panel its parent draws it in.
+		static void List(GenericScrollingList list)
+		{
+			list.transform.parent.gameObject.AddComponent<UIPanel>();
+			list.SliderBar = FrontEndWorld.Child<UISprite>(list, "SliderBar");
+			list.SliderNode = FrontEndWorld.Child<UISprite>(list, "SliderNode");
+		}
+
+		// The squad screen as its prefab holds it: the player list, and the player panel whose edit
+		// panel has its three pages of bars and the keyboard.
+		void SquadScreen()
+		{
+			SquadManagementViewController squad = FrontEndWorld.Fill(world.Screen<SquadManagementViewController>(RUGBY_SCREENS.SquadManagement));
+			GameObject prefabs = new GameObject("Rows");
+			prefabs.SetActive(false);
+			List(squad.LeftPanel.SquadManagerPlayerListTopPanel.PlayerItemList);
+			squad.LeftPanel.PlayerListItemPrefab = Row<ScrollablePlayerItem>(prefabs);
+			SquadManagementEditPlayerPanel edit = squad.RightPanel.transform.FindChild("squadManagementEditPlayerPanel").GetComponent<SquadManagementEditPlayerPanel>();
+			List(FrontEndWorld.Child<GenericScrollingList>(edit.EditPlayersInformation.transform, "List"));
+			List(FrontEndWorld.Child<GenericScrollingList>(edit.EditPlayersAttributes.transform, "List"));
+			List(FrontEndWorld.Child<GenericScrollingList>(edit.EditPlayersSpecialSkills.transform, "List"));
+			edit.EditableBarPrefab = Row<SquadManagementEditableBar>(prefabs);
+			squad.RightPanel.gameObject.AddComponent<UIPanel>();
+			Object.DestroyImmediate(edit.TextInputPrefab.gameObject);
+			edit.TextInputPrefab = FrontEndWorld.Fill(FrontEndWorld.Child<TextInputManager>(prefabs.transform, "TextInput"));
+			edit.TextInputPrefab.gameObject.AddComponent<UIPanel>();
+		}
+
+		[Fact]
+		public void HubOpensTheSquadScreensForATeamAndResetWritesTheShippedRosterBack()
+		{
+			Hub();
 			FrontEndWorld.Fill(world.Screen<SquadManagementModeSelectViewController>(RUGBY_SCREENS.SquadManagementModeSelect));
 			world.Placeholder(RUGBY_SCREENS.SquadManagement);
 			world.Push(RUGBY_SCREENS.SquadsHub);
@@ -79,6 +123,57 @@ namespace Tests.FrontEnd
 			EngineHost.Run(5f);
 			Assert.Equal(shippedCaptain, frontEnd.GetTeamData(managed.id).CaptainId);
 			Assert.Equal(RUGBY_SCREENS.SquadsHub, world.Stack.GetTopScreen());
+		}
+
+		// Edit player: a first name typed, the primary position moved and speed held up past its
+		// top, then B and A on the exit popup (confirm changes and exit). After a restart the
+		// player reads back as edited, his "-" second position (id 0) included.
+		[Fact]
+		public void AnEditedPlayerIsSavedThroughTheExitPopup()
+		{
+			Hub();
+			SquadScreen();
+			world.Push(RUGBY_SCREENS.SquadsHub);
+			world.Choose(RUGBY_SCREENS.SquadsHub, "editPlayerButton");
+			TeamData team = PickTeam();
+			Assert.Equal(RUGBY_SCREENS.SquadManagement, world.Stack.GetTopScreen());
+			PlayerData player = FrontEndDataManager.GetInstance().GetTeamData(team.id).Roster[0].player;
+			Assert.Equal(0, player.PlayerBio.Position2.id);
+
+			// The first row's player, on the information page: the first name, then the primary position.
+			world.Press(InputType.aButton);
+			world.Press(InputType.aButton);
+			world.Top<SquadManagementViewController>().RightPanel.GetComponentInChildren<TextInputManager>().TextInput.value = "Tavita";
+			world.Press(InputType.aButton);
+			// Taps a quarter of a second apart, as the screen's repeat delay lets them through.
+			for (int i = 0; i < 5; i++)
+			{
+				world.Move(-Vector2.up);
+				FrontEndWorld.Frames(5);
+			}
+			Vector2 right = new Vector2(1f, 0f);
+			world.Move(right);
+			// The attributes page: speed held up for three seconds, past its top.
+			world.Press(InputType.r1);
+			for (int i = 0; i < 180; i++)
+			{
+				world.Stack.GUIControl.SendInput(new InputData { type = InputType.dPad, axis = right, oldAxis = i == 0 ? Vector2.zero : right });
+				EngineHost.Frame();
+			}
+			world.Press(InputType.bButton);
+			world.Press(InputType.bButton);
+			Assert.True(GenericPopUpViewController.IsPopupShowing("STR_POPUP_EDITPLAYER_EXITCONFIRM"));
+			world.Press(InputType.aButton);
+			EngineHost.Run(2f);
+			Assert.Equal(RUGBY_SCREENS.TeamSelector, world.Stack.GetTopScreen());
+
+			world.LoadRoster();
+			PlayerData saved = FrontEndDataManager.GetInstance().GetTeamData(team.id).Roster[0].player;
+			Assert.Equal(player.id, saved.id);
+			Assert.Equal("Tavita", saved.PlayerBio.FirstName);
+			Assert.Equal((int)SquadManagementHelper.PlayerPosition.HK, saved.PlayerBio.Position1.id);
+			Assert.Equal(0, saved.PlayerBio.Position2.id);
+			Assert.Equal(100, saved.Attributes.Speed);
 		}
 	}
 }
