@@ -2,6 +2,7 @@ using PELRILOR;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using Tests.Match;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.MatchFlow
@@ -66,6 +67,21 @@ namespace Tests.MatchFlow
 				Assert.Equal(Referee.ConversionState.ResetToKickOff, referee.ConversionKickState);
 				MatchFlowTests.KickAtGoal(world, true);
 				Assert.Equal(Referee.GameState.PenaltyKickForGoal, referee.State);
+			}
+		}
+
+		// In free play a ball carried into touch gives the other side the lineout, as in a match.
+		[Fact]
+		public void FreePlayBallInTouchGivesTheOtherSideTheLineout()
+		{
+			using (MatchWorld world = MatchWorld.Start(practice: true))
+			{
+				Referee referee = world.Referee;
+				world.KickOff();
+				Player carrier = world.Gather(referee.PossessionTeam.OtherTeam);
+				MatchWorld.Place(carrier, new Vector3(33f, 0f, carrier.Position.z));
+				world.RunUntil(() => referee.State == Referee.GameState.Lineout && referee.Ball.IsHeld && referee.Ball.HoldingPlayer != carrier, 300);
+				Assert.Same(carrier.Team.OtherTeam, referee.Ball.HoldingPlayer.Team);
 			}
 		}
 	}

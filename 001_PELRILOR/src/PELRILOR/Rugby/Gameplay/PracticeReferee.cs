@@ -109,6 +109,8 @@ namespace PELRILOR.Rugby.Gameplay
         {
             if (!ResetDrillInsteadOfRestart())
             {
+                // OutOfBoundsHelper leaves the throw to the practice referee: the side it gave possession.
+                LineoutTeam = PossessionTeam;
                 base.HandleBallOutOfBounds(endHalf);
             }
         }
