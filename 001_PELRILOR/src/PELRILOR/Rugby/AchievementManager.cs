@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using PELRILOR.Rugby.GameEvents;
+using PELRILOR.Rugby.Gameplay;
 using UnityEngine;
 
 namespace PELRILOR.Rugby
@@ -10,6 +11,7 @@ namespace PELRILOR.Rugby
     /// The players' stats (PlayerStatsCollection, one set for each controller) and the
     /// achievements they unlock through the platform's IAchievementSystem. A stat change fires
     /// StatChanged and AchievementUpdate and unlocks every achievement whose conditions it meets.
+    /// The match's events raise the stats of the human controllers on the side they concern.
     /// The primary user's stats are kept in his profile (GameDataManager writes them with his
     /// settings) and fill the front end ticker, a line every TICKER_INTERVAL seconds while
     /// ShouldUpdateTicker is set. Added by ManagerInitializer.
@@ -30,6 +32,14 @@ namespace PELRILOR.Rugby
             { FrontEndDataManager.GameModes.CUSTOM_CUP, PlayerStatData.Stats.CompletedCustomCup },
         };
 
+        /// <summary>The stat a match's result raises: a row for each AI difficulty, won, drawn and lost.</summary>
+        private static readonly PlayerStatData.Stats[,] ResultStats =
+        {
+            { PlayerStatData.Stats.EasyMatchWon, PlayerStatData.Stats.EasyMatchDraw, PlayerStatData.Stats.EasyMatchLost },
+            { PlayerStatData.Stats.MediumMatchWon, PlayerStatData.Stats.MediumMatchDraw, PlayerStatData.Stats.MediumMatchLost },
+            { PlayerStatData.Stats.HardMatchWon, PlayerStatData.Stats.HardMatchDraw, PlayerStatData.Stats.HardMatchLost },
+        };
+
         private static AchievementManager instance = null;
         private static bool saveInProgress = false;
 
@@ -38,6 +48,11 @@ namespace PELRILOR.Rugby
         private IAchievementSystem achievementSystem = null;
         private FrontendTicker ticker = null;
         private float tickerTimer = 0.0f;
+
+        // The match being played: each side's (home, away) tries and penalty goals, and when it started.
+        private int[] matchTries = new int[2];
+        private int[] matchPenaltyGoals = new int[2];
+        private float matchStartTime = 0.0f;
 
         public bool ShouldUpdateTicker { get; set; }
 
@@ -63,9 +78,16 @@ namespace PELRILOR.Rugby
         {
             instance = this;
             ticker = new FrontendTicker();
+            // The achievements whose names give their stat and its count. The names of the others
+            // give no stat or no count: they have no condition and never unlock (README, Data).
+            AddAchievement(IAchievementSystem.AchievementKeys.FirstTry, PlayerStatData.Stats.NumberOfTries, 1);
             AddAchievement(IAchievementSystem.AchievementKeys.WorldChampions, PlayerStatData.Stats.WonWorldCup, 1);
 
             GameEventManager.Instance.AddEventListener<SeasonComplete>(OnSeasonComplete);
+            GameEventManager.Instance.AddEventListener<MatchStarted>(OnMatchStarted);
+            GameEventManager.Instance.AddEventListener<ScoreTry>(OnScoreTry);
+            GameEventManager.Instance.AddEventListener<ScoreDropGoal>(OnScoreDropGoal);
+            GameEventManager.Instance.AddEventListener<ConversionStateChange>(OnConversionStateChange);
             GameEventManager.Instance.AddEventListener<MatchComplete>(OnMatchComplete);
 
             // Steam's Init calls OnAchievementSystemReady, which needs the instance set above.
@@ -77,6 +99,10 @@ namespace PELRILOR.Rugby
             if (GameEventManager.Exists())
             {
                 GameEventManager.Instance.RemoveEventListener<SeasonComplete>(OnSeasonComplete);
+                GameEventManager.Instance.RemoveEventListener<MatchStarted>(OnMatchStarted);
+                GameEventManager.Instance.RemoveEventListener<ScoreTry>(OnScoreTry);
+                GameEventManager.Instance.RemoveEventListener<ScoreDropGoal>(OnScoreDropGoal);
+                GameEventManager.Instance.RemoveEventListener<ConversionStateChange>(OnConversionStateChange);
                 GameEventManager.Instance.RemoveEventListener<MatchComplete>(OnMatchComplete);
             }
             if (achievementSystem != null)
@@ -201,27 +227,149 @@ namespace PELRILOR.Rugby
             StartCoroutine(SaveStats());
         }
 
-        private void OnMatchComplete(MatchComplete e)
+        private void OnMatchStarted(MatchStarted e)
         {
-            StartCoroutine(SaveStats());
+            matchTries = new int[2];
+            matchPenaltyGoals = new int[2];
+            matchStartTime = Time.time;
         }
 
-        private void IncreaseStat(SystemControllerIndex controller, PlayerStatData.Stats stat, float amount)
+        private void OnScoreTry(ScoreTry e)
         {
-            if (!controller.IsValid())
+            matchTries[e.DidHomeTeamScore ? 0 : 1]++;
+            foreach (SystemControllerIndex controller in HumanControllers(e.DidHomeTeamScore))
+            {
+                IncreaseStat(controller, PlayerStatData.Stats.NumberOfTries, 1.0f);
+                RaiseStat(controller, PlayerStatData.Stats.LongestTry, e.Distance);
+            }
+        }
+
+        private void OnScoreDropGoal(ScoreDropGoal e)
+        {
+            foreach (SystemControllerIndex controller in HumanControllers(e.DidHomeTeamScore))
+            {
+                RaiseStat(controller, PlayerStatData.Stats.LongestDropGoal, e.Distance);
+            }
+        }
+
+        /// <summary>
+        /// A kick at goal went over: it counts for the kicker's controller, as its attempt did, and
+        /// its length is from the tee to the middle of the goal line (as a drop goal's is).
+        /// </summary>
+        private void OnConversionStateChange(ConversionStateChange e)
+        {
+            if (e.NewState != Referee.ConversionState.KickIsGood)
             {
                 return;
             }
 
-            stats.IncrementStat(controller, (int)stat, amount);
+            Referee referee = RugbyGame.GetInstance().Referee;
+            Team team = referee.PossessionTeam;
+            if (referee.State == Referee.GameState.PenaltyKickForGoal)
+            {
+                matchPenaltyGoals[team == referee.HomeTeam ? 0 : 1]++;
+            }
 
-            GameEventManager.Instance.FireEvent(new StatChanged { Stat = stat, Type = StatChanged.Change.increase, Value = amount });
+            Player kicker = referee.Ball.KickedBy;
+            if (kicker != null)
+            {
+                SystemControllerIndex controller = kicker.Team.TeamControllerManager.GetControllerIdFromPlayer(kicker);
+                IncreaseStat(controller, PlayerStatData.Stats.NumberOfSuccessfulGoalKick, 1.0f);
+                RaiseStat(controller, PlayerStatData.Stats.LongestGoalKick, Vector3.Distance(referee.NextActionPosition, new Vector3(0.0f, 0.0f, FieldConstants.GoalLineZ * team.TargetDirection)));
+            }
+        }
+
+        /// <summary>
+        /// The match is over. For each human controller: its side's result at the AI difficulty,
+        /// the streaks, the side's tries, points and penalty goals if they beat its best match, and
+        /// the seconds played. Then the stats are saved.
+        /// </summary>
+        private void OnMatchComplete(MatchComplete e)
+        {
+            Referee referee = RugbyGame.GetInstance().Referee;
+            for (int side = 0; side < 2; side++)
+            {
+                int points = side == 0 ? referee.HomeTeamScore : referee.AwayTeamScore;
+                int against = side == 0 ? referee.AwayTeamScore : referee.HomeTeamScore;
+                int result = points > against ? 0 : (points == against ? 1 : 2);
+                foreach (SystemControllerIndex controller in HumanControllers(side == 0))
+                {
+                    IncreaseStat(controller, ResultStats[(int)GameManager.GetInstance().GetDifficulty(), result], 1.0f);
+                    UpdateStreaks(controller, result);
+                    RaiseStat(controller, PlayerStatData.Stats.TriesMatch, matchTries[side]);
+                    RaiseStat(controller, PlayerStatData.Stats.MostPointsMatch, points);
+                    RaiseStat(controller, PlayerStatData.Stats.MostPenaltyGoals, matchPenaltyGoals[side]);
+                    IncreaseStat(controller, PlayerStatData.Stats.TimeInGame, Time.time - matchStartTime);
+                }
+            }
+            StartCoroutine(SaveStats());
+        }
+
+        /// <summary>
+        /// CurrentStreak counts the wins in a row (above 0) or the losses in a row (below 0); a draw
+        /// ends either. The longest runs keep the best length the streak has reached.
+        /// </summary>
+        private void UpdateStreaks(SystemControllerIndex controller, int result)
+        {
+            float streak = stats.GetStat(controller, (int)PlayerStatData.Stats.CurrentStreak);
+            streak = result == 0 ? Mathf.Max(streak, 0.0f) + 1.0f : (result == 2 ? Mathf.Min(streak, 0.0f) - 1.0f : 0.0f);
+            SetStat(controller, PlayerStatData.Stats.CurrentStreak, streak, StatChanged.Change.set, streak);
+            RaiseStat(controller, PlayerStatData.Stats.LongestWinstreak, streak);
+            RaiseStat(controller, PlayerStatData.Stats.LongestLosestreak, -streak);
+        }
+
+        /// <summary>
+        /// The controllers of the humans playing for the side; none for a CPU side.
+        /// </summary>
+        private static List<SystemControllerIndex> HumanControllers(bool home)
+        {
+            Referee referee = RugbyGame.GetInstance().Referee;
+            TeamControllerManager team = (home ? referee.HomeTeam : referee.AwayTeam).TeamControllerManager;
+            List<SystemControllerIndex> controllers = new List<SystemControllerIndex>();
+            foreach (UserController controller in team.UserControllers)
+            {
+                if (team.IsHumanControlled && controller.Enabled)
+                {
+                    controllers.Add(controller.Id);
+                }
+            }
+            return controllers;
+        }
+
+        private void IncreaseStat(SystemControllerIndex controller, PlayerStatData.Stats stat, float amount)
+        {
+            if (controller.IsValid())
+            {
+                SetStat(controller, stat, stats.GetStat(controller, (int)stat) + amount, StatChanged.Change.increase, amount);
+            }
+        }
+
+        /// <summary>
+        /// A longest or most stat: it takes the value when the value beats it.
+        /// </summary>
+        private void RaiseStat(SystemControllerIndex controller, PlayerStatData.Stats stat, float value)
+        {
+            if (controller.IsValid() && value > stats.GetStat(controller, (int)stat))
+            {
+                SetStat(controller, stat, value, StatChanged.Change.set, value);
+            }
+        }
+
+        /// <summary>
+        /// Sets the stat and tells of it: StatChanged with the change (the amount added, or the
+        /// value set), AchievementUpdate with the stat's new value.
+        /// </summary>
+        private void SetStat(SystemControllerIndex controller, PlayerStatData.Stats stat, float value, StatChanged.Change change, float changeValue)
+        {
+            stats.SetStat(controller, (int)stat, value);
+
+            GameEventManager.Instance.FireEvent(new StatChanged { Stat = stat, Type = change, Value = changeValue });
             GameEventManager.Instance.FireEvent(new AchievementUpdate
             {
                 ControllerID = controller.SysIndex,
                 Stat = stat,
-                Value = stats.GetStat(controller, (int)stat),
-                Type = AchievementUpdate.ChangeType.Increase,
+                Value = value,
+                Type = change == StatChanged.Change.increase ? AchievementUpdate.ChangeType.Increase : AchievementUpdate.ChangeType.Replace,
             });
 
             CheckAchievements(controller);
