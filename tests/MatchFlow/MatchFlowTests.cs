@@ -12,7 +12,7 @@ namespace Tests.MatchFlow
 	public class MatchFlowTests
 	{
 		// The ball is grounded by a player of the team in possession in the opponents' in-goal.
-		static Player GroundTheBall(MatchWorld world)
+		internal static Player GroundTheBall(MatchWorld world)
 		{
 			Team team = world.Referee.PossessionTeam;
 			Player scorer = team.Players[10];
