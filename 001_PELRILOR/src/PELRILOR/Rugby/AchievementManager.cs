@@ -313,7 +313,8 @@ namespace PELRILOR.Rugby
         {
             float streak = stats.GetStat(controller, (int)PlayerStatData.Stats.CurrentStreak);
             streak = result == 0 ? Mathf.Max(streak, 0.0f) + 1.0f : (result == 2 ? Mathf.Min(streak, 0.0f) - 1.0f : 0.0f);
-            SetStat(controller, PlayerStatData.Stats.CurrentStreak, streak, StatChanged.Change.set, streak);
+            stats.SetStat(controller, (int)PlayerStatData.Stats.CurrentStreak, streak);
+            AnnounceStat(controller, PlayerStatData.Stats.CurrentStreak, StatChanged.Change.set, streak);
             RaiseStat(controller, PlayerStatData.Stats.LongestWinstreak, streak);
             RaiseStat(controller, PlayerStatData.Stats.LongestLosestreak, -streak);
         }
@@ -338,10 +339,13 @@ namespace PELRILOR.Rugby
 
         private void IncreaseStat(SystemControllerIndex controller, PlayerStatData.Stats stat, float amount)
         {
-            if (controller.IsValid())
+            if (!controller.IsValid())
             {
-                SetStat(controller, stat, stats.GetStat(controller, (int)stat) + amount, StatChanged.Change.increase, amount);
+                return;
             }
+
+            stats.IncrementStat(controller, (int)stat, amount);
+            AnnounceStat(controller, stat, StatChanged.Change.increase, amount);
         }
 
         /// <summary>
@@ -351,24 +355,23 @@ namespace PELRILOR.Rugby
         {
             if (controller.IsValid() && value > stats.GetStat(controller, (int)stat))
             {
-                SetStat(controller, stat, value, StatChanged.Change.set, value);
+                stats.SetStat(controller, (int)stat, value);
+                AnnounceStat(controller, stat, StatChanged.Change.set, value);
             }
         }
 
         /// <summary>
-        /// Sets the stat and tells of it: StatChanged with the change (the amount added, or the
+        /// Tells of a stat just changed: StatChanged with the change (the amount added, or the
         /// value set), AchievementUpdate with the stat's new value.
         /// </summary>
-        private void SetStat(SystemControllerIndex controller, PlayerStatData.Stats stat, float value, StatChanged.Change change, float changeValue)
+        private void AnnounceStat(SystemControllerIndex controller, PlayerStatData.Stats stat, StatChanged.Change change, float changeValue)
         {
-            stats.SetStat(controller, (int)stat, value);
-
             GameEventManager.Instance.FireEvent(new StatChanged { Stat = stat, Type = change, Value = changeValue });
             GameEventManager.Instance.FireEvent(new AchievementUpdate
             {
                 ControllerID = controller.SysIndex,
                 Stat = stat,
-                Value = value,
+                Value = stats.GetStat(controller, (int)stat),
                 Type = change == StatChanged.Change.increase ? AchievementUpdate.ChangeType.Increase : AchievementUpdate.ChangeType.Replace,
             });
 
