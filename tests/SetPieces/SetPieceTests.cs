@@ -3,6 +3,7 @@ using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
+using Tests.AI;
 using Tests.Match;
 using UnityEngine;
 using Xunit;
@@ -12,8 +13,13 @@ namespace Tests.SetPieces
 	// The four set pieces as the referee starts them in a match. Where a step waits on an
 	// animation event (the feed, the release of a throw, a catch), the test makes the call the
 	// event or the behaviour tree makes.
-	public class SetPieceTests
+	public class SetPieceTests : System.IDisposable
 	{
+		public void Dispose()
+		{
+			MatchControlTests.Unplug();
+		}
+
 		[Fact]
 		public void ScrumPacksEngagePushAndTheBallComesOutToTheWinnerTurnedOver()
 		{
@@ -192,6 +198,56 @@ namespace Tests.SetPieces
 				// An incidental collapse, charged to no side, leaves the ball unplayable.
 				Maul.GetInstance().CollapseMaul(null);
 				Assert.Equal(Maul.EndMaulReason.BallUnplayable, reason);
+			}
+		}
+
+		// Pad 1 on the home side, whose number eight is held up with the ball; the right stick
+		// pushes. Once the maul lets the ball out, RT (the pad's 10th axis) let go passes it: the
+		// scrum half is put at the ball (the clips give no running), his pass clip takes the ball
+		// and lets it go, the maul ends with the ball played and play is open.
+		[Fact]
+		public void HumanSidePlaysTheBallOutOfItsMaulWithRT()
+		{
+			using (MatchWorld world = MatchControlTests.Start(GameSettings.ControllerSettings.HOME))
+			{
+				Referee referee = world.Referee;
+				world.KickOff();
+				Team home = referee.HomeTeam;
+				var ends = world.Record<MaulEnded>();
+				home.LineoutTeam.UpdateLineoutPlayerIndicies();
+				home.OtherTeam.LineoutTeam.UpdateLineoutPlayerIndicies();
+				Player carrier = home.GetPlayerByCurrentRole(PlayerRole.NumberEight);
+				referee.PossessionTeam = home;
+				carrier.HoldBall(false);
+				Maul.GetInstance().TriggerMaul(carrier, null);
+				EngineHost.SetAxis("5th axis_1", -1f);
+				world.RunUntil(() => Maul.GetInstance().CanPlayBallOut, 600, () => MaulClips(referee));
+				EngineHost.SetAxis("5th axis_1", 0f);
+
+				Player scrumHalf = home.GetPlayerByCurrentRole(PlayerRole.ScrumHalf);
+				EngineHost.SetAxis("10th axis_1", 1f);
+				world.Frames(3);
+				EngineHost.SetAxis("10th axis_1", 0f);
+				world.RunUntil(() => ends.Count > 0, 300, () =>
+				{
+					MaulClips(referee);
+					if (Maul.GetInstance().ShouldPlayBallOut)
+					{
+						scrumHalf.Position = scrumHalf.MaulLogic.MaulScrumHalfTakeBallPosition();
+					}
+					if (scrumHalf.Animator.GetBool(PlayerAnimator.ScrumHalfPass))
+					{
+						scrumHalf.Animator.ResetTrigger(PlayerAnimator.ScrumHalfPass);
+						scrumHalf.HoldBallEvent();
+					}
+					else if (scrumHalf.HasBall)
+					{
+						scrumHalf.ReleaseBallEvent();
+					}
+				});
+				Assert.Equal(Maul.EndMaulReason.BallPlayed, ends[0].EndReason);
+				Assert.Equal(scrumHalf.PlayerId, ends[0].PlayerId);
+				Assert.Equal(Referee.GameState.OpenPlay, referee.State);
 			}
 		}
 

@@ -195,6 +195,9 @@ namespace PELRILOR.Rugby.Gameplay {
             if (team == team.Referee.PossessionTeam) {
                 if (team.Referee.Ball.IsHeld || team.FormationScrumHalfAction == Team.ScrumHalfAction.PickUp) {
                     if (Maul.GetInstance().CanPlayBallOut && !Maul.GetInstance().ShouldPlayBallOut) {
+                        if (team.FormationScrumHalfAction == Team.ScrumHalfAction.None) {
+                            team.FormationScrumHalfAction = Team.ScrumHalfAction.PickUp;
+                        }
                         if (team.FormationScrumHalfAction == Team.ScrumHalfAction.PickUp) {
                             // Fires on trigger release, from above zero last frame to zero now.
                             // This depends on previousState being updated at the end of every
