@@ -196,14 +196,15 @@ namespace Tests.Match
 		}
 
 		// The team's full back waits where the kick comes down (the clips give no running) and
-		// gathers it, on the full or off the bounce. Gives him.
+		// gathers it, on the full or off the bounce, unless a team-mate in its path gets there
+		// first. Gives the one who has it.
 		public Player Gather(Team team)
 		{
 			Player fullBack = team.GetPlayerByCurrentRole(PlayerRole.FullBack);
 			Place(fullBack, Ball.GetNextBounce());
 			fullBack.BehaviourLogic.WaitForActionsToFinish = false;
-			RunUntil(() => Ball.HoldingPlayer == fullBack, 300, () => { Catching(fullBack); PickingUp(); });
-			return fullBack;
+			RunUntil(() => Ball.HoldingPlayer != null && Ball.HoldingPlayer.Team == team, 300, () => { Catching(fullBack); PickingUp(); });
+			return Ball.HoldingPlayer;
 		}
 
 		// The kicker's clip reaches the ball: it drops, bounces (drop kicks) and is met.
@@ -374,8 +375,8 @@ namespace Tests.Match
 			return root;
 		}
 
-		// The in-game HUD screen the referee pushes, with the formation meters and button prompts
-		// it carries, each with the parts its fields bind.
+		// The in-game HUD screen the referee pushes, with the formation meters, button prompts and
+		// kick meter it carries, each with the parts its fields bind.
 		GameObject Hud()
 		{
 			GameObject hud = Prefab("GameHud");
@@ -399,6 +400,11 @@ namespace Tests.Match
 			meters.FormationMeter.gameObject.AddComponent<UIPanel>();
 			meters.RuckClock.gameObject.AddComponent<UIPanel>();
 			FrontEndWorld.Fill(FrontEndWorld.Child<ButtonPromptManager>(hud.transform, "ButtonPrompts"));
+			// The place kick overlay, which the human's place kick controller finds by name, and
+			// the kick meter it drives.
+			FrontEndWorld.Child<ConversionKickOverlay>(hud.transform, "ConversionKickOverlay");
+			KickMeter kickMeter = FrontEndWorld.Fill(FrontEndWorld.Child<KickMeter>(hud.transform, "KickMeter"));
+			kickMeter.line = kickMeter.gameObject.AddComponent<LineRenderer>();
 			return hud;
 		}
 

@@ -42,6 +42,26 @@ namespace Tests.MatchFlow
 			world.Frames(1);
 		}
 
+		// Pad 1's place kicker kicks at goal: the left stick pulled back to full power, then pushed
+		// forward, across by aim (1: full right); the kick clip meets the ball, and the kick flies
+		// until it is decided.
+		internal static void PadKickAtGoal(MatchWorld world, float aim)
+		{
+			Referee referee = world.Referee;
+			world.RunUntil(() => referee.ConversionKickState == Referee.ConversionState.ReadyToKickBall);
+			EngineHost.SetAxis("Y axis_1", 1f);
+			world.Frames(3);
+			EngineHost.SetAxis("Y axis_1", -1f);
+			EngineHost.SetAxis("X axis_1", aim);
+			Player kicker = referee.PossessionTeam.PlaceKickTaker;
+			world.RunUntil(() => world.Ball.KickedBy == kicker && world.Ball.IsBeingKicked, 5);
+			EngineHost.SetAxis("Y axis_1", 0f);
+			EngineHost.SetAxis("X axis_1", 0f);
+			kicker.KickBallContactEvent();
+			world.RunUntil(() => referee.ConversionKickState == Referee.ConversionState.ResetToKickOff ||
+				referee.ConversionKickState == Referee.ConversionState.ReturnToOpenPlay, 300);
+		}
+
 		static int Score(Referee referee, Team team)
 		{
 			return team == referee.HomeTeam ? referee.HomeTeamScore : referee.AwayTeamScore;

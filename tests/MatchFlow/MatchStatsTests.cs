@@ -31,27 +31,24 @@ namespace Tests.MatchFlow
 				Referee referee = world.Referee;
 				GameManager.GetInstance().GetGameSettings().CurrentAIDifficulty = GameSettings.AIDifficulty.AI_DIFFICULTY_HARD;
 				var tries = world.Record<ScoreTry>();
-				// The HUD's place kick overlay, which the human's conversion controller finds by name.
-				new GameObject("ConversionKickOverlay").AddComponent<ConversionKickOverlay>();
 				world.KickOff();
 				referee.PossessionTeam = world.Home;
 				Assert.False(ManagedSteam.Steam.Instance.Stats.IsAchievementStored("FirstTry"));
 				MatchFlowTests.GroundTheBall(world);
 				Assert.True(ManagedSteam.Steam.Instance.Stats.IsAchievementStored("FirstTry"));
 
-				// Converted in line with the grounding, 15 m out (A places the ball); a drop goal from
-				// 30 m; a penalty goal from 25 m.
+				// Converted in line with the grounding, 15 m out (A places the ball, the pad kicks); a
+				// drop goal from 30 m; a penalty goal from 25 m.
 				world.RunUntil(() => referee.State == Referee.GameState.Conversion && referee.ConversionKickState == Referee.ConversionState.Setup);
 				MatchControlTests.Tap(world, "button 0");
-				MatchFlowTests.KickAtGoal(world, true);
+				MatchFlowTests.PadKickAtGoal(world, 0f);
 				world.RunUntil(() => referee.State == Referee.GameState.Kickoff);
 				referee.DropGoalDetected(world.Home.Players[9], 30);
 				world.RunUntil(() => referee.State == Referee.GameState.Kickoff);
 				referee.RulesManager.InfringementPosition = new Vector3(0, 0, 25 * world.Home.TargetDirection);
 				referee.ResetToKickAtGoal(world.Home);
 				world.RunUntil(() => referee.State == Referee.GameState.PenaltyKickForGoal);
-				MatchControlTests.Tap(world, "button 0");
-				MatchFlowTests.KickAtGoal(world, true);
+				MatchFlowTests.PadKickAtGoal(world, 0f);
 
 				MatchFlowTests.PlayOutThePeriod(world);
 				world.RunUntil(() => referee.State == Referee.GameState.Halftime);
@@ -76,6 +73,29 @@ namespace Tests.MatchFlow
 				Assert.Equal("Longest winning run: 1", Line(FrontendTicker.LocalStat.WINSTREAK));
 				Assert.Equal("Tries per match: 1.00", Line(FrontendTicker.LocalStat.AVERAGESCOREMATCH));
 				Assert.NotEqual(0, AchievementManager.GetInstance().GetPlayerStat(PlayerStatData.Stats.TimeInGame));
+			}
+		}
+
+		// The human side's conversions are its own, through the pad: one kicked straight goes over,
+		// one aimed full right goes wide, and both count in its goal kicking.
+		[Fact]
+		public void AHumanSideKicksItsOwnConversionsAimedByThePad()
+		{
+			using (MatchWorld world = MatchControlTests.Start(GameSettings.ControllerSettings.HOME))
+			{
+				Referee referee = world.Referee;
+				world.KickOff();
+				foreach (float aim in new[] { 0f, 1f })
+				{
+					referee.PossessionTeam = world.Home;
+					MatchFlowTests.GroundTheBall(world);
+					world.RunUntil(() => referee.State == Referee.GameState.Conversion && referee.ConversionKickState == Referee.ConversionState.Setup);
+					MatchControlTests.Tap(world, "button 0");
+					MatchFlowTests.PadKickAtGoal(world, aim);
+					world.RunUntil(() => referee.State == Referee.GameState.Kickoff);
+				}
+				Assert.Equal(2 * Referee.TRY_VALUE + Referee.CONVERSION_VALUE, referee.HomeTeamScore);
+				Assert.Equal("Goal kicking success: 50.00%", Line(FrontendTicker.LocalStat.AVERAGEKICKGOAL));
 			}
 		}
 

@@ -60,8 +60,10 @@ namespace PELRILOR.Rugby.Gameplay
 
         /// <summary>
         /// After a try the ball goes on the tee at the next action position and the teams line up,
-        /// behind a wipe that waits while the try's instant replay plays (the set-up ends it).
-        /// A human team places the ball first (PositionBall); the CPU's kicker places it at once.
+        /// behind a wipe that waits while the try's instant replay plays. The set-up ends the
+        /// replay first, as the replay's end puts the ball and players back as they were when it
+        /// began. A human team places the ball first (PositionBall); the CPU's kicker places it at
+        /// once.
         /// </summary>
         public void EnterConversionState()
         {
@@ -69,9 +71,9 @@ namespace PELRILOR.Rugby.Gameplay
             ConversionState = Referee.ConversionState.Init;
             GameplayTransitionManager.StartTransition<DiagonalBarTransition>(() =>
             {
+                ConversionState = Referee.ConversionState.Setup;
                 Referee.Ball.SetupForConversion(Referee.NextActionPosition);
                 Referee.TeleportToConversionLineup();
-                ConversionState = Referee.ConversionState.Setup;
                 TransitionCamera(CameraTransition.TransitionType.TransitionToConversionSetup);
                 if (!Referee.PossessionTeam.IsHumanControlled)
                 {
