@@ -379,17 +379,7 @@ namespace PELRILOR.Rugby.Gameplay
 
             ballVelocity.z *= kickTarget.z;
 
-            if(Player.Attributes.FootPreference == "L" || Player.Attributes.FootPreference == "l")
-            {
-                Player.Animator.CrossFadeNormalizedTransition(PlayerAnimator.ConversionKickBallMirror, 0f);
-            }
-            else
-            {
-                Player.Animator.CrossFadeNormalizedTransition(PlayerAnimator.ConversionKickBall, 0f);
-            }
-
-
-            GameEventManager.Instance.FireEvent<GoalKickRunup>(new GoalKickRunup());
+            StartConversionKickRunup();
 
             float skill = Player.Attributes.GetGoalKicking() / 100.0f;
 
@@ -413,6 +403,24 @@ namespace PELRILOR.Rugby.Gameplay
             ballVelocity.x *= kickTarget.x;
 
             yield return ConversionKickBall(ballVelocity, kickTarget);
+        }
+
+        /// <summary>
+        /// The goal kicker's run-up: the kick clip of his kicking foot starts.
+        /// </summary>
+        public void StartConversionKickRunup()
+        {
+            if(Player.Attributes.FootPreference == "L" || Player.Attributes.FootPreference == "l")
+            {
+                Player.Animator.CrossFadeNormalizedTransition(PlayerAnimator.ConversionKickBallMirror, 0f);
+            }
+            else
+            {
+                Player.Animator.CrossFadeNormalizedTransition(PlayerAnimator.ConversionKickBall, 0f);
+            }
+
+
+            GameEventManager.Instance.FireEvent<GoalKickRunup>(new GoalKickRunup());
         }
 
         public IEnumerator TapKick()

@@ -125,7 +125,7 @@ namespace PELRILOR.Rugby.Gameplay
 
         /// <summary>
         /// The CPU kicker's kick (KickLogic.ConversionKick), its velocity scaled by the power and
-        /// turned by the aim: the kick clip starts, and its contact kicks the ball.
+        /// turned by the aim: the run-up starts, and the clip's contact kicks the ball.
         /// </summary>
         private void Kick(Player kicker, float power, float aim)
         {
@@ -134,9 +134,7 @@ namespace PELRILOR.Rugby.Gameplay
             Vector3 direction = Quaternion.AngleAxis(aim * BallTunables.GetInstance().GoalKickAimingLimit, Vector3.up) *
                 (Kicking.GetKickTarget(Kicking.KickType.Conversion, kicker) - kicker.Position).normalized;
             velocity = new Vector3(velocity.x * direction.x, velocity.y, velocity.z * direction.z) * power;
-            bool leftFooted = kicker.Attributes.FootPreference == "L" || kicker.Attributes.FootPreference == "l";
-            kicker.Animator.CrossFadeNormalizedTransition(leftFooted ? PlayerAnimator.ConversionKickBallMirror : PlayerAnimator.ConversionKickBall, 0f);
-            GameEventManager.Instance.FireEvent<GoalKickRunup>(new GoalKickRunup());
+            kicker.KickLogic.StartConversionKickRunup();
             kicker.ConversionKick(velocity, direction);
             kickingOverlay.OnKickDone(aim, power);
         }
