@@ -77,15 +77,7 @@ namespace Tests.SetPieces
 					{
 						scrumHalf.Position = winner.ScrumTeam.GetScrumHalfPosition();
 					}
-					if (scrumHalf.Animator.GetBool(PlayerAnimator.ScrumHalfPass))
-					{
-						scrumHalf.Animator.ResetTrigger(PlayerAnimator.ScrumHalfPass);
-						scrumHalf.HoldBallEvent();
-					}
-					else if (scrumHalf.HasBall)
-					{
-						scrumHalf.ReleaseBallEvent();
-					}
+					ScrumHalfPassClip(scrumHalf);
 				});
 				Assert.Same(winner, world.Ball.HoldingPlayer.Team);
 				Assert.Equal(Scrum.ScrumState.NotInScrum, scrum.State);
@@ -146,6 +138,20 @@ namespace Tests.SetPieces
 				Assert.False(Ruck.GetInstance().RuckExists);
 				Assert.Equal(0, home.RuckTeam.PlayersInRuck);
 				Assert.Equal(0, away.RuckTeam.PlayersInRuck);
+			}
+		}
+
+		// The scrum half's pass clip: it takes the ball and lets it go.
+		static void ScrumHalfPassClip(Player scrumHalf)
+		{
+			if (scrumHalf.Animator.GetBool(PlayerAnimator.ScrumHalfPass))
+			{
+				scrumHalf.Animator.ResetTrigger(PlayerAnimator.ScrumHalfPass);
+				scrumHalf.HoldBallEvent();
+			}
+			else if (scrumHalf.HasBall)
+			{
+				scrumHalf.ReleaseBallEvent();
 			}
 		}
 
@@ -235,15 +241,7 @@ namespace Tests.SetPieces
 					{
 						scrumHalf.Position = scrumHalf.MaulLogic.MaulScrumHalfTakeBallPosition();
 					}
-					if (scrumHalf.Animator.GetBool(PlayerAnimator.ScrumHalfPass))
-					{
-						scrumHalf.Animator.ResetTrigger(PlayerAnimator.ScrumHalfPass);
-						scrumHalf.HoldBallEvent();
-					}
-					else if (scrumHalf.HasBall)
-					{
-						scrumHalf.ReleaseBallEvent();
-					}
+					ScrumHalfPassClip(scrumHalf);
 				});
 				Assert.Equal(Maul.EndMaulReason.BallPlayed, ends[0].EndReason);
 				Assert.Equal(scrumHalf.PlayerId, ends[0].PlayerId);
