@@ -57,7 +57,7 @@ public class LeagueStatsViewController : MonoBehaviour {
     }
 
     /// <summary>
-    /// The first title is written at once. Later titles only play the fade in reverse and are
+    /// The first title is written at once. Later titles play the fade in reverse, if any, and are
     /// written when OnAlphaTweenComplete runs.
     /// </summary>
     public void SetTitle(string newTitle)
@@ -75,11 +75,15 @@ public class LeagueStatsViewController : MonoBehaviour {
         {
             this.Animation.PlayReverse();
         }
+        else
+        {
+            OnAlphaTweenComplete();
+        }
     }
 
     /// <summary>
     /// The first data is shown at once. Later data is stored and written only when
-    /// OnAlphaTweenComplete runs after the reversed fade.
+    /// OnAlphaTweenComplete runs after the reversed fade, or at once when there is no fade.
     /// </summary>
     public void SetData(TeamScore data)
     {
@@ -94,6 +98,10 @@ public class LeagueStatsViewController : MonoBehaviour {
         if (this.Animation != null)
         {
             this.Animation.PlayReverse();
+        }
+        else
+        {
+            OnAlphaTweenComplete();
         }
     }
 

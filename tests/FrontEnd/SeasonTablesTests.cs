@@ -163,5 +163,35 @@ namespace Tests.FrontEnd
 			Assert.Equal(tryScorers[0].PlayerName.ToUpper(), FrontEndWorld.Part<UILabel>(top, "PlayerName").text);
 			Assert.Equal(tryScorers[0].Tries.ToString(), FrontEndWorld.Part<UILabel>(top, "Points").text);
 		}
+
+		// The hub's pool table turns to the next pool every four seconds, its title and its rows.
+		[Fact]
+		public void HubPoolTableTurnsToTheNextPool()
+		{
+			UserManager.CreateInstance();
+			world.DrawWorldCup();
+			SeasonHubViewController hub = world.Screen<SeasonHubViewController>(RUGBY_SCREENS.SeasonHub);
+			hub.LeagueTablePanel = FrontEndWorld.Child<LeagueStatsPanel>(hub, "LeagueTable");
+			hub.LeagueTablePanel.LeagueStatsList = Rows<LeagueStatsViewController>(hub.LeagueTablePanel, 5);
+			FrontEndWorld.Bind(hub.LeagueTablePanel, "Title", FrontEndWorld.Child<UILabel>(hub.LeagueTablePanel, "PoolTitle"));
+			FrontEndWorld.Fill(hub.LeagueTablePanel);
+			FrontEndWorld.Fill(hub);
+			world.LoadingScreen();
+			world.PopUp();
+			world.Placeholder(RUGBY_SCREENS.HelpBar, ViewController.PanelType.SCREEN);
+			world.Placeholder(RUGBY_SCREENS.Background, ViewController.PanelType.BACKGROUND);
+			world.Push(RUGBY_SCREENS.SeasonHub);
+			LeagueStatsPanel table = world.Stack.GetPanelInStack(RUGBY_SCREENS.SeasonHub).GetComponent<SeasonHubViewController>().LeagueTablePanel;
+			UILabel leader = FrontEndWorld.Part<UILabel>(table.LeagueStatsList[0], "TeamName");
+			UILabel title = FrontEndWorld.Part<UILabel>(table, "PoolTitle");
+			List<List<TeamScore>> standings = SeasonDataManager.GetInstance().GetStandings();
+			int pool = standings.FindIndex(p => p.Any(t => t.TeamName.ToUpper() == leader.text));
+			Assert.True(pool >= 0);
+
+			EngineHost.Run(4.5f);
+			int next = (pool + 1) % standings.Count;
+			Assert.Contains(standings[next], t => t.TeamName.ToUpper() == leader.text);
+			Assert.Equal(LocalizedTextObject.GetLocalizedText("STR_POOL", SeasonData.GetPoolLetter(next).ToString()).ToUpper(), title.text);
+		}
 	}
 }

@@ -154,7 +154,7 @@ namespace PELRILOR.Rugby.Menu
 
         /// <summary>
         /// The first title and colour are written at once. Later ones are stored and reach the
-        /// label only when OnAlphaTweenComplete runs after the reversed fade.
+        /// label when OnAlphaTweenComplete runs after the reversed fade, or at once without a fade.
         /// </summary>
         public void SetTitle(string newTitle, Color textColor)
         {
@@ -171,6 +171,10 @@ namespace PELRILOR.Rugby.Menu
             if (this.titleTween != null)
             {
                 this.titleTween.PlayReverse();
+            }
+            else
+            {
+                OnAlphaTweenComplete();
             }
         }
 
