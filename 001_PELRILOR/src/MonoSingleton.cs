@@ -30,8 +30,10 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
                 _instance = new GameObject(typeof(MonoSingleton<T>).ToString(), typeof(T)).GetComponent<T>();
                 DontDestroyOnLoad(_instance);
             } 
-
-            _instance.Init();
+            else
+            {
+                _instance.Init();
+            }
         }
     }
 
