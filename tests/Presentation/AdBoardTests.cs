@@ -24,6 +24,7 @@ namespace Tests.Presentation
 		{
 			EngineHost.Reset();
 			EngineHost.PersistentDataPath = folder;
+			Directory.CreateDirectory(folder);
 		}
 
 		public void Dispose()
@@ -130,6 +131,48 @@ namespace Tests.Presentation
 			Assert.Contains(manager.Effect, new[] { TransitionType.FADE, TransitionType.CIRCLE });
 			manager.Effect = TransitionType.RANDOM_SEQ;
 			Assert.Contains(manager.Effect, new[] { TransitionType.FADE_SEQ, TransitionType.CIRCLE_SEQ });
+		}
+
+		[Fact]
+		public void EachCrossFadeBlendsFromTheAdShownToTheNextOne()
+		{
+			GameEventManager.CreateInstance();
+			GameObject managers = new GameObject("BackendManagers");
+			managers.AddComponent<FrameUpdateManager>();
+			AdBoardManager manager = managers.AddComponent<AdBoardManager>();
+			// Three ads as the manager's asset holds them, each cross-faded to the next.
+			Texture[] ads = new Texture[3];
+			for (int i = 0; i < ads.Length; i++)
+			{
+				ads[i] = new Texture2D(1, 1, TextureFormat.ARGB32, false) { name = "ad" + i };
+			}
+			Tests.FrontEnd.FrontEndWorld.Bind(manager, "adTextures", ads);
+			Tunables tunables = new GameObject("TunablesManager").AddComponent<TunablesManager>().CoreTunables;
+			tunables.AdBoardHoldTime = 0.5f;
+			tunables.AdBoardTransitionTime = 0.25f;
+			tunables.OverrideAdBoardEffect = true;
+			tunables.AdBoardEffect = TransitionType.CROSS_FADE;
+			GameObject stadium = new GameObject("Adboards") { tag = "Adboards" };
+			GameObject board = new GameObject("ad01");
+			board.transform.parent = stadium.transform;
+			board.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Custom/AdBoard")) { name = "ad01" };
+			EngineHost.Frame();
+			manager.Init();
+
+			// The ad that fills most of the board, frame by frame, as it changes.
+			Material shown = stadium.GetComponentInChildren<AdBoardController>().Material;
+			List<Texture> seen = new List<Texture>();
+			for (int frame = 0; frame < 1200 && seen.Count < 5; frame++)
+			{
+				EngineHost.Frame();
+				Texture dominant = shown.GetTexture(shown.GetFloat("_Blend") < 0.5f ? "_MainTex" : "_SecondTex");
+				if (seen.Count == 0 || seen[seen.Count - 1] != dominant)
+				{
+					seen.Add(dominant);
+				}
+			}
+			// Each fade goes from the ad on show to the next in the queue, never back to an older one.
+			Assert.Equal(new[] { ads[0], ads[1], ads[2], ads[0], ads[1] }, seen);
 		}
 	}
 }

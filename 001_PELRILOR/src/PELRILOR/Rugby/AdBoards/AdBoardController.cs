@@ -209,6 +209,7 @@ namespace PELRILOR.Rugby.AdBoards
 			// Wraps the index, e.g. 7 with 5 ads gives 2. idx must be non-negative and the queue
 			// non-empty, or this throws.
 			currentAdIndex = idx % adQueue.Length;
+			nextAdIndex = currentAdIndex;
 
 			if (this.material != null)
 			{
@@ -424,7 +425,7 @@ namespace PELRILOR.Rugby.AdBoards
 
 		private void OnFinishTransition()
 		{
-			textureBuffer = 0;
+			// textureBuffer keeps the slot now shown, so the next transition fills the other one.
 			// The target ad becomes current, so the next sequential or random step starts from it.
 			currentAdIndex = nextAdIndex;
 			State = EffectState.IDLE;
@@ -451,8 +452,7 @@ namespace PELRILOR.Rugby.AdBoards
 			this.material.SetFloat(directionX, 0);
 			this.material.SetFloat(directionY, 0);
 			this.material.SetFloat(scroll, 0);
-			// Blend jumps straight to the new slot. OnFinishTransition then resets textureBuffer
-			// to 0, but the material keeps this value.
+			// Blend jumps straight to the new slot, which textureBuffer keeps marking as shown.
 			this.material.SetFloat(blend, textureBuffer);
 			
 			OnFinishTransition();
