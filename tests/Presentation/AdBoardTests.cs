@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.AdBoards;
@@ -131,6 +132,43 @@ namespace Tests.Presentation
 			Assert.Contains(manager.Effect, new[] { TransitionType.FADE, TransitionType.CIRCLE });
 			manager.Effect = TransitionType.RANDOM_SEQ;
 			Assert.Contains(manager.Effect, new[] { TransitionType.FADE_SEQ, TransitionType.CIRCLE_SEQ });
+		}
+
+		[Fact]
+		public void AStadiumWithMoreBoardsThanTheFirstGuessLoadsThemAll()
+		{
+			GameEventManager.CreateInstance();
+			AdBoardManager manager = new GameObject("BackendManagers").AddComponent<AdBoardManager>();
+			GameDatabaseTests.InitGameDatabase();
+			// A configuration of 67 boards, one past the 66 the layout starts with, from the shipped advertisers.
+			StringBuilder layout = new StringBuilder("INSERT INTO adboardlayout (configid, boardid, boardindex) VALUES ");
+			for (int i = 0; i < 67; i++)
+			{
+				layout.Append(i == 0 ? "" : ",").Append("(99,").Append(i % 12 + 1).Append(",").Append(i).Append(")");
+			}
+			foreach (string statement in new[] { "INSERT INTO adboardconfig (id, name, effect) VALUES (99, 'Big', 0);", layout + ";" })
+			{
+				SQLiteQuery insert = new SQLiteQuery(DatabaseManager.GetGameDatabase(), statement);
+				insert.Step();
+				insert.Release();
+			}
+
+			Assert.True(manager.LoadConfiguration("Big"));
+			manager.LoadTextures1();
+			while (!manager.IsLoaded())
+			{
+				EngineHost.Frame();
+			}
+			manager.LoadTextures2();
+
+			AdBoardConfiguration configuration = (AdBoardConfiguration)typeof(AdBoardManager).GetField("adBoardConfiguration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+			List<AdBoard> boards = new List<AdBoard>();
+			while (configuration.MoveNext())
+			{
+				boards.Add((AdBoard)configuration.Current);
+			}
+			Assert.Equal(67, boards.Count);
+			Assert.DoesNotContain(null, boards);
 		}
 
 		[Fact]

@@ -239,7 +239,7 @@ namespace PELRILOR.Rugby.AdBoards
       while (layoutQuery.Step())
       {
         // Check capacity and increment.
-        if (count > config.Length)
+        if (count >= config.Length)
         {
           // Grows the layout capacity in steps of 12 rows.
           config.Length += 12;
