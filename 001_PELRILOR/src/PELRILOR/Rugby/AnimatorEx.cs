@@ -204,10 +204,10 @@ namespace PELRILOR.Rugby
 				           matchTargetCurveStartNormalizedTime;
 
 
-			// Predicts where the rest of the curve would carry the character from its current
-			// pose, in its local space.
-			Vector3 predictEnd = transform.TransformPoint(matchTargetPosCurve.Evaluate(matchTargetCurveEndNormalizedTime) -
-				matchTargetPosCurve.Evaluate(normalizedCurveTime));
+			// Predicts where the curve alone would carry the character from its start pose,
+			// along the same path that DoMove follows.
+			Vector3 predictEnd = matchTargetStartPosition + matchTargetStartOrientation*(matchTargetPosCurve.Evaluate(matchTargetCurveEndNormalizedTime) -
+				matchTargetPosCurve.Evaluate(matchTargetCurveStartNormalizedTime));
 			
 			predictEndPoint = predictEnd;
 			
