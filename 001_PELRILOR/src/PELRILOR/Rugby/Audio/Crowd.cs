@@ -172,9 +172,12 @@ namespace PELRILOR.Rugby.Audio
 			audioPlayer = null;
 			lastTeamPossession = null;
 			
-			lowBedReference.Reset();
-            medBedReference.Reset();
-            highBedReference.Reset();
+			if(lowBedReference != null)
+			{
+				lowBedReference.Reset();
+				medBedReference.Reset();
+				highBedReference.Reset();
+			}
 
             lowBedObject = null;
             medBedObject = null;
@@ -614,9 +617,8 @@ namespace PELRILOR.Rugby.Audio
 			// This is true when the focus team holds possession at the moment of the try.
 			bool isBonusPoints = AudioHelpers.Instance.IsFocusTeam(referee.PossessionTeam);
 			
-			// Passing false halves this try spike in every non-neutral game, whichever team
-			// scored.
-			ApplyCrowdSpike(highestReaction, false);
+			// In a non-neutral game the try spike is halved when the other team scores.
+			ApplyCrowdSpike(highestReaction, isBonusPoints);
 			if(isBonusPoints)
 			{
 				audioPlayer.PlaySnd(new AudioEvent(	GetCrowdCheerEvent(), transform)
