@@ -622,7 +622,7 @@ namespace PELRILOR.Rugby.Audio
         public ConditionPair BallReleaseLineOut(SpeechContext context)
         {
             bool retVal = false;
-            retVal = (context.Trigger.CustomData.BounceReason == AudioBounceReason.Lineout);
+            retVal = (context.Trigger.CustomData != null && context.Trigger.CustomData.BounceReason == AudioBounceReason.Lineout);
             return new ConditionPair(retVal, true);
         }
 
@@ -763,7 +763,7 @@ namespace PELRILOR.Rugby.Audio
 
                 // More than 15 tackle attempts are required before the ratio is considered, and &&
                 // keeps the division off a zero count.
-                retVal = ((tackleAttempts > 15f) && ((audioHelpers.SpeechStatTracker.GetStat(teamNum, SpeechStatData.SpeechStat.TackleSuccess) / tackleAttempts) > 0.15f));
+                retVal = ((tackleAttempts > 15f) && (((tackleAttempts - audioHelpers.SpeechStatTracker.GetStat(teamNum, SpeechStatData.SpeechStat.TackleSuccess)) / tackleAttempts) > 0.15f));
             }
                        
             return new ConditionPair(retVal, true);
