@@ -839,7 +839,7 @@ namespace PELRILOR.Rugby.Audio
 			{
 				// All shortlisted priorities are equal, so each weight is 1/n. Example: ready
 				// priorities 5, 5, 3 shortlist the two 5s at 0.5 each.
-				tempNormalizedList.Add(tempShortList[i].Priority / cumulative);
+				tempNormalizedList.Add(cumulative > 0.0f ? tempShortList[i].Priority / cumulative : 1.0f / tempShortList.Count);
 			}
 			
 			// pick a priority from the set
