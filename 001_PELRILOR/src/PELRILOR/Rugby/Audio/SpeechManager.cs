@@ -228,11 +228,14 @@ namespace PELRILOR.Rugby.Audio {
             }
 
             // populate the internal lists used so that we don't have to keep linesearching
-            int numberHomePlayers = AudioHelpers.Instance.referee.HomeTeam.Data.Roster.Count;
-            int numberAwayPlayers = AudioHelpers.Instance.referee.AwayTeam.Data.Roster.Count;
+            bool hasTeams = AudioHelpers.Instance.referee != null &&
+                            AudioHelpers.Instance.referee.HomeTeam != null &&
+                            AudioHelpers.Instance.referee.AwayTeam != null;
+            int numberHomePlayers = hasTeams ? AudioHelpers.Instance.referee.HomeTeam.Data.Roster.Count : 0;
+            int numberAwayPlayers = hasTeams ? AudioHelpers.Instance.referee.AwayTeam.Data.Roster.Count : 0;
 
-            Roster homeRoster = AudioHelpers.Instance.referee.HomeTeam.Data.Roster;
-            Roster awayRoster = AudioHelpers.Instance.referee.AwayTeam.Data.Roster;
+            Roster homeRoster = hasTeams ? AudioHelpers.Instance.referee.HomeTeam.Data.Roster : default(Roster);
+            Roster awayRoster = hasTeams ? AudioHelpers.Instance.referee.AwayTeam.Data.Roster : default(Roster);
 
             // Matching entries are appended to whatever the multibank lists already hold.
             for (int bankdefs = 0; bankdefs < speechBankDefs.MasterSampleDef.Count; bankdefs++) {
@@ -279,8 +282,8 @@ namespace PELRILOR.Rugby.Audio {
                     int bankId = workingBankDef.Id0;
 
                     // A team bank is kept only when its Id0 is the home or the away team id.
-                    if (bankId == AudioHelpers.Instance.referee.HomeTeam.Data.id    ||
-                        bankId == AudioHelpers.Instance.referee.AwayTeam.Data.id) {
+                    if (hasTeams && (bankId == AudioHelpers.Instance.referee.HomeTeam.Data.id    ||
+                        bankId == AudioHelpers.Instance.referee.AwayTeam.Data.id)) {
                         teamMultibank.Add(workingBankDef);
                     }
                 }
