@@ -136,9 +136,11 @@ namespace PELRILOR.Rugby.Audio {
         public ConditionPair TryFromLineout(SpeechContext context) {
             bool condition = false;
 
-            int teamId = audioHelpers.SpeechStatTracker.GetTeam(context.Trigger.CustomData.PossessionTeam);
-            // Any lineout win in the 20 s window ending at the trigger time is enough.
-            condition = audioHelpers.SpeechStatTracker.GetStat(teamId, SpeechStatData.SpeechStat.LineoutWin, 20f, context.Trigger.TriggerTime) > 0f;
+            if (context.Trigger.CustomData != null) {
+                int teamId = audioHelpers.SpeechStatTracker.GetTeam(context.Trigger.CustomData.PossessionTeam);
+                // Any lineout win in the 20 s window ending at the trigger time is enough.
+                condition = audioHelpers.SpeechStatTracker.GetStat(teamId, SpeechStatData.SpeechStat.LineoutWin, 20f, context.Trigger.TriggerTime) > 0f;
+            }
 
             return new ConditionPair(condition);
         }
@@ -485,7 +487,7 @@ namespace PELRILOR.Rugby.Audio {
             bool condition = audioHelpers.IsDropGoalNoGood;
 
             // Determine the drop goal commentary to play based on the ball position in OpenPlay state.
-            if (!condition && audioHelpers.referee.State == Gameplay.Referee.GameState.OpenPlay) {
+            if (!condition && context.Trigger.CustomData != null && audioHelpers.referee.State == Gameplay.Referee.GameState.OpenPlay) {
                 int targetDirection = context.Trigger.CustomData.TargetDirection;
                 // Uses the live ball transform at evaluation time, not the BallPosition captured
                 // in the trigger data.
