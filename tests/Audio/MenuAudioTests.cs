@@ -111,5 +111,49 @@ namespace Tests.Audio
 				GameEventManager.DestroyInstance();
 			}
 		}
+
+		[Fact]
+		public void MusicTurnedOffAndStraightBackOnInTheSettingsPlaysAgain()
+		{
+			EngineHost.Reset();
+			GameEventManager.CreateInstance();
+			try
+			{
+				GameObject audio = new GameObject("Audio");
+				UiSfxManager menus = audio.AddComponent<UiSfxManager>();
+				FrontEndWorld.Bind(menus, "audioPlayer", audio.AddComponent<AudioPlayer>());
+				FrontEndWorld.Bind(menus, "musicFadeOutTime", 1f);
+				menus.AddEventHandlers();
+				SettingsAudioViewController settings = new GameObject("AudioSettings").AddComponent<SettingsAudioViewController>();
+				GameObject[] bars = new GameObject[3];
+				for (int i = 0; i < bars.Length; i++)
+				{
+					bars[i] = new GameObject("Bar" + i);
+					bars[i].SetActive(false);
+					EditableBar bar = bars[i].AddComponent<EditableBar>();
+					FrontEndWorld.Bind(bar, "type", EditableBar.EditableBarType.Percentage);
+					bar.Stat = i;
+					bar.Percentage = 0.5f;
+				}
+				FrontEndWorld.Bind(settings, "buttons", bars);
+				FrontEndWorld.Bind(settings, "buttonIndex", 2);
+				InputData right = new InputData { axis = new Vector2(1f, 0f), oldAxis = new Vector2(1f, 0f) };
+				settings.OnDpad(right);
+				Assert.NotNull(Playing("Music_MainMenu"));
+
+				// Down to nothing the music fades out over its second; up again before that, it plays on.
+				settings.SetValue(SettingsAudioViewController.AudioSettings.MUSIC, 0f);
+				settings.OnDpad(new InputData { axis = new Vector2(-1f, 0f), oldAxis = new Vector2(-1f, 0f) });
+				EngineHost.Frame();
+				settings.OnDpad(right);
+				EngineHost.Run(1.5f);
+				Assert.NotNull(Playing("Music_MainMenu"));
+			}
+			finally
+			{
+				EngineHost.Reset();
+				GameEventManager.DestroyInstance();
+			}
+		}
 	}
 }

@@ -64,6 +64,7 @@ public class UiSfxManager : MonoBehaviour{
 
 			float fadeTime = stopWithoutFade == true ? 0.0f : musicFadeOutTime;
 			musicLoop.Stop(fadeTime);
+			musicLoop = null;
 		}
 	}
 	
