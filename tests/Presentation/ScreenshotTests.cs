@@ -18,6 +18,10 @@ namespace Tests.Presentation
 		readonly string folder = Path.Combine(Path.GetTempPath(), "presentation-shots-" + Guid.NewGuid());
 		readonly string savedDirectory = Directory.GetCurrentDirectory();
 
+		// The input mappings registered before the test; Dispose puts them back, so the recorder's
+		// and the free camera's do not outlive it.
+		readonly GameInputConfig.OnInitFn savedInputMappings = GameInputConfig.OnInit;
+
 		public ScreenshotTests()
 		{
 			EngineHost.Reset();
@@ -31,12 +35,13 @@ namespace Tests.Presentation
 			EngineHost.Reset();
 			PeripheralManager.Destroy();
 			GameEventManager.DestroyInstance();
+			GameInputConfig.OnInit = savedInputMappings;
 			Directory.SetCurrentDirectory(savedDirectory);
 			Directory.Delete(folder, true);
 		}
 
-		[Fact]
-		public void F10WritesAShotOfTheActiveCameraToAFile()
+		// The input and the match camera that the scene holds.
+		static GameObject MatchCamera()
 		{
 			GameEventManager.CreateInstance();
 			InputLibTests.StartInput();
@@ -44,6 +49,13 @@ namespace Tests.Presentation
 			CameraManager cameras = cameraObject.AddComponent<CameraManager>();
 			cameras.SelectableCameras = new System.Collections.Generic.List<Camera> { cameraObject.AddComponent<Camera>() };
 			cameras.SpecialCameras = new System.Collections.Generic.List<Camera>();
+			return cameraObject;
+		}
+
+		[Fact]
+		public void F10WritesAShotOfTheActiveCameraToAFile()
+		{
+			GameObject cameraObject = MatchCamera();
 
 			GameObject recorderObject = new GameObject("ScreenRecorder");
 			recorderObject.SetActive(false);
@@ -67,6 +79,28 @@ namespace Tests.Presentation
 			Assert.Equal(64, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
 			Assert.Equal(32, (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
 			Assert.Contains(DrawnText.LastFrame, text => text.StartsWith("Screenshot saved to '", StringComparison.Ordinal));
+		}
+
+		[Fact]
+		public void F11FliesOnFromTheViewOfTheMatchCamera()
+		{
+			GameObject cameraObject = MatchCamera();
+			// Looking down and to the right of the pitch's length.
+			cameraObject.transform.position = new Vector3(10f, 5f, -20f);
+			cameraObject.transform.rotation = Quaternion.Euler(20f, 30f, 0f);
+			GameObject flight = new GameObject("FreeFlightCamera");
+			flight.AddComponent<Camera>();
+			FreeFlightCameraController free = flight.AddComponent<FreeFlightCameraController>();
+			new GameObject("ScreenRecorder").AddComponent<ScreenRecorder>();
+			EngineHost.Frame();
+
+			EngineHost.SetKey(KeyCode.F11, true);
+			EngineHost.Frame();
+			EngineHost.SetKey(KeyCode.F11, false);
+			EngineHost.Frame();
+
+			Assert.True(free.enabled);
+			Assert.True(Vector3.Angle(cameraObject.transform.forward, flight.transform.forward) < 0.5f);
 		}
 	}
 }

@@ -118,9 +118,9 @@ namespace PELRILOR.Rugby
             cameraPosition = smoothPosition = camera.transform.position;
             cursorPosition = smoothCursor = cameraPosition + forward * distance;
 
-            // Vector3.Angle is unsigned, so both angles come out between 0 and 180 degrees.
-            yaw = Vector3.Angle(Vector3.forward, new Vector3(forward.x, 0, forward.z));
-            pitch = Vector3.Angle(Vector3.left, new Vector3(forward.x, forward.y, 0));
+            // Yaw and pitch are derived to match Quaternion.Euler(pitch, -yaw, 0) in CalculateTransform.
+            yaw = Mathf.Atan2(-forward.x, forward.z) * Mathf.Rad2Deg;
+            pitch = Mathf.Atan2(-forward.y, new Vector2(forward.x, forward.z).magnitude) * Mathf.Rad2Deg;
         }
 
         void Update()
