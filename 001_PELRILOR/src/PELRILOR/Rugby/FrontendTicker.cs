@@ -179,7 +179,7 @@ namespace PELRILOR.Rugby
         {
 			// Shifts entries toward the end so the newest can be written into slot 0. The value in
 			// the last slot drops out.
-			for (int i = statHistory.Length-2; i > 0; i --)
+			for (int i = statHistory.Length-2; i >= 0; i --)
 			{
 				statHistory[i+1] = statHistory[i];
 			}
