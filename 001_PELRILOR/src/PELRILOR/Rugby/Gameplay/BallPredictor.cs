@@ -176,8 +176,9 @@ namespace PELRILOR.Rugby.Gameplay
                 }
                 if (t > 0.0f)
                 {
-                    // Steps back along the flight direction by t to land on the launch height.
-                    predicted = lastPos + velTest.normalized * t;
+                    // Moves along the flight direction from lastPos to the launch height.
+                    Vector3 dir = velTest.normalized;
+                    predicted = dir.y != 0.0f ? lastPos + dir * ((end.y - lastPos.y) / dir.y) : lastPos;
                     reachedGround = true;
                 }
 
