@@ -738,6 +738,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 						OutsideCenterInOwnEndZone,
 						OutsideCenterInOwn22,
 						OutsideCenterInOpponent22,
+						OutsideCenterInOpponentHalf,
 						OutsideCenterInOwnHalf,
 						OpenPlayTree,
 					});
