@@ -184,6 +184,10 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 					// Distance based weight for closest point along line
 					float distanceClosest = 0;
 					int closestSlot = ctxt.Team.Passline.GetClosestPasslineSlot( ctxt.Player, out distanceClosest );
+					if ( closestSlot < 0 )
+					{
+						return 0;
+					}
 
 					float weight = 1;
 
