@@ -100,6 +100,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 			InsideCenterInOwnHalfChildren = null;
 			InsideCenterInOpponent22Children = null;
 			InsideCenterInOwn22Children = null;
+			InsideCenterInOwnEndZoneChildren = null;
 			InsideCenterTreeChildren = null;
 			LineoutThrowTreeChildren = null;
 			QuickLineoutDefenseTreeChildren = null;
@@ -134,6 +135,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 			RuckScrumHalfChildren = null;
 			RuckTreeChildren = null;
 			ScrumOffenseChildren = null;
+			ScrumDefenseChildren = null;
 			ScrumWaitChildren = null;
 			ScrumN8Children = null;
 			ScrumTreeChildren = null;

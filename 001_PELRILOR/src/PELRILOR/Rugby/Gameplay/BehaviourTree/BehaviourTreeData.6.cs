@@ -58,6 +58,8 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 
 			FlyHalfInOwn22Children = null;
 
+			FlyHalfInOwnEndZoneChildren = null;
+
 			FlyHalfTreeChildren = null;
         }
 

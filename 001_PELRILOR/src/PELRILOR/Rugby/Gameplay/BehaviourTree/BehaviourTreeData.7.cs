@@ -622,6 +622,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
         {
             this.FullbackInOwnHalfChildren = null;
             this.FullbackInOwn22Children = null;
+            this.FullbackInOwnEndZoneChildren = null;
             this.FullbackOffenseChildren = null;
             this.FullbackDefenseChildren = null;
             this.FullbackLooseBallChildren = null;
