@@ -159,13 +159,14 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 				},
 				Children = delegate
 				{
-					// InsideCenterInOpponentHalf is not among these children. OpenPlayTree is the
+					// InsideCenterInOpponentHalf is among these children. OpenPlayTree is the
 					// last entry.
 					return InsideCenterTreeChildren ?? (InsideCenterTreeChildren = new[] {
 						InsideCenterInOwnEndZone,
 						InsideCenterInOwn22,
 						InsideCenterInOpponent22,
 						InsideCenterInOwnHalf,
+						InsideCenterInOpponentHalf,
 						OpenPlayTree
 					});
 				}
