@@ -102,6 +102,12 @@ namespace PELRILOR.Rugby.Gameplay
 			// Resets all state so no prompt is treated as showing before any has been added.
 			queuedPrompts.Clear();
 
+			GameManager gameManager = GameManager.GetInstance();
+			if(gameManager != null && gameManager.GetGameOptions() != null)
+			{
+				controlPromptsEnabled = gameManager.GetGameOptions().ControlHelpPromptsEnabled;
+			}
+
 			ControlLeft1.SetLeftSide(true);
 			ControlLeft2.SetLeftSide(true);
 			ControlLeft3.SetLeftSide(true);
