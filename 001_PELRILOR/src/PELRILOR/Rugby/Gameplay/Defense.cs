@@ -1274,9 +1274,9 @@ namespace PELRILOR.Rugby.Gameplay {
             //sort the defenders by their base positions
             Marks.Sort((m, other) => m.BasePosition.x.CompareTo(other.BasePosition.x));
             
-            // Index of the first mark at or right of the ball in the sorted list, or Count + 1
+            // Index of the first mark at or right of the ball in the sorted list, or Count
             // when every mark is left of the ball.
-            int wallSide = Marks.Count + 1;
+            int wallSide = Marks.Count;
             
             //now determine which side is the open side and which is the closed side
             for(int i = 0; i < Marks.Count; ++i) {
@@ -1471,7 +1471,7 @@ namespace PELRILOR.Rugby.Gameplay {
                 float distX = markeeYPos.x - Ball.Position.x;
                 const float DistMult = 0.5f;
                 
-                markeeYPos.x += distX * DistMult;
+                markeeYPos.x -= distX * DistMult;
             }
             
             //clamp to the field
