@@ -86,7 +86,10 @@ namespace PELRILOR.Rugby.Gameplay
 			PELRILOR.Rugby.Menu.GameHudViewController.GetInstance().EnableScreenWipeCallbacks(true);
 
 			SetCameraActive(true);
-			transitionObject.SetActive(true);
+			if (transitionObject != null)
+			{
+				transitionObject.SetActive(true);
+			}
 			
 			//Wait for both sides of the transition
 			if (transitionObject != null)
