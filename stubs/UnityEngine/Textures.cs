@@ -154,5 +154,7 @@ namespace UnityEngine
 		}
 
 		public static void ReleaseTemporary(RenderTexture temp) { }
+
+		public void Release() { }
 	}
 }

@@ -389,6 +389,10 @@ namespace PELRILOR.Rugby.Gameplay {
                 }
             }
 
+            if (this.offscreenTarget != null) {
+                this.offscreenTarget.Release();
+                UnityEngine.Object.Destroy(this.offscreenTarget);
+            }
             this.offscreenTarget = null;
             this.activeDegradation = null;
             this.MeshRoot = null;
