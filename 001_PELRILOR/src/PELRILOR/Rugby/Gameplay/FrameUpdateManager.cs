@@ -111,7 +111,7 @@ namespace PELRILOR.Rugby.Gameplay {
 		}
 
 		void OnDestroy(){
-			instance = null;
+			if (instance == this) { instance = null; }
 			updates = null;
 			lateUpdates = null;
 			fixedPhysicsUpdates = null;
