@@ -254,6 +254,34 @@ namespace Tests.AI
 			}
 		}
 
+		// A held at a penalty punt charges the kick from the bottom of the meter until it lets
+		// fly; the next penalty punt charges again as the first did.
+		[Fact]
+		public void EachPenaltyPuntChargesFromTheBottomOfTheMeter()
+		{
+			using (MatchWorld world = Start(GameSettings.ControllerSettings.HOME))
+			{
+				Referee referee = world.Referee;
+				world.KickOff();
+				var powers = world.Record<UpdateKickPower>();
+				int[] charged = new int[2];
+				for (int punt = 0; punt < 2; punt++)
+				{
+					referee.ResetToPunt(referee.HomeTeam);
+					world.RunUntil(() => referee.State == Referee.GameState.PenaltyPunt && world.Ball.HoldingPlayer != null, 900);
+					Player kicker = world.Ball.HoldingPlayer;
+					int before = powers.Count;
+					EngineHost.SetButton("button 0_1", true);
+					world.RunUntil(() => kicker.KickLogic.StageOfKick == KickLogic.KickStage.StartingKick, 60);
+					EngineHost.SetButton("button 0_1", false);
+					charged[punt] = powers.Count - before;
+					world.Kick(kicker);
+				}
+				Assert.True(charged[0] > 1);
+				Assert.Equal(charged[0], charged[1]);
+			}
+		}
+
 		// The pads go to the sides the match settings give them. In the pause menu's side
 		// selection the second pad moves its icon from away to home; confirmed, both play home.
 		// Unplugged mid-match, a pad's loss brings up the side selection with its message.

@@ -220,6 +220,8 @@ namespace PELRILOR.Rugby.Gameplay
 						// the kick starts.
 						this.maxKickPower = float.MinValue;
 						this.deltaKickPower = float.MinValue;
+						this.kickVelocity = this.startVelocity;
+						this.angularVelocity = this.startAngularVelocity;
 						player.Position = player.LockedPositionForKickoff;
                     }
                 }
