@@ -232,8 +232,8 @@ namespace PELRILOR.Rugby.Gameplay
 
             Vector3 direction = (kickTarget - Player.Position).normalized;
 
-            // Rotate the ball's angular velocity according to the kick target
-            Vector3 newAngularVelocity = new Vector3(ballAngularVelocity.x * direction.z, ballAngularVelocity.y, ballAngularVelocity.z * -direction.x);
+            // The ball's angular velocity is rotated according to the kick direction inside KickBall
+            Vector3 newAngularVelocity = ballAngularVelocity;
 
             if(Player.Referee.State == Referee.GameState.PenaltyPunt)
             {
