@@ -299,6 +299,7 @@ namespace PELRILOR.Rugby.Gameplay {
 
 				kickVelocity = startVelocity;
 				angularVelocity = startAngularVelocity;
+				rotation = endRotation;
 				kickInitiated = true;
 			}
 		}
