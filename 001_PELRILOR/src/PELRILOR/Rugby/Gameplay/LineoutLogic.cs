@@ -86,7 +86,7 @@ namespace PELRILOR.Rugby.Gameplay
 					// defaults above.
 					if(Team.LineoutTeam.Formation == LineoutTeam.LineoutFormation.FiveMan)
 					{
-						distance = LineoutPositionTunables.GetInstance().ThrowingTeam[MidLineoutPodMidIndexFiveMan].X;
+						distance = LineoutPositionFiveManTunables.GetInstance().ThrowingTeam[MidLineoutPodMidIndexFiveMan].X;
 						ballSpeed = lineoutTunables.LineoutMiddleBallSpeedFiveMan;
 						throwHeight = lineoutTunables.LineoutMiddleThrowHeightFiveMan;
 						throwDelay = lineoutTunables.LineoutThrowMiddleDelayFiveMan;	
