@@ -519,7 +519,7 @@ public sealed class Maul {
         float defendingPushAmount = defendingTeam.MaulTeam.TotalPower * defendingPushPower * deltaTime  * defendingTeam.TargetDirection;
         
         //  If attackng team has no stamina, decrease, don't increase
-        if ( attackingTeam.MaulTeam.Stamina <= 0 && attackingPushAmount >= defendingPushAmount )
+        if ( attackingTeam.MaulTeam.Stamina <= 0 && Mathf.Abs( attackingPushAmount ) >= Mathf.Abs( defendingPushAmount ) )
         {
             attackingPushAmount = deltaTime * -attackingTeam.TargetDirection;
         }
