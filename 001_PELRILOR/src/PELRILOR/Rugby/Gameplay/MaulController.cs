@@ -99,7 +99,7 @@ namespace PELRILOR.Rugby.Gameplay {
             // With directional passing, the right stick aims the scrum half's pass once the ball
             // can be played out. Otherwise any held target is cleared.
             if (controlUsingClassicPassing == false && controllerVectorRight != Vector3.zero) {
-                if (Maul.GetInstance().CanPlayBallOut) {
+                if (Maul.GetInstance().CanPlayBallOut && player != null) {
                     Player target = player.PassCatchLogic.ChooseDirectionalPassTarget(controllerRVectorNormalized, PassCatchLogic.PassType.None);
                     if (target != null) {
                         shouldFormationPlyerFaceMaul = false;
@@ -117,7 +117,9 @@ namespace PELRILOR.Rugby.Gameplay {
             if (shouldFormationPlyerFaceMaul) {
                 team.EnableDirectionalIndicators(false);
                 team.DirectionIndicator.SetEnabled(false);
-                player.PassCatchLogic.IsDirectionalPassingActive = false;
+                if (player != null) {
+                    player.PassCatchLogic.IsDirectionalPassingActive = false;
+                }
             } else {
                 player.PassCatchLogic.IsDirectionalPassingActive = true;
             }
