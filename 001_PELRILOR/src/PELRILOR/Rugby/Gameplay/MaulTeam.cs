@@ -133,7 +133,7 @@ namespace PELRILOR.Rugby.Gameplay
                 stallTimer = 0;
 
                 //is this our attacking maul or defending maul
-                isAttackingTeam = !Team.HasPossession;
+                isAttackingTeam = Team.HasPossession;
                 isHumanControlled = Team.IsHumanControlled;
 
                 AddMinPlayersToMaul(); //this also adds the Queue player that throws the ball into the maul
