@@ -612,9 +612,9 @@ namespace PELRILOR.Rugby.Gameplay
                 if (Urgency < 0.99f)
                 {
                     // Urgency below 0.99 scales the speed between LowUrgencySpeed at urgency 0 and
-                    // full max speed at urgency 1, and the lower of that and DesiredSpeed is used.
+                    // full max speed at urgency 1, and the lower of that and desiredSpeed is used.
                     float speedForUrgency = Util.ScaleToRange(Urgency, 0f, 1f, MovementTunables.GetInstance().LowUrgencySpeed, Player.Attributes.GetMaxSpeed(), true);
-                    desiredSpeed = Mathf.Min(speedForUrgency, DesiredSpeed);
+                    desiredSpeed = Mathf.Min(speedForUrgency, desiredSpeed);
                 }
 
                 if (distXZ <= DecelerationRadius)
@@ -1017,7 +1017,7 @@ namespace PELRILOR.Rugby.Gameplay
         /// </summary>
         public void DetermineValidTarget(ref Vector3 currentTarget, float minXOffset, float maxXOffset, float minZOffset, float maxZOffset)
         {
-            for (int i = 0; i < potentialObstacles.Count; ++i)
+            for (int i = 0; potentialObstacles != null && i < potentialObstacles.Count; ++i)
             {
                 Obstruction item = potentialObstacles[i];
                 if (object.ReferenceEquals(item, null))
