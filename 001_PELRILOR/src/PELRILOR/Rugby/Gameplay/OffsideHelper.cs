@@ -533,6 +533,7 @@ namespace PELRILOR.Rugby.Gameplay
 			
 			default:
 				offsideLineTop.renderer.enabled = false;
+				offsideLineBottom.renderer.enabled = false;
 				break;
       }
     }
