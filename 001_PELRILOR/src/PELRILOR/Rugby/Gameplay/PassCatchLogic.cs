@@ -1223,8 +1223,16 @@ namespace PELRILOR.Rugby.Gameplay
 								ref positionAtEarliestCatch2
 							);
 
-							currentVector = positionAtEarliestCatch2;
-							timeOfCurrentVector = timeToInterceptTarget2;
+							if (timeToInterceptTarget2 > 0f)
+							{
+								currentVector = positionAtEarliestCatch2;
+								timeOfCurrentVector = timeToInterceptTarget2;
+							}
+							else
+							{
+								currentVector = idealCatchPosition;
+								timeOfCurrentVector = timeTakenForPass;
+							}
 							catcherSpeed = passTarget.Attributes.GetMaxSpeed();
 						}
 					}
@@ -1931,6 +1939,10 @@ namespace PELRILOR.Rugby.Gameplay
 					{
 						direction = PassDirection.Right;
 					}
+					else
+					{
+						passOption = null;
+					}
 				}
 				else
 				{
@@ -1938,6 +1950,10 @@ namespace PELRILOR.Rugby.Gameplay
 					if (passOption != null && passOption.IsAvailable && !passOption.IsOffside)
 					{
 						direction = PassDirection.Left;
+					}
+					else
+					{
+						passOption = null;
 					}
 				}
 			}
@@ -3529,6 +3545,10 @@ namespace PELRILOR.Rugby.Gameplay
                 Player.MovementLogic.DesiredSpeed = desiredSpeed;
 
                 timeUntilPass -= Player.DeltaTime;
+                if (timeUntilPass < 0f)
+                {
+                    timeUntilPass = 0f;
+                }
 
 				yield return null;
 			}
