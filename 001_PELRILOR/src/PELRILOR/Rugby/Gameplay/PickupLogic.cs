@@ -734,7 +734,7 @@ namespace PELRILOR.Rugby.Gameplay
                 player.Ball.WillBePickedUpByPlayer = player;
 
                 int directionFlipSign = 1;
-                if ( Vector3.Dot( player.Forward.normalized, player.Ball.Position.Flattened().normalized ) < 0 )
+                if ( Vector3.Dot( player.Forward.normalized, ( player.Ball.Position - player.Position ).Flattened().normalized ) < 0 )
                 {
                     directionFlipSign = -1;
                 }
