@@ -138,6 +138,11 @@ namespace PELRILOR.Rugby.Gameplay
         /// </summary>
         protected void ApplyWind(float deltaTime)
         {
+            if (playerParticles == null)
+            {
+                return;
+            }
+
             Vector3 windVelocity = WeatherParticles.GetWindEffectVelocity(WindMaxSpeed, WindEffect) + NeutralAirVelocity;
 
             // Retrieve our current set of particles so we can apply some wind movement to them.
