@@ -38,6 +38,7 @@ namespace PELRILOR.Rugby.Gameplay
 
         private Color homeColor;
         private Color awayColor;
+        private bool teamColorSet = false;
 
         private List<RadarMarker> teamHomePosition = new List<RadarMarker>();
         private List<RadarMarker> teamAwayPosition = new List<RadarMarker>();
@@ -90,8 +91,11 @@ namespace PELRILOR.Rugby.Gameplay
             halfHeight = height / 2;
             halfWidth = width / 2;
 
-            homeColor = new Color(1.0f, 0.0f, 0.0f, 1.0f);
-            awayColor = new Color(0.0f, 0.0f, 1.0f, 1.0f);
+            if (!teamColorSet)
+            {
+                homeColor = new Color(1.0f, 0.0f, 0.0f, 1.0f);
+                awayColor = new Color(0.0f, 0.0f, 1.0f, 1.0f);
+            }
 
             PlayerDots.SetHomeColor(homeColor);
             PlayerDots.SetAwayColor(awayColor);
@@ -201,6 +205,9 @@ namespace PELRILOR.Rugby.Gameplay
         {
             homeColor = home;
             awayColor = away;
+            teamColorSet = true;
+            PlayerDots.SetHomeColor(homeColor);
+            PlayerDots.SetAwayColor(awayColor);
         }
 
         public void SetTransparent(bool transparent)
