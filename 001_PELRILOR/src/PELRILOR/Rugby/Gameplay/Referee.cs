@@ -3535,7 +3535,7 @@ namespace PELRILOR.Rugby.Gameplay
                                                                          DidHomeTeamScore = player.Team == HomeTeam });
             GameEventManager.Instance.FireEvent<ScoreChange>(new ScoreChange { HomeScore = HomeTeamScore, AwayScore = AwayTeamScore });
 
-            if (player.GameStats.NumberOfTries > 1)
+            if (player.GameStats != null && player.GameStats.NumberOfTries > 1)
             {
                 GameHudViewController.Side side = GameHudViewController.Side.NONE;
                 if (PossessionTeam == HomeTeam)
