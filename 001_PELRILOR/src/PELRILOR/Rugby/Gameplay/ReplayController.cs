@@ -39,8 +39,12 @@ namespace PELRILOR.Rugby.Gameplay
                 if (num > 0)
                 {
                     // Keyboard is left out of the cycling list. The list is replaced only when
-                    // enumeration reports a positive count.
-                    inputDevices = lStr.Where(e => e != "Keyboard").ToArray();
+                    // enumeration reports at least one device other than the keyboard.
+                    string[] devices = lStr.Where(e => e != "Keyboard").ToArray();
+                    if (devices.Length > 0)
+                    {
+                        inputDevices = devices;
+                    }
                 }
             }
             catch (Exception)
