@@ -211,7 +211,7 @@ namespace PELRILOR.Rugby.Gameplay
 
         public void PlaybackUpdate()
         {
-            for (int i = 0; i < this.numberOfRecordables; ++i)
+            for (int i = 0; i < this.numberOfRecordables && i < GetLastFrame().Recordables.Count; ++i)
             {
                 recordables[i].Recordable.PlaybackUpdate(GetLastFrame().Recordables[i]);
             }
@@ -225,7 +225,7 @@ namespace PELRILOR.Rugby.Gameplay
         {
             if (lastProcessedFrame != currentReplayFrame)
             {
-                for (int i = 0; i < this.numberOfRecordables; ++i)
+                for (int i = 0; i < this.numberOfRecordables && i < GetLastFrame().Recordables.Count; ++i)
                 {
                     recordables[i].Recordable.ApplyReplayFrame(GetLastFrame().Recordables[i]);
                 }
