@@ -190,7 +190,7 @@ namespace PELRILOR.Rugby.Gameplay
             Player scrumHalf = team.GetPlayerByCurrentRole(PlayerRole.ScrumHalf);
             if (!isUsingClassicPassing && rightAnalog != Vector3.zero && Ruck.GetInstance().RuckBallReleased && Ruck.GetInstance().RuckDecided
                 && team.FormationScrumHalfAction == Team.ScrumHalfAction.None && team.RuckTeam.CanPlayBall
-                && team == Ruck.GetInstance().WinningTeam)
+                && team == Ruck.GetInstance().WinningTeam && scrumHalf != null)
             {
                 Player newPartialDirectionTarget = scrumHalf.PassCatchLogic.ChooseDirectionalPassTarget(rightStickNorm,PassCatchLogic.PassType.None);
                 if (newPartialDirectionTarget != null)
@@ -208,7 +208,10 @@ namespace PELRILOR.Rugby.Gameplay
             {
                 team.EnableDirectionalIndicators(false);
                 team.DirectionIndicator.SetEnabled(false);
-                scrumHalf.PassCatchLogic.IsDirectionalPassingActive = false;
+                if (scrumHalf != null)
+                {
+                    scrumHalf.PassCatchLogic.IsDirectionalPassingActive = false;
+                }
             }
             else 
             {
