@@ -629,7 +629,7 @@ namespace PELRILOR.Rugby.Gameplay
 			float num6 = 31.82f - Mathf.Abs(ruckPosition.x);
 			if (num6 < num5)
 			{
-				float num7 = Mathf.Sign(ruckPosition.x - 31.82f);
+				float num7 = Mathf.Sign(ruckPosition.x) * -1f;
 				ruckPosition.x += num7 * (num5 - num6);
 			}
 			return ruckPosition;
@@ -810,11 +810,11 @@ namespace PELRILOR.Rugby.Gameplay
 			}
 			else if (this.RuckingStealPower > 100f - RuckTunables.GetInstance().RuckStealRangeYellow)
 			{
-				// Inside the yellow band a random roll decides the attempt. Below num the ruck is
-				// secured or stolen; otherwise illegal rucking is called. With Green 10 and power
+				// Inside the yellow band a random roll decides the attempt. Below num illegal
+				// rucking is called; otherwise the ruck is secured or stolen. With Green 10 and power
 				// 80, num = 0.1 + RuckMinPenaltyChance.
 				float num = (100f - RuckTunables.GetInstance().RuckStealRangeGreen - this.RuckingStealPower) / 100f + RuckTunables.GetInstance().RuckMinPenaltyChance;
-				if (UnityEngine.Random.value < num)
+				if (UnityEngine.Random.value >= num)
 				{
 					if (this.Team == this.Team.Referee.PossessionTeam)
 					{
