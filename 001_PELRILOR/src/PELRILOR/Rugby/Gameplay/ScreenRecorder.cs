@@ -60,9 +60,9 @@ namespace PELRILOR.Rugby.Gameplay
         {
             Camera activeCamera = CameraManager.GetInstance().ActiveCamera;
             // Keeps the last match camera so RestoreCamera can return to it; the shot camera
-            // itself is never stored. Reads shotCamera.camera, so relies on Start having found the
+            // itself is never stored. Reads shotCamera.camera only when Start found the
             // FreeFlightCamera object.
-            if (activeCamera != prevCamera && activeCamera != shotCamera.camera)
+            if (activeCamera != prevCamera && (shotCamera == null || activeCamera != shotCamera.camera))
             {
                 prevCamera = activeCamera;
             }
@@ -175,7 +175,10 @@ namespace PELRILOR.Rugby.Gameplay
         {
             if (freeflightMode)
             {
-                shotCamera.enabled = !eventData.Paused;
+                if (shotCamera != null)
+                {
+                    shotCamera.enabled = !eventData.Paused;
+                }
             }
             else
             {
