@@ -554,7 +554,7 @@ namespace PELRILOR.Rugby.Gameplay
             }
 
             var tackleeRoutine = this.StartCoroutine<float>(MatchTackleTarget(playbackInfo.tackleeAnimData, playbackInfo.tackleeAnimator, speed, playbackInfo, () => true, null, false, 0f, skipTime / playbackInfo.tackleeAnimData.clipLength));
-            var tacklerRoutine = this.StartCoroutine<float>(MatchTackleTarget(playbackInfo.tacklerAnimData, playbackInfo.tacklerAnimator, tacklerSpeed * speed, playbackInfo, () => true, null, false, 0f, skipTime / playbackInfo.tacklerAnimData.clipLength + tacklerSkip));
+            var tacklerRoutine = this.StartCoroutine<float>(MatchTackleTarget(playbackInfo.tacklerAnimData, playbackInfo.tacklerAnimator, tacklerSpeed * speed, playbackInfo, () => true, null, false, 0f, (skipTime + tacklerSkip) / playbackInfo.tacklerAnimData.clipLength));
 
             // Waits for both clips to finish their match windows before choosing what follows.
             yield return tackleeRoutine.coroutine;
