@@ -141,6 +141,40 @@ namespace Tests.SetPieces
 			}
 		}
 
+		// The scrum half box-kicks from the base of a secured ruck once the ball is released; his
+		// clip takes the ball, drops it and meets it.
+		[Fact]
+		public void ScrumHalfBoxKicksTheBallOutOfARuck()
+		{
+			using (MatchWorld world = MatchWorld.Start())
+			{
+				Referee referee = world.Referee;
+				world.KickOff();
+				Team home = referee.HomeTeam;
+				var kicks = world.Record<BallKicked>();
+				Player tacklee = home.GetPlayerByCurrentRole(PlayerRole.NumberEight);
+				referee.Ball.SetHeldOverride(tacklee);
+				tacklee.RuckLogic.TackleeFormRuck();
+				home.RuckTeam.RuckingStealPower = 100f;
+				home.RuckTeam.AttemptSteal();
+				world.RunUntil(() => !world.Ball.IsHeld);
+
+				Player scrumHalf = home.GetPlayerByCurrentRole(PlayerRole.ScrumHalf);
+				scrumHalf.SetAction(scrumHalf.ScrumHalfLogic.ScrumHalfAIBoxKick(FormationType.Ruck, KickLogic.KickIntention.DownField));
+				world.Frames(3, scrumHalf);
+				scrumHalf.HoldBallEvent();
+				world.Frames(3, scrumHalf);
+				scrumHalf.KickDropBallEvent();
+				world.Frames(3, scrumHalf);
+				scrumHalf.KickBallContactEvent();
+				world.Frames(3, scrumHalf);
+
+				Assert.Single(kicks);
+				Assert.Equal(Kicking.KickType.ScrumHalfBox, kicks[0].KickType);
+				Assert.Same(scrumHalf, kicks[0].KickingPlayer);
+			}
+		}
+
 		// The scrum half's pass clip: it takes the ball and lets it go.
 		static void ScrumHalfPassClip(Player scrumHalf)
 		{

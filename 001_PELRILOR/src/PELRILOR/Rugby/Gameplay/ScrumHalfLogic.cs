@@ -216,33 +216,37 @@ namespace PELRILOR.Rugby.Gameplay
                 }
             }
 
-            // This is the angle between -z and the facing, 0 to 180 degrees, used as a yaw to turn
-            // the tag offsets into world space.
-            float tagAngle = Vector3.Angle(new Vector3(0f, 0f, -1f), Player.Forward);
+            // This is the signed angle about +y from -z to the facing, -180 to 180 degrees, used as
+            // a yaw to turn the tag offsets into world space.
+            float tagAngle = Vector3.Angle(new Vector3(0f, 0f, -1f), Player.Forward) * Mathf.Sign(Vector3.Cross(new Vector3(0f, 0f, -1f), Player.Forward).y);
             Quaternion tagRotation = Quaternion.Euler(new Vector3(0.0f, tagAngle, 0.0f));
 
-            Vector3 dropTagRoot = tags[0].rootPosition;
-            Vector3 dropTagTransform = tags[0].Transform.position;
-
-            Vector3 contactTagRoot = tags[1].rootPosition;
-            Vector3 contactTagTransform = tags[1].Transform.position;
-
-            if (foot == -1)
+            Vector3 dropToContact = Vector3.zero;
+            if (tags[0] != null && tags[1] != null)
             {
-                dropTagRoot.x *= -1f;
-                dropTagTransform.x *= -1f;
-                contactTagRoot.x *= -1f;
-                contactTagTransform.x *= -1f;
+                Vector3 dropTagRoot = tags[0].rootPosition;
+                Vector3 dropTagTransform = tags[0].Transform.position;
+
+                Vector3 contactTagRoot = tags[1].rootPosition;
+                Vector3 contactTagTransform = tags[1].Transform.position;
+
+                if (foot == -1)
+                {
+                    dropTagRoot.x *= -1f;
+                    dropTagTransform.x *= -1f;
+                    contactTagRoot.x *= -1f;
+                    contactTagTransform.x *= -1f;
+                }
+
+                // Root offsets are relative to the player and hand offsets relative to their root.
+                // Their difference is the ball's travel from drop to contact.
+                Vector3 dropRoot = tagRotation*dropTagRoot + Player.Position;
+                Vector3 dropTransform = tagRotation*dropTagTransform + dropRoot;
+
+                Vector3 contactRoot = tagRotation*contactTagRoot + Player.Position;
+                Vector3 contactTransform = tagRotation*contactTagTransform + contactRoot;
+                dropToContact = contactTransform - dropTransform;
             }
-
-            // Root offsets are relative to the player and hand offsets relative to their root.
-            // Their difference is the ball's travel from drop to contact.
-            Vector3 dropRoot = tagRotation*dropTagRoot + Player.Position;
-            Vector3 dropTransform = tagRotation*dropTagTransform + dropRoot;
-
-            Vector3 contactRoot = tagRotation*contactTagRoot + Player.Position;
-            Vector3 contactTransform = tagRotation*contactTagTransform + contactRoot;
-            Vector3 dropToContact = contactTransform - dropTransform;
 
             yield return Player.WaitForBool(() => Player.ShouldHoldBall);
 
