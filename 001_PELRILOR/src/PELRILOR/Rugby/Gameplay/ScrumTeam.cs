@@ -438,8 +438,8 @@ namespace PELRILOR.Rugby.Gameplay
 		private void AddPlayerToScrum(Player player, int index)
 		{
 			this.formationPlayers[index].Player = player;
-			// Slot indices are zero-based, but the stored Index is one-based.
-			this.formationPlayers[index].Index	= index + 1;
+			// Slot indices are zero-based, and the stored Index matches the slot.
+			this.formationPlayers[index].Index	= index;
 
 			player.SetAction(this.formationPlayers[index].Enter(Player.PlayerState.ScrumPlayer));
 			player.BehaviourLogic.WaitForActionsToFinish	= true;
