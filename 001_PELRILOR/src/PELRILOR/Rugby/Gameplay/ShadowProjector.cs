@@ -69,7 +69,7 @@ namespace PELRILOR.Rugby.Gameplay {
             for (int i = 0; i < ShadowMaterials.Length; ++i) {
                 ShadowMaterials[i] = materials[i];
                 // Reset the shader of copied materials
-                if (ShadowShader != null) {
+                if (ShadowShader != null && ShadowMaterials[i] != null) {
                     ShadowMaterials[i].shader = ShadowShader;
                 }
             }
