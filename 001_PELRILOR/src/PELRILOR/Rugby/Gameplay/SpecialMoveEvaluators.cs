@@ -147,7 +147,7 @@ namespace PELRILOR.Rugby.Gameplay
             {
                 score *= tunables.LineBreakMultiplier;
             }
-            else if(Player.Position.x <= SpecialMoveTunables.GetInstance().CentralXDistance)
+            else if(Mathf.Abs(Player.Position.x) <= SpecialMoveTunables.GetInstance().CentralXDistance)
             {
                 score *= tunables.CentralMultiplier;
             }
