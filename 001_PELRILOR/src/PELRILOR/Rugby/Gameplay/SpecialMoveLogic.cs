@@ -22,6 +22,7 @@ namespace PELRILOR.Rugby.Gameplay {
 		private float steeringWindowStopTimeOnEnter = 0f;
 		private float steeringWindowStartTimeOnExit = 0f;
 		private float advancedJukeTimeInFootPlant = 0f;
+		private float advancedJukeInitialAnimSpeed = 1f;
 
 		private Player player;
 		private Vector3 steerVector;
@@ -235,7 +236,10 @@ namespace PELRILOR.Rugby.Gameplay {
 
 		public PlayerAction GetPlayAdvancedJukeAction(Vector3 directionInPlayerSpace) {
 			return new PlayerAction(this.PlayAdvancedJuke(directionInPlayerSpace),
-				new PlayerAction.ImmediateAction(plyr => plyr.SpecialMoveLogic.EndSpecialMove()));
+				new PlayerAction.ImmediateAction(plyr => {
+					plyr.SpecialMoveLogic.CancelAdvancedJuke();
+					plyr.SpecialMoveLogic.EndSpecialMove();
+				}));
 		}
 
 		public IEnumerator PlayAdvancedJuke(Vector3 directionInPlayerSpace) {
@@ -272,6 +276,7 @@ namespace PELRILOR.Rugby.Gameplay {
 							// Stores the speed from before the ramp-down so the juke and the
 							// failure path can restore it.
 							initialAnimSpeed = this.Player.Animator.PlaybackSpeed;
+							advancedJukeInitialAnimSpeed = initialAnimSpeed;
 						}
 						break;
 					// Stays planted until ContinueAdvancedJuke or FailAdvancedJuke changes the
@@ -334,6 +339,15 @@ namespace PELRILOR.Rugby.Gameplay {
 
 		public void FailAdvancedJuke() {
 			advancedJukeState = AdvancedJukeState.Failed;
+		}
+
+		private void CancelAdvancedJuke() {
+			if (advancedJukeState == AdvancedJukeState.PlantingFoot ||
+				advancedJukeState == AdvancedJukeState.StartingJuke ||
+				advancedJukeState == AdvancedJukeState.Failed) {
+				this.Player.Animator.PlaybackSpeed = advancedJukeInitialAnimSpeed;
+			}
+			advancedJukeState = AdvancedJukeState.Invalid;
 		}
 
 		public void EndSpecialMove() {
