@@ -569,7 +569,8 @@ namespace PELRILOR.Rugby.Gameplay
 		/// <summary>
 		/// Plays a full tackle for both players from one shared TacklePlaybackInfo: contact,
 		/// optional fumble, optional struggle, then escape or take-down, then a fade. Sets done
-		/// only when it reaches the end; BeTackled on the tacklee waits for done or separated.
+		/// when it reaches the end or when a player leaves the Tackle state from outside; BeTackled on
+		/// the tacklee waits for done or separated.
 		/// </summary>
 		private IEnumerator PlaybackTackle(TacklePlaybackInfo playbackInfo, float speed, float skipTime)
 		{
@@ -625,7 +626,7 @@ namespace PELRILOR.Rugby.Gameplay
 				                                                   null,
 				                                                   true,
 				                                                   0.1f,
-				                                                   skipTime/playbackInfo.tacklerAnimData.clipLength+tacklerSkip));
+				                                                   (skipTime+tacklerSkip)/playbackInfo.tacklerAnimData.clipLength));
 			
 			while (!tackleeRoutine.Complete || !tacklerRoutine.Complete)
 			{
@@ -870,6 +871,7 @@ namespace PELRILOR.Rugby.Gameplay
 							playbackInfo.tackler.State = Player.PlayerState.Free;
 							playbackInfo.tackler.TackleLogic.TackleAnimator.enabled = false;
 						}
+						playbackInfo.done = true;
 						yield break;
 					}
 					yield return null;
