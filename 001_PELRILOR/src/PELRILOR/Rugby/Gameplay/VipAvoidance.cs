@@ -247,8 +247,8 @@ namespace PELRILOR.Rugby.Gameplay
 				if (person.Importance == VipAvoidance.Importance.BallCarrier && this.BallCarrierEnabled && ShouldUseVipAvoidance(player, person, inFormation))
 				{
 					// Each call starts again from the original moveVector and overwrites both
-					// outputs. The last matching VIP therefore decides the result, and humans are
-					// checked after ball carriers.
+					// outputs. The last matching ball carrier therefore decides that result, and a
+					// human that changes the move replaces it, as humans are checked after ball carriers.
 					this.AdjustPlayerForVip(player, person, moveVector, this.BallCarrierFarDodgeRange, this.BallCarrierNearOrthoRange, this.BallCarrierFarOrthoRange, out newMoveVector, out relativeSpeed);
 				}
 			}
@@ -257,7 +257,14 @@ namespace PELRILOR.Rugby.Gameplay
 				ImportantPerson person = this.ImportantPeople[index];
 				if (person.Importance == VipAvoidance.Importance.GenericHuman && this.HumanEnabled && ShouldUseVipAvoidance(player, person, inFormation))
 				{
-					this.AdjustPlayerForVip(player, person, moveVector, this.HumanFarDodgeRange, this.HumanNearOrthoRange, this.HumanFarOrthoRange, out newMoveVector, out relativeSpeed);
+					Vector3 humanMoveVector;
+					float humanRelativeSpeed;
+					this.AdjustPlayerForVip(player, person, moveVector, this.HumanFarDodgeRange, this.HumanNearOrthoRange, this.HumanFarOrthoRange, out humanMoveVector, out humanRelativeSpeed);
+					if (humanMoveVector != moveVector || humanRelativeSpeed != 1.0f)
+					{
+						newMoveVector = humanMoveVector;
+						relativeSpeed = humanRelativeSpeed;
+					}
 				}
 			}
 		}
