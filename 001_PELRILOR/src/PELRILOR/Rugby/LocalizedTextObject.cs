@@ -48,18 +48,22 @@ namespace PELRILOR.Rugby {
 		}
 		
 		/// <summary>
-		/// Registers with the font manager and applies the current font to the label.
+		/// Subscribes to font manager language change updates while enabled.
+		/// </summary>
+		public void OnEnable() {
+			if (FontManager.DoesInstanceExist())
+				FontManager.GetInstance().RegisterTextObject(gameObject);
+		}
+		
+		/// <summary>
+		/// Applies the current font to the label.
 		/// </summary>
 		public void Awake() {
-			// Without a manager this object is never registered, so language switches will not
-			// refresh it, and textLabel stays null.
+			// Without a manager textLabel stays null, and OnEnable has not registered this object,
+			// so language switches will not refresh it.
 			if (!FontManager.DoesInstanceExist()) {
 				return;
 			}
-			// Subscribe to fontmanager language change update
-			FontManager.GetInstance().RegisterTextObject(gameObject);
-			
-			
 			UIFont font = FontManager.GetInstance().GetCurrentFont(fontStyle);
 			
 			textLabel = GetComponent<UILabel>();
@@ -134,21 +138,19 @@ namespace PELRILOR.Rugby {
 		}
 		
 		public void SetLocalizedString(string stringID) {
-			stringParams.Clear();
+			stringParams = new List<string>();
 			this.stringID = stringID;
 			RefreshText();
 		}
 
 		public void SetLocalizedString(string stringID, string stringParams) {
-			this.stringParams.Clear();
+			this.stringParams = new List<string>();
 			this.stringParams.Add(stringParams);
 			this.stringID = stringID;
 			RefreshText();
 		}
 		
 		public void SetLocalizedString(string stringID, List<string> stringParams) {
-			if (this.stringParams != null)
-				this.stringParams.Clear();
 			// Keeps the caller's list by reference, so later changes to that list show up on the
 			// next refresh.
 			this.stringParams = stringParams;
