@@ -103,10 +103,10 @@ namespace PELRILOR.Rugby.Menu
             // Fallback name for a cancel or empty entry. OnAButton replaces it with the current
             // name before each edit.
             previousCompetitionName = LocalizedTextObject.GetLocalizedText("STR_CUSTOM_CUP").ToUpper();
-            UpdateCompetitionName(LocalizedTextObject.GetLocalizedText("STR_NEW_CUSTOM_CUP_NAME").ToUpper());
             // Lists are filled before the dependent recalculations read them. UpdateMode then
             // replaces the team total list with the one for the current format.
             SetSettingsButtonsToDefaultValues();
+            UpdateCompetitionName(LocalizedTextObject.GetLocalizedText("STR_NEW_CUSTOM_CUP_NAME").ToUpper());
             RecalculatePoolOptions();
             RecalculatePlayoffPlacesOptions();
             RecalculatePlayoffQualificationOptions();
@@ -768,6 +768,7 @@ namespace PELRILOR.Rugby.Menu
             else if (SettingsButtons[optionIndex].settingsType == CustomCupSettingsViewController.CompetitionSettings.PLAY_OFF_PLACES)
             {
                 RecalculatePlayoffQualificationOptions();
+                UpdateText();
             }
         }
 
