@@ -662,8 +662,8 @@ namespace PELRILOR.Rugby.Menu
 		}
 
 		/// <summary>
-		/// Wraps from the first category to the last and recurses past empty ones, so it always
-		/// lands on a category that has games.
+		/// Wraps from the first category to the last and recurses past empty ones, so it lands on
+		/// a category that has games whenever one exists.
 		/// </summary>
 		private void DecrementCurrentRoundIndex()
 		{
@@ -673,7 +673,7 @@ namespace PELRILOR.Rugby.Menu
 				currentRoundindex = filteredFixturesList.Length - 1;
 			}
 
-			if (filteredFixturesList[currentRoundindex].Count < 1)
+			if (filteredFixturesList[currentRoundindex].Count < 1 && filteredFixturesList.Any(x => x.Count > 0))
 			{
 				DecrementCurrentRoundIndex();
 			}
@@ -690,7 +690,7 @@ namespace PELRILOR.Rugby.Menu
 				currentRoundindex = 0;
 			}
 
-			if (filteredFixturesList[currentRoundindex].Count < 1)
+			if (filteredFixturesList[currentRoundindex].Count < 1 && filteredFixturesList.Any(x => x.Count > 0))
 			{
 				IncrementCurrentRoundIndex();
 			}
