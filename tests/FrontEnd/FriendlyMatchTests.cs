@@ -44,8 +44,8 @@ namespace Tests.FrontEnd
 			settings.PlayButton.transform.localPosition = new Vector3(0f, -40f * rows.Length, 0f);
 		}
 
-		[Fact]
-		public void TeamsKitsAndSidesGoIntoTheGameAndMatchSettingsStartTheMatch()
+		// The title's friendly match choice, led by pad 1, with the friendly match screen ready.
+		void StartFriendly()
 		{
 			world.LoadRoster();
 			world.StartAtTitle();
@@ -58,6 +58,12 @@ namespace Tests.FrontEnd
 			frontEnd.GameMode = FrontEndDataManager.GameModes.FRIENDLY_MATCH;
 			frontEnd.LeadController = new SystemControllerIndex(0);
 			Screen(world.Screen<FriendlyMatchViewController>(RUGBY_SCREENS.FriendlyMatch));
+		}
+
+		[Fact]
+		public void TeamsKitsAndSidesGoIntoTheGameAndMatchSettingsStartTheMatch()
+		{
+			StartFriendly();
 			Settings(world.Screen<MatchSettingsViewController>(RUGBY_SCREENS.MatchSettings));
 			world.Push(RUGBY_SCREENS.FriendlyMatch);
 			FriendlyMatchViewController friendly = world.Top<FriendlyMatchViewController>();
@@ -93,6 +99,26 @@ namespace Tests.FrontEnd
 			world.Press(InputType.startButton);
 			Assert.Equal(GameSettings.HalfLength.HALF_LENGTH_TEN_MINUTES, GameManager.GetInstance().GetGameSettings().CurrentHalfLength);
 			Assert.Equal("Match", Static.ApplicationFlow.CurrentState.name);
+		}
+
+		// A stick pushed down takes the next team once, however its reading changes while it is
+		// held; the next push takes the one after.
+		[Fact]
+		public void AHeldStickTakesOneTeamAPush()
+		{
+			StartFriendly();
+			world.Push(RUGBY_SCREENS.FriendlyMatch);
+			FriendlyMatchViewController friendly = world.Top<FriendlyMatchViewController>();
+
+			TeamData first = friendly.homeTeam;
+			Vector2 part = new Vector2(0f, -0.4f);
+			world.Move(part, InputType.analogStickOne);
+			TeamData second = friendly.homeTeam;
+			Assert.NotSame(first, second);
+			world.Stack.GUIControl.SendInput(new InputData { type = InputType.analogStickOne, axis = -Vector2.up, oldAxis = part });
+			Assert.Same(second, friendly.homeTeam);
+			world.Move(-Vector2.up, InputType.analogStickOne);
+			Assert.NotSame(second, friendly.homeTeam);
 		}
 	}
 }

@@ -118,13 +118,13 @@ namespace PELRILOR.Rugby.Menu
 					// icons stay hidden and only controller sides can change.
 					SetTeamData(gameData.HomeTeam, GameSettings.ControllerSettings.HOME);
 					SetTeamData(gameData.AwayTeam, GameSettings.ControllerSettings.AWAY);
-					if (gameData.IsHomeTeamHumanControlled)
+					if (gameData.IsHomeTeamHumanControlled && IsIconIndexValid(GetIconIdxForController(leadController)))
 					{
 						// The lead controller goes back to the human-controlled side. If both
 						// sides were human-controlled, home wins.
 						controllerIcons[GetIconIdxForController(leadController)].SetStatus(GameSettings.ControllerSettings.HOME, true);
 					}
-					else if (gameData.IsAwayTeamHumanControlled)
+					else if (gameData.IsAwayTeamHumanControlled && IsIconIndexValid(GetIconIdxForController(leadController)))
 					{
 						controllerIcons[GetIconIdxForController(leadController)].SetStatus(GameSettings.ControllerSettings.AWAY, true);
 					}
@@ -296,6 +296,13 @@ namespace PELRILOR.Rugby.Menu
 				return;
 			}
 
+			// A push from the centre may act again; while it is held, each direction acts once.
+			if (data.oldAxis == Vector2.zero)
+			{
+				oldXAxis[playerIndex] = 0;
+				oldYAxis[playerIndex] = 0;
+			}
+
 			float YDirection = data.axis.y;
 			float XDirection = data.axis.x;
 
@@ -318,7 +325,7 @@ namespace PELRILOR.Rugby.Menu
 					_data.type = InputType.analogStickOne;
 					_data.axis = new Vector2(XDirection, 0);
 					MoveController(_data, playerIndex);
-					oldXAxis[playerIndex] = YDirection;
+					oldXAxis[playerIndex] = XDirection;
 				}
 			} else if (Math.Abs(XDirection) < Math.Abs(YDirection) && allowSwitchingTeam)
 			{
@@ -331,6 +338,7 @@ namespace PELRILOR.Rugby.Menu
 				if (oldYAxis[playerIndex] != YDirection)
 				{
 					SwitchTeam(YDirection, GetSide(data));
+					oldYAxis[playerIndex] = YDirection;
 				}
 
 			}
