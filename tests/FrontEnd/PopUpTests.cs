@@ -73,5 +73,33 @@ namespace Tests.FrontEnd
 			Assert.True(closed);
 			Assert.False(GenericPopUpViewController.IsPopupShowing());
 		}
+
+		// A queued message opens on its first button, whichever button was chosen on the one before.
+		[Fact]
+		public void QueuedPopUpOpensOnItsFirstButton()
+		{
+			world.Placeholder(RUGBY_SCREENS.Main);
+			world.PopUp();
+			world.Push(RUGBY_SCREENS.Main);
+			List<string> answers = new List<string>();
+
+			GenericPopUpViewController.ShowNewPopUp(new List<PopUpButtonData>
+			{
+				new PopUpButtonData { ButtonText = "STR_OK", ButtonCallback = () => answers.Add("ok") }
+			}, GenericPopUpViewController.ButtonAlignment.Vertical, "STR_OLDER");
+			GenericPopUpViewController.ShowNewPopUp(new List<PopUpButtonData>
+			{
+				new PopUpButtonData { ButtonText = "STR_YES" },
+				new PopUpButtonData { ButtonText = "STR_NO" }
+			}, GenericPopUpViewController.ButtonAlignment.Vertical, "STR_NEWER");
+			FrontEndWorld.Frames();
+			world.Move(-Vector2.up);
+			world.Press(InputType.bButton);
+			Assert.True(GenericPopUpViewController.IsPopupShowing("STR_OLDER"));
+
+			world.Press(InputType.aButton);
+			Assert.Equal(new[] { "ok" }, answers);
+			Assert.False(GenericPopUpViewController.IsPopupShowing());
+		}
 	}
 }

@@ -747,6 +747,7 @@ namespace PELRILOR.Rugby.Menu
             }
             buttons.Clear();
             callouts.Clear();
+            buttonIndex = 0;
         }
         #endregion
         #endregion
