@@ -424,13 +424,13 @@ namespace PELRILOR.Rugby.Menu
                     scrollBarPercentage = 0;
                 }
                 // set height
-                if (scrollableItems.Count > 0)
+                if (scrollableItems.Count > 0 && SliderBar != null && SliderNode != null)
                 {
                     // The node shrinks with item count. For example, a 300-high bar with 5 items
                     // gives a 60-high node.
                     SliderNode.height = (SliderBar.height) / (scrollableItems.Count);
                 }
-                if (SliderBar != null)
+                if (SliderBar != null && SliderNode != null)
                 {
                     float newNodeY = SliderBar.height - SliderNode.height;
                     if (newNodeY == float.NaN)
