@@ -300,6 +300,7 @@ namespace PELRILOR.Rugby.Menu
         /// </summary>
         public IEnumerator StartCupAsync()
         {
+            hasStartedCup = true;
             GameEventManager.Instance.AddEventListener<PELRILOR.Rugby.GameEvents.SeasonLoaded>(OnSeasonLoaded);
 
             var doesFileExist = false;
