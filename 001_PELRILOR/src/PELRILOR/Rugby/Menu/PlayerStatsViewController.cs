@@ -432,7 +432,7 @@ namespace PELRILOR.Rugby.Menu
 
         /// <summary>
         /// Steps to the previous team, wrapping from the first to the last. The selected row resets
-        /// only when the step does not wrap.
+        /// on every step.
         /// </summary>
         public void OnLButton( InputData data)
         {
@@ -440,6 +440,8 @@ namespace PELRILOR.Rugby.Menu
             if( currentTeamIndex < 0 )
             {
                 currentTeamIndex = teamList.Count-1;
+                currentPlayerIndex = 0;
+                rowIndex = 0;
             }
             else
             {
@@ -461,6 +463,8 @@ namespace PELRILOR.Rugby.Menu
             if( currentTeamIndex >= teamList.Count )
             {
                 currentTeamIndex = 0;
+                currentPlayerIndex = 0;
+                rowIndex = 0;
             }
             else
             {
@@ -521,7 +525,8 @@ namespace PELRILOR.Rugby.Menu
                         rowIndex++;
                         if( currentPlayerIndex > playersStatsList.Count-1 )
                         {
-                            currentPlayerIndex = playersStatsList.Count-1;
+                            currentPlayerIndex = Mathf.Max( playersStatsList.Count-1, 0 );
+                            rowIndex--;
                         }
                         else
                         {
