@@ -41,11 +41,12 @@ namespace PELRILOR.Rugby.Menu
 				newUIPrefab.transform.localScale = transform.localScale;
 				// Links the copy to the same parent widget as this one.
 				newUIPrefab.GetComponent<Widget>().parentWidget = parentWidget;
+				instantiatedForEdit = newUIPrefab.GetComponent<Widget>();
 
 				//reparent our children to the new UI prefab
-				foreach( Transform child in transform )
+				while( transform.childCount > 0 )
 				{
-					child.parent = newUIPrefab.transform;
+					transform.GetChild( 0 ).parent = newUIPrefab.transform;
 				}
 				// Unity destroys the object at the end of the frame, after the children above have
 				// moved.
