@@ -285,6 +285,7 @@ namespace PELRILOR.Rugby.Menu
 			}
 
 			teamOffset = 0;
+			PopulatePools();
 		}
 
 		private void PreviousPool(InputData data)
@@ -309,6 +310,7 @@ namespace PELRILOR.Rugby.Menu
 			}
 
 			teamOffset = 0;
+			PopulatePools();
 		}
 
         private void SetPoolName()
