@@ -102,7 +102,7 @@ namespace PELRILOR.Rugby.Menu
 
                 if (IntColumnIdx > 0)
                 {
-                    RepositionColumn(0, IntColumnIdx);
+                    RepositionColumn(0, Mathf.Min(IntColumnIdx, Columns.Length - 2));
                 }
             }
 
