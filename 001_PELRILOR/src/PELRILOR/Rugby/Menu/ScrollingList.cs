@@ -248,7 +248,7 @@ namespace PELRILOR.Rugby.Menu
                 mPercentage = 0;
             }
 
-            if ( SliderBar != null )
+            if ( SliderBar != null && SliderNode != null )
             {
                 float maxPosition = SliderBar.height - SliderNode.height;
                 if ( maxPosition == float.NaN ) { maxPosition = 0.0f; }
