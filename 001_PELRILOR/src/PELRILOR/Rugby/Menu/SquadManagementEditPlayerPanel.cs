@@ -232,9 +232,10 @@ namespace PELRILOR.Rugby.Menu
 		private int GetIndexFromPreferredFoot(string preferredFoot)
 		{
 			int footIndex = 0;
-			// Any stored value containing an L (in any case) counts as left, index 0. Everything
-			// else, including an empty string, counts as right, index 1.
-			if(preferredFoot.ToUpper().Contains("L"))
+			// Any stored value containing an L (in any case), or equal to the current left label,
+			// counts as left, index 0. Everything else, including an empty string, counts as
+			// right, index 1.
+			if(preferredFoot.ToUpper().Contains("L") || preferredFoot == LocalizedTextObject.GetLocalizedText("STR_LEFT"))
 			{
 				footIndex = 0;
 			}
@@ -832,7 +833,7 @@ namespace PELRILOR.Rugby.Menu
 			{
 				if(editMode == SquadManagementEditMode.Information)
 				{
-					SetEditMode(SquadManagementEditMode.Attributes);
+					SetEditMode(SquadManagementEditMode.SpecialSkills);
 				}
 				else if(editMode == SquadManagementEditMode.Attributes)
 				{
@@ -859,7 +860,7 @@ namespace PELRILOR.Rugby.Menu
 				}
 				else if(editMode == SquadManagementEditMode.Attributes)
 				{
-					SetEditMode(SquadManagementEditMode.Information);
+					SetEditMode(SquadManagementEditMode.SpecialSkills);
 				}
 				else if(editMode == SquadManagementEditMode.SpecialSkills)
 				{
@@ -954,8 +955,13 @@ namespace PELRILOR.Rugby.Menu
 
 		public void OnAButton(InputData data)
 		{
-			// Any A press marks the player as changed, even if it ends up changing nothing, so the
-			// next B press or name commit will request a save.
+			// When editing is blocked, A is ignored on the information and attribute pages.
+			if(!allowEditing && !editingName && editMode != SquadManagementEditMode.SpecialSkills)
+			{
+				return;
+			}
+			// Any other A press marks the player as changed, even if it ends up changing nothing,
+			// so the next B press or name commit will request a save.
 			statsChanged = true;
 			if(editMode == SquadManagementEditMode.Information)
 			{
