@@ -222,6 +222,8 @@ namespace PELRILOR.Rugby.Menu
             if (currentPoolindex < 0)
             {
                 currentPoolindex = poolList.Count - 1;
+                currentStandingIndex = 0;
+                rowIndex = 0;
             }
             else
             {
@@ -245,6 +247,8 @@ namespace PELRILOR.Rugby.Menu
             if (currentPoolindex >= poolList.Count)
             {
                 currentPoolindex = 0;
+                currentStandingIndex = 0;
+                rowIndex = 0;
             }
             else
             {
@@ -348,7 +352,8 @@ namespace PELRILOR.Rugby.Menu
         public void UpdatePoolLabel()
         {
             Pool.text = LocalizedTextObject.GetLocalizedText("STR_CUSTOM_CUP_POOL", SeasonData.GetPoolLetter(currentPoolindex).ToString());
-            if (FrontEndDataManager.GetInstance().GameMode == FrontEndDataManager.GameModes.WORLD_CUP &&
+            if (FrontEndDataManager.GetInstance() != null &&
+                FrontEndDataManager.GetInstance().GameMode == FrontEndDataManager.GameModes.WORLD_CUP &&
                 competitionBanner != null)
             {
                 competitionBanner.SetGameMode(FrontEndDataManager.GameModes.WORLD_CUP);
@@ -383,7 +388,8 @@ namespace PELRILOR.Rugby.Menu
 		/// </summary>
 		void UpdatePoolColors(int PoolIndex)
 		{
-			if (FrontEndDataManager.GetInstance().GameMode != FrontEndDataManager.GameModes.WORLD_CUP)
+			if (FrontEndDataManager.GetInstance() == null ||
+			    FrontEndDataManager.GetInstance().GameMode != FrontEndDataManager.GameModes.WORLD_CUP)
 			{
 				return;
 			}
