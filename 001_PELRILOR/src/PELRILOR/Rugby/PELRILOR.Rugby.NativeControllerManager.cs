@@ -133,7 +133,7 @@ namespace PELRILOR.Rugby
 			GameSettings.ControllerSettings[] ArrayControllerSettings = gameSettings.GetControllerStatus();
 			GameControllerIndex gameIndex = gameSettings.GetGameIndexForSystemIndex(sysControllerIndex);
 
-			if (gameIndex.GameIndex < ArrayControllerSettings.Length)
+			if (gameIndex.GameIndex > -1 && gameIndex.GameIndex < ArrayControllerSettings.Length)
 			{
 				ArrayControllerSettings[gameIndex.GameIndex] = status;
 				gameSettings.SetControllerStatus(ArrayControllerSettings);
