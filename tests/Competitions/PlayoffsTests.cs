@@ -88,6 +88,26 @@ namespace Tests.Competitions
 		}
 
 		[Fact]
+		public void ASixTeamPlayoffWithABronzeFinalSendsTheSemiFinalLosersToIt()
+		{
+			using (CompetitionManagers cup = new CompetitionManagers(FrontEndDataManager.GameModes.CUSTOM_CUP))
+			{
+				// A simulated six-team knock-out cup: two first-round ties, the semi-finals, the bronze final, the final.
+				List<TeamUIData> teams = Enumerable.Range(1, 6).Select(id => new TeamUIData(cup.FrontEnd.GetTeamData(id))).ToList();
+				CompetitionDataManager.GetInstance().GetData().format = CompetitionData.FormatType.PLAYOFFS;
+				cup.Season.SetSettings(6, 1, CompetitionData.PlayoffQualifyType.NONE, CompetitionData.PlayoffTieBreakType.EXTRA_TIME_PLUS_SUDDEN_DEATH, true);
+				cup.Run(cup.Season.CreateSchedule(new List<List<TeamUIData>> { teams }));
+				cup.Season.SimToUserMatch(false);
+
+				List<GameData> playoffs = cup.Season.GetSeasonData().GetPlayoffsGameList();
+				Assert.Equal(GameData.GameType.BRONZE_FINAL, playoffs[4].GameCondition);
+				Assert.Equal(new[] { playoffs[2], playoffs[3] }.Select(game => game.GetLosingTeam().id), Teams(playoffs[4]));
+				Assert.Equal(new[] { playoffs[2], playoffs[3] }.Select(game => game.GetWinningTeam().id), Teams(playoffs[5]));
+				Assert.Same(playoffs[5].GetWinningTeam(), PlayoffsDataManager.GetInstance().GetPlayoffsWinningTeam());
+			}
+		}
+
+		[Fact]
 		public void AKnockOutCupStartsWithTheTiesAsThePoolSelectionPairsThem()
 		{
 			using (CompetitionManagers cup = new CompetitionManagers(FrontEndDataManager.GameModes.CUSTOM_CUP))

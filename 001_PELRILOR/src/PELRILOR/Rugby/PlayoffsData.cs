@@ -60,15 +60,15 @@ namespace PELRILOR.Rugby {
             // The final carries the highest round number; the deepest games are round 1.
             RootNode = new PlayoffNode(numberOfRounds, currentId++);
 
+            // The argument is the round number of the final's children.
+            CreateBrackets(RootNode, numberOfRounds - 1);
+
             if (SeasonDataManager.GetInstance().GetSeasonData().HasBronzeFinal) {
                 // The bronze node shares the final's round and links back to it. It is not a
                 // child, so tree walks reach it only through PairedFinal.
                 RootNode.PairedFinal = new PlayoffNode(numberOfRounds, currentId++);
                 RootNode.PairedFinal.PairedFinal = RootNode;
             }
-            
-            // The argument is the round number of the final's children.
-            CreateBrackets(RootNode, numberOfRounds - 1);
             
         }
 
@@ -211,9 +211,8 @@ namespace PELRILOR.Rugby {
                 }
 
             } else  { //six teams
-                // Six-team brackets route by GameId. Without a bronze final the ids are 0 for the
-                // final, 1 and 2 for the semifinals, and 3 and 4 for the first-round games under 1
-                // and 2.
+                // Six-team brackets route by GameId: 0 for the final, 1 and 2 for the semifinals,
+                // and 3 and 4 for the first-round games under 1 and 2. The bronze final comes after.
                 switch (node.GameId) {
                     // The final has no later game to feed.
                     case 0:
@@ -232,6 +231,13 @@ namespace PELRILOR.Rugby {
                             RootNode.LegGameData.SetAwayTeam(winningTeam, currentTeamUserControlled);
                             RecordTeamMovement(winningTeam, losingTeam);
                         }
+                        if (RootNode.PairedFinal != null) {
+                            bool currentLosingTeamUserControlled = IsUserControlledTeamNode(node, losingTeam == node.GameData.HomeTeam);
+                            RootNode.PairedFinal.GameData.SetHomeTeam(losingTeam, currentLosingTeamUserControlled);
+                            if (playoffsLegs == 2) {
+                                RootNode.PairedFinal.LegGameData.SetAwayTeam(losingTeam, currentLosingTeamUserControlled);
+                            }
+                        }
                         break;
                     case 2://Semifinal child
                         losingTeam = GetLosingTeam(node);
@@ -245,6 +251,13 @@ namespace PELRILOR.Rugby {
                         if (playoffsLegs == 2) {
                             RootNode.LegGameData.SetHomeTeam(winningTeam, currentTeamUserControlled);
                             RecordTeamMovement(winningTeam, losingTeam);
+                        }
+                        if (RootNode.PairedFinal != null) {
+                            bool currentLosingTeamUserControlled = IsUserControlledTeamNode(node, losingTeam == node.GameData.HomeTeam);
+                            RootNode.PairedFinal.GameData.SetAwayTeam(losingTeam, currentLosingTeamUserControlled);
+                            if (playoffsLegs == 2) {
+                                RootNode.PairedFinal.LegGameData.SetHomeTeam(losingTeam, currentLosingTeamUserControlled);
+                            }
                         }
                         break;
                     // Games 3 and 4 are handled together, because where each winner goes depends
@@ -450,8 +463,8 @@ namespace PELRILOR.Rugby {
         
         /// <summary>
         /// Builds children depth-first, left subtree before right. Ids are given to both children
-        /// of a node before either subtree is built. With six teams and no bronze final, this
-        /// yields ids 0 (round 3), 1 and 2 (round 2), then 3 under 1 and 4 under 2 (round 1).
+        /// of a node before either subtree is built. With six teams this yields ids 0 (round 3), 1
+        /// and 2 (round 2), then 3 under 1 and 4 under 2 (round 1).
         /// </summary>
         private void CreateBrackets(PlayoffNode node, int roundNumber) {
             if (node != null && roundNumber > 0) {
@@ -705,6 +718,9 @@ namespace PELRILOR.Rugby {
                     if (node.GameData.GameCondition == GameData.GameType.FINAL
                         && node.PairedFinal != null) {
                         gamesList.Add(node.PairedFinal.GameData);
+                        if (node.PairedFinal.LegGameData != null) {
+                            gamesList.Add(node.PairedFinal.LegGameData);
+                        }
                     }
 
                     if (node.LegGameData != null 
