@@ -27,7 +27,9 @@ namespace PELRILOR.Rugby {
         }
 
         public void RemoveTeam(int teamID) {
-            teamIDs.Remove(teamID);
+            if (teamIDs.Remove(teamID)) {
+                teamsInPool--;
+            }
         }
     }
 }
