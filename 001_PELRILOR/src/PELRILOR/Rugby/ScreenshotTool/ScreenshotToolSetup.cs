@@ -127,13 +127,13 @@ namespace PELRILOR.Rugby.ScreenshotTool
 					
 					yield return StartCoroutine( LoadBackendRoster(HomeTeamId, AwayTeamId));
 
-					// Home and away are taken in the order the query returned the teams, and only
-					// when both were found. Otherwise the new GameData's teams are left as
-					// constructed.
+					// Home and away are matched to HomeTeamId by team id, and only when both
+					// were found. Otherwise the new GameData's teams are left as constructed.
 					if (teamDataList.Count >= 2)
 					{
-						game.HomeTeam = teamDataList[0];
-						game.AwayTeam = teamDataList[1];
+						bool homeFirst = teamDataList[0].id == HomeTeamId;
+						game.HomeTeam = teamDataList[homeFirst ? 0 : 1];
+						game.AwayTeam = teamDataList[homeFirst ? 1 : 0];
 					}
 					game.GameCondition = GameData.GameType.FRIENDLY_MATCH;
 					
@@ -297,12 +297,12 @@ namespace PELRILOR.Rugby.ScreenshotTool
                 if (pitchGameObject != null)
                 {
                     pitchGameObject.renderer.material = this.pitchMaterial;
-                }
 
-                MipMapBias mipBias = pitchGameObject.GetComponent<MipMapBias>();
-                if (mipBias != null)
-                {
-                    mipBias.ApplyBias(true, true);
+                    MipMapBias mipBias = pitchGameObject.GetComponent<MipMapBias>();
+                    if (mipBias != null)
+                    {
+                        mipBias.ApplyBias(true, true);
+                    }
                 }
             }
 
