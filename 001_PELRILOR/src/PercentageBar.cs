@@ -18,6 +18,8 @@ public class PercentageBar : MonoBehaviour
 	private float percentage;
 	private float width;
     private bool widthSet = false;
+	private float foregroundWidth;
+	private bool foregroundWidthSet = false;
 
 	public float Percentage
 	{
@@ -62,12 +64,17 @@ public class PercentageBar : MonoBehaviour
 			else
 			{
 				// Without assigned foreground sprites, child sprites named "foreground" are scaled
-				// relative to their own current width.
+				// relative to the foreground width captured on the first set.
 				for( int i = 0; i < sprites.Length; i++ )
 				{
 					if( sprites[i].name == "foreground" )
 					{
-						sprites[i].width = (int)(percentage * sprites[i].width);
+						if( !foregroundWidthSet )
+						{
+							foregroundWidth = sprites[i].width;
+							foregroundWidthSet = true;
+						}
+						sprites[i].width = (int)(percentage * foregroundWidth);
 					}
 				}
 			}
