@@ -215,6 +215,7 @@ public class PlayerGameStats
 		numberOfSuccessFulGoalKick = 0;
 		numberOfDropGoals = 0;
 		numberOfSuccessfulDropGoals = 0;
+		overTimeShootOutScore = 0;
 		numberOfYellowCards = 0;
 		numberOfRedCards = 0;
 		numberOfTackles = 0;
