@@ -196,7 +196,7 @@ public class ScreenshotCreator : MonoBehaviour
 		int reHeight = shotHeight * overSampling;
 
 		int qualityLevel = QualitySettings.GetQualityLevel ();
-		int culls = camera.cullingMask & ~(1 << LayerMask.NameToLayer ("Screen"));
+		int culls = camera.cullingMask;
 		float aspect = camera.aspect;
 
 		RenderTexture prevCamTexture = camera.targetTexture;
@@ -210,6 +210,7 @@ public class ScreenshotCreator : MonoBehaviour
 		// Matches the aspect to the requested size, so a shot whose ratio differs from the screen
 		// is not stretched.
 		camera.aspect = (float)width / (float)height;
+		camera.cullingMask = culls & ~(1 << LayerMask.NameToLayer ("Screen"));
 		// The default of -1 hides no extra layer.
 		if (additionalCulls >= 0) {
 			camera.cullingMask = camera.camera.cullingMask & ~(1 << additionalCulls);
