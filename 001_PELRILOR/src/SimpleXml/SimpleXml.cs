@@ -207,6 +207,7 @@ namespace SimpleXml
             // ended.
             while (index >= 0 && index < length)
             {
+                if (contents.IndexOf(SimpleXmlElement.StartTagStart, index) < 0) { break; }
                 SimpleXmlElement sxe = new SimpleXmlElement();
                 index = sxe.Parse(contents, index);
                 Childern.Add(sxe);
