@@ -81,14 +81,15 @@ Threading
         public void Run()
         {
 
-            // If the function throws, Val stays default(S) and nothing is logged, so the callback
+            // If the function throws, the exception is logged and Val stays default(S), so the callback
             // then receives default(S).
             try
             {
                 this.taskValue = this.taskProcess();
             }
-            catch
+            catch (Exception e)
             {
+                UnityEngine.Debug.LogException(e);
                 this.taskIsDone = true;
                 return;
             }
