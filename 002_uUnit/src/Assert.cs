@@ -111,7 +111,7 @@ namespace uUnit {
         }
 
         /// <summary>
-        /// If code throws nothing this returns quietly and the assertion passes.
+        /// If code throws nothing the assertion fails.
         /// </summary>
         private static void TryCodeExecution<TExceptionType> (Action code, string expectedExceptionMessage, string message, bool ignoreMessageText) {
             try {
@@ -135,7 +135,9 @@ namespace uUnit {
                 // Throwing inside the catch replaces the caught exception with an assertion
                 // failure.
                 That(() => {return (expectedExceptionType == actualExceptionType) && (ignoreMessageText || (ex.Message == expectedExceptionMessage));}, message);
+                return;
             }
+            Fail(message ?? string.Format("Expected exception '{0}' but none was thrown.", typeof(TExceptionType).Name));
         }
 
         public static void Inconclusive(string message = null) {

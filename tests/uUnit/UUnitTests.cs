@@ -63,6 +63,12 @@ namespace uUnitTests
 		}
 
 		[Fact]
+		public void ThrowsFailsWhenNothingIsThrown()
+		{
+			Assert.Throws<AssertionFailedException>(() => uUnit.Assert.Throws<System.InvalidOperationException>(() => { }, null));
+		}
+
+		[Fact]
 		public void CapturesEachTestsLogAndTrace()
 		{
 			var output = Run.Test("LogsAndTraces").Output;
