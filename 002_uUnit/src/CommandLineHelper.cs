@@ -47,10 +47,10 @@ namespace uUnit
 				return false;
 
 			string[] arguments = Environment.GetCommandLineArgs();
-			// Joining then splitting on single spaces means a quoted argument containing a space
-			// is split into separate tokens.
+			// Each argument is passed to the parser as one token, so a quoted argument containing
+			// a space stays whole.
 			string argString = String.Join(" ", arguments);
-			var unsplitargs = argString.Split(' ');
+			var unsplitargs = arguments;
 			var options = new UnitTestArguments();
 			Parser.ParseArguments(unsplitargs, options);
 			return options.RunTests;
@@ -65,7 +65,7 @@ namespace uUnit
 				return string.Empty;
 			string[] arguments = Environment.GetCommandLineArgs();
 			string argString = String.Join(" ", arguments);
-			var unsplitargs = argString.Split(' ');
+			var unsplitargs = arguments;
 			var options = new UnitTestArguments();
 			Parser.ParseArguments(unsplitargs, options);
 			return options.Work;
@@ -80,7 +80,7 @@ namespace uUnit
 				return string.Empty;
 			string[] arguments = Environment.GetCommandLineArgs();
 			string argString = String.Join(" ", arguments);
-			var unsplitargs = argString.Split(' ');
+			var unsplitargs = arguments;
 			var options = new UnitTestArguments();
 			Parser.ParseArguments(unsplitargs, options);
 			return options.Output;
@@ -95,7 +95,7 @@ namespace uUnit
 				return false;
 			string[] arguments = Environment.GetCommandLineArgs();
 			string argString = String.Join(" ", arguments);
-			var unsplitargs = argString.Split(' ');
+			var unsplitargs = arguments;
 			var options = new UnitTestArguments();
 			Parser.ParseArguments(unsplitargs, options);
 			return options.ExitAfterTests;

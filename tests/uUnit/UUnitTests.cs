@@ -116,5 +116,14 @@ namespace uUnitTests
 				Assert.Null(CommandLineHelper.XmlOutputFilePath());
 			}
 		}
+
+		[Fact]
+		public void ReadsAnArgumentWithASpaceWhole()
+		{
+			using (ProcessArgs.Set("/opt/player", "/RunTests", "/Work:/tmp/test results"))
+			{
+				Assert.Equal("/tmp/test results", CommandLineHelper.XmlOutputFilePath());
+			}
+		}
 	}
 }
