@@ -59,8 +59,8 @@ namespace uUnit.Core {
 
         public void PipeDebugToTest(string message, string stack, LogType type)
         {
-            // Adds to the current test's output list, which exists only after the first test
-            // starts.
+            // Adds to the current test's output list; messages before the first test starts go
+            // to a list that no test keeps.
             _testContext.SetLogMessage(message, type, stack);
             //pipe debug logs to logasserter to ensure tests fail if unexpected error. 
             LogAssert.AddMessage(type, message, stack);
@@ -269,7 +269,7 @@ namespace uUnit.Core {
         /// </summary>
         private class TestContext
         {
-            private List<ILoggableOutput> _output;
+            private List<ILoggableOutput> _output = new List<ILoggableOutput>();
 
             public TestContext()
             {
