@@ -127,7 +127,7 @@ namespace uUnit.Core
                 TidyupType tidyUp = TidyupType.ToPreTestState;
                 if (HasAttribute<TestTidyupAttribute>(method, true))
                 {
-                    tidyUp = ((TestTidyupAttribute)method.GetCustomAttributes(typeof (TestTidyupAttribute), false).First()).TidyupSetting;
+                    tidyUp = ((TestTidyupAttribute)method.GetCustomAttributes(typeof (TestTidyupAttribute), true).First()).TidyupSetting;
                 }
 
                 // Applied after the method setting so the class-level value overrides it.
@@ -155,9 +155,9 @@ namespace uUnit.Core
             }
 
             List<MethodInfo> returnVal = GetTestAttributeHierarchy<TAttributeType>(childType.BaseType);
-            // This uses the public instance and static members of each level, which can include
-            // inherited ones, so a base method may be listed again at the derived level.
-            foreach (var method in childType.GetMethods())
+            // This uses only the public instance and static members declared at each level, so a
+            // base method is not listed again at the derived level.
+            foreach (var method in childType.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly))
             {
                 if (HasAttribute<TAttributeType>(method, true))
                 {
