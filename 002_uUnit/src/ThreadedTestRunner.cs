@@ -59,8 +59,8 @@ namespace uUnit
 
         public void PipeDebugToTest(string message, string stack, LogType type)
         {
-            // Throws if called before the first test starts, because the output list is only
-            // created by StartingTest.
+            // Messages logged before the first test starts go to a list that StartingTest then
+            // replaces.
             _testContext.SetLogMessage(message, type, stack);
             LogAssert.AddMessage(type, message, stack);
         }
@@ -86,7 +86,17 @@ namespace uUnit
                 var type = test.TestMethod.DeclaringType;
                 // Created even for ignored tests, so fixture setup runs for a fixture whose tests
                 // are all ignored.
-                object classInstance = GetTestClassInstance(type, test.FixtureSetup, test.FixtureTearDown);
+                object classInstance;
+                try
+                {
+                    classInstance = GetTestClassInstance(type, test.FixtureSetup, test.FixtureTearDown);
+                }
+                catch (Exception e)
+                {
+                    Exception inner = e.InnerException ?? e;
+                    Debug.LogError(string.Format("Exception during fixture setup: {0}, {1}", inner.Message, inner.StackTrace));
+                    classInstance = null;
+                }
 
                 if (test.InstanceStatus == TestInstanceStatus.Pending)
                 {
@@ -109,12 +119,20 @@ namespace uUnit
             }
 
             // Fixture teardowns run only after all tests, in class creation order; an exception
-            // here escapes the worker and stops the XML write.
+            // here is logged and the remaining teardowns still run.
             foreach (var createdClass in _createdClasses)
             {
                 if (createdClass.FixtureTearDown != null)
                 {
-                    createdClass.FixtureTearDown.Invoke(createdClass.ClassInstance, new object[] { });
+                    try
+                    {
+                        createdClass.FixtureTearDown.Invoke(createdClass.ClassInstance, new object[] { });
+                    }
+                    catch (Exception e)
+                    {
+                        Exception inner = e.InnerException ?? e;
+                        Debug.LogWarning(string.Format("Exception during fixture teardown: {0}, {1}", inner.Message, inner.StackTrace));
+                    }
                 }
             }
 
@@ -151,7 +169,7 @@ namespace uUnit
                 return existingClass.ClassInstance;
             }
             // Needs a public parameterless constructor; an exception here, or from fixture setup,
-            // is not caught and ends the whole run.
+            // is logged by the caller and the fixture's tests then abort.
             var instance = Activator.CreateInstance(testClassType);
 
             if (fixtureSetup != null)
@@ -269,9 +287,9 @@ namespace uUnit
             }
             finally
             {
-                // Teardown runs on every path, including failures and the return for the expected
-                // exception not being thrown.
-                if (tearDown != null)
+                // Teardown runs on every path that has a fixture instance, including failures and
+                // the return for the expected exception not being thrown.
+                if (tearDown != null && testClassInstance != null)
                 {
                     try
                     {
@@ -290,12 +308,12 @@ namespace uUnit
         }
 
         /// <summary>
-        /// Shared state between the runner and its worker thread; the per-test output list exists
-        /// only after the first StartingTest.
+        /// Shared state between the runner and its worker thread; the per-test output list is
+        /// replaced by each StartingTest.
         /// </summary>
         class TestContext
         {
-            List<ILoggableOutput> _output;
+            List<ILoggableOutput> _output = new List<ILoggableOutput>();
             private readonly MainThreadObjects _mainThreadObjects;
 
             public TestContext( MainThreadObjects mainThreadObjects )

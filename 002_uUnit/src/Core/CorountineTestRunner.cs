@@ -145,7 +145,7 @@ namespace uUnit.Core {
 
             if (fixtureSetup != null)
             {
-                // An exception here escapes the coroutine and halts the run.
+                // An exception here is logged by the caller and the fixture's tests then abort.
                 fixtureSetup.Invoke(newTestClass, null);
             }
 
@@ -191,7 +191,16 @@ namespace uUnit.Core {
                 Type testClass = test.TestMethod.DeclaringType;
                 // The instance is fetched before the status check, so even non-Pending tests can
                 // trigger fixture setup and cleanup.
-                var classInstance = GetTestClassInstance(testClass, test.FixtureSetup, test.FixtureTearDown, test.TidyUp);
+                object classInstance = null;
+                try
+                {
+                    classInstance = GetTestClassInstance(testClass, test.FixtureSetup, test.FixtureTearDown, test.TidyUp);
+                }
+                catch (Exception ex)
+                {
+                    Exception inner = ex.InnerException ?? ex;
+                    UnityEngine.Debug.LogError(string.Format("Exception during fixture setup: {0}, {1}", inner.Message, inner.StackTrace));
+                }
 
                 // Only Pending tests run; tests already run or excluded are passed over.
                 if (test.InstanceStatus == TestInstanceStatus.Pending)
@@ -239,7 +248,15 @@ namespace uUnit.Core {
             {
                 if (tc.FixtureTearDown != null)
                 {
-                    tc.FixtureTearDown.Invoke(tc.ClassInstance, null);
+                    try
+                    {
+                        tc.FixtureTearDown.Invoke(tc.ClassInstance, null);
+                    }
+                    catch (Exception ex)
+                    {
+                        Exception inner = ex.InnerException ?? ex;
+                        UnityEngine.Debug.LogWarning(string.Format("Exception during fixture teardown: {0}, {1}", inner.Message, inner.StackTrace));
+                    }
                 }
             }
 

@@ -136,7 +136,7 @@ namespace uUnit.Core.Runner {
                 {
                     RestorePreTestObjectInstances();
                 }
-                if (tearDown != null)
+                if (tearDown != null && testClassInstance != null)
                 {
                     try
                     {
