@@ -138,31 +138,31 @@ namespace PELRILOR.Rugby.Gameplay
 			this.CanPlayBall = false;
 			if (!this.Team.IsHumanControlled)
 			{
-				float num = 0f;
+				float inverseMomentum = 0f;
 				if (this.Referee.IsHomeTeam(this.Team))
 				{
-					// num is the inverse of this side's momentum, so momentum 70 gives 0.3. Secure
-					// and steal times then sit 30% of the way from Min to Max, and higher momentum
-					// means shorter times.
-					num = (100f - (float)TeamMomentumManager.GetInstance().HomeMomentum) / 100f;
+					// inverseMomentum is the inverse of this side's momentum, so momentum 70 gives
+					// 0.3. Secure and steal times then sit 30% of the way from Min to Max, and higher
+					// momentum means shorter times.
+					inverseMomentum = (100f - (float)TeamMomentumManager.GetInstance().HomeMomentum) / 100f;
 				}
 				else
 				{
-					num = (100f - (float)TeamMomentumManager.GetInstance().AwayMomentum) / 100f;
+					inverseMomentum = (100f - (float)TeamMomentumManager.GetInstance().AwayMomentum) / 100f;
 				}
 				// A NaN here would make the CPU times NaN. Falling back to 0 gives the Min times
 				// instead.
-				if (float.IsNaN(num))
+				if (float.IsNaN(inverseMomentum))
 				{
-					num = 0f;
+					inverseMomentum = 0f;
 				}
 				if (this.Team == this.Referee.PossessionTeam)
 				{
-					this.CPUSecureTime = (instance.GetDifficultyTunables().CPUSecureTimeMax - instance.GetDifficultyTunables().CPUSecureTimeMin) * num + instance.GetDifficultyTunables().CPUSecureTimeMin;
+					this.CPUSecureTime = (instance.GetDifficultyTunables().CPUSecureTimeMax - instance.GetDifficultyTunables().CPUSecureTimeMin) * inverseMomentum + instance.GetDifficultyTunables().CPUSecureTimeMin;
 				}
 				else
 				{
-					this.CPUStealTime = (instance.GetDifficultyTunables().CPUStealTimeMax - instance.GetDifficultyTunables().CPUStealTimeMin) * num + instance.GetDifficultyTunables().CPUStealTimeMin;
+					this.CPUStealTime = (instance.GetDifficultyTunables().CPUStealTimeMax - instance.GetDifficultyTunables().CPUStealTimeMin) * inverseMomentum + instance.GetDifficultyTunables().CPUStealTimeMin;
 				}
 			}
 			else
@@ -175,32 +175,32 @@ namespace PELRILOR.Rugby.Gameplay
 				// Momentum is remapped from 50..100 to 0..1, so 75 gives 0.5 and the bonus lands
 				// halfway between the min and max. A side without momentum keeps
 				// RuckMomentumMinBonus.
-				float num2 = ((float)TeamMomentumManager.GetInstance().HomeMomentum - 50f) / 50f;
-				this.RuckTeamMomentum = (instance.RuckMomentumMaxBonus - instance.RuckMomentumMinBonus) * num2 + instance.RuckMomentumMinBonus;
+				float momentumScale = ((float)TeamMomentumManager.GetInstance().HomeMomentum - 50f) / 50f;
+				this.RuckTeamMomentum = (instance.RuckMomentumMaxBonus - instance.RuckMomentumMinBonus) * momentumScale + instance.RuckMomentumMinBonus;
 			}
 			else if (!this.Referee.IsHomeTeam(this.Team) && !TeamMomentumManager.GetInstance().HomeTeamHasMomentum)
 			{
-				float num3 = ((float)TeamMomentumManager.GetInstance().AwayMomentum - 50f) / 50f;
-				this.RuckTeamMomentum = (instance.RuckMomentumMaxBonus - instance.RuckMomentumMinBonus) * num3 + instance.RuckMomentumMinBonus;
+				float momentumScale = ((float)TeamMomentumManager.GetInstance().AwayMomentum - 50f) / 50f;
+				this.RuckTeamMomentum = (instance.RuckMomentumMaxBonus - instance.RuckMomentumMinBonus) * momentumScale + instance.RuckMomentumMinBonus;
 			}
 			if (needValidScrumHalf)
 			{
 				Player playerByCurrentRole = this.Team.GetPlayerByCurrentRole(PlayerRole.ScrumHalf);
-				bool flag = false;
+				bool swappedInOriginal = false;
 				// Prefer the original scrum-half if they are available and within the distance
 				// threshold. Otherwise replace the current one when they are unavailable or too
 				// far from the ruck.
 				if (playerByCurrentRole.Role != PlayerRole.ScrumHalf)
 				{
 					Player playerByOriginalRole = this.Team.GetPlayerByOriginalRole(PlayerRole.ScrumHalf);
-					float num4 = Vector3.Distance(playerByOriginalRole.Position, Ruck.GetInstance().RuckPosition);
-					if (playerByOriginalRole.IsAvailable && num4 <= instance.DistanceThresholdForChoosingScrumHalf)
+					float originalDistToRuck = Vector3.Distance(playerByOriginalRole.Position, Ruck.GetInstance().RuckPosition);
+					if (playerByOriginalRole.IsAvailable && originalDistToRuck <= instance.DistanceThresholdForChoosingScrumHalf)
 					{
 						this.Team.SwapRole(playerByCurrentRole, playerByOriginalRole);
-						flag = true;
+						swappedInOriginal = true;
 					}
 				}
-				if (!flag)
+				if (!swappedInOriginal)
 				{
 					if (!playerByCurrentRole.IsAvailable)
 					{
@@ -213,8 +213,8 @@ namespace PELRILOR.Rugby.Gameplay
 					}
 					else
 					{
-						float num5 = Vector3.Distance(playerByCurrentRole.Position, Ruck.GetInstance().RuckPosition);
-						if (num5 > instance.DistanceThresholdForChoosingScrumHalf)
+						float currentDistToRuck = Vector3.Distance(playerByCurrentRole.Position, Ruck.GetInstance().RuckPosition);
+						if (currentDistToRuck > instance.DistanceThresholdForChoosingScrumHalf)
 						{
 							this.Team.FindScrumHalfReplacement(playerByCurrentRole, true);
 						}
@@ -255,11 +255,11 @@ namespace PELRILOR.Rugby.Gameplay
 		{
 			if (this.Team == Ruck.GetInstance().WinningTeam)
 			{
-				Vector3 vector = this.RuckBallPostSecurePosition();
+				Vector3 ballTarget = this.RuckBallPostSecurePosition();
 				// Velocity is proportional to the remaining distance, so the ball slows as it
 				// nears the target.
-				Vector3 vector2 = (vector - this.Referee.Ball.Position) * BallTunables.GetInstance().RuckReleaseSpeed;
-				this.Referee.Ball.Velocity = vector2;
+				Vector3 releaseVelocity = (ballTarget - this.Referee.Ball.Position) * BallTunables.GetInstance().RuckReleaseSpeed;
+				this.Referee.Ball.Velocity = releaseVelocity;
 				if (this.Team.IsHumanControlled)
 				{
 					this.SecuredRuck = true;
@@ -438,36 +438,36 @@ namespace PELRILOR.Rugby.Gameplay
 			{
 				return;
 			}
-			RuckTeam.RuckPlayer ruckPlayer = this.ruckPlayers[0];
-			if (ruckPlayer == null)
+			RuckTeam.RuckPlayer firstSlot = this.ruckPlayers[0];
+			if (firstSlot == null)
 			{
 				return;
 			}
-			Player player = ruckPlayer.Player;
-			if (player == null)
+			Player firstPlayer = firstSlot.Player;
+			if (firstPlayer == null)
 			{
 				return;
 			}
-			RuckTeam.RuckPlayer ruckPlayer2 = this.ruckPlayers[1];
-			if (ruckPlayer2 == null)
+			RuckTeam.RuckPlayer secondSlot = this.ruckPlayers[1];
+			if (secondSlot == null)
 			{
 				return;
 			}
-			Player player2 = ruckPlayer2.Player;
-			if (player2 == null)
+			Player secondPlayer = secondSlot.Player;
+			if (secondPlayer == null)
 			{
 				return;
 			}
-			float magnitude = (player.Position - ruckPlayer.RuckPosition).magnitude;
-			float magnitude2 = (player.Position - ruckPlayer2.RuckPosition).magnitude;
-			float magnitude3 = (player2.Position - ruckPlayer2.RuckPosition).magnitude;
+			float firstToOwnSlot = (firstPlayer.Position - firstSlot.RuckPosition).magnitude;
+			float firstToSecondSlot = (firstPlayer.Position - secondSlot.RuckPosition).magnitude;
+			float secondToOwnSlot = (secondPlayer.Position - secondSlot.RuckPosition).magnitude;
 			// Swap the front two when player 0 is nearer slot 1 than both its own slot and player
 			// 1 is. This keeps their approach paths from crossing.
-			if (magnitude2 < magnitude && magnitude2 < magnitude3)
+			if (firstToSecondSlot < firstToOwnSlot && firstToSecondSlot < secondToOwnSlot)
 			{
-				Player player3 = ruckPlayer2.Player;
-				ruckPlayer2.Player = ruckPlayer.Player;
-				ruckPlayer.Player = player3;
+				Player displacedPlayer = secondSlot.Player;
+				secondSlot.Player = firstSlot.Player;
+				firstSlot.Player = displacedPlayer;
 			}
 		}
 
@@ -488,23 +488,23 @@ namespace PELRILOR.Rugby.Gameplay
 		{
 			for (int i = 0; i < this.ruckPlayers.Length; i++)
 			{
-				int num = this.FindClosestRuckPlayer(this.ruckPlayers[i].RuckPosition, true);
-				if (num >= 0 && num < this.Team.Players.Length && this.Team.Players[num] != null && !this.Team.Players[num].RuckLogic.HasEnteredRuck)
+				int closestIndex = this.FindClosestRuckPlayer(this.ruckPlayers[i].RuckPosition, true);
+				if (closestIndex >= 0 && closestIndex < this.Team.Players.Length && this.Team.Players[closestIndex] != null && !this.Team.Players[closestIndex].RuckLogic.HasEnteredRuck)
 				{
 					if (this.ruckPlayers[i].Player == null)
 					{
 						this.PlayersInRuck++;
-						this.Team.Players[num].ShouldJoinRuck = true;
-						this.Team.Players[num].BehaviourLogic.ForceBehaviourSearch = true;
-						this.ruckPlayers[i].Player = this.Team.Players[num];
+						this.Team.Players[closestIndex].ShouldJoinRuck = true;
+						this.Team.Players[closestIndex].BehaviourLogic.ForceBehaviourSearch = true;
+						this.ruckPlayers[i].Player = this.Team.Players[closestIndex];
 					}
-					else if (Extensions.DistXZ(this.Team.Players[num].Position, this.ruckPlayers[i].RuckPosition) < Extensions.DistXZ(this.ruckPlayers[i].Player.Position, this.ruckPlayers[i].RuckPosition) - RuckTunables.GetInstance().ReassessDistanceThreshold)
+					else if (Extensions.DistXZ(this.Team.Players[closestIndex].Position, this.ruckPlayers[i].RuckPosition) < Extensions.DistXZ(this.ruckPlayers[i].Player.Position, this.ruckPlayers[i].RuckPosition) - RuckTunables.GetInstance().ReassessDistanceThreshold)
 					{
 						this.RemovePlayerFromRuck(this.ruckPlayers[i].Player);
 						this.PlayersInRuck++;
-						this.Team.Players[num].ShouldJoinRuck = true;
-						this.Team.Players[num].BehaviourLogic.ForceBehaviourSearch = true;
-						this.ruckPlayers[i].Player = this.Team.Players[num];
+						this.Team.Players[closestIndex].ShouldJoinRuck = true;
+						this.Team.Players[closestIndex].BehaviourLogic.ForceBehaviourSearch = true;
+						this.ruckPlayers[i].Player = this.Team.Players[closestIndex];
 					}
 				}
 			}
@@ -536,13 +536,13 @@ namespace PELRILOR.Rugby.Gameplay
 			}
 			if (this.ruckPlayers[ruckPlayerIndex].Player == null)
 			{
-				int num = this.FindClosestRuckPlayer(this.ruckPlayers[ruckPlayerIndex].RuckPosition, false);
-				if (num >= 0 && num < this.Team.Players.Length)
+				int closestIndex = this.FindClosestRuckPlayer(this.ruckPlayers[ruckPlayerIndex].RuckPosition, false);
+				if (closestIndex >= 0 && closestIndex < this.Team.Players.Length)
 				{
 					this.PlayersInRuck++;
-					this.Team.Players[num].ShouldJoinRuck = true;
-					this.Team.Players[num].BehaviourLogic.ForceBehaviourSearch = true;
-					this.ruckPlayers[ruckPlayerIndex].Player = this.Team.Players[num];
+					this.Team.Players[closestIndex].ShouldJoinRuck = true;
+					this.Team.Players[closestIndex].BehaviourLogic.ForceBehaviourSearch = true;
+					this.ruckPlayers[ruckPlayerIndex].Player = this.Team.Players[closestIndex];
 				}
 			}
 		}
@@ -550,7 +550,7 @@ namespace PELRILOR.Rugby.Gameplay
 		public int FindClosestRuckPlayer(Vector3 position, bool includeWideGuards)
 		{
 			int result = -1;
-			float num = float.MaxValue;
+			float closestDistance = float.MaxValue;
 			for (int i = 0; i < 15; i++)
 			{
 				Player player = this.Team.Players[i];
@@ -560,19 +560,19 @@ namespace PELRILOR.Rugby.Gameplay
 				// picked.
 				if (player.CurrentRole != PlayerRole.ScrumHalf && player.Role != PlayerRole.ScrumHalf && player.IsAvailable && !player.PassCatchLogic.IsCatching && !player.ShouldJoinRuck && !player.RuckLogic.HasEnteredRuck && !player.IsHuman && (includeWideGuards || Mathf.Abs(position.x) >= 29.82f || (player.CurrentRole != PlayerRole.LeftWing && player.CurrentRole != PlayerRole.RightWing)))
 				{
-					float num2 = Vector3.Distance(position, player.Position);
+					float distance = Vector3.Distance(position, player.Position);
 					if (player.IsOffside)
 					{
 						// Offside players get the tunable added to their distance. Its sign
 						// decides whether they are preferred or avoided.
-						num2 += RuckTunables.GetInstance().RuckPreferOffsidePlayer;
+						distance += RuckTunables.GetInstance().RuckPreferOffsidePlayer;
 					}
 					if (this.Team.Passline.Head != null)
 					{
-						Player player2 = this.Referee.Ball.HoldingPlayer;
+						Player ballCarrier = this.Referee.Ball.HoldingPlayer;
 						// While the tackled carrier can still offload, the full-back and every
 						// passline member are kept out of the ruck as support.
-						if (player2 != null && this.Team.Passline.HeadPlayer == player2 && player2.TackleLogic.IsBeingTackled && player2.TackleLogic.CanOffloadPass())
+						if (ballCarrier != null && this.Team.Passline.HeadPlayer == ballCarrier && ballCarrier.TackleLogic.IsBeingTackled && ballCarrier.TackleLogic.CanOffloadPass())
 						{
 							if (player.CurrentRole == PlayerRole.FullBack)
 							{
@@ -585,9 +585,9 @@ namespace PELRILOR.Rugby.Gameplay
 							}
 						}
 					}
-					if (num2 < num)
+					if (distance < closestDistance)
 					{
-						num = num2;
+						closestDistance = distance;
 						result = i;
 					}
 				}
@@ -597,74 +597,74 @@ namespace PELRILOR.Rugby.Gameplay
 
 		public Vector3 RuckGatePosition(Player player)
 		{
-			Vector3 vector = this.Referee.Ball.Position;
+			Vector3 ruckPosition = this.Referee.Ball.Position;
 			if (Ruck.GetInstance().RuckExists)
 			{
-				vector = this.GetRuckPosition(player);
+				ruckPosition = this.GetRuckPosition(player);
 			}
 			// The gate sits RuckGateOffset behind the ruck along the team's target direction, on
 			// the ground plane.
-			return new Vector3(vector.x, 0f, vector.z - RuckTunables.GetInstance().RuckGateOffset * (float)this.Team.TargetDirection);
+			return new Vector3(ruckPosition.x, 0f, ruckPosition.z - RuckTunables.GetInstance().RuckGateOffset * (float)this.Team.TargetDirection);
 		}
 
 		public Vector3 RuckScrumHalfPreSecurePosition()
 		{
-			float num = this.Team.IsOffense ? RuckTunables.GetInstance().ScrumHalfPreSecureOffset : RuckTunables.GetInstance().DefScrumHalfPreSecureOffset;
-			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, num * (float)this.Team.TargetDirection);
+			float behindOffset = this.Team.IsOffense ? RuckTunables.GetInstance().ScrumHalfPreSecureOffset : RuckTunables.GetInstance().DefScrumHalfPreSecureOffset;
+			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, behindOffset * (float)this.Team.TargetDirection);
 			for (int i = 0; i < 4; i++)
 			{
 				// Clearance is collider radius + post radius + 0.5. Inside it, the point is pushed
 				// sideways away from the post by the overlap plus 0.7 of the collider radius. For
 				// example, radii 0.4 and 0.1 give 1.0, and a point 0.6 away moves 0.4 + 0.28 =
 				// 0.68.
-				float num2 = PathfindingTunables.GetInstance().PlayerColliderRadius + FieldConstants.Structures.GoalPostObstructions[i].Radius + 0.5f;
-				float num3 = Extensions.DistXZ(ruckPosition, FieldConstants.Structures.GoalPostObstructions[i].Position);
-				if (num3 < num2)
+				float clearanceDistance = PathfindingTunables.GetInstance().PlayerColliderRadius + FieldConstants.Structures.GoalPostObstructions[i].Radius + 0.5f;
+				float distToPost = Extensions.DistXZ(ruckPosition, FieldConstants.Structures.GoalPostObstructions[i].Position);
+				if (distToPost < clearanceDistance)
 				{
-					float num4 = Mathf.Sign(ruckPosition.x - FieldConstants.Structures.GoalPostObstructions[i].Position.x);
-					ruckPosition.x += num4 * (num2 - num3 + PathfindingTunables.GetInstance().PlayerColliderRadius * 0.7f);
+					float awayFromPostDir = Mathf.Sign(ruckPosition.x - FieldConstants.Structures.GoalPostObstructions[i].Position.x);
+					ruckPosition.x += awayFromPostDir * (clearanceDistance - distToPost + PathfindingTunables.GetInstance().PlayerColliderRadius * 0.7f);
 				}
 			}
-			float num5 = RuckTunables.GetInstance().ScrumHalfMinDistanceFromSideline;
-			float num6 = 31.82f - Mathf.Abs(ruckPosition.x);
-			if (num6 < num5)
+			float minSidelineDistance = RuckTunables.GetInstance().ScrumHalfMinDistanceFromSideline;
+			float sidelineDistance = 31.82f - Mathf.Abs(ruckPosition.x);
+			if (sidelineDistance < minSidelineDistance)
 			{
-				float num7 = Mathf.Sign(ruckPosition.x) * -1f;
-				ruckPosition.x += num7 * (num5 - num6);
+				float towardCentreDir = Mathf.Sign(ruckPosition.x) * -1f;
+				ruckPosition.x += towardCentreDir * (minSidelineDistance - sidelineDistance);
 			}
 			return ruckPosition;
 		}
 
 		public Vector3 RuckScrumHalfPostSecurePosition()
 		{
-			float num = this.Team.IsOffense ? RuckTunables.GetInstance().ScrumHalfPostSecureOffset : RuckTunables.GetInstance().DefScrumHalfPostSecureOffset;
-			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, num * (float)this.Team.TargetDirection);
+			float behindOffset = this.Team.IsOffense ? RuckTunables.GetInstance().ScrumHalfPostSecureOffset : RuckTunables.GetInstance().DefScrumHalfPostSecureOffset;
+			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, behindOffset * (float)this.Team.TargetDirection);
 			for (int i = 0; i < 4; i++)
 			{
-				float num2 = PathfindingTunables.GetInstance().PlayerColliderRadius + FieldConstants.Structures.GoalPostObstructions[i].Radius + 0.5f;
-				float num3 = Extensions.DistXZ(ruckPosition, FieldConstants.Structures.GoalPostObstructions[i].Position);
-				if (num3 < num2)
+				float clearanceDistance = PathfindingTunables.GetInstance().PlayerColliderRadius + FieldConstants.Structures.GoalPostObstructions[i].Radius + 0.5f;
+				float distToPost = Extensions.DistXZ(ruckPosition, FieldConstants.Structures.GoalPostObstructions[i].Position);
+				if (distToPost < clearanceDistance)
 				{
-					float num4 = Mathf.Sign(ruckPosition.x - FieldConstants.Structures.GoalPostObstructions[i].Position.x);
-					ruckPosition.x += num4 * (num2 - num3 + PathfindingTunables.GetInstance().PlayerColliderRadius * 0.7f);
+					float awayFromPostDir = Mathf.Sign(ruckPosition.x - FieldConstants.Structures.GoalPostObstructions[i].Position.x);
+					ruckPosition.x += awayFromPostDir * (clearanceDistance - distToPost + PathfindingTunables.GetInstance().PlayerColliderRadius * 0.7f);
 				}
 			}
-			float num5 = RuckTunables.GetInstance().ScrumHalfMinDistanceFromSideline;
-			float num6 = 31.82f - Mathf.Abs(ruckPosition.x);
-			if (num6 < num5)
+			float minSidelineDistance = RuckTunables.GetInstance().ScrumHalfMinDistanceFromSideline;
+			float sidelineDistance = 31.82f - Mathf.Abs(ruckPosition.x);
+			if (sidelineDistance < minSidelineDistance)
 			{
 				// Pushes toward the centre. For x 30.5 with a minimum of 2, the gap is 1.32, so x
 				// moves 0.68 inward to 29.82.
-				float num7 = Mathf.Sign(ruckPosition.x) * -1f;
-				ruckPosition.x += num7 * (num5 - num6);
+				float towardCentreDir = Mathf.Sign(ruckPosition.x) * -1f;
+				ruckPosition.x += towardCentreDir * (minSidelineDistance - sidelineDistance);
 			}
 			return ruckPosition;
 		}
 
 		public Vector3 RuckBallPostSecurePosition()
 		{
-			float num = RuckTunables.GetInstance().BallPostSecureOffset;
-			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, num * (float)this.Team.TargetDirection);
+			float behindOffset = RuckTunables.GetInstance().BallPostSecureOffset;
+			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, behindOffset * (float)this.Team.TargetDirection);
 			// The ball's x matches the scrum-half's post-secure x, so it rolls out in line with
 			// where the scrum-half stands.
 			ruckPosition.x = this.RuckScrumHalfPostSecurePosition().x;
@@ -676,8 +676,8 @@ namespace PELRILOR.Rugby.Gameplay
 			Player playerByCurrentRole = this.Team.GetPlayerByCurrentRole(PlayerRole.ScrumHalf);
 			Vector3 position = playerByCurrentRole.Position;
 			Vector3 position2 = this.Team.RuckTeam.RuckScrumHalfPreSecurePosition();
-			float num = playerByCurrentRole.MovementLogic.CloseEnough;
-			return Extensions.FlatEquals(position, position2, num);
+			float closeEnough = playerByCurrentRole.MovementLogic.CloseEnough;
+			return Extensions.FlatEquals(position, position2, closeEnough);
 		}
 
 		public void PlayerJoined(Player player)
@@ -720,13 +720,13 @@ namespace PELRILOR.Rugby.Gameplay
 				// zero.
 				if (ruckSweetSpot.sqrMagnitude > 0f)
 				{
-					float num = Vector3.Angle(direction, ruckSweetSpot);
+					float angleToSweetSpot = Vector3.Angle(direction, ruckSweetSpot);
 					// The stick angle to the sweet spot maps linearly to 0..1. 0° gives 1, 90°
 					// gives 0.5 and 180° gives 0, so 45° yields a target of 75 before the
 					// ruck-power bonus is added.
-					float num2 = 1f - num / 180f;
-					this.RuckingStealPowerTarget = num2 * 100f;
-					this.NormalizedStealPower = Mathf.Clamp(num2, instance.RuckStealOpacityMin, instance.RuckStealOpacityMax);
+					float aimAccuracy = 1f - angleToSweetSpot / 180f;
+					this.RuckingStealPowerTarget = aimAccuracy * 100f;
+					this.NormalizedStealPower = Mathf.Clamp(aimAccuracy, instance.RuckStealOpacityMin, instance.RuckStealOpacityMax);
 					this.RuckingStealPowerTarget += this.NormalizedRuckPower / instance.GetDifficultyTunables().RuckPowerModifier;
 				}
 				else
@@ -745,8 +745,8 @@ namespace PELRILOR.Rugby.Gameplay
 					// Yellow band ramp. With RuckStealRangeYellow 30 and RuckStealRangeGreen 10
 					// the band runs 70 to 90, so a target of 80 gives (80 - 70) / (90 - 70) = 0.5
 					// of the yellow vibration.
-					float num3 = (this.RuckingStealPowerTarget - (100f - instance.RuckStealRangeYellow)) / (100f - instance.RuckStealRangeGreen - (100f - instance.RuckStealRangeYellow));
-					this.RuckVibration = num3 * instance.RuckStealYellowVibration;
+					float yellowBandFraction = (this.RuckingStealPowerTarget - (100f - instance.RuckStealRangeYellow)) / (100f - instance.RuckStealRangeGreen - (100f - instance.RuckStealRangeYellow));
+					this.RuckVibration = yellowBandFraction * instance.RuckStealYellowVibration;
 					this.StealTimeModifier = instance.StealTimeModifierYellow;
 				}
 			}
@@ -763,10 +763,10 @@ namespace PELRILOR.Rugby.Gameplay
 				Vector3 ruckSweetSpot = Ruck.GetInstance().GetRuckSweetSpot(this.Team);
 				if (ruckSweetSpot.sqrMagnitude > 0f)
 				{
-					float num = Vector3.Angle(direction, ruckSweetSpot);
-					float num2 = 1f - num / 180f;
-					this.RuckingStealPowerTarget = num2 * 100f;
-					this.NormalizedStealPower = Mathf.Clamp(num2, instance.RuckStealOpacityMin, instance.RuckStealOpacityMax);
+					float angleToSweetSpot = Vector3.Angle(direction, ruckSweetSpot);
+					float aimAccuracy = 1f - angleToSweetSpot / 180f;
+					this.RuckingStealPowerTarget = aimAccuracy * 100f;
+					this.NormalizedStealPower = Mathf.Clamp(aimAccuracy, instance.RuckStealOpacityMin, instance.RuckStealOpacityMax);
 					this.RuckingStealPowerTarget += this.NormalizedRuckPower / instance.GetDifficultyTunables().RuckPowerModifier;
 				}
 				else
@@ -781,8 +781,8 @@ namespace PELRILOR.Rugby.Gameplay
 				}
 				else if (this.RuckingStealPowerTarget > 100f - instance.RuckStealRangeYellow || this.RuckingMinStealPower > 100f - instance.RuckStealRangeYellow)
 				{
-					float num3 = (this.RuckingStealPowerTarget - (100f - instance.RuckStealRangeYellow)) / (100f - instance.RuckStealRangeGreen - (100f - instance.RuckStealRangeYellow));
-					this.RuckVibration = num3 * instance.RuckStealYellowVibration;
+					float yellowBandFraction = (this.RuckingStealPowerTarget - (100f - instance.RuckStealRangeYellow)) / (100f - instance.RuckStealRangeGreen - (100f - instance.RuckStealRangeYellow));
+					this.RuckVibration = yellowBandFraction * instance.RuckStealYellowVibration;
 					this.StealTimeModifier = instance.StealTimeModifierYellow;
 				}
 			}
@@ -810,11 +810,11 @@ namespace PELRILOR.Rugby.Gameplay
 			}
 			else if (this.RuckingStealPower > 100f - RuckTunables.GetInstance().RuckStealRangeYellow)
 			{
-				// Inside the yellow band a random roll decides the attempt. Below num illegal
-				// rucking is called; otherwise the ruck is secured or stolen. With Green 10 and power
-				// 80, num = 0.1 + RuckMinPenaltyChance.
-				float num = (100f - RuckTunables.GetInstance().RuckStealRangeGreen - this.RuckingStealPower) / 100f + RuckTunables.GetInstance().RuckMinPenaltyChance;
-				if (UnityEngine.Random.value >= num)
+				// Inside the yellow band a random roll decides the attempt. Below penaltyChance
+				// illegal rucking is called; otherwise the ruck is secured or stolen. With Green 10
+				// and power 80, penaltyChance = 0.1 + RuckMinPenaltyChance.
+				float penaltyChance = (100f - RuckTunables.GetInstance().RuckStealRangeGreen - this.RuckingStealPower) / 100f + RuckTunables.GetInstance().RuckMinPenaltyChance;
+				if (UnityEngine.Random.value >= penaltyChance)
 				{
 					if (this.Team == this.Team.Referee.PossessionTeam)
 					{
@@ -863,8 +863,8 @@ namespace PELRILOR.Rugby.Gameplay
 			}
 			else if (this.RuckingStealPowerTarget > 100f - instance.RuckStealRangeYellow)
 			{
-				float num = (this.RuckingStealPowerTarget - (100f - instance.RuckStealRangeYellow)) / (100f - instance.RuckStealRangeGreen - (100f - instance.RuckStealRangeYellow));
-				this.RuckVibration = num * instance.RuckStealYellowVibration;
+				float yellowBandFraction = (this.RuckingStealPowerTarget - (100f - instance.RuckStealRangeYellow)) / (100f - instance.RuckStealRangeGreen - (100f - instance.RuckStealRangeYellow));
+				this.RuckVibration = yellowBandFraction * instance.RuckStealYellowVibration;
 			}
 		}
 
@@ -888,8 +888,8 @@ namespace PELRILOR.Rugby.Gameplay
 			}
 			else if (this.RuckingStealPowerTarget > 100f - instance.RuckStealRangeYellow)
 			{
-				float num = (this.RuckingStealPowerTarget - (100f - instance.RuckStealRangeYellow)) / (100f - instance.RuckStealRangeGreen - (100f - instance.RuckStealRangeYellow));
-				this.RuckVibration = num * instance.RuckStealYellowVibration;
+				float yellowBandFraction = (this.RuckingStealPowerTarget - (100f - instance.RuckStealRangeYellow)) / (100f - instance.RuckStealRangeGreen - (100f - instance.RuckStealRangeYellow));
+				this.RuckVibration = yellowBandFraction * instance.RuckStealYellowVibration;
 			}
 		}
 
@@ -913,26 +913,26 @@ namespace PELRILOR.Rugby.Gameplay
 
 		public bool IsPasslineInPosition()
 		{
-			float num = float.MaxValue;
+			float slotDistance = float.MaxValue;
 			// Each of the four short and long slots must have a player within
 			// MinDistanceToPassLineSlot.
-			Player passOption = this.Team.Passline.GetPassOption(PassCatchLogic.PassType.RuckShort, PassCatchLogic.PassDirection.Left, ref num);
-			if (passOption == null || num > RuckTunables.GetInstance().MinDistanceToPassLineSlot)
+			Player passOption = this.Team.Passline.GetPassOption(PassCatchLogic.PassType.RuckShort, PassCatchLogic.PassDirection.Left, ref slotDistance);
+			if (passOption == null || slotDistance > RuckTunables.GetInstance().MinDistanceToPassLineSlot)
 			{
 				return false;
 			}
-			passOption = this.Team.Passline.GetPassOption(PassCatchLogic.PassType.RuckShort, PassCatchLogic.PassDirection.Right, ref num);
-			if (passOption == null || num > RuckTunables.GetInstance().MinDistanceToPassLineSlot)
+			passOption = this.Team.Passline.GetPassOption(PassCatchLogic.PassType.RuckShort, PassCatchLogic.PassDirection.Right, ref slotDistance);
+			if (passOption == null || slotDistance > RuckTunables.GetInstance().MinDistanceToPassLineSlot)
 			{
 				return false;
 			}
-			passOption = this.Team.Passline.GetPassOption(PassCatchLogic.PassType.RuckLong, PassCatchLogic.PassDirection.Left, ref num);
-			if (passOption == null || num > RuckTunables.GetInstance().MinDistanceToPassLineSlot)
+			passOption = this.Team.Passline.GetPassOption(PassCatchLogic.PassType.RuckLong, PassCatchLogic.PassDirection.Left, ref slotDistance);
+			if (passOption == null || slotDistance > RuckTunables.GetInstance().MinDistanceToPassLineSlot)
 			{
 				return false;
 			}
-			passOption = this.Team.Passline.GetPassOption(PassCatchLogic.PassType.RuckLong, PassCatchLogic.PassDirection.Right, ref num);
-			return passOption != null && num <= RuckTunables.GetInstance().MinDistanceToPassLineSlot;
+			passOption = this.Team.Passline.GetPassOption(PassCatchLogic.PassType.RuckLong, PassCatchLogic.PassDirection.Right, ref slotDistance);
+			return passOption != null && slotDistance <= RuckTunables.GetInstance().MinDistanceToPassLineSlot;
 		}
 
 		public void PreRuckUpdate(float deltaTime)
@@ -986,17 +986,17 @@ namespace PELRILOR.Rugby.Gameplay
 				// play.
 				if (this.timeWithoutValidScrumHalf > 2f)
 				{
-					bool flag = false;
+					bool swappedInOriginal = false;
 					if (playerByCurrentRole.Role != PlayerRole.ScrumHalf)
 					{
 						Player playerByOriginalRole = this.Team.GetPlayerByOriginalRole(PlayerRole.ScrumHalf);
 						if (playerByOriginalRole.IsAvailable)
 						{
 							this.Team.SwapRole(playerByCurrentRole, playerByOriginalRole);
-							flag = true;
+							swappedInOriginal = true;
 						}
 					}
-					if (!flag && !this.Team.FindScrumHalfReplacement(playerByCurrentRole, true))
+					if (!swappedInOriginal && !this.Team.FindScrumHalfReplacement(playerByCurrentRole, true))
 					{
 						this.Team.FindScrumHalfReplacement(playerByCurrentRole, false);
 					}
@@ -1054,10 +1054,10 @@ namespace PELRILOR.Rugby.Gameplay
 				}
 				// The meter moves at most RuckStealMeterSpeed * deltaTime toward the target per
 				// frame, then snaps onto it.
-				float num = deltaTime * RuckTunables.GetInstance().RuckStealMeterSpeed;
-				if (Mathf.Abs(this.RuckingStealPowerTarget - this.RuckingStealPower) > num)
+				float maxStep = deltaTime * RuckTunables.GetInstance().RuckStealMeterSpeed;
+				if (Mathf.Abs(this.RuckingStealPowerTarget - this.RuckingStealPower) > maxStep)
 				{
-					this.RuckingStealPower += num * Mathf.Sign(this.RuckingStealPowerTarget - this.RuckingStealPower);
+					this.RuckingStealPower += maxStep * Mathf.Sign(this.RuckingStealPowerTarget - this.RuckingStealPower);
 				}
 				else
 				{
