@@ -15,24 +15,24 @@ namespace PELRILOR.Rugby.Gameplay
 			{
 				return;
 			}
-			bool flag = GraphicsSettings.UseDeferredRendering();
-			if (flag && this.attachedCamera.renderingPath != RenderingPath.DeferredLighting)
+			bool useDeferred = GraphicsSettings.UseDeferredRendering();
+			if (useDeferred && this.attachedCamera.renderingPath != RenderingPath.DeferredLighting)
 			{
 				this.attachedCamera.renderingPath = RenderingPath.DeferredLighting;
 			}
-			else if (!flag && this.attachedCamera.renderingPath == RenderingPath.DeferredLighting)
+			else if (!useDeferred && this.attachedCamera.renderingPath == RenderingPath.DeferredLighting)
 			{
 				// Only a deferred path is reset, so any other path set elsewhere is kept.
 				this.attachedCamera.renderingPath = RenderingPath.UsePlayerSettings;
 			}
-			bool flag2 = GraphicsSettings.PostUsesDepthTexture();
-			if (flag2 && this.attachedCamera.depthTextureMode == DepthTextureMode.None)
+			bool useDepthTexture = GraphicsSettings.PostUsesDepthTexture();
+			if (useDepthTexture && this.attachedCamera.depthTextureMode == DepthTextureMode.None)
 			{
 				this.attachedCamera.depthTextureMode = DepthTextureMode.Depth;
 				// Records that this class enabled depth, so it only ever turns off its own change.
 				this.alterDepthTextureMode = true;
 			}
-			else if (!flag2 && this.alterDepthTextureMode)
+			else if (!useDepthTexture && this.alterDepthTextureMode)
 			{
 				this.attachedCamera.depthTextureMode = DepthTextureMode.None;
 				this.alterDepthTextureMode = false;
