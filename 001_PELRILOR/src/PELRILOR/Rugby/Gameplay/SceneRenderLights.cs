@@ -15,9 +15,9 @@ namespace PELRILOR.Rugby.Gameplay
 			{
 				return;
 			}
-			bool flag = SceneRenderManager.Exists();
+			bool managerExists = SceneRenderManager.Exists();
 			// Shadows are changed only when a manager exists; otherwise they stay as authored.
-			bool flag2 = SceneRenderManager.IsForcingOffShadowsPerLight();
+			bool forceShadowsOff = SceneRenderManager.IsForcingOffShadowsPerLight();
 			LayerMask cullingMask = this.ForwardMask;
 			if (this.ShouldUseDeferredRendering())
 			{
@@ -31,9 +31,9 @@ namespace PELRILOR.Rugby.Gameplay
 					{
 						this.pixelLights[i].cullingMask = cullingMask;
 					}
-					if (flag)
+					if (managerExists)
 					{
-						if (flag2)
+						if (forceShadowsOff)
 						{
 							this.pixelLights[i].shadows = LightShadows.None;
 						}
