@@ -2101,20 +2101,16 @@ namespace PELRILOR.Rugby.Gameplay
             switch (type)
             {
             case Referee.GameState.Kickoff:
-                Vector3 pos = GetTunablePosition(KickoffPositionTunables.GetInstance().BallHolder, player, true, Referee.NextActionPosition);
-                return pos;
+                return GetTunablePosition(KickoffPositionTunables.GetInstance().BallHolder, player, true, Referee.NextActionPosition);
 
             case Referee.GameState.DropOut:
-                Vector3 pos2 = GetTunablePosition(DropoutPositionTunables.GetInstance().BallHolder, player, true, Referee.NextActionPosition);
-                return pos2;
+                return GetTunablePosition(DropoutPositionTunables.GetInstance().BallHolder, player, true, Referee.NextActionPosition);
 
             case Referee.GameState.Lineout:
-                Vector3 pos3 = GetTunablePosition(LineoutPositionTunables.GetInstance().ThrowingHooker, player, true, Referee.RulesManager.OutOfBoundsHelper.OutOfBoundsPosition);
-                return pos3;
+                return GetTunablePosition(LineoutPositionTunables.GetInstance().ThrowingHooker, player, true, Referee.RulesManager.OutOfBoundsHelper.OutOfBoundsPosition);
 
             case Referee.GameState.Conversion:
-                Vector3 pos4 = GetTunablePosition(ConversionPositionTunables.GetInstance().BallHolder, player, true, Vector3.zero);
-                return pos4;
+                return GetTunablePosition(ConversionPositionTunables.GetInstance().BallHolder, player, true, Vector3.zero);
             }
 
             return Referee.NextActionPosition;
