@@ -1354,7 +1354,7 @@ namespace PELRILOR.Rugby.Gameplay
         }
 
         //This will check to see if the kicked ball can get a mark
-        public void IsKickedBallMarkEligible()
+        public void UpdateKickedBallMarkEligibility()
         {
             if(!IsHeld && KickedBy != null)
             {

@@ -2840,7 +2840,7 @@ namespace PELRILOR.Rugby.Gameplay
                 }
 
                 Ball.InitializeBallLandingIndicator();
-                Ball.IsKickedBallMarkEligible();
+                Ball.UpdateKickedBallMarkEligibility();
                 Kicking.DetermineMarkEligibleKickType(LastKickType);
             }
             else if (State == GameState.PenaltyPunt || State == GameState.PenaltyRun || State == GameState.QuickPenalty)
@@ -2907,7 +2907,7 @@ namespace PELRILOR.Rugby.Gameplay
                 else
                 {
                     Ball.InitializeBallLandingIndicator();
-                    Ball.IsKickedBallMarkEligible();
+                    Ball.UpdateKickedBallMarkEligibility();
                     Kicking.DetermineMarkEligibleKickType(LastKickType);
                 }
             }
