@@ -25,7 +25,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                 {
                     // Role values below 10 may join the wall even when spare marks are still
                     // needed. Other roles join only when no extra mark is needed.
-                    var forwardAge = (int)ctxt.Player.CurrentRole < 10;
+                    var isForwardOrScrumHalf = (int)ctxt.Player.CurrentRole < 10;
                     var losHalf = ctxt.Player.Role == PlayerRole.ScrumHalf;
 
                     var hasMarkAssigned = ctxt.Team.Defense.HasMark(ctxt.Player);
@@ -49,7 +49,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                     }
                     // Weight 1.5 matches DefensiveWall, MarkUp and Guard. The scrum half never
                     // joins, and a marked player or one already in the wall is excluded.
-                    return ctxt.Player.IsAvailable && !losHalf && (forwardAge || extraMarkNeeded <= 0) && !hasMarkAssigned && !alreadyInWall && !chaserExcluded ? 1.5f : 0f;
+                    return ctxt.Player.IsAvailable && !losHalf && (isForwardOrScrumHalf || extraMarkNeeded <= 0) && !hasMarkAssigned && !alreadyInWall && !chaserExcluded ? 1.5f : 0f;
                 },
                 StartAction = (plyr, args) => plyr.DefensiveLogic.JoinDefensiveWall()
             };
