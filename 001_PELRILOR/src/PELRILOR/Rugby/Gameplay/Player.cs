@@ -763,35 +763,35 @@ namespace PELRILOR.Rugby.Gameplay
 		{
 			if (GraphicsSettings.UseMaximumLODBias())
 			{
-				return 0.29f;
+				return FirstLODBiasHighest;
 			}
-			return 0.99f;
+			return FirstLODBiasHigh;
 		}
 
 		public static int GetFirstLOD()
 		{
 			if (GraphicsSettings.UseLowQualityPlayerModel())
 			{
-				return 4;
+				return FirstLODLow;
 			}
 			if (GraphicsSettings.UseMediumQualityPlayerModel())
 			{
-				return 4;
+				return FirstLODMedium;
 			}
-			return 0;
+			return FirstLODHigh;
 		}
 
 		public static int GetLastLOD()
 		{
 			if (GraphicsSettings.UseLowQualityPlayerModel())
 			{
-				return 4;
+				return LastLODLow;
 			}
 			if (GraphicsSettings.UseMediumQualityPlayerModel())
 			{
-				return 4;
+				return LastLODMedium;
 			}
-			return 4;
+			return LastLODHigh;
 		}
 
 		public float LastDistanceWithBallGained
