@@ -154,7 +154,7 @@ namespace PELRILOR.Rugby.Gameplay
 
 		private Vector3 shadowPosition = Vector3.zero;
 
-		private Player.PositionHistory[] positionHistory = new Player.PositionHistory[10];
+		private Player.PositionHistory[] positionHistory = new Player.PositionHistory[NumPositionHistory];
 
 		private bool listenForShouldReleaseBall = true;
 
@@ -1042,7 +1042,7 @@ namespace PELRILOR.Rugby.Gameplay
 			localForward = base.transform.forward;
 			team = playerTeam;
 			ball = Referee.Ball;
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < NumPositionHistory; i++)
 			{
 				positionHistory[i] = default(Player.PositionHistory);
 			}
@@ -1535,7 +1535,7 @@ namespace PELRILOR.Rugby.Gameplay
 				positionHistory[positionHistoryIndex].Position = Position;
 				positionHistory[positionHistoryIndex].DeltaTime = DeltaTime;
 				positionHistoryIndex++;
-				positionHistoryIndex %= 10;
+				positionHistoryIndex %= NumPositionHistory;
 				// Averages over the last nine frame steps. Each step's time is the DeltaTime
 				// stored with its starting sample. Distance is measured flat in XZ, but the
 				// displacement keeps its y part. Example: nine steps of 0.1 m at 1/60 s each give
