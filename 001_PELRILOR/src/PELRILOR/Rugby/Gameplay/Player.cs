@@ -1079,7 +1079,7 @@ namespace PELRILOR.Rugby.Gameplay
 			EndOfHalfLogic = new EndOfHalfLogic(this);
 			SpecialMoveLogic = new SpecialMoveLogic(this);
 			HumanLogic = new HumanLogic(this);
-			actions = new Stack<PlayerAction>(10);
+			actions = new Stack<PlayerAction>(DefaultActionStackSize);
 			NextAction = null;
 			characterController = GetComponent<CharacterController>();
 			obstructionDetails = new Obstruction();
