@@ -3471,7 +3471,7 @@ namespace PELRILOR.Rugby.Gameplay
 				GameStats.DistanceRunWithBall += distanceMoved;
 				GameStats.MetresGainedWithBall += lastDistanceWithBallGained;
 				lastDistanceWithBall += distanceMoved;
-				if (lastDistanceWithBall > 5f)
+				if (lastDistanceWithBall > DISTANCE_CONSIDERED_RUN)
 				{
 					GameStats.NumberOfRuns++;
 					GameEventManager.Instance.FireEvent(new LineBreak
