@@ -2982,7 +2982,7 @@ namespace PELRILOR.Rugby.Gameplay
 				ReleaseBall();
 				Team.LineoutTeam.TappedBall = true;
 				Player playerByCurrentRole = Team.GetPlayerByCurrentRole(PlayerRole.ScrumHalf);
-				CatchInfo catchInfo = PassCatchLogic.CatchAnimationDatabase.ChooseCatch(1.5f, playerByCurrentRole.ActualAverageSpeed);
+				CatchInfo catchInfo = PassCatchLogic.CatchAnimationDatabase.ChooseCatch(ScrumHalfLineoutCatchHeight, playerByCurrentRole.ActualAverageSpeed);
 				Vector3 flatOffset = catchInfo.OffsetFromRoot.Flattened();
 				Vector3 rotatedOffset = Util.RotateVectorAroundYWithOtherVector(Vector3.forward, playerByCurrentRole.Forward, flatOffset);
 				Vector3 catchPosition = playerByCurrentRole.Position + rotatedOffset;
