@@ -617,12 +617,12 @@ namespace PELRILOR.Rugby.Gameplay
 				// sideways away from the post by the overlap plus 0.7 of the collider radius. For
 				// example, radii 0.4 and 0.1 give 1.0, and a point 0.6 away moves 0.4 + 0.28 =
 				// 0.68.
-				float clearanceDistance = PathfindingTunables.GetInstance().PlayerColliderRadius + FieldConstants.Structures.GoalPostObstructions[i].Radius + 0.5f;
+				float clearanceDistance = PathfindingTunables.GetInstance().PlayerColliderRadius + FieldConstants.Structures.GoalPostObstructions[i].Radius + PostClearanceExtraDistance;
 				float distToPost = Extensions.DistXZ(ruckPosition, FieldConstants.Structures.GoalPostObstructions[i].Position);
 				if (distToPost < clearanceDistance)
 				{
 					float awayFromPostDir = Mathf.Sign(ruckPosition.x - FieldConstants.Structures.GoalPostObstructions[i].Position.x);
-					ruckPosition.x += awayFromPostDir * (clearanceDistance - distToPost + PathfindingTunables.GetInstance().PlayerColliderRadius * 0.7f);
+					ruckPosition.x += awayFromPostDir * (clearanceDistance - distToPost + PathfindingTunables.GetInstance().PlayerColliderRadius * PostClearanceMultiplier);
 				}
 			}
 			float minSidelineDistance = RuckTunables.GetInstance().ScrumHalfMinDistanceFromSideline;
@@ -641,12 +641,12 @@ namespace PELRILOR.Rugby.Gameplay
 			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, behindOffset * (float)this.Team.TargetDirection);
 			for (int i = 0; i < 4; i++)
 			{
-				float clearanceDistance = PathfindingTunables.GetInstance().PlayerColliderRadius + FieldConstants.Structures.GoalPostObstructions[i].Radius + 0.5f;
+				float clearanceDistance = PathfindingTunables.GetInstance().PlayerColliderRadius + FieldConstants.Structures.GoalPostObstructions[i].Radius + PostClearanceExtraDistance;
 				float distToPost = Extensions.DistXZ(ruckPosition, FieldConstants.Structures.GoalPostObstructions[i].Position);
 				if (distToPost < clearanceDistance)
 				{
 					float awayFromPostDir = Mathf.Sign(ruckPosition.x - FieldConstants.Structures.GoalPostObstructions[i].Position.x);
-					ruckPosition.x += awayFromPostDir * (clearanceDistance - distToPost + PathfindingTunables.GetInstance().PlayerColliderRadius * 0.7f);
+					ruckPosition.x += awayFromPostDir * (clearanceDistance - distToPost + PathfindingTunables.GetInstance().PlayerColliderRadius * PostClearanceMultiplier);
 				}
 			}
 			float minSidelineDistance = RuckTunables.GetInstance().ScrumHalfMinDistanceFromSideline;
