@@ -984,7 +984,7 @@ namespace PELRILOR.Rugby.Gameplay
 				// Past 2 s unavailable, a replacement is tried every frame until the current
 				// scrum-half becomes available. The original scrum-half is preferred when they can
 				// play.
-				if (this.timeWithoutValidScrumHalf > 2f)
+				if (this.timeWithoutValidScrumHalf > MaxTimeWithoutValidScrumHalf)
 				{
 					bool swappedInOriginal = false;
 					if (playerByCurrentRole.Role != PlayerRole.ScrumHalf)
