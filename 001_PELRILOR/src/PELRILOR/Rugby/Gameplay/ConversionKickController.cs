@@ -191,7 +191,7 @@ namespace PELRILOR.Rugby.Gameplay
             this.updateDistanceToGoalTimer -= Time.deltaTime;
             if (this.updateDistanceToGoalTimer < 0f)
             {
-                this.updateDistanceToGoalTimer = 0.2f;
+                this.updateDistanceToGoalTimer = updateDistanceToGoalTime;
                 kickingOverlay.ShowJustDistancetoGoal = true;
                 kickingOverlay.SetDistanceToGoal(GetDistanceToGoal());
             }
