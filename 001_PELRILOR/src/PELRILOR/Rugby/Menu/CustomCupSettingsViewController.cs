@@ -790,7 +790,7 @@ namespace PELRILOR.Rugby.Menu
                 int totalTeam = GetTotalTeamCount();
 
                 // pool must have at least 2 team and number of pools cannot be more than half total teams
-                for (int numPools = 2; numPools < totalTeam; numPools++)
+                for (int numPools = MIN_NUMBER_OF_POOLS; numPools < totalTeam; numPools++)
                 {
                     // Only exact divisors of the team total are offered, so every pool holds the
                     // same number of teams. For example, 12 teams with no caps gives 2, 3, 4 and 6
