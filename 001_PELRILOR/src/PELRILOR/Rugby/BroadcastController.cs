@@ -507,7 +507,7 @@ namespace PELRILOR.Rugby
 
 			// This local shadows the kickingTargetPosition field, which is left untouched.
 			Vector3 kickingTargetPosition = ball.Position;
-			Vector3 lookAtTargetPosition = new Vector3(0.0f, goalKickParams.targetElevation, 49.82f * targetDirection);
+			Vector3 lookAtTargetPosition = new Vector3(0.0f, goalKickParams.targetElevation, FieldConstants.GoalLineZ * targetDirection);
 			Vector3 lookAtTargetDistance = lookAtTargetPosition - kickingTargetPosition;
 			if (lookAtTargetDistance.z * targetDirection > 0)
 			{
@@ -778,7 +778,7 @@ namespace PELRILOR.Rugby
 		{
 			UpdateFieldOfView(conversionSetupParams.fieldOfView);
 
-			Vector3 kickingTargetPosition = new Vector3(0.0f, conversionSetupParams.targetElevation, 49.82f * targetDirection);
+			Vector3 kickingTargetPosition = new Vector3(0.0f, conversionSetupParams.targetElevation, FieldConstants.GoalLineZ * targetDirection);
 			Vector3 lookAtTargetPosition = CameraPosition;
 			float cameraDistance = conversionSetupParams.cameraDistance;
 			lookAtTargetPosition = ball.Position + (kickingTargetPosition - ball.Position).Flattened().normalized * cameraDistance;
@@ -1519,7 +1519,7 @@ namespace PELRILOR.Rugby
 			this.team = referee.PossessionTeam;
 			this.targetDirection = team.TargetDirection;
 
-			Vector3 kickingTargetPosition = new Vector3(0.0f, goalKickParams.targetElevation, 49.82f * targetDirection);
+			Vector3 kickingTargetPosition = new Vector3(0.0f, goalKickParams.targetElevation, FieldConstants.GoalLineZ * targetDirection);
 			this.AimingTarget = kickingTargetPosition;
 
 			Vector3 cameraPosition = ball.Position + (kickingTargetPosition - ball.Position).Flattened().normalized * goalKickParams.cameraDistance;

@@ -330,7 +330,7 @@ namespace PELRILOR.Rugby {
                 EyeFocusController.PointFocusTarget goalPost = new EyeFocusController.PointFocusTarget();
                 // The position comes from the possession team at setup time and does not follow
                 // later changes of possession.
-                goalPost.Target = new Vector3(0.0f, 0.0f, referee.PossessionTeam.TargetDirection * 49.82f);
+                goalPost.Target = new Vector3(0.0f, 0.0f, referee.PossessionTeam.TargetDirection * FieldConstants.GoalLineZ);
                 goalPost.IsClamp = true;
                 this.focusTargets.Add(goalPost);
             }

@@ -203,7 +203,7 @@ namespace PELRILOR.Rugby.Audio
             {
                 float ballZ = audioHelpers.GetBallPosition.z * (float)audioHelpers.referee.Ball.HoldingPlayer.Team.TargetDirection;
                 // One-unit band, 48.82 <= ballZ < 49.82.
-                cond = ballZ >= 48.82f && ballZ < 49.82f;
+                cond = ballZ >= 48.82f && ballZ < FieldConstants.GoalLineZ;
             }
 
             return new ConditionPair((cond));

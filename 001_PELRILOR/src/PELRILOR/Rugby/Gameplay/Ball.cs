@@ -1350,7 +1350,7 @@ namespace PELRILOR.Rugby.Gameplay
 
         public bool IsInEndZone()
         {
-            return IsInBounds() && Mathf.Abs(Position.z) >= 49.82f;
+            return IsInBounds() && Mathf.Abs(Position.z) >= FieldConstants.GoalLineZ;
         }
 
         //This will check to see if the kicked ball can get a mark

@@ -213,7 +213,7 @@ namespace PELRILOR.Rugby.Gameplay
             // A next bounce beyond |z| = 50.07 (49.82 plus tolerance) on the end opposite the
             // player's target goal never gives a mark. Mathf.Sign returns 1 for 0.
             float err = 0.25f;
-            if (Mathf.Abs(bouncePosition.z) > (49.82f + err) && Mathf.Sign(bouncePosition.z) != Player.TargetGoalDirection) {
+            if (Mathf.Abs(bouncePosition.z) > (FieldConstants.GoalLineZ + err) && Mathf.Sign(bouncePosition.z) != Player.TargetGoalDirection) {
                 return false;
             }
 

@@ -229,7 +229,7 @@ namespace PELRILOR.Rugby.Gameplay
         private float GetDistanceToGoal()
         {
             Vector3 position = referee.Ball.Position;
-            Vector3 result = new Vector3(0f, 0f, 49.82f * (float)referee.PossessionTeam.TargetDirection);
+            Vector3 result = new Vector3(0f, 0f, FieldConstants.GoalLineZ * (float)referee.PossessionTeam.TargetDirection);
             position.y = 0f;
             return Vector3.Distance(position, result);
         }

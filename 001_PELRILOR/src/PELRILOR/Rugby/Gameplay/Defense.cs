@@ -747,7 +747,7 @@ namespace PELRILOR.Rugby.Gameplay {
                              FieldMaxX);
             
             wallPlayer.WallTarget.z = basePos.z + (tunablePosition.Z * Team.TargetDirection) + wallPlayer.ZVariance;
-            wallPlayer.WallTarget.z = Mathf.Clamp(wallPlayer.WallTarget.z, -49.82f, 49.82f);
+            wallPlayer.WallTarget.z = Mathf.Clamp(wallPlayer.WallTarget.z, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ);
             
             // Pushes this target away from any guard target, the scrum half or an earlier wall
             // target that lies within WallPlayerXThreshold in x. Only the first such entry in the
@@ -801,7 +801,7 @@ namespace PELRILOR.Rugby.Gameplay {
             wallPlayer.WallTarget.x = Mathf.Clamp(wallPlayer.WallTarget.x, -FieldMaxX, 
                                                   FieldMaxX);
             
-            wallPlayer.WallTarget.z = Mathf.Clamp(wallPlayer.WallTarget.z, -49.82f, 49.82f);
+            wallPlayer.WallTarget.z = Mathf.Clamp(wallPlayer.WallTarget.z, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ);
             
             // Each placed target joins the list and is re-sorted by x. Later wall players,
             // including the whole blind-side wall, then steer around it. The i-1 and i+1 neighbour
@@ -1351,7 +1351,7 @@ namespace PELRILOR.Rugby.Gameplay {
                 }
                 
                 pos.x = Mathf.Clamp(pos.x, -FieldMaxX, FieldMaxX);
-                pos.z = Mathf.Clamp(pos.z, -49.82f, 49.82f);
+                pos.z = Mathf.Clamp(pos.z, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ);
                 
                 mark.GuardTarget = pos;
                 lastGuardTargetPosition = pos;

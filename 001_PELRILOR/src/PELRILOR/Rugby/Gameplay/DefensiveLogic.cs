@@ -134,7 +134,7 @@ namespace PELRILOR.Rugby.Gameplay
                 this.Player.Referee.State == Referee.GameState.OpenPlay) {
                 if (this.Player.Ball.HoldingPlayer.RunLogic.IsOnBreakaway(DefensiveTunables.GetInstance().ScrumHalfDefenseBreakawayDistanceToChase)
                     || closestToTarget
-                    || this.Player.Ball.HoldingPlayer.Position.z * this.Player.Team.TargetDirection >  49.82f - DefensiveTunables.GetInstance().ScrumHalfDefenseDistanceToTryLineToChase)
+                    || this.Player.Ball.HoldingPlayer.Position.z * this.Player.Team.TargetDirection >  FieldConstants.GoalLineZ - DefensiveTunables.GetInstance().ScrumHalfDefenseDistanceToTryLineToChase)
                  {
                     return 5f;
                 }

@@ -49,7 +49,7 @@ namespace PELRILOR.Rugby.Gameplay
             StartPositioning();
             while (!Player.IsHuman)
             {
-                MoveTo(LevelWithBall(-49.82f * Player.Team.TargetDirection));
+                MoveTo(LevelWithBall(-FieldConstants.GoalLineZ * Player.Team.TargetDirection));
                 yield return null;
             }
         }
@@ -63,7 +63,7 @@ namespace PELRILOR.Rugby.Gameplay
             StartPositioning();
             while (!Player.IsHuman)
             {
-                MoveTo(LevelWithBall(Mathf.Clamp(Player.Team.OffsideLine + DefensiveTunables.GetInstance().FullbackDefenseOffset * Player.Team.TargetDirection, -49.82f, 49.82f)));
+                MoveTo(LevelWithBall(Mathf.Clamp(Player.Team.OffsideLine + DefensiveTunables.GetInstance().FullbackDefenseOffset * Player.Team.TargetDirection, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ)));
                 yield return null;
             }
         }

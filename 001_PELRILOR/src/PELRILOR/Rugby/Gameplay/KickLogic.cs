@@ -449,7 +449,7 @@ namespace PELRILOR.Rugby.Gameplay
 
         public bool IsInKickForTouchZone()
         {
-            if (Player.IsInOwnEndZone() || Player.Position.z * Player.TargetGoalDirection >= -49.82f && 
+            if (Player.IsInOwnEndZone() || Player.Position.z * Player.TargetGoalDirection >= -FieldConstants.GoalLineZ && 
                                            Player.Position.z * Player.TargetGoalDirection <  -(28f + Tunables.GetInstance().KickForTouchDecisionBuffer))
             {
                 return true;
@@ -480,7 +480,7 @@ namespace PELRILOR.Rugby.Gameplay
 
             float facingDir = Util.GetAngleToPoint(Player.Position,
                                                    new Vector3(0f, 0f,
-                                                               49.82f * Player.TargetGoalDirection));
+                                                               FieldConstants.GoalLineZ * Player.TargetGoalDirection));
             Player.SetFacingImmediate(facingDir);
             GameEventManager.Instance.FireEvent<PlaceKickPlayerMessage>(
                 new PlaceKickPlayerMessage() { PlaceKickStep = PlaceKickSignal.ReadyToKick, KickingPlayer = Player });

@@ -1556,7 +1556,7 @@ namespace PELRILOR.Rugby.Gameplay
         bool CheckForThreatsAndAdjustTarget()
         {
             float targetDepthIntoGoal = MovementTunables.GetInstance().TargetDepthIntoGoalOnBreakaway;
-            float targetZ = (49.82f + targetDepthIntoGoal) * player.TargetGoalDirection;
+            float targetZ = (FieldConstants.GoalLineZ + targetDepthIntoGoal) * player.TargetGoalDirection;
             float immediateThreatRadius = MovementTunables.GetInstance().ImmediateThreatRadiusOnBreakaway;
             float maxAngleForThreat = MovementTunables.GetInstance().MaxAngleForThreatOnBreakaway;
             float minDistanceFromTouchLine = MovementTunables.GetInstance().MinDistanceFromTouchLineOnBreakaway;

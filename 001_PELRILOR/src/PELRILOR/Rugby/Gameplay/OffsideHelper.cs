@@ -317,9 +317,9 @@ namespace PELRILOR.Rugby.Gameplay
       
       // Only the stored line is clamped to ±49.82 (for example, -51 becomes -49.82). The local
       // value used for the player tests below stays unclamped.
-      if (Mathf.Abs(tmpOffsideLineScaled) > 49.82f)
+      if (Mathf.Abs(tmpOffsideLineScaled) > FieldConstants.GoalLineZ)
       {
-        tmpOffsideLineScaled = 49.82f * Mathf.Sign(tmpOffsideLineScaled);
+        tmpOffsideLineScaled = FieldConstants.GoalLineZ * Mathf.Sign(tmpOffsideLineScaled);
       }
       
       team.OffsideLine = tmpOffsideLineScaled;
@@ -390,7 +390,7 @@ namespace PELRILOR.Rugby.Gameplay
           // to get in the ruck by X meters, or if they are too far away when the rule
           // state is decided upon...
           float rucksterDistanceToRuck = Vector3.Distance(team.Players[i].Position, Ruck.GetInstance().RuckPosition);
-          float rucksterAngleToRuck = Vector3.Angle(team.Players[i].Forward, new Vector3(team.Players[i].Position.x, 0, 49.82f * -team.TargetDirection));
+          float rucksterAngleToRuck = Vector3.Angle(team.Players[i].Forward, new Vector3(team.Players[i].Position.x, 0, FieldConstants.GoalLineZ * -team.TargetDirection));
           
           float rucksterDistanceLimit = RulesTunables.GetInstance().RuckOffsideRadius;
           if(!team.IsHumanControlled)

@@ -1867,7 +1867,7 @@ namespace PELRILOR.Rugby.Gameplay
         {
             if (player.HasBall)
             {
-                if (player.Position.z * player.TargetGoalDirection > 49.82f)
+                if (player.Position.z * player.TargetGoalDirection > FieldConstants.GoalLineZ)
                 {
                     this.currentContext = GameContext.HasBallInTargetEndZone;
                 }
@@ -1875,7 +1875,7 @@ namespace PELRILOR.Rugby.Gameplay
                 {
                     this.currentContext = GameContext.HasBallNearTargetEndZone;
                 }
-                else if (player.Position.z * player.TargetGoalDirection < -49.82f)
+                else if (player.Position.z * player.TargetGoalDirection < -FieldConstants.GoalLineZ)
                 {
                     this.currentContext = GameContext.HasBallInOwnEndZone;
                 }
@@ -1899,11 +1899,11 @@ namespace PELRILOR.Rugby.Gameplay
             }
             else
             {
-                if (player.Ball.Position.z * player.TargetGoalDirection > 49.82f)
+                if (player.Ball.Position.z * player.TargetGoalDirection > FieldConstants.GoalLineZ)
                 {
                     this.currentContext = GameContext.BallLooseInTargetEndZone;
                 }
-                else if (player.Ball.Position.z * player.TargetGoalDirection < -49.82f)
+                else if (player.Ball.Position.z * player.TargetGoalDirection < -FieldConstants.GoalLineZ)
                 {
                     this.currentContext = GameContext.BallLooseInOwnEndZone;
                 }

@@ -3235,7 +3235,7 @@ namespace PELRILOR.Rugby.Gameplay
 		public bool IsInOpponentEndZone(float zOffset = 0f)
 		{
 			bool result;
-			if (Position.z * (float)TargetGoalDirection > 49.82f + zOffset && Position.z * (float)TargetGoalDirection <= 64.15f - zOffset)
+			if (Position.z * (float)TargetGoalDirection > FieldConstants.GoalLineZ + zOffset && Position.z * (float)TargetGoalDirection <= 64.15f - zOffset)
 			{
 				result = (Mathf.Abs(Position.x) <= 31.82f);
 			}
@@ -3252,17 +3252,17 @@ namespace PELRILOR.Rugby.Gameplay
 		/// </summary>
 		public bool IsInOwnEndZone()
 		{
-			return Position.z * (float)TargetGoalDirection < -49.82f;
+			return Position.z * (float)TargetGoalDirection < -FieldConstants.GoalLineZ;
 		}
 
 		public bool IsInOwn22()
 		{
-			return Position.z * (float)TargetGoalDirection >= -49.82f && Position.z * (float)TargetGoalDirection < -28f;
+			return Position.z * (float)TargetGoalDirection >= -FieldConstants.GoalLineZ && Position.z * (float)TargetGoalDirection < -28f;
 		}
 
 		public bool IsInOpponent22()
 		{
-			return Position.z * (float)TargetGoalDirection > 28f && Position.z * (float)TargetGoalDirection <= 49.82f;
+			return Position.z * (float)TargetGoalDirection > 28f && Position.z * (float)TargetGoalDirection <= FieldConstants.GoalLineZ;
 		}
 
 		public bool IsInMiddleOfPitch()

@@ -1683,7 +1683,7 @@ namespace PELRILOR.Rugby.Gameplay
                 RulesTunables.GetInstance().QuickLineoutValidOpposisionRange) &&
                 (Mathf.Abs(Ball.Position.x) - 31.82f <=
                 RulesTunables.GetInstance().QuickLineoutValidBallRange &&
-                Mathf.Abs(Ball.Position.z) < 49.82f))
+                Mathf.Abs(Ball.Position.z) < FieldConstants.GoalLineZ))
                 || DebugFlags.GetInstance().ForceQuickLineouts)
             {
                 // The taker is picked only once and then reused. If no taker can be found, the

@@ -232,7 +232,7 @@ namespace PELRILOR.Rugby.Gameplay
 					Vector3 passlinePosition				= player.PasslineLogic.GetPasslineTarget();
 					// Keeps passline targets inside the ±31.82 by ±49.82 field bounds.
 					passlinePosition.x						= Mathf.Clamp(passlinePosition.x, -31.82f, 31.82f);
-					passlinePosition.z						= Mathf.Clamp(passlinePosition.z, -49.82f, 49.82f);
+					passlinePosition.z						= Mathf.Clamp(passlinePosition.z, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ);
 
 					player.MovementLogic.Target				= passlinePosition;
 					player.Position							= passlinePosition;
@@ -402,7 +402,7 @@ namespace PELRILOR.Rugby.Gameplay
 					// HACK - clamping to the edge of the playing field from odd scrum positions
 					target							= new Vector3(Mathf.Clamp(target.x, -31.82f, 31.82f),
 																	target.y,
-																	Mathf.Clamp(target.z, -49.82f, 49.82f));
+																	Mathf.Clamp(target.z, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ));
 
 					player.MovementLogic.Target		= target;
 					player.Position					= target;
@@ -415,7 +415,7 @@ namespace PELRILOR.Rugby.Gameplay
 					// HACK - clamping to the edge of the playing field from odd scrum positions
 					target							= new Vector3(Mathf.Clamp(target.x, -31.82f, 31.82f),
 																	target.y,
-																	Mathf.Clamp(target.z, -49.82f, 49.82f));
+																	Mathf.Clamp(target.z, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ));
 					player.MovementLogic.Target		= target;
 					player.Position					= target;
 				}
@@ -427,7 +427,7 @@ namespace PELRILOR.Rugby.Gameplay
 				Vector3 target						= this.Team.Defense.GetWallPosition(fullBack);
 				target								= new Vector3(Mathf.Clamp(target.x, -31.82f, 31.82f),
 																	target.y,
-																	Mathf.Clamp(target.z, -49.82f, 49.82f));
+																	Mathf.Clamp(target.z, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ));
 				fullBack.MovementLogic.Target		= target;
 				fullBack.Position					= target;
 			}

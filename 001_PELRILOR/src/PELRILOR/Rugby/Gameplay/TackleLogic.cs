@@ -1846,7 +1846,7 @@ namespace PELRILOR.Rugby.Gameplay
 				var minDegreesOnFacing = TackleTunables.GetInstance().MinAngleToBallCarrierFacingForDesperationDive; 
 
 				// Is the opponent close to our try line
-				isOpponentInRange = yPosition * ballCarrier.TargetGoalDirection > ( 49.82f - fDistanceToTryLine );
+				isOpponentInRange = yPosition * ballCarrier.TargetGoalDirection > ( FieldConstants.GoalLineZ - fDistanceToTryLine );
 
 				// Is the opponent near us
 				isOpponentNear = Extensions.DistXZSqr(ballCarrier.Position, player.Position) <= (fDistanceToBallCarrier*fDistanceToBallCarrier);

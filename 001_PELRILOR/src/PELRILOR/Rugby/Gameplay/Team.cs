@@ -370,7 +370,7 @@ namespace PELRILOR.Rugby.Gameplay
                 // Within 40 of the point (0, 0, 49.82 * TargetDirection) the short goal kicker is
                 // used. With TargetDirection -1 and the ball at (10, 0, -30), the distance is
                 // sqrt(100 + 392.8) ≈ 22.2, so the short kicker kicks.
-                if (Vector3.Distance(Referee.Ball.Position, new Vector3(0, 0, 49.82f * TargetDirection)) < 40) {
+                if (Vector3.Distance(Referee.Ball.Position, new Vector3(0, 0, FieldConstants.GoalLineZ * TargetDirection)) < 40) {
                     
                     return shortGoalKicker != null ? shortGoalKicker : Players != null ? Players[PlaceKickTakerIndex] : null;
                 }
@@ -1464,9 +1464,9 @@ namespace PELRILOR.Rugby.Gameplay
                     // In every state except Conversion nobody is placed behind their own line at
                     // 49.82. For TargetDirection 1, a tunable z of -55 becomes -49.82. Conversions
                     // keep the tunable depth.
-                    if (TargetDirection == -1 && pos.z > 49.82f || TargetDirection == 1 && pos.z < -49.82f)
+                    if (TargetDirection == -1 && pos.z > FieldConstants.GoalLineZ || TargetDirection == 1 && pos.z < -FieldConstants.GoalLineZ)
                     {
-                        pos.z = 49.82f * -TargetDirection;
+                        pos.z = FieldConstants.GoalLineZ * -TargetDirection;
                     }
                 }
 
@@ -2212,7 +2212,7 @@ namespace PELRILOR.Rugby.Gameplay
             pos.z += zOffset * TargetDirection;
 
             // Clamp between the try line and the 22
-            pos.z = Mathf.Clamp(pos.z, -49.82f, 49.82f);
+            pos.z = Mathf.Clamp(pos.z, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ);
             pos.x = Mathf.Clamp(pos.x, -30.82f, 30.82f);
 
             Defense.AdjustTargetAroundGoalPosts(ref pos, pos);
@@ -2238,7 +2238,7 @@ namespace PELRILOR.Rugby.Gameplay
             // Clamp between the center line and the try line
             if (Referee.State != Referee.GameState.Maul && Referee.State != Referee.GameState.Scrum)
             {
-                pos.z = Mathf.Clamp(pos.z, -49.82f, 49.82f);
+                pos.z = Mathf.Clamp(pos.z, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ);
             }
             else
             {
@@ -3887,12 +3887,12 @@ namespace PELRILOR.Rugby.Gameplay
         public bool IsInOpposition22(Vector3 position)
         {
             return position.z * TargetDirection > 28f && 
-                    position.z * TargetDirection <= 49.82f;
+                    position.z * TargetDirection <= FieldConstants.GoalLineZ;
         }
 
         public bool IsInOwn22(Vector3 position)
         {
-            return position.z * TargetDirection >= -49.82f && 
+            return position.z * TargetDirection >= -FieldConstants.GoalLineZ && 
                     position.z * TargetDirection < -28f;
         }
 

@@ -204,7 +204,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 					// carrier grounds instead of pushing. Abs makes the threshold apply at either
 					// end of the z axis.
 					return ctxt.Player.MaulLogic.BoundToMaul && Maul.GetInstance().AllowMaulPush &&
-							ctxt.Player.HasBall && Mathf.Abs(ctxt.Ball.Position.z) > 49.82f
+							ctxt.Player.HasBall && Mathf.Abs(ctxt.Ball.Position.z) > FieldConstants.GoalLineZ
 							? 1.6f
 							: 0f;
 				},

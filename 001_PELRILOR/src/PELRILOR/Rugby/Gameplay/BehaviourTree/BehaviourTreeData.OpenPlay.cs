@@ -62,7 +62,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 					// MoveToRuckGateEarly, so a player counts as turned in both nodes or in
 					// neither.
 					var shouldDo = ctxt.Ball.IsHeld &&
-						Mathf.Abs(ctxt.Ball.Position.z) <= 49.82f &&
+						Mathf.Abs(ctxt.Ball.Position.z) <= FieldConstants.GoalLineZ &&
 						ctxt.Referee.IsTackleOccuring() &&
 						ctxt.Ball.HoldingPlayer.TackleLogic.CanRuckStart() &&
 						ctxt.Team.RuckTeam.GetRuckPlayer(ctxt.Player) != null &&
@@ -238,7 +238,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 					var actionPos = ctxt.Referee.NextActionPosition;
 					// The facing target is (0, 0, 49.82) scaled by the team's TargetDirection, so
 					// its sign follows that direction.
-					return ctxt.Player.MovementLogic.MoveToPointThenFaceTarget(actionPos, new Vector3(0f, 0f, 49.82f) * ctxt.Team.TargetDirection);
+					return ctxt.Player.MovementLogic.MoveToPointThenFaceTarget(actionPos, new Vector3(0f, 0f, FieldConstants.GoalLineZ) * ctxt.Team.TargetDirection);
 				}
 			};
 			

@@ -293,7 +293,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                     // CatchHighBall repeats this test, so keep the two in step.
                     if (!ctxt.Player.DoesBallAppearToBeGoingOutOfBounds() ||
                         (Mathf.Abs(ctxt.Ball.GetNextBounce().x - 31.82f) < RulesTunables.GetInstance().QuickLineoutValidBallRange &&
-                        Mathf.Abs(ctxt.Ball.GetNextBounce().z) < 49.82f))
+                        Mathf.Abs(ctxt.Ball.GetNextBounce().z) < FieldConstants.GoalLineZ))
                     {
                         useWeight = 2f;
                     }
@@ -319,7 +319,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                         ctxt.Player.PassCatchLogic.ShouldPerformHighCatch() &&
                         (!ctxt.Player.DoesBallAppearToBeGoingOutOfBounds() ||
                         (Mathf.Abs(ctxt.Ball.GetNextBounce().x - 31.82f) < RulesTunables.GetInstance().QuickLineoutValidBallRange &&
-                        Mathf.Abs(ctxt.Ball.GetNextBounce().z) < 49.82f)))
+                        Mathf.Abs(ctxt.Ball.GetNextBounce().z) < FieldConstants.GoalLineZ)))
                     {
                         weight = 6.5f;
                     }

@@ -738,7 +738,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
 				{
 					// The facing point's z follows TargetDirection, so the taker faces the same
 					// way the team attacks.
-					return ctxt.Player.MovementLogic.MoveToPointThenFaceTarget( ctxt.Referee.RulesManager.InfringementPosition, new Vector3( 0, 0, 49.82f * ctxt.Team.TargetDirection ) );
+					return ctxt.Player.MovementLogic.MoveToPointThenFaceTarget( ctxt.Referee.RulesManager.InfringementPosition, new Vector3( 0, 0, FieldConstants.GoalLineZ * ctxt.Team.TargetDirection ) );
 				}
 			};
 

@@ -15,7 +15,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             Vector3 pos = outOfBoundsPosition;
             pos.y = fullback.Position.y;
             pos.z += DefensiveTunables.GetInstance().FullbackDefenseOffset * fullback.TargetGoalDirection;
-            pos.z = Mathf.Clamp(pos.z, -49.82f, 49.82f);
+            pos.z = Mathf.Clamp(pos.z, -FieldConstants.GoalLineZ, FieldConstants.GoalLineZ);
             pos.x = Mathf.Clamp(pos.x, -30.82f, 30.82f);
             return pos;
         }
