@@ -1185,7 +1185,7 @@ namespace PELRILOR.Rugby.Gameplay {
             // leftmostPlayer ends as the player with the largest x and rightmostPlayer with the
             // smallest. Together they are the two widest players, suspended ones included, with
             // ties keeping the lower index.
-            for (int i = 0; i < 15; i++) {
+            for (int i = 0; i < Team.NumPlayers; i++) {
                     if (leftmostPlayer == null || Team.Players[i].Position.x > leftmostPlayer.Position.x) {
                         leftmostPlayer = Team.Players[i];
                     }
@@ -1195,7 +1195,7 @@ namespace PELRILOR.Rugby.Gameplay {
                     }
             }
             
-            for (int i = 0; i < 15; i++) {
+            for (int i = 0; i < Team.NumPlayers; i++) {
                 if (Team.Players[i].IsSuspended) {
                     continue;
                 }

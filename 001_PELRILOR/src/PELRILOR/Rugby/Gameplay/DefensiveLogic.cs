@@ -261,7 +261,7 @@ namespace PELRILOR.Rugby.Gameplay
             if (this.Player.HasBall)
             {
                 // Assumes the other team always has at least 15 players.
-                for (int playerIndex = 0; playerIndex < 15; ++playerIndex)
+                for (int playerIndex = 0; playerIndex < Team.NumPlayers; ++playerIndex)
                 {
                     if (this.Player.Team.OtherTeam.Players[playerIndex].DefensiveLogic.IsThreatToBallcarrier())
                     {
@@ -271,7 +271,7 @@ namespace PELRILOR.Rugby.Gameplay
             }
             else
             {
-                for (int playerIndex = 0; playerIndex < 15; ++playerIndex)
+                for (int playerIndex = 0; playerIndex < Team.NumPlayers; ++playerIndex)
                 {
                     if (this.Player.Team.OtherTeam.Players[playerIndex].DefensiveLogic.IsGeneralThreatToPlayer(Player))
                     {

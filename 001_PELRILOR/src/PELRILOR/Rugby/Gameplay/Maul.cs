@@ -297,7 +297,7 @@ public sealed class Maul {
             // This counts the first 15 players of each side, so both Players lists must hold at
             // least that many. The threshold is tested after each player: with MinimumMaulPlayers
             // 3, pushing starts as soon as two players on each side are bound.
-            for ( int i = 0; i < 15; ++i )
+            for ( int i = 0; i < Team.NumPlayers; ++i )
             {
                 // Attacking Team
                 if ( referee.PossessionTeam.Players[( int )i].MaulLogic.BoundToMaul )

@@ -207,7 +207,7 @@ namespace PELRILOR.Rugby.Gameplay
 
             // All 15 squad players are reset, not just those in slots, to cover anyone still on
             // the way.
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < Team.NumPlayers; i++)
             {
                 Team.Players[i].ShouldJoinMaul = false;
                 Team.Players[i].MaulLogic.IsEnteringMaul = false;
@@ -853,7 +853,7 @@ namespace PELRILOR.Rugby.Gameplay
             int numFriendlies = 0;
             int numOpposing = 0;
 
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < Team.NumPlayers; i++)
             {
                 float distance = Vector3.Distance(position, Team.Players[i].Position);
 
@@ -915,7 +915,7 @@ namespace PELRILOR.Rugby.Gameplay
         bool IsPlayerJoiningMaul()
         {
             bool found = false;
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < Team.NumPlayers; i++)
             {
                 // A player counts as joining while entering, or while flagged to join but not yet
                 // in the maul state.

@@ -138,7 +138,7 @@ namespace PELRILOR.Rugby.Gameplay
       {
         Team team = referee.PossessionTeam;
         // Players is assumed to hold at least 15 entries.
-        for(int i = 0; i < 15; i++)
+        for(int i = 0; i < Team.NumPlayers; i++)
         {
           // If they're not offside, and not suspended or injured...
           if(team.Players[i].IsOffside == false && team.Players[i].IsSuspended == false && team.Players[i].IsInjured == false)
@@ -209,7 +209,7 @@ namespace PELRILOR.Rugby.Gameplay
       bool useTenMeterLaw = false;
       
       // For all players who are offside...
-      for(int i = 0; i < 15; i++)
+      for(int i = 0; i < Team.NumPlayers; i++)
       {
         // There are no more players offside on this team.
         if(team.PlayersOffside < 1)
@@ -287,7 +287,7 @@ namespace PELRILOR.Rugby.Gameplay
       }
       else
       {
-        for(int i = 0; i < 15; i++)
+        for(int i = 0; i < Team.NumPlayers; i++)
         {
           // If they're not offside...
           if(team.Players[i].IsOffside == false)
@@ -342,7 +342,7 @@ namespace PELRILOR.Rugby.Gameplay
         return;
       }
       
-      for(int i = 0; i < 15; i++)
+      for(int i = 0; i < Team.NumPlayers; i++)
       {
         // Player is out of ruck role, i.e. no longer contestable.
         if(team.Players[i].State == Player.PlayerState.RuckPlayer && !team.Players[i].IsSuspended && !team.Players[i].IsInjured)

@@ -1493,7 +1493,7 @@ namespace PELRILOR.Rugby.Gameplay
 						// Players order. Players is assumed to hold 15 entries.
 						if (CurrentRole == PlayerRole.ScrumHalf)
 						{
-							for (int i = 0; i < 15; i++)
+							for (int i = 0; i < Team.NumPlayers; i++)
 							{
 								if (!Team.Players[i].IsHuman)
 								{
@@ -2408,7 +2408,7 @@ namespace PELRILOR.Rugby.Gameplay
 
 		public bool OpponentInRange(float range)
 		{
-			for (int i = 0; i < 15; i++)
+			for (int i = 0; i < Team.NumPlayers; i++)
 			{
 				float distance = Vector3.Distance(Position, Team.OtherTeam.Players[i].Position);
 				if (distance < range)

@@ -2765,7 +2765,7 @@ namespace PELRILOR.Rugby.Gameplay
 
             // Assumes both Players arrays hold at least 15 entries. Injury flags are cleared after
             // substitutions, so substitutes start clean.
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < Team.NumPlayers; i++)
             {
                 if (HomeTeam.Players[i].IsInjured)
                 {
@@ -2826,7 +2826,7 @@ namespace PELRILOR.Rugby.Gameplay
                 RulesManager.OffsideHelper.TenMeterLawLine = Ball.GetNextBounce().z - 10.0f * PossessionTeam.TargetDirection;
                 // Only the first 15 players are checked. The first offside player beyond the line
                 // is enough.
-                for (int i = 0; i < 15; i++)
+                for (int i = 0; i < Team.NumPlayers; i++)
                 {
                     // Multiplying both sides by TargetDirection turns "beyond the line toward the
                     // target" into one greater-than test for both directions. A teammate at z =

@@ -298,7 +298,7 @@ namespace PELRILOR.Rugby.Gameplay
 				this.ruckPlayers[i].Reset();
 			}
 			// All 15 players are cleared, not just those in slots.
-			for (int j = 0; j < 15; j++)
+			for (int j = 0; j < Team.NumPlayers; j++)
 			{
 				Player player = this.Team.Players[j];
 				player.ShouldJoinRuck = false;
@@ -308,7 +308,7 @@ namespace PELRILOR.Rugby.Gameplay
 			this.PlayersInRuck = 0;
 			this.TotalRuckPower = 0f;
 			this.Team.ResetRoles();
-			for (int k = 0; k < 15; k++)
+			for (int k = 0; k < Team.NumPlayers; k++)
 			{
 				// Animator layer 2 is faded out and the arm mask is cleared for every player.
 				this.Team.Players[k].Animator.SetLayerWeight(2, 0f);
@@ -551,7 +551,7 @@ namespace PELRILOR.Rugby.Gameplay
 		{
 			int result = -1;
 			float closestDistance = float.MaxValue;
-			for (int i = 0; i < 15; i++)
+			for (int i = 0; i < Team.NumPlayers; i++)
 			{
 				Player player = this.Team.Players[i];
 				// Wings are skipped unless wide guards are allowed or the point is within 2 units

@@ -708,7 +708,7 @@ namespace PELRILOR.Rugby.Gameplay
 				referee.HomeTeam.OffsideLine = 64.15f * (0f - referee.HomeTeam.TargetDirection);
 				referee.AwayTeam.OffsideLine = 64.15f * (0f - referee.AwayTeam.TargetDirection);
 				// Assumes every team has at least 15 entries in Players.
-				for (int i = 0; i < 15; i++)
+				for (int i = 0; i < Team.NumPlayers; i++)
 				{
 					referee.HomeTeam.Players[i].IsOffside = false;
 					referee.AwayTeam.Players[i].IsOffside = false;

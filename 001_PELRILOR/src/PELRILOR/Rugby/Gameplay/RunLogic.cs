@@ -163,7 +163,7 @@ namespace PELRILOR.Rugby.Gameplay
 			float minOpponentDistanceSqr = minOpponentDistance * minOpponentDistance;
 
 			bool hasOpponentInFront = false;
-			for ( int i = 0; i < 15; ++i )
+			for ( int i = 0; i < Team.NumPlayers; ++i )
 			{
 				Player opponent = Player.Team.OtherTeam.GetPlayerByIndex( i );
 				if ( opponent.CurrentRole == PlayerRole.FullBack )
@@ -200,7 +200,7 @@ namespace PELRILOR.Rugby.Gameplay
 			bool hasOpponentAhead = false; // dont run if an opponent is ahead in your move direction, just keep going on the other side rather than risk tackle
 			bool hasOpponentInPath = false;
 
-			for ( int i = 0; i < 15; ++i )
+			for ( int i = 0; i < Team.NumPlayers; ++i )
 			{
 				Player opponent = Player.Team.OtherTeam.GetPlayerByIndex( i );
 				if ( opponent.CurrentRole == PlayerRole.FullBack )

@@ -462,7 +462,7 @@ namespace PELRILOR.Rugby.Gameplay
 
 			// Assumes fifteen entries in Players. Only players still bound in the scrum are told
 			// to pick a new behaviour.
-			for (int i = 0; i < 15; ++i)
+			for (int i = 0; i < Team.NumPlayers; ++i)
 				if (this.Team.Players[i].State == PELRILOR.Rugby.Gameplay.Player.PlayerState.ScrumPlayer)
 					this.Team.Players[i].BehaviourLogic.ForceBehaviourSearch = true;
 

@@ -703,7 +703,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                 // TargetGoalDirection makes "further" work for both attacking directions.
                 Player fullBack = defendingTeam.GetPlayerByCurrentRole(PlayerRole.FullBack);
                 float lastDefenderZ = fullBack.Position.z;
-                for (int i = 0; i < 15; i++)
+                for (int i = 0; i < Team.NumPlayers; i++)
                 {
                     Player defender = defendingTeam.GetPlayerByIndex(i);
                     if (defender.IsAvailable &&
