@@ -11,7 +11,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 		public void InitializeFlyHalfData() {
 			FlyHalfInOpponentHalfDefault = new BehaviourNode() {
 				Name = "FlyHalfInOpponentHalfDefault",
-				Weight = (Context ctxt) => (WeightResult)3f,
+				Weight = (Context ctxt) => 3f,
 				Selector = (Context ctxt) => {
 					// Called before DiceRoll is read, so the comparisons below use whatever roll
 					// this call leaves.
@@ -43,7 +43,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOwnHalfDefault = new BehaviourNode() {
 				Name = "FlyHalfInOwnHalfDefault",
-				Weight = (Context ctxt) => (WeightResult)3f,
+				Weight = (Context ctxt) => 3f,
 				Selector = (Context ctxt) => {
 					ctxt.Player.BehaviourLogic.CheckForDecidedBehaviour();
 					// After a tap kick this phase, this node never picks a kick. The return comes
@@ -65,7 +65,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			// moment stays null in the cached array, and later reassignments are never seen.
 			FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedMatchScoreCloseMediumHigh = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedMatchScoreCloseMediumHigh",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Referee.ScoreDifferential > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreTight) ? 3f : 0f),
+				Weight = (Context ctxt) => (ctxt.Referee.ScoreDifferential > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreTight) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedMatchScoreCloseMediumHighChildren ?? (FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedMatchScoreCloseMediumHighChildren = new BehaviourNode[2]
 			{
 				FlyHalfInOpp22HighCreativityDefault,
@@ -77,18 +77,18 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			// only DropGoalKick.
 			FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedMatchScoreTight = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedMatchScoreTight",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Referee.ScoreDifferential <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreTight) ? 3f : 0f),
+				Weight = (Context ctxt) => (ctxt.Referee.ScoreDifferential <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreTight) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedMatchScoreTightChildren ?? (FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedMatchScoreTightChildren = new BehaviourNode[1] { DropGoalKick })
 			};
 			FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAdded = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAdded",
-				Weight = (Context ctxt) => (WeightResult)((RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate && !RugbyGame.GetInstance().Referee.MatchClock.IsFirstHalf) ? 3f : 0f),
+				Weight = (Context ctxt) => (RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate && !RugbyGame.GetInstance().Referee.MatchClock.IsFirstHalf) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedChildren ?? (FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedChildren = new BehaviourNode[2] { FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedMatchScoreTight, FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAddedMatchScoreCloseMediumHigh })
 			};
 			// Also weighs 3 in first-half extra time, whatever the clock reads.
 			FlyHalfInOppHalfHighCreatePitchPosCentTimeEarlyMedium = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfHighCreatePitchPosCentTimeEarlyMedium",
-				Weight = (Context ctxt) => (WeightResult)(((RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes < BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate) || (RugbyGame.GetInstance().Referee.MatchClock.InExtraTime && RugbyGame.GetInstance().Referee.MatchClock.IsFirstHalf)) ? 3f : 0f),
+				Weight = (Context ctxt) => ((RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes < BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate) || (RugbyGame.GetInstance().Referee.MatchClock.InExtraTime && RugbyGame.GetInstance().Referee.MatchClock.IsFirstHalf)) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfHighCreatePitchPosCentTimeEarlyMediumChildren ?? (FlyHalfInOppHalfHighCreatePitchPosCentTimeEarlyMediumChildren = new BehaviourNode[2]
 			{
 				FlyHalfInOpp22HighCreativityDefault,
@@ -97,7 +97,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOppHalfHighCreatePitchPositionWide = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfHighCreatePitchPositionWide",
-				Weight = (Context ctxt) => (WeightResult)((Mathf.Abs(ctxt.Player.Position.x) > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f),
+				Weight = (Context ctxt) => (Mathf.Abs(ctxt.Player.Position.x) > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfHighCreatePitchPositionWideChildren ?? (FlyHalfInOppHalfHighCreatePitchPositionWideChildren = new BehaviourNode[2]
 			{
 				FlyHalfInOpp22HighCreativityDefault,
@@ -106,28 +106,28 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOppHalfHighCreatePitchPositionCentral = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfHighCreatePitchPositionCentral",
-				Weight = (Context ctxt) => (WeightResult)((Mathf.Abs(ctxt.Player.Position.x) <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f),
+				Weight = (Context ctxt) => (Mathf.Abs(ctxt.Player.Position.x) <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfHighCreatePitchPositionCentralChildren ?? (FlyHalfInOppHalfHighCreatePitchPositionCentralChildren = new BehaviourNode[2] { FlyHalfInOppHalfHighCreatePitchPosCentTimeEarlyMedium, FlyHalfInOppHalfHighCreatePitchPosCentTimeLateAdded })
 			};
 			// A low-creativity fly-half out wide always passes.
 			FlyHalfInOppHalfLowCreatePitchPositionWide = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfLowCreatePitchPositionWide",
-				Weight = (Context ctxt) => (WeightResult)((Mathf.Abs(ctxt.Player.Position.x) > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f),
+				Weight = (Context ctxt) => (Mathf.Abs(ctxt.Player.Position.x) > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfLowCreatePitchPositionWideChildren ?? (FlyHalfInOppHalfLowCreatePitchPositionWideChildren = new BehaviourNode[1] { PassTree })
 			};
 			FlyHalfInOppHalfLowCreatePitchPosCentMatchScoreMedHigh = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfLowCreatePitchPosCentMatchScoreMedHigh",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Referee.ScoreDifferential > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreClose && !ctxt.Player.IsInOpponent22()) ? 3f : 0f),
+				Weight = (Context ctxt) => (ctxt.Referee.ScoreDifferential > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreClose && !ctxt.Player.IsInOpponent22()) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfLowCreatePitchPosCentMatchScoreMedHighChildren ?? (FlyHalfInOppHalfLowCreatePitchPosCentMatchScoreMedHighChildren = new BehaviourNode[1] { PassTree })
 			};
 			FlyHalfInOppHalfLowCreatePitchPosCentMatchScoreTightClose = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfLowCreatePitchPosCentMatchScoreTightClose",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Referee.ScoreDifferential <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreClose && !ctxt.Player.IsInOpponent22()) ? 3f : 0f),
+				Weight = (Context ctxt) => (ctxt.Referee.ScoreDifferential <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreClose && !ctxt.Player.IsInOpponent22()) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfLowCreatePitchPosCentMatchScoreTightCloseChildren ?? (FlyHalfInOppHalfLowCreatePitchPosCentMatchScoreTightCloseChildren = new BehaviourNode[1] { DropGoalKick })
 			};
 			FlyHalfInOpp22LowCreatePitchPositionCentral = new BehaviourNode() {
 				Name = "FlyHalfInOpp22LowCreatePitchPositionCentral",
-				Weight = (Context ctxt) => (WeightResult)(ctxt.Player.IsInOpponent22() ? 3f : 0f),
+				Weight = (Context ctxt) => ctxt.Player.IsInOpponent22() ? 3f : 0f,
 				Children = () => FlyHalfInOpp22LowCreatePitchPositionCentralChildren ?? (FlyHalfInOpp22LowCreatePitchPositionCentralChildren = new BehaviourNode[1] { DropGoalKick })
 			};
 			// Inside the opponent 22 this always leads to DropGoalKick, whatever the score. Both
@@ -135,7 +135,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			// weighs 3.
 			FlyHalfInOppHalfLowCreatePitchPositionCentral = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfLowCreatePitchPositionCentral",
-				Weight = (Context ctxt) => (WeightResult)((Mathf.Abs(ctxt.Player.Position.x) <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f),
+				Weight = (Context ctxt) => (Mathf.Abs(ctxt.Player.Position.x) <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfLowCreatePitchPositionCentralChildren ?? (FlyHalfInOppHalfLowCreatePitchPositionCentralChildren = new BehaviourNode[3]
 			{
 				FlyHalfInOpp22LowCreatePitchPositionCentral,
@@ -148,7 +148,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			// DropGoalKick.
 			FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTightTimeEarlyMedium = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTightTimeEarlyMedium",
-				Weight = (Context ctxt) => (WeightResult)((RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes < BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate) ? 3f : 0f),
+				Weight = (Context ctxt) => (RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes < BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTightTimeEarlyMediumChildren ?? (FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTightTimeEarlyMediumChildren = new BehaviourNode[2]
 			{
 				FlyHalfInOpp22MediumCreativityAlternate,
@@ -157,12 +157,12 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTightTimeLateAdded = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTightTimeLateAdded",
-				Weight = (Context ctxt) => (WeightResult)((RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes >= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate) ? 3f : 0f),
+				Weight = (Context ctxt) => (RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes >= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTightTimeLateAddedChildren ?? (FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTightTimeLateAddedChildren = new BehaviourNode[1] { DropGoalKick })
 			};
 			FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreCloseTimeLate = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreCloseTimeLate",
-				Weight = (Context ctxt) => (WeightResult)((((RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes >= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate) && !RugbyGame.GetInstance().Referee.MatchClock.InExtraTime) && !RugbyGame.GetInstance().Referee.MatchClock.IsFirstHalf) ? 3f : 0f),
+				Weight = (Context ctxt) => (((RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes >= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate) && !RugbyGame.GetInstance().Referee.MatchClock.InExtraTime) && !RugbyGame.GetInstance().Referee.MatchClock.IsFirstHalf) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreCloseTimeLateChildren ?? (FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreCloseTimeLateChildren = new BehaviourNode[2]
 			{
 				FlyHalfInOpp22MediumCreativityAlternate,
@@ -173,7 +173,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			// from MatchTimeAdded on.
 			FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreCloseTimeEarlyMediumAdded = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreCloseTimeEarlyMediumAdded",
-				Weight = (Context ctxt) => (WeightResult)((RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes < BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate || (RugbyGame.GetInstance().Referee.MatchClock.InExtraTime && RugbyGame.GetInstance().Referee.MatchClock.IsFirstHalf) || (RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes >= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeAdded && !RugbyGame.GetInstance().Referee.MatchClock.IsFirstHalf)) ? 3f : 0f),
+				Weight = (Context ctxt) => (RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes < BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeLate || (RugbyGame.GetInstance().Referee.MatchClock.InExtraTime && RugbyGame.GetInstance().Referee.MatchClock.IsFirstHalf) || (RugbyGame.GetInstance().Referee.MatchClock.TotalMinutes >= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().MatchTimeAdded && !RugbyGame.GetInstance().Referee.MatchClock.IsFirstHalf)) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreCloseTimeEarlyMediumAddedChildren ?? (FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreCloseTimeEarlyMediumAddedChildren = new BehaviourNode[2]
 			{
 				FlyHalfInOpp22MediumCreativityDefault,
@@ -182,7 +182,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTight = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTight",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Referee.ScoreDifferential <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreTight) ? 3f : 0f),
+				Weight = (Context ctxt) => (ctxt.Referee.ScoreDifferential <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreTight) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTightChildren ?? (FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTightChildren = new BehaviourNode[2]
 			{
 				FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreTightTimeLateAdded,
@@ -196,7 +196,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			// overlap: with Tight 10 and Close 5, a differential of 7 matches both.
 			FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreClose = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreClose",
-				Weight = (Context ctxt) => (WeightResult)(((ctxt.Referee.ScoreDifferential > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreTight) && (ctxt.Referee.ScoreDifferential <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreClose)) ? 3f : 0f),
+				Weight = (Context ctxt) => ((ctxt.Referee.ScoreDifferential > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreTight) && (ctxt.Referee.ScoreDifferential <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreClose)) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreCloseChildren ?? (FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreCloseChildren = new BehaviourNode[2]
 			{
 				FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreCloseTimeEarlyMediumAdded,
@@ -205,7 +205,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreMedHigh = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreMedHigh",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Referee.ScoreDifferential > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreClose) ? 3f : 0f),
+				Weight = (Context ctxt) => (ctxt.Referee.ScoreDifferential > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().WinningScoreClose) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreMedHighChildren ?? (FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreMedHighChildren = new BehaviourNode[2]
 			{
 				FlyHalfInOpp22MediumCreativityDefault,
@@ -214,7 +214,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOppHalfMedCreatePitchPositionWide = new BehaviourNode() {
 				Name = "FlyHalfInOpp22MedCreatePitchPositionWide",
-				Weight = (Context ctxt) => (WeightResult)((Mathf.Abs(ctxt.Player.Position.x) > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f),
+				Weight = (Context ctxt) => (Mathf.Abs(ctxt.Player.Position.x) > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfMedCreatePitchPositionWideChildren ?? (FlyHalfInOppHalfMedCreatePitchPositionWideChildren = new BehaviourNode[2]
 			{
 				FlyHalfInOpp22MediumCreativityDefault,
@@ -225,7 +225,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			// or 12 is central and 20 is wide. The boundary value itself counts as central.
 			FlyHalfInOppHalfMedCreatePitchPositionCentral = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfMedCreatePitchPositionCentral",
-				Weight = (Context ctxt) => (WeightResult)((Mathf.Abs(ctxt.Player.Position.x) <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f),
+				Weight = (Context ctxt) => (Mathf.Abs(ctxt.Player.Position.x) <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().PitchCentral) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfMedCreatePitchPositionCentralChildren ?? (FlyHalfInOppHalfMedCreatePitchPositionCentralChildren = new BehaviourNode[3]
 			{
 				FlyHalfInOppHalfMedCreatePitchPosCentMatchScoreMedHigh,
@@ -237,7 +237,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			// weighs 3 under any parent that lists both.
 			FlyHalfInOppHalfHighCreativityDefault = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfHighCreativityDefault",
-				Weight = (Context ctxt) => (WeightResult)((!ctxt.Player.IsInOpponent22()) ? 3f : 0f),
+				Weight = (Context ctxt) => (!ctxt.Player.IsInOpponent22()) ? 3f : 0f,
 				Selector = (Context ctxt) => {
 					ctxt.Player.BehaviourLogic.CheckForDecidedBehaviour();
 					FlyHalfDecisionTunables flyHalfDecisionTunables = TunablesManager.GetInstance().GetFlyHalfDecisionTunables(ctxt.Team);
@@ -256,7 +256,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOpp22HighCreativityDefault = new BehaviourNode() {
 				Name = "FlyHalfInOpp22HighCreativityDefault",
-				Weight = (Context ctxt) => (WeightResult)(ctxt.Player.IsInOpponent22() ? 3f : 0f),
+				Weight = (Context ctxt) => ctxt.Player.IsInOpponent22() ? 3f : 0f,
 				Selector = (Context ctxt) => {
 					ctxt.Player.BehaviourLogic.CheckForDecidedBehaviour();
 					FlyHalfDecisionTunables flyHalfDecisionTunables = TunablesManager.GetInstance().GetFlyHalfDecisionTunables(ctxt.Team);
@@ -275,7 +275,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOppHalfMediumCreativityAlternate = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfMediumCreativityAlternate",
-				Weight = (Context ctxt) => (WeightResult)((!ctxt.Player.IsInOpponent22()) ? 3f : 0f),
+				Weight = (Context ctxt) => (!ctxt.Player.IsInOpponent22()) ? 3f : 0f,
 				Selector = (Context ctxt) => {
 					ctxt.Player.BehaviourLogic.CheckForDecidedBehaviour();
 					FlyHalfDecisionTunables flyHalfDecisionTunables = TunablesManager.GetInstance().GetFlyHalfDecisionTunables(ctxt.Team);
@@ -286,7 +286,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOppHalfMediumCreativityDefault = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfMediumCreativityDefault",
-				Weight = (Context ctxt) => (WeightResult)((!ctxt.Player.IsInOpponent22()) ? 3f : 0f),
+				Weight = (Context ctxt) => (!ctxt.Player.IsInOpponent22()) ? 3f : 0f,
 				Selector = (Context ctxt) => {
 					// Done inline here instead of through CheckForDecidedBehaviour. DiceRoll is
 					// kept only while DecidedOnBehaviour is set; otherwise a new roll is drawn
@@ -310,7 +310,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOpp22MediumCreativityAlternate = new BehaviourNode() {
 				Name = "FlyHalfInOpp22MediumCreativityAlternate",
-				Weight = (Context ctxt) => (WeightResult)(ctxt.Player.IsInOpponent22() ? 3f : 0f),
+				Weight = (Context ctxt) => ctxt.Player.IsInOpponent22() ? 3f : 0f,
 				Selector = (Context ctxt) => {
 					if (!ctxt.Player.BehaviourLogic.DecidedOnBehaviour) {
 						ctxt.Player.BehaviourLogic.DiceRoll = UnityEngine.Random.value;
@@ -321,7 +321,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOpp22MediumCreativityDefault = new BehaviourNode() {
 				Name = "FlyHalfInOpp22MediumCreativityDefault",
-				Weight = (Context ctxt) => (WeightResult)(ctxt.Player.IsInOpponent22() ? 3f : 0f),
+				Weight = (Context ctxt) => ctxt.Player.IsInOpponent22() ? 3f : 0f,
 				Selector = (Context ctxt) => {
 					if (!ctxt.Player.BehaviourLogic.DecidedOnBehaviour) {
 						ctxt.Player.BehaviourLogic.DiceRoll = UnityEngine.Random.value;
@@ -341,12 +341,12 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			};
 			FlyHalfInOppHalfHighCreativity = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfHighCreativity",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Player.Attributes.Creativity >= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().CreativityHigh) ? 3f : 0f),
+				Weight = (Context ctxt) => (ctxt.Player.Attributes.Creativity >= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().CreativityHigh) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfHighCreativityChildren ?? (FlyHalfInOppHalfHighCreativityChildren = new BehaviourNode[2] { FlyHalfInOppHalfHighCreatePitchPositionCentral, FlyHalfInOppHalfHighCreatePitchPositionWide })
 			};
 			FlyHalfInOppHalfLowCreativity = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfLowCreativity",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Player.Attributes.Creativity <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().CreativityLow) ? 3f : 0f),
+				Weight = (Context ctxt) => (ctxt.Player.Attributes.Creativity <= BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().CreativityLow) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfLowCreativityChildren ?? (FlyHalfInOppHalfLowCreativityChildren = new BehaviourNode[2] { FlyHalfInOppHalfLowCreatePitchPositionCentral, FlyHalfInOppHalfLowCreatePitchPositionWide })
 			};
 			// Creativity bands: at or below CreativityLow is low, strictly between the two is
@@ -355,41 +355,41 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree {
 			// exactly one band only while CreativityLow is below CreativityHigh.
 			FlyHalfInOppHalfMediumCreativity = new BehaviourNode() {
 				Name = "FlyHalfInOppHalfMediumCreativity",
-				Weight = (Context ctxt) => (WeightResult)(((ctxt.Player.Attributes.Creativity > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().CreativityLow) && (ctxt.Player.Attributes.Creativity < BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().CreativityHigh)) ? 3f : 0f),
+				Weight = (Context ctxt) => ((ctxt.Player.Attributes.Creativity > BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().CreativityLow) && (ctxt.Player.Attributes.Creativity < BehaviourDecisionTunables.GetInstance().GetDifficultyTunables().CreativityHigh)) ? 3f : 0f,
 				Children = () => FlyHalfInOppHalfMediumCreativityChildren ?? (FlyHalfInOppHalfMediumCreativityChildren = new BehaviourNode[2] { FlyHalfInOppHalfMedCreatePitchPositionCentral, FlyHalfInOppHalfMedCreatePitchPositionWide })
 			};
 			// The own 22 and own end zone are excluded, so this node covers only the rest of the
 			// own half.
 			FlyHalfInOwnHalf = new BehaviourNode() {
 				Name = "FlyHalfInOwnHalf",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Player.HasBall && !ctxt.Player.IsInOwn22() && !ctxt.Player.IsInOwnEndZone() && ctxt.Player.IsInOwnHalf()) ? 3f : 0f),
+				Weight = (Context ctxt) => (ctxt.Player.HasBall && !ctxt.Player.IsInOwn22() && !ctxt.Player.IsInOwnEndZone() && ctxt.Player.IsInOwnHalf()) ? 3f : 0f,
 				Children = () => FlyHalfInOwnHalfChildren ?? (FlyHalfInOwnHalfChildren = new BehaviourNode[1] { FlyHalfInOwnHalfDefault })
 			};
 			// The opponent end zone is excluded with a 0 margin. Each zone node in this tree also
 			// requires HasBall.
 			FlyHalfInOpponentHalf = new BehaviourNode() {
 				Name = "FlyHalfInOpponentHalf",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Player.HasBall && !ctxt.Player.IsInOwnHalf() && !ctxt.Player.IsInOpponentEndZone(0f)) ? 3f : 0f),
+				Weight = (Context ctxt) => (ctxt.Player.HasBall && !ctxt.Player.IsInOwnHalf() && !ctxt.Player.IsInOpponentEndZone(0f)) ? 3f : 0f,
 				Children = () => FlyHalfInOpponentHalfChildren ?? (FlyHalfInOpponentHalfChildren = new BehaviourNode[3] { FlyHalfInOppHalfMediumCreativity, FlyHalfInOppHalfLowCreativity, FlyHalfInOppHalfHighCreativity })
 			};
 			// Weighs 10 against 3 for the half nodes. A tap kick this phase drops it to 0, so it
 			// never offers KickForTouch after a tap kick.
 			FlyHalfInOwn22 = new BehaviourNode() {
 				Name = "FlyHalfInOwn22",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Player.HasBall && ctxt.Player.KickLogic.IsInKickForTouchZone() && !ctxt.Team.WasTapKickTakenThisPhase) ? 10f : 0f),
+				Weight = (Context ctxt) => (ctxt.Player.HasBall && ctxt.Player.KickLogic.IsInKickForTouchZone() && !ctxt.Team.WasTapKickTakenThisPhase) ? 10f : 0f,
 				Children = () => FlyHalfInOwn22Children ?? (FlyHalfInOwn22Children = new BehaviourNode[1] { KickForTouch })
 			};
 			// A weight of 100 is the largest among the zone siblings and applies while holding the
 			// ball in the own end zone.
 			FlyHalfInOwnEndZone = new BehaviourNode() {
 				Name = "FlyHalfInOwnEndZone",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Player.HasBall && ctxt.Player.IsInOwnEndZone()) ? 100f : 0f),
+				Weight = (Context ctxt) => (ctxt.Player.HasBall && ctxt.Player.IsInOwnEndZone()) ? 100f : 0f,
 				Children = () => FlyHalfInOwnEndZoneChildren ?? (FlyHalfInOwnEndZoneChildren = new BehaviourNode[2] { KickForTouch, TouchDownOwnEndzone })
 			};
 			// Only a player in the FlyHalf role activates this subtree.
 			FlyHalfTree = new BehaviourNode() {
 				Name = "FlyHalfTree",
-				Weight = (Context ctxt) => (WeightResult)((ctxt.Player.CurrentRole == PlayerRole.FlyHalf) ? 10f : 0f),
+				Weight = (Context ctxt) => (ctxt.Player.CurrentRole == PlayerRole.FlyHalf) ? 10f : 0f,
 				Children = () => FlyHalfTreeChildren ?? (FlyHalfTreeChildren = new BehaviourNode[5] { FlyHalfInOwnEndZone, FlyHalfInOwn22, FlyHalfInOwnHalf, FlyHalfInOpponentHalf, OpenPlayTree })
 			};
 		}

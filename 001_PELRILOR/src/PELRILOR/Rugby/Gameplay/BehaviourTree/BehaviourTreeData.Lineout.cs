@@ -20,27 +20,27 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             {
                 Name = "LineoutThrowBack",
                 Uninterruptible = true,
-                Weight = (ctxt) => (WeightResult)5f,
+                Weight = (ctxt) => 5f,
                 Action = (ctxt, args) => ctxt.Player.LineoutLogic.AILineOutThrow(LineoutTeam.LineoutThrowTarget.Back)
             };
             LineoutThrowMiddle = new BehaviourNode()
             {
                 Name = "LineoutThrowMiddle",
                 Uninterruptible = true,
-                Weight = (ctxt) => (WeightResult)5f,
+                Weight = (ctxt) => 5f,
                 Action = (ctxt, args) => ctxt.Player.LineoutLogic.AILineOutThrow(LineoutTeam.LineoutThrowTarget.Middle)
             };
             LineoutThrowFront = new BehaviourNode()
             {
                 Name = "LineoutThrowFront",
                 Uninterruptible = true,
-                Weight = (ctxt) => (WeightResult)5f,
+                Weight = (ctxt) => 5f,
                 Action = (ctxt, args) => ctxt.Player.LineoutLogic.AILineOutThrow(LineoutTeam.LineoutThrowTarget.Front)
             };
             LineoutThrowMiddleOfPitchForwards = new BehaviourNode()
             {
                 Name = "LineoutThrowMiddleOfPitchForwards",
-                Weight = (ctxt) => ctxt.Player.IsInMiddleOfPitch() && ctxt.Team.TeamTactic == Team.Tactics.Forwards ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Player.IsInMiddleOfPitch() && ctxt.Team.TeamTactic == Team.Tactics.Forwards ? 5f : 0f,
                 Selector = (ctxt) =>
                 {
                     float random = UnityEngine.Random.value;
@@ -57,7 +57,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             LineoutThrowInOpposition22Forwards = new BehaviourNode()
             {
                 Name = "LineoutThrowInOpposition22Forwards",
-                Weight = (ctxt) => ctxt.Player.IsInOpponent22() && ctxt.Team.TeamTactic == Team.Tactics.Forwards ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Player.IsInOpponent22() && ctxt.Team.TeamTactic == Team.Tactics.Forwards ? 5f : 0f,
                 Selector = (ctxt) =>
                 {
                     float random = UnityEngine.Random.value;
@@ -74,7 +74,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             LineoutThrowMiddleOfPitchBacks = new BehaviourNode()
             {
                 Name = "LineoutThrowMiddleOfPitchBacks",
-                Weight = (ctxt) => ctxt.Player.IsInMiddleOfPitch() && ctxt.Team.TeamTactic == Team.Tactics.Backs ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Player.IsInMiddleOfPitch() && ctxt.Team.TeamTactic == Team.Tactics.Backs ? 5f : 0f,
                 Selector = (ctxt) =>
                 {
                     float random = UnityEngine.Random.value;
@@ -90,7 +90,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             LineoutThrowInOpposition22Backs = new BehaviourNode()
             {
                 Name = "LineoutThrowInOpposition22Backs",
-                Weight = (ctxt) => ctxt.Player.IsInOpponent22() && ctxt.Team.TeamTactic == Team.Tactics.Backs ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Player.IsInOpponent22() && ctxt.Team.TeamTactic == Team.Tactics.Backs ? 5f : 0f,
                 Selector = (ctxt) =>
                 {
                     float random = UnityEngine.Random.value;
@@ -105,7 +105,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             LineoutThrowMiddleOfPitchBalanced = new BehaviourNode()
             {
                 Name = "LineoutThrowMiddleOfPitchBalanced",
-                Weight = (ctxt) => ctxt.Player.IsInMiddleOfPitch() && ctxt.Team.TeamTactic == Team.Tactics.Balanced ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Player.IsInMiddleOfPitch() && ctxt.Team.TeamTactic == Team.Tactics.Balanced ? 5f : 0f,
                 Selector = (ctxt) =>
                 {
                     float random = UnityEngine.Random.value;
@@ -121,7 +121,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             LineoutThrowInOpposition22Balanced = new BehaviourNode()
             {
                 Name = "LineoutThrowInOpposition22Balanced",
-                Weight = (ctxt) => ctxt.Player.IsInOpponent22() && ctxt.Team.TeamTactic == Team.Tactics.Balanced ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Player.IsInOpponent22() && ctxt.Team.TeamTactic == Team.Tactics.Balanced ? 5f : 0f,
                 Selector = (ctxt) =>
                 {
                     float random = UnityEngine.Random.value;
@@ -138,7 +138,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             LineoutThrowInOwn22 = new BehaviourNode()
             {
                 Name = "LineoutThrowInOwn22",
-                Weight = (ctxt) => ctxt.Player.IsInOwn22() ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Player.IsInOwn22() ? 5f : 0f,
                 Selector = (ctxt) =>
                 {
                     float random = UnityEngine.Random.value;
@@ -158,7 +158,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             LineoutThrowTree = new BehaviourNode()
             {
                 Name = "LineoutThrowTree",
-                Weight = (ctxt) => !ctxt.Team.IsHumanControlled && ctxt.Player.HasBall && ctxt.Team.LineoutTeam.AllowAIThrow ? (WeightResult)6f : 0f,
+                Weight = (ctxt) => !ctxt.Team.IsHumanControlled && ctxt.Player.HasBall && ctxt.Team.LineoutTeam.AllowAIThrow ? 6f : 0f,
                 Children = () => LineoutThrowTreeChildren != null
                     ? LineoutThrowTreeChildren
                     : LineoutThrowTreeChildren = new[]
@@ -179,7 +179,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                 ctxt.Team.LineoutTeam.TappedBall && 
                 !ctxt.Player.HasBall && 
                 ctxt.Ball.PassInfo != null && 
-                ctxt.Ball.PassInfo.IntendedCatcher == ctxt.Player ? (WeightResult)6f : 0f,
+                ctxt.Ball.PassInfo.IntendedCatcher == ctxt.Player ? 6f : 0f,
                 Action = (ctxt, args) => ctxt.Player.LineoutLogic.DoLineoutScrumHalfCatch()
             };
             // Only the two locks and the number eight compete for the catch, and only while the
@@ -192,7 +192,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                     ctxt.Player.CurrentRole == PlayerRole.Number5Lock ||
                     ctxt.Player.CurrentRole == PlayerRole.NumberEight) &&
                                     !ctxt.Ball.IsHeld &&
-                                    ctxt.Player.LineoutLogic.CanDoLineoutCatch() ? (WeightResult)6f : 0f,
+                                    ctxt.Player.LineoutLogic.CanDoLineoutCatch() ? 6f : 0f,
                 StartAction = (plyr, args) => plyr.LineoutLogic.DoLineoutCatch()
             };
             // The human-controlled throw waits until the referee reports everyone within
@@ -201,7 +201,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             {
                 Name = "LineOutHumanThrow",
                 Uninterruptible = true,
-                Weight = (ctxt) => ctxt.Team.IsHumanControlled && ctxt.Player.HasBall && ctxt.Referee.ArePlayersInPosition(CloseEnough) ? (WeightResult)6f : 0f,
+                Weight = (ctxt) => ctxt.Team.IsHumanControlled && ctxt.Player.HasBall && ctxt.Referee.ArePlayersInPosition(CloseEnough) ? 6f : 0f,
                 StartAction = (plyr, args) => plyr.LineoutLogic.LineOutMoveToPosition()
             };
             MoveWithSupportLineLineout = new BehaviourNode()
@@ -210,14 +210,14 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                 Weight = (ctxt) =>
                 {
                     if (ctxt.Player.HasBall)
-                        return (WeightResult)0f;
+                        return 0f;
 
                     // -1 means the player has no slot in the support line.
                     int supportLineIndex = ctxt.Team.Passline.GetSupportPlayerIndex(ctxt.Player);
                     if (supportLineIndex == -1)
-                        return (WeightResult)0f;
+                        return 0f;
                     else
-                        return (WeightResult)1f;
+                        return 1f;
                 },
                 Action = (ctxt, args) => ctxt.Player.PasslineLogic.MoveWithLine(false, false)
             };
@@ -227,14 +227,14 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                 Weight = (ctxt) =>
                 {
                     if (ctxt.Player.HasBall)
-                        return (WeightResult)0f;
+                        return 0f;
 
                     // -1 means the player is not in the passline.
                     int passlineIndex = ctxt.Team.Passline.GetPasslinePlayerIndex(ctxt.Player);
                     if (passlineIndex == -1)
-                        return (WeightResult)0f;
+                        return 0f;
                     else
-                        return (WeightResult)1f;
+                        return 1f;
                 },
                 Action = (ctxt, args) => ctxt.Player.PasslineLogic.MoveWithPasslineAnticipateTarget()
             };
@@ -242,14 +242,14 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             {
                 Name = "FullbackLineoutDefense",
                 Adjustable = true,
-                Weight = (ctxt) => ctxt.Player.CurrentRole == PlayerRole.FullBack ? (WeightResult)2f : 0f,
+                Weight = (ctxt) => ctxt.Player.CurrentRole == PlayerRole.FullBack ? 2f : 0f,
                 Action = FullbackActions.MoveToFullbackLineoutPositionAction
             };
             // The catcher keeps the ball and waits while the catch-and-pass animation state runs.
             LineoutPassToScrumHalf = new BehaviourNode()
             {
                 Name = "LineoutPasstoScrumHalf",
-                Weight = (ctxt) => ctxt.Player.HasBall && ctxt.Player.Animator.IsInLineoutCatchPassState() ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Player.HasBall && ctxt.Player.Animator.IsInLineoutCatchPassState() ? 5f : 0f,
                 Action = (ctxt, args) => ctxt.Player.Wait()
             };
             // Fires only until the scrum half becomes the passline head, after which its weight
@@ -257,7 +257,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             SetScrumHalfAsPasslineCentre = new BehaviourNode()
             {
                 Name = "SetScrumHalfAsPasslineCentre",
-                Weight = (ctxt) => ctxt.Player.CurrentRole == PlayerRole.ScrumHalf && ctxt.Team.Passline.HeadPlayer != ctxt.Player ? (WeightResult)6f : 0f,
+                Weight = (ctxt) => ctxt.Player.CurrentRole == PlayerRole.ScrumHalf && ctxt.Team.Passline.HeadPlayer != ctxt.Player ? 6f : 0f,
                 StartAction = (plyr, args) => plyr.PasslineLogic.SetScrumHalfAsPasslineCentre()
             };
             MoveToLineOutPosition = new BehaviourNode()
@@ -281,7 +281,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             DropBall = new BehaviourNode()
             {
                 Name = "DropBall",
-                Weight = (ctxt) => ctxt.Player.HasBall && !ctxt.Player.Animator.IsInLineoutCatchState() ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Player.HasBall && !ctxt.Player.Animator.IsInLineoutCatchState() ? 5f : 0f,
                 StartAction = (plyr, args) => plyr.ReleaseBall()
             };
             // Weight 10 sits above DropBall's 5, and both match a player who holds the ball
@@ -289,13 +289,13 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             WaitForMaul = new BehaviourNode()
             {
                 Name = "WaitForMaul",
-                Weight = (ctxt) => ctxt.Player.HasBall && ctxt.Player.LineoutLogic.WillTriggerMaul ? (WeightResult)10f : 0f,
+                Weight = (ctxt) => ctxt.Player.HasBall && ctxt.Player.LineoutLogic.WillTriggerMaul ? 10f : 0f,
                 StartAction = (plyr, args) => plyr.Wait()
             };
             MoveToBallPossession = new BehaviourNode()
             {
                 Name = "MoveToBallPossession",
-                Weight = (ctxt) => !ctxt.Player.HasBall && ctxt.Team == ctxt.Referee.PossessionTeam ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => !ctxt.Player.HasBall && ctxt.Team == ctxt.Referee.PossessionTeam ? 5f : 0f,
                 Action = (ctxt, args) => ctxt.Player.MovementLogic.MoveToLooseBall()
             };
             TakeQuickLineoutToSelf = new BehaviourNode()
@@ -311,9 +311,9 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                     && ctxt.Player.Position.FlatEquals(ctxt.Referee.QuickLineoutPosition, CloseEnough)
                     && ctxt.Player.HasBall && ctxt.Player.FacingDirectionRadians.EqualsFloat(ctxt.Player.TargetFacingDirectionRadians)
                     && ctxt.Team.ShouldExecuteQuickLineout())
-                        return (WeightResult)5f;
+                        return 5f;
                     else
-                        return (WeightResult)0f;
+                        return 0f;
                 },
                 Action = (ctxt, args) => ctxt.Player.LineoutLogic.QuickLineoutToSelf()
             };
@@ -334,7 +334,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                     && closestPlayer != null)
                         return WeightResult.GetNewPlayer(5f, closestPlayer);
                     else
-                        return (WeightResult)0f;
+                        return 0f;
                 },
                 Action = (ctxt, args) => ctxt.Player.PassCatchLogic.PassBallAction(args.GetPlayer(), PassCatchLogic.PassType.QuickLineout, PassCatchLogic.PassDirection.None, false, false, null)
             };
@@ -344,14 +344,14 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             MoveToQuickLineoutPosition = new BehaviourNode()
             {
                 Name = "MoveToQuickLineoutPosition",
-                Weight = (ctxt) => ctxt.Player.HasBall && !ctxt.Player.Position.FlatEquals(ctxt.Referee.QuickLineoutPosition, 0.3f) ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Player.HasBall && !ctxt.Player.Position.FlatEquals(ctxt.Referee.QuickLineoutPosition, 0.3f) ? 5f : 0f,
                 Action = (ctxt, args) => ctxt.Player.MovementLogic.MoveToPointThenFaceTarget(ctxt.Referee.QuickLineoutPosition, new Vector3(0f, 0f, ctxt.Referee.QuickLineoutPosition.z))
             };
             // Every player on the team without possession uses this tree.
             QuickLineoutDefenseTree = new BehaviourNode()
             {
                 Name = "QuickLineoutDefenseTree",
-                Weight = (ctxt) => ctxt.Team != ctxt.Referee.PossessionTeam ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Team != ctxt.Referee.PossessionTeam ? 5f : 0f,
                 Children = () => QuickLineoutDefenseTreeChildren != null
                     ? QuickLineoutDefenseTreeChildren
                     : QuickLineoutDefenseTreeChildren = new[]
@@ -369,7 +369,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             QuickLineoutNonTakerTree = new BehaviourNode()
             {
                 Name = "QuickLineoutNonTakerTree",
-                Weight = (ctxt) => ctxt.Player != ctxt.Team.QuickLineoutTaker && ctxt.Team == ctxt.Referee.PossessionTeam ? (WeightResult)5f : 0f,
+                Weight = (ctxt) => ctxt.Player != ctxt.Team.QuickLineoutTaker && ctxt.Team == ctxt.Referee.PossessionTeam ? 5f : 0f,
                 Children = () => QuickLineoutNonTakerTreeChildren != null
                 ? QuickLineoutNonTakerTreeChildren
                 : QuickLineoutNonTakerTreeChildren = new[]
@@ -385,7 +385,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
             QuickLineoutTakerTree = new BehaviourNode()
             {
                 Name = "QuickLineoutTakerTree",
-                Weight = (ctxt) => ctxt.Player == ctxt.Team.QuickLineoutTaker && ctxt.Team == ctxt.Referee.PossessionTeam ? (WeightResult)5f: 0f,
+                Weight = (ctxt) => ctxt.Player == ctxt.Team.QuickLineoutTaker && ctxt.Team == ctxt.Referee.PossessionTeam ? 5f: 0f,
                 Children = () => QuickLineoutTakerTreeChildren != null
                 ? QuickLineoutTakerTreeChildren
                 : QuickLineoutTakerTreeChildren = new[]
