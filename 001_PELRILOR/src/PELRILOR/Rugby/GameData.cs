@@ -153,7 +153,7 @@ namespace PELRILOR.Rugby
             AwayTeam.UseAwayKitColors = false;
 
 
-            StadiumID = (int)0;
+            StadiumID = 0;
             HomeScore = -1;
             AwayScore = -1;
             Completed = false;
