@@ -101,7 +101,7 @@ namespace PELRILOR.Rugby.Audio
             {
                 // For example, a team attacking toward negative z with the ball at z = -27 gives
                 // ballZ 27, which is inside [26, 28).
-                float ballZ = audioHelpers.GetBallPosition.z * (float)audioHelpers.referee.Ball.HoldingPlayer.Team.TargetDirection;
+                float ballZ = audioHelpers.GetBallPosition.z * audioHelpers.referee.Ball.HoldingPlayer.Team.TargetDirection;
                 // This is a two-unit band ending where IsBallWithinOpp22 starts. Because 28 itself
                 // belongs to the within check, the two never both hold.
                 cond = (double)ballZ >= 26.0 && (double)ballZ < 28.0;
@@ -121,7 +121,7 @@ namespace PELRILOR.Rugby.Audio
 
             if (audioHelpers.referee.Ball.IsHeld)
             {
-                float ballZ = audioHelpers.GetBallPosition.z * (float)audioHelpers.referee.Ball.HoldingPlayer.Team.TargetDirection;
+                float ballZ = audioHelpers.GetBallPosition.z * audioHelpers.referee.Ball.HoldingPlayer.Team.TargetDirection;
                 // There is no upper bound, so any held position from 28 onward counts, including
                 // past the goal line.
                 cond = (double)ballZ >= 28.0;
@@ -152,7 +152,7 @@ namespace PELRILOR.Rugby.Audio
             // Compares this frame with the last frame in the possession team's direction, so it is
             // true whenever the ball moved forward at all. It tests neither the half line nor
             // whether the ball is held.
-            cond = audioHelpers.GetBallPosition.z * audioHelpers.referee.PossessionTeam.TargetDirection > audioHelpers.referee.Ball.LastFramePosition.z * (float)audioHelpers.referee.PossessionTeam.TargetDirection;
+            cond = audioHelpers.GetBallPosition.z * audioHelpers.referee.PossessionTeam.TargetDirection > audioHelpers.referee.Ball.LastFramePosition.z * audioHelpers.referee.PossessionTeam.TargetDirection;
 
 
             return new ConditionPair((cond));
@@ -166,7 +166,7 @@ namespace PELRILOR.Rugby.Audio
             bool cond = false;
             if (audioHelpers.referee.Ball.IsHeld)
             {
-                float ballZ = audioHelpers.GetBallPosition.z * (float)audioHelpers.referee.Ball.HoldingPlayer.Team.TargetDirection;
+                float ballZ = audioHelpers.GetBallPosition.z * audioHelpers.referee.Ball.HoldingPlayer.Team.TargetDirection;
                 // The band (-30, -28] mirrors IsBallOnOpp22 at the team's own end. -28 counts here
                 // and is excluded from IsBallMiddleField.
                 cond = (double)ballZ <= -28.0 && (double)ballZ > -30.0;
@@ -183,7 +183,7 @@ namespace PELRILOR.Rugby.Audio
             bool cond = false;
             if (audioHelpers.referee.Ball.IsHeld)
             {
-                float ballZ = audioHelpers.GetBallPosition.z * (float)audioHelpers.referee.Ball.HoldingPlayer.Team.TargetDirection;
+                float ballZ = audioHelpers.GetBallPosition.z * audioHelpers.referee.Ball.HoldingPlayer.Team.TargetDirection;
                 // Open at both ends: 28 belongs to IsBallWithinOpp22 and -28 belongs to
                 // IsBallOnOwn22.
                 cond = (double)ballZ > -28.0 && (double)ballZ < 28.0;
@@ -201,7 +201,7 @@ namespace PELRILOR.Rugby.Audio
             bool cond = false;
             if (audioHelpers.referee.Ball.IsHeld)
             {
-                float ballZ = audioHelpers.GetBallPosition.z * (float)audioHelpers.referee.Ball.HoldingPlayer.Team.TargetDirection;
+                float ballZ = audioHelpers.GetBallPosition.z * audioHelpers.referee.Ball.HoldingPlayer.Team.TargetDirection;
                 // One-unit band, 48.82 <= ballZ < 49.82.
                 cond = ballZ >= 48.82f && ballZ < FieldConstants.GoalLineZ;
             }

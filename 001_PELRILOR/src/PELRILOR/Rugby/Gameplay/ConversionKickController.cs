@@ -173,7 +173,7 @@ namespace PELRILOR.Rugby.Gameplay
             {
                 // The stick value is multiplied by the goal direction, so its sign is relative to
                 // the end being kicked at.
-                ball.PositionForConversionKick(vector.y * (float)kickingPlayer.TargetGoalDirection, kickingPlayer.TargetGoalDirection);
+                ball.PositionForConversionKick(vector.y * kickingPlayer.TargetGoalDirection, kickingPlayer.TargetGoalDirection);
             }
             else
             {
@@ -229,7 +229,7 @@ namespace PELRILOR.Rugby.Gameplay
         private float GetDistanceToGoal()
         {
             Vector3 position = referee.Ball.Position;
-            Vector3 result = new Vector3(0f, 0f, FieldConstants.GoalLineZ * (float)referee.PossessionTeam.TargetDirection);
+            Vector3 result = new Vector3(0f, 0f, FieldConstants.GoalLineZ * referee.PossessionTeam.TargetDirection);
             position.y = 0f;
             return Vector3.Distance(position, result);
         }

@@ -480,7 +480,7 @@ namespace PELRILOR.Rugby.Gameplay
 		{
 			get
 			{
-				if (IsOffside && Referee.RulesManager.OffsideHelper.UseTenMeterLaw && Position.z * (float)TargetGoalDirection > Referee.RulesManager.OffsideHelper.TenMeterLawLine * (float)TargetGoalDirection)
+				if (IsOffside && Referee.RulesManager.OffsideHelper.UseTenMeterLaw && Position.z * TargetGoalDirection > Referee.RulesManager.OffsideHelper.TenMeterLawLine * TargetGoalDirection)
 				{
 					return true;
 				}
@@ -2002,7 +2002,7 @@ namespace PELRILOR.Rugby.Gameplay
 		/// </summary>
 		public bool IsPastLine(float zPos, float byHowMuch)
 		{
-			return Position.z * (float)team.TargetDirection > zPos * (float)team.TargetDirection * byHowMuch;
+			return Position.z * team.TargetDirection > zPos * team.TargetDirection * byHowMuch;
 		}
 
 		public bool CanBeUserControlled()
@@ -2340,11 +2340,11 @@ namespace PELRILOR.Rugby.Gameplay
 					Vector3 position = default(Vector3);
 					if (PassCatchLogic.CurrentDirection == PassCatchLogic.PassDirection.Right)
 					{
-						position = new Vector3(Position.x + PassTunables.GetInstance().OffloadToNobodyOffset.x * (float)TargetGoalDirection, 1f, Position.z + PassTunables.GetInstance().OffloadToNobodyOffset.y * (float)TargetGoalDirection);
+						position = new Vector3(Position.x + PassTunables.GetInstance().OffloadToNobodyOffset.x * TargetGoalDirection, 1f, Position.z + PassTunables.GetInstance().OffloadToNobodyOffset.y * TargetGoalDirection);
 					}
 					else if (PassCatchLogic.CurrentDirection == PassCatchLogic.PassDirection.Left)
 					{
-						position = new Vector3(Position.x - PassTunables.GetInstance().OffloadToNobodyOffset.x * (float)TargetGoalDirection, 1f, Position.z + PassTunables.GetInstance().OffloadToNobodyOffset.y * (float)TargetGoalDirection);
+						position = new Vector3(Position.x - PassTunables.GetInstance().OffloadToNobodyOffset.x * TargetGoalDirection, 1f, Position.z + PassTunables.GetInstance().OffloadToNobodyOffset.y * TargetGoalDirection);
 					}
 					Ball.SendToTarget(position, PassTunables.GetInstance().OffloadToNobodySpeed, ((Component)Ball).rigidbody.angularVelocity, Vector3.zero, true);
 					Ball.IsBeingPassed = true;
@@ -2586,7 +2586,7 @@ namespace PELRILOR.Rugby.Gameplay
 			TargetFacingDirectionRadians = FacingDirectionRadians;
 			if (!Team.IsHumanControlled)
 			{
-				if (Position.x * (float)Team.TargetDirection >= 0f)
+				if (Position.x * Team.TargetDirection >= 0f)
 				{
 					Team.FormationScrumHalfPassDirection = PassCatchLogic.PassDirection.Left;
 				}
@@ -3235,7 +3235,7 @@ namespace PELRILOR.Rugby.Gameplay
 		public bool IsInOpponentEndZone(float zOffset = 0f)
 		{
 			bool result;
-			if (Position.z * (float)TargetGoalDirection > FieldConstants.GoalLineZ + zOffset && Position.z * (float)TargetGoalDirection <= 64.15f - zOffset)
+			if (Position.z * TargetGoalDirection > FieldConstants.GoalLineZ + zOffset && Position.z * TargetGoalDirection <= 64.15f - zOffset)
 			{
 				result = (Mathf.Abs(Position.x) <= 31.82f);
 			}
@@ -3252,22 +3252,22 @@ namespace PELRILOR.Rugby.Gameplay
 		/// </summary>
 		public bool IsInOwnEndZone()
 		{
-			return Position.z * (float)TargetGoalDirection < -FieldConstants.GoalLineZ;
+			return Position.z * TargetGoalDirection < -FieldConstants.GoalLineZ;
 		}
 
 		public bool IsInOwn22()
 		{
-			return Position.z * (float)TargetGoalDirection >= -FieldConstants.GoalLineZ && Position.z * (float)TargetGoalDirection < -28f;
+			return Position.z * TargetGoalDirection >= -FieldConstants.GoalLineZ && Position.z * TargetGoalDirection < -28f;
 		}
 
 		public bool IsInOpponent22()
 		{
-			return Position.z * (float)TargetGoalDirection > 28f && Position.z * (float)TargetGoalDirection <= FieldConstants.GoalLineZ;
+			return Position.z * TargetGoalDirection > 28f && Position.z * TargetGoalDirection <= FieldConstants.GoalLineZ;
 		}
 
 		public bool IsInMiddleOfPitch()
 		{
-			return Position.z * (float)TargetGoalDirection >= -28f && Position.z * (float)TargetGoalDirection <= 28f;
+			return Position.z * TargetGoalDirection >= -28f && Position.z * TargetGoalDirection <= 28f;
 		}
 
 		/// <summary>
@@ -3276,7 +3276,7 @@ namespace PELRILOR.Rugby.Gameplay
 		/// </summary>
 		public bool IsInOwnHalf()
 		{
-			return !(Mathf.Sign(Position.z) == (float)TargetGoalDirection);
+			return !(Mathf.Sign(Position.z) == TargetGoalDirection);
 		}
 
 		/// <summary>
@@ -3303,7 +3303,7 @@ namespace PELRILOR.Rugby.Gameplay
 				}
 			}
 			FormationType formationType = PassCatchLogic.GetFormationTypeFromPassType(passType);
-			PassCatchLogic.PassDirection direction = ((requestingPlayer.Position.x - Position.x) * (float)TargetGoalDirection >= 0f) ? PassCatchLogic.PassDirection.Right : PassCatchLogic.PassDirection.Left;
+			PassCatchLogic.PassDirection direction = ((requestingPlayer.Position.x - Position.x) * TargetGoalDirection >= 0f) ? PassCatchLogic.PassDirection.Right : PassCatchLogic.PassDirection.Left;
 			PassCatchLogic.SetupPass(requestingPlayer, formationType, direction, false, false, requestingPlayer.Position, passType, null);
 			PassCatchLogic.TriggerPass();
 			ListenForShouldReleaseBall = true;
@@ -3339,7 +3339,7 @@ namespace PELRILOR.Rugby.Gameplay
 			{
 				Team.Passline.AddPlayerToBestSlot(Team.ScissorPlayer);
 			}
-			if ((FacingDirectionDegrees - 180f) * (float)Team.TargetDirection < 0f)
+			if ((FacingDirectionDegrees - 180f) * Team.TargetDirection < 0f)
 			{
 				Team.ScissorPlayer = Team.Passline.GetPassOption(PassCatchLogic.PassType.Short, PassCatchLogic.PassDirection.Right);
 			}
@@ -3489,7 +3489,7 @@ namespace PELRILOR.Rugby.Gameplay
 			{
 				// Tracks the deepest z reached in this carry, judged along the attacking
 				// direction.
-				if (Position.z * (float)TargetGoalDirection < farthestBackZWithBall * (float)TargetGoalDirection)
+				if (Position.z * TargetGoalDirection < farthestBackZWithBall * TargetGoalDirection)
 				{
 					farthestBackZWithBall = Position.z;
 				}
@@ -3497,7 +3497,7 @@ namespace PELRILOR.Rugby.Gameplay
 				// ForwardSpeed, times dt. The total never drops below 0, so running back only
 				// loses ground gained in this carry. Example: MoveVector.z 0.8, speed 6 and dt
 				// 0.02 give 0.096 m.
-				float forwardComponent = MovementLogic.MoveVector.z * (float)TargetGoalDirection;
+				float forwardComponent = MovementLogic.MoveVector.z * TargetGoalDirection;
 				lastDistanceWithBallGained += forwardComponent * MovementLogic.ForwardSpeed * Time.deltaTime;
 				if (lastDistanceWithBallGained < 0f)
 				{

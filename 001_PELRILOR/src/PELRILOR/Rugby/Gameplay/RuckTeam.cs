@@ -604,13 +604,13 @@ namespace PELRILOR.Rugby.Gameplay
 			}
 			// The gate sits RuckGateOffset behind the ruck along the team's target direction, on
 			// the ground plane.
-			return new Vector3(ruckPosition.x, 0f, ruckPosition.z - RuckTunables.GetInstance().RuckGateOffset * (float)this.Team.TargetDirection);
+			return new Vector3(ruckPosition.x, 0f, ruckPosition.z - RuckTunables.GetInstance().RuckGateOffset * this.Team.TargetDirection);
 		}
 
 		public Vector3 RuckScrumHalfPreSecurePosition()
 		{
 			float behindOffset = this.Team.IsOffense ? RuckTunables.GetInstance().ScrumHalfPreSecureOffset : RuckTunables.GetInstance().DefScrumHalfPreSecureOffset;
-			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, behindOffset * (float)this.Team.TargetDirection);
+			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, behindOffset * this.Team.TargetDirection);
 			for (int i = 0; i < 4; i++)
 			{
 				// Clearance is collider radius + post radius + 0.5. Inside it, the point is pushed
@@ -638,7 +638,7 @@ namespace PELRILOR.Rugby.Gameplay
 		public Vector3 RuckScrumHalfPostSecurePosition()
 		{
 			float behindOffset = this.Team.IsOffense ? RuckTunables.GetInstance().ScrumHalfPostSecureOffset : RuckTunables.GetInstance().DefScrumHalfPostSecureOffset;
-			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, behindOffset * (float)this.Team.TargetDirection);
+			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, behindOffset * this.Team.TargetDirection);
 			for (int i = 0; i < 4; i++)
 			{
 				float clearanceDistance = PathfindingTunables.GetInstance().PlayerColliderRadius + FieldConstants.Structures.GoalPostObstructions[i].Radius + PostClearanceExtraDistance;
@@ -664,7 +664,7 @@ namespace PELRILOR.Rugby.Gameplay
 		public Vector3 RuckBallPostSecurePosition()
 		{
 			float behindOffset = RuckTunables.GetInstance().BallPostSecureOffset;
-			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, behindOffset * (float)this.Team.TargetDirection);
+			Vector3 ruckPosition = Ruck.GetInstance().RuckPosition - new Vector3(0f, 0f, behindOffset * this.Team.TargetDirection);
 			// The ball's x matches the scrum-half's post-secure x, so it rolls out in line with
 			// where the scrum-half stands.
 			ruckPosition.x = this.RuckScrumHalfPostSecurePosition().x;

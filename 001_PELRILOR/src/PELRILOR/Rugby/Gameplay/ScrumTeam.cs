@@ -332,7 +332,7 @@ namespace PELRILOR.Rugby.Gameplay
 			// True when the ball lies more than 39.82 units behind halfway relative to the team's
 			// attack direction. The full back then joins the wall before the other backs are
 			// marked.
-			bool backFieldKick						= this.Referee.Ball.Position.z * (float)this.Team.TargetDirection < -39.82f;
+			bool backFieldKick						= this.Referee.Ball.Position.z * this.Team.TargetDirection < -39.82f;
 
 			Player fullBack							= this.Team.GetPlayerByCurrentRole(PlayerRole.FullBack);
 
