@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Text;
 using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.AdBoards;
@@ -141,16 +140,10 @@ namespace Tests.Presentation
 			AdBoardManager manager = new GameObject("BackendManagers").AddComponent<AdBoardManager>();
 			GameDatabaseTests.InitGameDatabase();
 			// A configuration of 67 boards, one past the 66 the layout starts with, from the shipped advertisers.
-			StringBuilder layout = new StringBuilder("INSERT INTO adboardlayout (configid, boardid, boardindex) VALUES ");
+			DatabaseManager.Execute(DatabaseManager.GetGameDatabase(), "INSERT INTO adboardconfig (id, name, effect) VALUES (99, 'Big', 0);");
 			for (int i = 0; i < 67; i++)
 			{
-				layout.Append(i == 0 ? "" : ",").Append("(99,").Append(i % 12 + 1).Append(",").Append(i).Append(")");
-			}
-			foreach (string statement in new[] { "INSERT INTO adboardconfig (id, name, effect) VALUES (99, 'Big', 0);", layout + ";" })
-			{
-				SQLiteQuery insert = new SQLiteQuery(DatabaseManager.GetGameDatabase(), statement);
-				insert.Step();
-				insert.Release();
+				DatabaseManager.Execute(DatabaseManager.GetGameDatabase(), "INSERT INTO adboardlayout (configid, boardid, boardindex) VALUES (99, ?, ?);", i % 12 + 1, i);
 			}
 
 			Assert.True(manager.LoadConfiguration("Big"));
