@@ -18,10 +18,6 @@ namespace Tests.Presentation
 		readonly string folder = Path.Combine(Path.GetTempPath(), "presentation-shots-" + Guid.NewGuid());
 		readonly string savedDirectory = Directory.GetCurrentDirectory();
 
-		// The input mappings registered before the test; Dispose puts them back, so the recorder's
-		// and the free camera's do not outlive it.
-		readonly GameInputConfig.OnInitFn savedInputMappings = GameInputConfig.OnInit;
-
 		public ScreenshotTests()
 		{
 			EngineHost.Reset();
@@ -35,7 +31,8 @@ namespace Tests.Presentation
 			EngineHost.Reset();
 			PeripheralManager.Destroy();
 			GameEventManager.DestroyInstance();
-			GameInputConfig.OnInit = savedInputMappings;
+			// Free flight turns the teams' pad controls off for every later match.
+			TeamControllerManager.disableControls = false;
 			Directory.SetCurrentDirectory(savedDirectory);
 			Directory.Delete(folder, true);
 		}
