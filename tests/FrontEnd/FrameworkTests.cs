@@ -112,6 +112,18 @@ namespace Tests.FrontEnd
 			Assert.Equal(new[] { "main" }, hits);
 		}
 
+		// A screen whose prefab does not load is given up, and the pushes after it go on.
+		[Fact]
+		public void AScreenThatDoesNotLoadHoldsUpNoOtherPush()
+		{
+			world.Placeholder(RUGBY_SCREENS.Main);
+			world.Push(RUGBY_SCREENS.Credits);
+			world.Push(RUGBY_SCREENS.Main);
+			Assert.False(world.Stack.IsPanelInStack(RUGBY_SCREENS.Credits));
+			Assert.Equal(RUGBY_SCREENS.Main, world.Stack.GetTopScreen());
+			Assert.False(world.Stack.LoadingPanel);
+		}
+
 		[Fact]
 		public void ScreensFitThePrefabTable()
 		{

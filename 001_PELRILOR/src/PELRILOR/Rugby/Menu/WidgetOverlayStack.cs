@@ -756,9 +756,10 @@ namespace PELRILOR.Rugby.Menu
                 }
             }
 
-            while (widgetPrefab == null)
+            // A prefab that did not load ends the push, so the actions queued behind it run.
+            if (widgetPrefab == null)
             {
-                yield return null;
+                yield break;
             }
 
             ViewController prefabViewController = widgetPrefab.GetComponent<ViewController>();
