@@ -124,6 +124,22 @@ namespace Tests.FrontEnd
 			Assert.False(world.Stack.LoadingPanel);
 		}
 
+		// A screen with no view controller of its own (a bare widget) is popped like any other.
+		[Fact]
+		public void AWidgetWithNoViewControllerPopsOffTheTop()
+		{
+			world.Placeholder(RUGBY_SCREENS.Main);
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			world.Stack.AddWidgetPrefab(RUGBY_SCREENS.loadingIcon, FrontEndWorld.Child<Widget>(prefabs.transform, "LoadingIcon").gameObject);
+			world.Push(RUGBY_SCREENS.Main);
+			world.Push(RUGBY_SCREENS.loadingIcon);
+			world.Stack.PopPanel(RUGBY_SCREENS.TOP);
+			FrontEndWorld.Frames();
+			Assert.False(world.Stack.IsPanelInStack(RUGBY_SCREENS.loadingIcon));
+			Assert.Equal(RUGBY_SCREENS.Main, world.Stack.GetTopScreen());
+		}
+
 		[Fact]
 		public void ScreensFitThePrefabTable()
 		{

@@ -986,9 +986,9 @@ namespace PELRILOR.Rugby.Menu
                 }
             }
 
-            // Defaults to full screen when the widget is already gone, and is passed on as the
-            // previous type to the screen that regains focus. Only the top entry runs OnExit, and
-            // popups close without one.
+            // Defaults to full screen when the widget is already gone or has no view controller,
+            // and is passed on as the previous type to the screen that regains focus. Only the top
+            // entry runs OnExit, and popups close without one.
             ViewController.PanelType removedPanelWidgetType =  ViewController.PanelType.FULL_SCREEN_PANEL;
             // This behavior is for popping the screen, taken into consideration we only pop the top screen to manage transitions, and not pop all screens at once
             if (widgetToRemoveIndex >= 0 && widgetToRemoveIndex == panelStack.Count - 1)
@@ -997,7 +997,7 @@ namespace PELRILOR.Rugby.Menu
                 if (widgetToRemove != null)
                 {
                     ViewController widgetToRemovePanel = widgetToRemove.GetComponent<ViewController>();
-                    removedPanelWidgetType = widgetToRemovePanel.panelType;
+                    removedPanelWidgetType = widgetToRemovePanel != null ? widgetToRemovePanel.panelType : removedPanelWidgetType;
                     if (widgetToRemovePanel != null && removedPanelWidgetType != ViewController.PanelType.POPUP)
                     {
                         yield return StartCoroutine(widgetToRemovePanel.OnExit());
