@@ -140,6 +140,29 @@ namespace Tests.FrontEnd
 			Assert.Equal(RUGBY_SCREENS.Main, world.Stack.GetTopScreen());
 		}
 
+		// Popping the top over a screen whose widget was freed leaves that entry on top, with no error.
+		[Fact]
+		public void PoppingOverAFreedScreenKeepsItsEntry()
+		{
+			List<string> errors = new List<string>();
+			Application.RegisterLogCallback((condition, stackTrace, type) =>
+			{
+				if (type == LogType.Exception || type == LogType.Error)
+				{
+					errors.Add(condition);
+				}
+			});
+			world.Placeholder(RUGBY_SCREENS.Main);
+			world.Placeholder(RUGBY_SCREENS.Settings);
+			world.Push(RUGBY_SCREENS.Main);
+			world.Push(RUGBY_SCREENS.Settings);
+			world.Stack.FreeHiddenWidgets();
+			world.Stack.PopPanel(RUGBY_SCREENS.TOP);
+			FrontEndWorld.Frames();
+			Assert.Empty(errors);
+			Assert.Equal(RUGBY_SCREENS.Main, world.Stack.GetTopScreen());
+		}
+
 		[Fact]
 		public void ScreensFitThePrefabTable()
 		{

@@ -1020,14 +1020,15 @@ namespace PELRILOR.Rugby.Menu
                     if (panelStack.Count > 0)
                     {
                         // Focus returns to the new top whatever its type, but OnEnter with
-                        // actionType POP only runs for a full-screen panel.
+                        // actionType POP only runs for a full-screen panel whose widget
+                        // FreeHiddenWidgets has not freed.
                         WidgetResourceDefinition topPanel = panelStack[panelStack.Count - 1];
                         guiControl.SetFocusOnWidget(topPanel.Widget);
 
-                        ViewController topPanelViewController = topPanel.Widget.GetComponent<ViewController>();
+                        ViewController topPanelViewController = topPanel.Widget != null ? topPanel.Widget.GetComponent<ViewController>() : null;
                         // Only if using a full pane we would get back to the focus popping the screen, we don't want to do anything if the focused panel wasn't there to get up.
                         // Call onEnter is heavier, so we do this again if there is any vulnerability to null errors
-                        if (topPanelViewController.panelType == ViewController.PanelType.FULL_SCREEN_PANEL)
+                        if (topPanelViewController != null && topPanelViewController.panelType == ViewController.PanelType.FULL_SCREEN_PANEL)
                         {
                             ViewController viewController = topPanel.Widget.GetComponent<ViewController>();
                             if (viewController != null)
