@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using PELRILOR.Rugby.Menu;
 using UnityEngine;
@@ -110,6 +111,29 @@ namespace Tests.FrontEnd
 			Assert.Equal(RUGBY_SCREENS.Main, world.Stack.GetTopScreen());
 			world.Press(InputType.bButton);
 			Assert.Equal(new[] { "main" }, hits);
+		}
+
+		// A screen that keeps the screen the stack told it it came from.
+		public class EnteredFrom : ViewController
+		{
+			public RUGBY_SCREENS previous = RUGBY_SCREENS.TOP;
+
+			public override IEnumerator OnEnter(ScreenTransitionData transitionData)
+			{
+				previous = transitionData.previousScreenID;
+				return base.OnEnter(transitionData);
+			}
+		}
+
+		[Fact]
+		public void APushedScreenIsToldTheScreenItCameFrom()
+		{
+			world.Screen<EnteredFrom>(RUGBY_SCREENS.Main, ViewController.PanelType.FULL_SCREEN_PANEL, false);
+			world.Screen<EnteredFrom>(RUGBY_SCREENS.Settings, ViewController.PanelType.FULL_SCREEN_PANEL, false);
+			world.Push(RUGBY_SCREENS.Main);
+			world.Push(RUGBY_SCREENS.Settings);
+			Assert.Equal(RUGBY_SCREENS.NULL, world.Stack.GetPanelInStack(RUGBY_SCREENS.Main).GetComponent<EnteredFrom>().previous);
+			Assert.Equal(RUGBY_SCREENS.Main, world.Top<EnteredFrom>().previous);
 		}
 
 		// A screen whose prefab does not load is given up, and the pushes after it go on.

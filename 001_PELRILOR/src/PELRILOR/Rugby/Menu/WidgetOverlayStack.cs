@@ -863,8 +863,7 @@ namespace PELRILOR.Rugby.Menu
                     panelStack.Insert(insertIndex, newPanel);
                     // With popups above the insert point, the last entry is still a popup, so
                     // focus stays on it rather than on the new panel.
-                    highestActivePanel = panelStack[panelStack.Count - 1];
-                    guiControl.SetFocusOnWidget(highestActivePanel.Widget);
+                    guiControl.SetFocusOnWidget(panelStack[panelStack.Count - 1].Widget);
                 }
 
                 // Actions added in cache might change the flow, there might be a race condition on the menus after a new push action is done here.
