@@ -255,10 +255,9 @@ namespace PELRILOR
             // Use the scoped event manager if it exists
             if (!object.ReferenceEquals(scopedEventManager, null))
             {
-                // While scoped, removal searches only the scoped manager, so a listener added
-                // before the scope stays on the main manager.
+                // While scoped, removal searches the scoped manager and then the main one, so a
+                // listener added before the scope comes off too.
                 scopedEventManager.RemoveEventListener<T>(eventDelegate);
-                return;
             }
 
             if (eventDelegates.ContainsKey(typeof(T)))
