@@ -66,6 +66,14 @@ namespace uUnitTests.Fixtures
 	}
 
 	[TestFixture, TestTidyup(TidyupType.ToPreFixtureState)]
+	public class FixtureSetUpTidying
+	{
+		[TestFixtureSetUp] public void MakesSetUpObject() { new GameObject("uUnit fixture setup"); }
+		[TestFixtureTearDown] public void UsesSetUpObject() { Calls.Log.Add("UsesSetUpObject " + GameObject.Find("uUnit fixture setup").name); }
+		[Test] public void SeesSetUpObject() { Assert.IsNotNull(GameObject.Find("uUnit fixture setup")); }
+	}
+
+	[TestFixture, TestTidyup(TidyupType.ToPreFixtureState)]
 	public class FixtureTidying
 	{
 		[Test] public void MakesFixtureObject() { new GameObject("uUnit fixture"); }

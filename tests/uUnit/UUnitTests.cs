@@ -54,6 +54,13 @@ namespace uUnitTests
 		}
 
 		[Fact]
+		public void RunsATidiedFixturesTearDownBeforeItsObjectsGo()
+		{
+			Assert.Contains("UsesSetUpObject uUnit fixture setup", Calls.Log);
+			Assert.DoesNotContain("uUnit fixture setup", Run.ObjectsLeft);
+		}
+
+		[Fact]
 		public void AssertsAndLogAssertsOnEachTestsOwnLog()
 		{
 			Assert.Equal("Expected 'expected' but was 'actual'.", Run.Test("Fails").AssertionException.Message);
@@ -82,7 +89,7 @@ namespace uUnitTests
 		{
 			Assert.Contains(Run.FirstFrameLabels, x => x.StartsWith("Pending: ") && x != "Pending: 0");
 			var labels = Run.LastFrameLabels;
-			Assert.Equal(new[] { "Total: 16", "Passed: 8", "Failed: 5", "Inconclusive: 1", "Pending: 0", "Ignored: 2" }, labels.Take(6));
+			Assert.Equal(new[] { "Total: 17", "Passed: 9", "Failed: 5", "Inconclusive: 1", "Pending: 0", "Ignored: 2" }, labels.Take(6));
 			int row = labels.IndexOf("uUnitTests.Fixtures.Outcomes.ThrowsWrongType");
 			Assert.Equal("Fail", labels[row + 1]);
 		}
@@ -93,7 +100,7 @@ namespace uUnitTests
 			var xml = new XmlDocument();
 			xml.Load(Run.XmlFile);
 			var root = xml.DocumentElement;
-			Assert.Equal(new[] { "16", "5", "1", "2" }, new[] { "total", "failures", "inconclusive", "ignored" }.Select(root.GetAttribute));
+			Assert.Equal(new[] { "17", "5", "1", "2" }, new[] { "total", "failures", "inconclusive", "ignored" }.Select(root.GetAttribute));
 			Assert.Equal("wrong type", xml.SelectSingleNode("//test-case[@name='uUnitTests.Fixtures.Outcomes.ThrowsWrongType']/failure/message").InnerText);
 			Assert.Equal("not today", xml.SelectSingleNode("//test-case[@name='uUnitTests.Fixtures.Outcomes.Skipped']/reason/message").InnerText);
 		}

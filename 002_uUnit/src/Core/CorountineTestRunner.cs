@@ -104,6 +104,23 @@ namespace uUnit.Core {
 
         private void RestorePreFixtureObjectInstances()
         {
+            // The finished fixture's teardown runs first, while the objects its setup made are
+            // still there, and not again after the tests.
+            TestClassInstance finished = _createdClasses.LastOrDefault();
+            if (finished != null && finished.FixtureTearDown != null)
+            {
+                try
+                {
+                    finished.FixtureTearDown.Invoke(finished.ClassInstance, null);
+                }
+                catch (Exception ex)
+                {
+                    Exception inner = ex.InnerException ?? ex;
+                    UnityEngine.Debug.LogWarning(string.Format("Exception during fixture teardown: {0}, {1}", inner.Message, inner.StackTrace));
+                }
+                finished.FixtureTearDown = null;
+            }
+
             UnityEngine.Object[] current = UnityEngine.Object.FindObjectsOfType(typeof(UnityEngine.Object));
 
             foreach (var obj in current)
@@ -128,8 +145,8 @@ namespace uUnit.Core {
                 return current.ClassInstance;
             }
             
-            // A new class means the last fixture is done, so its objects are destroyed before this
-            // one records its state.
+            // A new class means the last fixture is done, so it is torn down and its objects are
+            // destroyed before this one records its state.
             if (_awaitingFixtureCleanup)
             {
                 _awaitingFixtureCleanup = false;
