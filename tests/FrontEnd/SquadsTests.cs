@@ -175,5 +175,46 @@ namespace Tests.FrontEnd
 			Assert.Equal(0, saved.PlayerBio.Position2.id);
 			Assert.Equal(100, saved.Attributes.Speed);
 		}
+
+		// Edit player: the eighth player, with Command and Ball Winner, has Ball Winner unchecked on
+		// the special skills page, then B and A on the exit popup. After a restart he has Command
+		// alone.
+		[Fact]
+		public void AnUncheckedSkillIsNotSavedOnThePlayer()
+		{
+			Hub();
+			SquadScreen();
+			world.Push(RUGBY_SCREENS.SquadsHub);
+			world.Choose(RUGBY_SCREENS.SquadsHub, "editPlayerButton");
+			TeamData team = PickTeam();
+			PlayerData player = FrontEndDataManager.GetInstance().GetTeamData(team.id).Roster[7].player;
+			Assert.Equal((int)SquadManagementHelper.PlayerStatsEnum.Command, player.Skill1.skillId);
+			Assert.Equal((int)SquadManagementHelper.PlayerStatsEnum.BallWinner, player.Skill2.skillId);
+
+			// The skills page lists the skills in id order: Ball Winner is the tenth row.
+			for (int i = 0; i < 7; i++)
+			{
+				world.Move(-Vector2.up);
+				FrontEndWorld.Frames(5);
+			}
+			world.Press(InputType.aButton);
+			world.Press(InputType.l1);
+			for (int i = 0; i < 9; i++)
+			{
+				world.Move(-Vector2.up);
+				FrontEndWorld.Frames(5);
+			}
+			world.Press(InputType.aButton);
+			world.Press(InputType.bButton);
+			world.Press(InputType.bButton);
+			Assert.True(GenericPopUpViewController.IsPopupShowing("STR_POPUP_EDITPLAYER_EXITCONFIRM"));
+			world.Press(InputType.aButton);
+			EngineHost.Run(2f);
+
+			world.LoadRoster();
+			PlayerData saved = FrontEndDataManager.GetInstance().GetTeamData(team.id).Roster[7].player;
+			Assert.Equal(player.id, saved.id);
+			Assert.Equal(new[] { (int)SquadManagementHelper.PlayerStatsEnum.Command, 0, 0 }, new[] { saved.Skill1.skillId, saved.Skill2.skillId, saved.Skill3.skillId });
+		}
 	}
 }

@@ -1070,7 +1070,7 @@ namespace PELRILOR.Rugby.Menu
 			}
 
 			// Skills are written in the order they were chosen. The first chosen skill goes to
-			// Skill1, and so on, up to three.
+			// Skill1, and so on, up to three; a slot past the chosen skills is emptied (id 0).
 			SquadManagementHelper.PlayerStatsEnum[] skills = playerskills.ToArray();
 			if(skills.Length > 0)
 			{
@@ -1078,17 +1078,29 @@ namespace PELRILOR.Rugby.Menu
 				skill1.skillId = (int)skills[0];
 				player1TeamLinkData.player.Skill1 = skill1;
 			}
+			else
+			{
+				player1TeamLinkData.player.Skill1 = new Skill();
+			}
 			if(skills.Length > 1)
 			{
 				Skill skill2 = new Skill();
 				skill2.skillId = (int)skills[1];
 				player1TeamLinkData.player.Skill2 = skill2;
 			}
+			else
+			{
+				player1TeamLinkData.player.Skill2 = new Skill();
+			}
 			if(skills.Length > 2)
 			{
 				Skill skill3 = new Skill();
 				skill3.skillId = (int)skills[2];
 				player1TeamLinkData.player.Skill3 = skill3;
+			}
+			else
+			{
+				player1TeamLinkData.player.Skill3 = new Skill();
 			}
 		}
 
