@@ -176,6 +176,31 @@ namespace Tests.FrontEnd
 			Assert.Equal(100, saved.Attributes.Speed);
 		}
 
+		// Edit player: a first name of two words typed and committed, then B and A on the exit popup.
+		// After a restart the player reads back with both words and the space between them.
+		[Fact]
+		public void ATypedNameKeepsItsSpaces()
+		{
+			Hub();
+			SquadScreen();
+			world.Push(RUGBY_SCREENS.SquadsHub);
+			world.Choose(RUGBY_SCREENS.SquadsHub, "editPlayerButton");
+			TeamData team = PickTeam();
+
+			world.Press(InputType.aButton);
+			world.Press(InputType.aButton);
+			world.Top<SquadManagementViewController>().RightPanel.GetComponentInChildren<TextInputManager>().TextInput.value = "Jean Marc";
+			world.Press(InputType.aButton);
+			world.Press(InputType.bButton);
+			world.Press(InputType.bButton);
+			Assert.True(GenericPopUpViewController.IsPopupShowing("STR_POPUP_EDITPLAYER_EXITCONFIRM"));
+			world.Press(InputType.aButton);
+			EngineHost.Run(2f);
+
+			world.LoadRoster();
+			Assert.Equal("Jean Marc", FrontEndDataManager.GetInstance().GetTeamData(team.id).Roster[0].player.PlayerBio.FirstName);
+		}
+
 		// Edit player: the eighth player, with Command and Ball Winner, has Ball Winner unchecked on
 		// the special skills page, then B and A on the exit popup. After a restart he has Command
 		// alone.

@@ -115,12 +115,12 @@ namespace PELRILOR.Rugby
 
 		bool IsValidCharacter(char c)
 		{
-			// Keep only Latin letters (including accented ones)
+			// Keep only Latin letters (including accented ones), digits and spaces
 			int value = (int)c;
 			// 65-122 covers 'A' to 'z', including the six symbols between them. 192-383 are
-			// accented Latin letters, with 247 excluded. Digits and spaces are dropped, so "Team
-			// 7" becomes "Team".
-			return ((value >= 65 && value <= 122) || (value >= 192 && value <= 383)) && value != 247;
+			// accented Latin letters, with 247 excluded. 48-57 are the digits and 32 the space, so
+			// "Team 7" stays "Team 7".
+			return ((value >= 65 && value <= 122) || (value >= 192 && value <= 383) || (value >= 48 && value <= 57) || value == 32) && value != 247;
 		}
 	}
 }
