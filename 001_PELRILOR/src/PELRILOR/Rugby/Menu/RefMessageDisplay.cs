@@ -160,13 +160,17 @@ namespace PELRILOR.Rugby.Menu
 
         /// <summary>
         /// If a message is current, the new one becomes the only queued item and the current
-        /// message's hide tweens play.
+        /// message's hide tweens play. Otherwise the new one is shown at once.
         /// </summary>
         public void ShowImmediateMessage(RefereeMessage newMessage)
         {
+            bool bumpCurrent = IsShowingMessage;
             ClearPendingMessages();
             AddNewRefereeMessage(newMessage);
-            SetEnabled(false);
+            if (bumpCurrent)
+            {
+                SetEnabled(false);
+            }
         }
 
         public void SetRefereeMessage(RefereeMessage message)
