@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.Menu;
@@ -119,6 +120,29 @@ namespace Tests.FrontEnd
 			Assert.Same(second, friendly.homeTeam);
 			world.Move(-Vector2.up, InputType.analogStickOne);
 			Assert.NotSame(second, friendly.homeTeam);
+		}
+
+		// The friendly screen opened while the roster loads (a team a frame), with international
+		// teams in but no Aviva team yet, the first league of the list: the screen starts with no
+		// teams shown and without an exception.
+		[Fact]
+		public void OpenedWhileTheTeamsLoadItStartsWithoutAnException()
+		{
+			StartFriendly();
+			FrontEndDataManager frontEnd = FrontEndDataManager.GetInstance();
+			frontEnd.SetupProfileAndRoster(true);
+			for (int i = 0; i < 600 && (frontEnd.GetTeamDataListForLeague(TeamData.LeagueInformation.AVIVA).Count > 0 || frontEnd.GetTeamDataListForLeague(TeamData.LeagueInformation.INTERNATIONAL).Count == 0); i++)
+			{
+				EngineHost.Frame();
+			}
+			List<string> exceptions = new List<string>();
+			Application.RegisterLogCallback((condition, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(condition); });
+			world.Push(RUGBY_SCREENS.FriendlyMatch);
+			Application.RegisterLogCallback(null);
+			Assert.Empty(frontEnd.GetTeamDataListForLeague(TeamData.LeagueInformation.AVIVA));
+			Assert.Equal(RUGBY_SCREENS.FriendlyMatch, world.Stack.GetTopScreen());
+			Assert.Null(world.Top<FriendlyMatchViewController>().homeTeam);
+			Assert.Empty(exceptions);
 		}
 	}
 }

@@ -227,13 +227,14 @@ namespace PELRILOR.Rugby.Menu
 				{
 					// The last match wins when an id appears in more than one league. Because of
 					// the else-if, the away indexes are never updated from an entry whose id
-					// equals the home team's.
-					if (teamsLists[a].TeamDataList[b].id == homeTeam.id)
+					// equals the home team's. A side left without a team (a blank list at Init)
+					// keeps its indexes.
+					if (homeTeam != null && teamsLists[a].TeamDataList[b].id == homeTeam.id)
 					{
 						team1CurrentLeagueIndex = a;
 						team1CurrentTeamIndex = b;
 					}
-					else if (teamsLists[a].TeamDataList[b].id == awayTeam.id)
+					else if (awayTeam != null && teamsLists[a].TeamDataList[b].id == awayTeam.id)
 					{
 						team2CurrentLeagueIndex = a;
 						team2CurrentTeamIndex = b;
