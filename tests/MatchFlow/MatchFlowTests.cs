@@ -333,6 +333,23 @@ namespace Tests.MatchFlow
 			}
 		}
 
+		// The fly half has stood in for the full back, who has since joined the support line:
+		// free again in open play, the full back takes his role back and leaves that line.
+		[Fact]
+		public void OriginalFullbackTakesHisRoleBackAndLeavesTheSupportLine()
+		{
+			using (MatchWorld world = MatchWorld.Start())
+			{
+				Team team = world.KickOff().Team;
+				Player fullBack = team.GetPlayerByOriginalRole(PlayerRole.FullBack);
+				team.SwapRole(fullBack, team.GetPlayerByOriginalRole(PlayerRole.FlyHalf));
+				team.Passline.AddSupportPlayerToEnd(fullBack, 1);
+				world.Frame();
+				Assert.Equal(PlayerRole.FullBack, fullBack.CurrentRole);
+				Assert.False(team.Passline.IsIncluded(fullBack));
+			}
+		}
+
 		// Frames are recorded during play and the instant replay after a try plays them back.
 		[Fact]
 		public void InstantReplayAfterATry()

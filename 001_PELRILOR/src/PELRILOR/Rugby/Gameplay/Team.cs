@@ -2323,11 +2323,11 @@ namespace PELRILOR.Rugby.Gameplay
                     {
                         if (isInSupportLine)
                         {
-                            Passline.RemovePasslinePlayer(passlinePlayerIndex);
+                            Passline.RemoveSupportPlayer(passlinePlayerIndex);
                         }
                         else
                         {
-                            Passline.RemoveSupportPlayer(passlinePlayerIndex);
+                            Passline.RemovePasslinePlayer(passlinePlayerIndex);
                         }
                     }
                     // Silly check, but the player shouldn't in the wall, in defense.
