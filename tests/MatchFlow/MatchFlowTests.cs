@@ -350,6 +350,27 @@ namespace Tests.MatchFlow
 			}
 		}
 
+		// The full back is tackled into a ruck and the fly half beside him joins it: the outside
+		// centre, in the support line, takes the full back's role and leaves that line.
+		[Fact]
+		public void OutsideCentreReplacingTheFullbackLeavesTheSupportLine()
+		{
+			using (MatchWorld world = MatchWorld.Start())
+			{
+				world.KickOff();
+				Team team = world.Home;
+				Player fullBack = team.GetPlayerByOriginalRole(PlayerRole.FullBack);
+				Player outsideCentre = team.GetPlayerByOriginalRole(PlayerRole.OutsideCentre);
+				MatchWorld.Place(team.GetPlayerByOriginalRole(PlayerRole.FlyHalf), fullBack.Position + Vector3.right);
+				world.Ball.SetHeldOverride(fullBack);
+				fullBack.RuckLogic.TackleeFormRuck();
+				team.Passline.AddSupportPlayerToEnd(outsideCentre, 1);
+				world.Frame();
+				Assert.Equal(PlayerRole.FullBack, outsideCentre.CurrentRole);
+				Assert.False(team.Passline.IsIncluded(outsideCentre));
+			}
+		}
+
 		// Frames are recorded during play and the instant replay after a try plays them back.
 		[Fact]
 		public void InstantReplayAfterATry()

@@ -2395,11 +2395,11 @@ namespace PELRILOR.Rugby.Gameplay
                     {
                         if (isInSupportLine)
                         {
-                            Passline.RemovePasslinePlayer(passlinePlayerIndex);
+                            Passline.RemoveSupportPlayer(passlinePlayerIndex);
                         }
                         else
                         {
-                            Passline.RemoveSupportPlayer(passlinePlayerIndex);
+                            Passline.RemovePasslinePlayer(passlinePlayerIndex);
                         }
                     }
 
