@@ -1,6 +1,7 @@
 using System.Linq;
 using PELRILOR;
 using PELRILOR.Rugby;
+using PELRILOR.Rugby.AnimationTagging;
 using PELRILOR.Rugby.GameEvents;
 using PELRILOR.Rugby.Gameplay;
 using Tests.AI;
@@ -349,6 +350,58 @@ namespace Tests.SetPieces
 				home.GetPlayerByCurrentRole(PlayerRole.RightWing).HoldBall(false);
 				world.RunUntil(() => referee.State == Referee.GameState.OpenPlay);
 				Assert.Equal(LineoutState.Finished, Lineout.GetInstance().State);
+			}
+		}
+
+		// The scene's tags with the two of the quick throw to self, in the order of their stamps
+		// (0.6 s apart); the first marks the hands 1.5 m ahead at 1.2 m.
+		static void SelfPassTags(MatchWorld world)
+		{
+			AnimationTag[] tags = AnimationTagCollection.instance.GetComponentsInChildren<AnimationTag>();
+			MatchWorld.Add<AnimationTagCollection>("AnimationTags", collection =>
+			{
+				foreach (AnimationTag tag in tags)
+				{
+					tag.transform.parent = collection.transform;
+				}
+				for (int i = 0; i < 2; i++)
+				{
+					GameObject go = new GameObject("SelfPass" + i);
+					go.transform.parent = collection.transform;
+					go.transform.position = i == 0 ? new Vector3(0f, 1.2f, 1.5f) : Vector3.zero;
+					AnimationTag tag = go.AddComponent<AnimationTag>();
+					tag.Category = "Lineout";
+					tag.State = "Lineout.SelfPassNoPickUp";
+					tag.ClipLength = 1.5f;
+					tag.TimeStamp = i == 0 ? 0.2f : 0.6f;
+				}
+			});
+		}
+
+		// A quick lineout taken to self: the clip lets the ball go and it flies to where his
+		// hands take it again.
+		[Fact]
+		public void QuickLineoutToSelfThrowsTheBallToWhereHeCatchesIt()
+		{
+			using (MatchWorld world = MatchWorld.Start(scene: SelfPassTags))
+			{
+				Referee referee = world.Referee;
+				Player taker = referee.HomeTeam.GetPlayerByCurrentRole(PlayerRole.LeftWing);
+				referee.HomeTeam.QuickLineoutTaker = taker;
+				taker.HoldBall(false);
+				Lineout.GetInstance().SetupLineout();
+				referee.SetupQuickLineout();
+				taker.SetAction(taker.LineoutLogic.QuickLineoutToSelf());
+				world.Frames(2, taker);
+				Vector3 grab = taker.Position + taker.Forward * 1.5f + Vector3.up * 1.2f;
+				taker.ShouldReleaseBall = true;
+				float closest = float.MaxValue;
+				for (int i = 0; i < 30; i++)
+				{
+					world.Frames(1, taker);
+					closest = Mathf.Min(closest, world.Ball.Position.DistXZ(grab));
+				}
+				Assert.True(closest < 0.3f, "the ball came within " + closest + " m of his hands");
 			}
 		}
 	}

@@ -428,8 +428,8 @@ namespace PELRILOR.Rugby.Gameplay
 			var lineoutTags = AnimationTagging.AnimationTagCollection.instance.GetTagList(PlayerAnimator.Lineout);
 			if (lineoutTags != null)
 			{
-				// Collects the tags of the no-pick-up self pass state. tags[0] is the later stamp,
-				// so tags[0] minus tags[1] gives seconds.
+				// Collects the tags of the no-pick-up self pass state. tags[1] is the later stamp,
+				// so tags[1] minus tags[0] gives seconds.
 				var tags = new AnimationTagging.IAnimationTag[2];
 				int index = 0;
 				for (int i = 0; i < lineoutTags.Count; ++i)
@@ -455,7 +455,7 @@ namespace PELRILOR.Rugby.Gameplay
 					// Calculate flat speed to reach grab point. Time to contact will always be greater than 0
 
 					// The stamps will always be in ascending order
-					var timeToContact = tags[0].Length * tags[0].NormalizedTimeStamp - tags[1].Length * tags[1].NormalizedTimeStamp;
+					var timeToContact = tags[1].Length * tags[1].NormalizedTimeStamp - tags[0].Length * tags[0].NormalizedTimeStamp;
 
 					// A flat speed that ignores height: XZ distance over time to contact. For
 					// example, 3 m over 0.5 s gives 6 m/s.
