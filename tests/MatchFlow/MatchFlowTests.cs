@@ -1,3 +1,4 @@
+using System.Linq;
 using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
@@ -68,8 +69,8 @@ namespace Tests.MatchFlow
 		}
 
 		// The period's kick-off is gathered and play goes on until the clock has run out; then the
-		// carrier steps into touch, and that stoppage ends the period.
-		internal static void PlayOutThePeriod(MatchWorld world)
+		// carrier steps into touch, and that stoppage ends the period. Gives the carrier.
+		internal static Player PlayOutThePeriod(MatchWorld world)
 		{
 			Referee referee = world.Referee;
 			world.KickOff();
@@ -77,6 +78,7 @@ namespace Tests.MatchFlow
 			world.RunUntil(() => referee.MatchClock.InExtraTime, 1200);
 			MatchWorld.Place(carrier, new Vector3(33f, 0f, carrier.Position.z));
 			world.RunUntil(() => referee.MatchClock.HalfSignaled, 120);
+			return carrier;
 		}
 
 		[Fact]
@@ -330,6 +332,23 @@ namespace Tests.MatchFlow
 				referee.CheckInjuriesAndCards();
 				referee.CheckSubstitutions();
 				Assert.NotEqual(injuredId, referee.HomeTeam.Players[3].PlayerId);
+			}
+		}
+
+		// When the half ends the players (but the carrier the test put in touch) walk off to their
+		// end-of-half spots.
+		[Fact]
+		public void PlayersHeadForTheirEndOfHalfSpotsWhenTheHalfEnds()
+		{
+			using (MatchWorld world = MatchWorld.Start())
+			{
+				Player carrier = PlayOutThePeriod(world);
+				world.RunUntil(() => world.Referee.State == Referee.GameState.Halftime);
+				world.Frames(30);
+				foreach (Player player in world.Home.Players.Concat(world.Away.Players).Where(p => p != carrier))
+				{
+					Assert.True(player.MovementLogic.Target.FlatEquals(player.EndOfHalfLogic.EndOfHalfPosition, 0.01f), player.name + " heads for " + player.MovementLogic.Target);
+				}
 			}
 		}
 

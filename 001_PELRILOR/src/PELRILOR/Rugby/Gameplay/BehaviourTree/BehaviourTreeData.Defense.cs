@@ -395,7 +395,7 @@ namespace PELRILOR.Rugby.Gameplay.BehaviourTree
                     }
                     return 0f;
                 },
-                Action = (ctxt, args) => ctxt.Player.EndOfHalfLogic.MoveToEndOfGamePosition(),
+                Action = (ctxt, args) => ctxt.Player.EndOfHalfLogic.MoveToEndOfHalfPosition(),
                 FinalAction = (plyr) => plyr.MovementLogic.EnablePathfinding()
             };
 
