@@ -260,10 +260,9 @@ namespace PELRILOR.Rugby.Gameplay
                     playerData.Attributes.Speed = Random.Range(MovementTunables.GetInstance().ForwardsSpeedAttMin, MovementTunables.GetInstance().ForwardsSpeedAttMax);
                     playerData.Attributes.Acceleration = Random.Range(MovementTunables.GetInstance().ForwardsAccelerationAttMin, MovementTunables.GetInstance().ForwardsAccelerationAttMax);
                     break;
-                // These two roles draw from the Wingers ranges, not the Backs ranges used by the
-                // default branch.
-                case PlayerRole.FlyHalf:
-                case PlayerRole.OutsideCentre:
+                // Wingers
+                case PlayerRole.LeftWing:
+                case PlayerRole.RightWing:
                     playerData.Attributes.Speed = Random.Range(MovementTunables.GetInstance().WingersSpeedAttMin, MovementTunables.GetInstance().WingersSpeedAttMax);
                     playerData.Attributes.Acceleration = Random.Range(MovementTunables.GetInstance().WingersAccelerationAttMin, MovementTunables.GetInstance().WingersAccelerationAttMax);
                     break;
