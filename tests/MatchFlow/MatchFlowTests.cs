@@ -1,3 +1,4 @@
+using System.Linq;
 using PELRILOR;
 using PELRILOR.Rugby;
 using PELRILOR.Rugby.GameEvents;
@@ -68,8 +69,8 @@ namespace Tests.MatchFlow
 		}
 
 		// The period's kick-off is gathered and play goes on until the clock has run out; then the
-		// carrier steps into touch, and that stoppage ends the period.
-		internal static void PlayOutThePeriod(MatchWorld world)
+		// carrier steps into touch, and that stoppage ends the period. Gives the carrier.
+		internal static Player PlayOutThePeriod(MatchWorld world)
 		{
 			Referee referee = world.Referee;
 			world.KickOff();
@@ -77,6 +78,7 @@ namespace Tests.MatchFlow
 			world.RunUntil(() => referee.MatchClock.InExtraTime, 1200);
 			MatchWorld.Place(carrier, new Vector3(33f, 0f, carrier.Position.z));
 			world.RunUntil(() => referee.MatchClock.HalfSignaled, 120);
+			return carrier;
 		}
 
 		[Fact]
@@ -330,6 +332,61 @@ namespace Tests.MatchFlow
 				referee.CheckInjuriesAndCards();
 				referee.CheckSubstitutions();
 				Assert.NotEqual(injuredId, referee.HomeTeam.Players[3].PlayerId);
+			}
+		}
+
+		// When the half ends the players (but the carrier the test put in touch) walk off to their
+		// end-of-half spots.
+		[Fact]
+		public void PlayersHeadForTheirEndOfHalfSpotsWhenTheHalfEnds()
+		{
+			using (MatchWorld world = MatchWorld.Start())
+			{
+				Player carrier = PlayOutThePeriod(world);
+				world.RunUntil(() => world.Referee.State == Referee.GameState.Halftime);
+				world.Frames(30);
+				foreach (Player player in world.Home.Players.Concat(world.Away.Players).Where(p => p != carrier))
+				{
+					Assert.True(player.MovementLogic.Target.FlatEquals(player.EndOfHalfLogic.EndOfHalfPosition, 0.01f), player.name + " heads for " + player.MovementLogic.Target);
+				}
+			}
+		}
+
+		// The fly half has stood in for the full back, who has since joined the support line:
+		// free again in open play, the full back takes his role back and leaves that line.
+		[Fact]
+		public void OriginalFullbackTakesHisRoleBackAndLeavesTheSupportLine()
+		{
+			using (MatchWorld world = MatchWorld.Start())
+			{
+				Team team = world.KickOff().Team;
+				Player fullBack = team.GetPlayerByOriginalRole(PlayerRole.FullBack);
+				team.SwapRole(fullBack, team.GetPlayerByOriginalRole(PlayerRole.FlyHalf));
+				team.Passline.AddSupportPlayerToEnd(fullBack, 1);
+				world.Frame();
+				Assert.Equal(PlayerRole.FullBack, fullBack.CurrentRole);
+				Assert.False(team.Passline.IsIncluded(fullBack));
+			}
+		}
+
+		// The full back is tackled into a ruck and the fly half beside him joins it: the outside
+		// centre, in the support line, takes the full back's role and leaves that line.
+		[Fact]
+		public void OutsideCentreReplacingTheFullbackLeavesTheSupportLine()
+		{
+			using (MatchWorld world = MatchWorld.Start())
+			{
+				world.KickOff();
+				Team team = world.Home;
+				Player fullBack = team.GetPlayerByOriginalRole(PlayerRole.FullBack);
+				Player outsideCentre = team.GetPlayerByOriginalRole(PlayerRole.OutsideCentre);
+				MatchWorld.Place(team.GetPlayerByOriginalRole(PlayerRole.FlyHalf), fullBack.Position + Vector3.right);
+				world.Ball.SetHeldOverride(fullBack);
+				fullBack.RuckLogic.TackleeFormRuck();
+				team.Passline.AddSupportPlayerToEnd(outsideCentre, 1);
+				world.Frame();
+				Assert.Equal(PlayerRole.FullBack, outsideCentre.CurrentRole);
+				Assert.False(team.Passline.IsIncluded(outsideCentre));
 			}
 		}
 
