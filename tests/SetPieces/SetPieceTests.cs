@@ -354,7 +354,7 @@ namespace Tests.SetPieces
 		}
 
 		// The scene's tags with the two of the quick throw to self, in the order of their stamps
-		// (0.6 s apart); the first marks the hands 1.5 m ahead at 1.2 m.
+		// (0.6 s apart); the second, the grab, marks the hands 1.5 m ahead at 1.2 m.
 		static void SelfPassTags(MatchWorld world)
 		{
 			AnimationTag[] tags = AnimationTagCollection.instance.GetComponentsInChildren<AnimationTag>();
@@ -368,7 +368,7 @@ namespace Tests.SetPieces
 				{
 					GameObject go = new GameObject("SelfPass" + i);
 					go.transform.parent = collection.transform;
-					go.transform.position = i == 0 ? new Vector3(0f, 1.2f, 1.5f) : Vector3.zero;
+					go.transform.position = i == 1 ? new Vector3(0f, 1.2f, 1.5f) : Vector3.zero;
 					AnimationTag tag = go.AddComponent<AnimationTag>();
 					tag.Category = "Lineout";
 					tag.State = "Lineout.SelfPassNoPickUp";

@@ -428,8 +428,8 @@ namespace PELRILOR.Rugby.Gameplay
 			var lineoutTags = AnimationTagging.AnimationTagCollection.instance.GetTagList(PlayerAnimator.Lineout);
 			if (lineoutTags != null)
 			{
-				// Collects the tags of the no-pick-up self pass state. tags[1] is the later stamp,
-				// so tags[1] minus tags[0] gives seconds.
+				// Collects the tags of the no-pick-up self pass state. tags[1] is the later stamp, the
+				// grab, so tags[1] minus tags[0] gives seconds.
 				var tags = new AnimationTagging.IAnimationTag[2];
 				int index = 0;
 				for (int i = 0; i < lineoutTags.Count; ++i)
@@ -449,7 +449,7 @@ namespace PELRILOR.Rugby.Gameplay
 					Quaternion tagRotation = Quaternion.Euler(new Vector3(0f, tagAngle, 0.0f));
 
 					// Work out grab point
-					Vector3 grabOffset = tagRotation * (tags[0].Transform.position + (tags[0].rootPosition - tags[1].rootPosition));
+					Vector3 grabOffset = tagRotation * (tags[1].Transform.position + (tags[1].rootPosition - tags[0].rootPosition));
 					Vector3 grabPoint = new Vector3(Player.Position.x, 0, Player.Position.z) + grabOffset;
 
 					// Calculate flat speed to reach grab point. Time to contact will always be greater than 0
