@@ -27,6 +27,27 @@ namespace Tests.FrontEnd
 			return team;
 		}
 
+		// The hub's edit player button and the team picked: the squad screen opens on that team.
+		TeamData EditPlayer()
+		{
+			Hub();
+			SquadScreen();
+			world.Push(RUGBY_SCREENS.SquadsHub);
+			world.Choose(RUGBY_SCREENS.SquadsHub, "editPlayerButton");
+			return PickTeam();
+		}
+
+		// B twice, then A on the exit popup (confirm changes and exit): back at the team selector.
+		void SaveThroughTheExitPopup()
+		{
+			world.Press(InputType.bButton);
+			world.Press(InputType.bButton);
+			Assert.True(GenericPopUpViewController.IsPopupShowing("STR_POPUP_EDITPLAYER_EXITCONFIRM"));
+			world.Press(InputType.aButton);
+			EngineHost.Run(2f);
+			Assert.Equal(RUGBY_SCREENS.TeamSelector, world.Stack.GetTopScreen());
+		}
+
 		// The squads hub over the roster, with the popup and the team selector it opens.
 		void Hub()
 		{
@@ -131,11 +152,7 @@ namespace Tests.FrontEnd
 		[Fact]
 		public void AnEditedPlayerIsSavedThroughTheExitPopup()
 		{
-			Hub();
-			SquadScreen();
-			world.Push(RUGBY_SCREENS.SquadsHub);
-			world.Choose(RUGBY_SCREENS.SquadsHub, "editPlayerButton");
-			TeamData team = PickTeam();
+			TeamData team = EditPlayer();
 			Assert.Equal(RUGBY_SCREENS.SquadManagement, world.Stack.GetTopScreen());
 			PlayerData player = FrontEndDataManager.GetInstance().GetTeamData(team.id).Roster[0].player;
 			Assert.Equal(0, player.PlayerBio.Position2.id);
@@ -160,12 +177,7 @@ namespace Tests.FrontEnd
 				world.Stack.GUIControl.SendInput(new InputData { type = InputType.dPad, axis = right, oldAxis = i == 0 ? Vector2.zero : right });
 				EngineHost.Frame();
 			}
-			world.Press(InputType.bButton);
-			world.Press(InputType.bButton);
-			Assert.True(GenericPopUpViewController.IsPopupShowing("STR_POPUP_EDITPLAYER_EXITCONFIRM"));
-			world.Press(InputType.aButton);
-			EngineHost.Run(2f);
-			Assert.Equal(RUGBY_SCREENS.TeamSelector, world.Stack.GetTopScreen());
+			SaveThroughTheExitPopup();
 
 			world.LoadRoster();
 			PlayerData saved = FrontEndDataManager.GetInstance().GetTeamData(team.id).Roster[0].player;
@@ -181,21 +193,13 @@ namespace Tests.FrontEnd
 		[Fact]
 		public void ATypedNameKeepsItsSpaces()
 		{
-			Hub();
-			SquadScreen();
-			world.Push(RUGBY_SCREENS.SquadsHub);
-			world.Choose(RUGBY_SCREENS.SquadsHub, "editPlayerButton");
-			TeamData team = PickTeam();
+			TeamData team = EditPlayer();
 
 			world.Press(InputType.aButton);
 			world.Press(InputType.aButton);
 			world.Top<SquadManagementViewController>().RightPanel.GetComponentInChildren<TextInputManager>().TextInput.value = "Jean Marc";
 			world.Press(InputType.aButton);
-			world.Press(InputType.bButton);
-			world.Press(InputType.bButton);
-			Assert.True(GenericPopUpViewController.IsPopupShowing("STR_POPUP_EDITPLAYER_EXITCONFIRM"));
-			world.Press(InputType.aButton);
-			EngineHost.Run(2f);
+			SaveThroughTheExitPopup();
 
 			world.LoadRoster();
 			Assert.Equal("Jean Marc", FrontEndDataManager.GetInstance().GetTeamData(team.id).Roster[0].player.PlayerBio.FirstName);
@@ -207,11 +211,7 @@ namespace Tests.FrontEnd
 		[Fact]
 		public void AnUncheckedSkillIsNotSavedOnThePlayer()
 		{
-			Hub();
-			SquadScreen();
-			world.Push(RUGBY_SCREENS.SquadsHub);
-			world.Choose(RUGBY_SCREENS.SquadsHub, "editPlayerButton");
-			TeamData team = PickTeam();
+			TeamData team = EditPlayer();
 			PlayerData player = FrontEndDataManager.GetInstance().GetTeamData(team.id).Roster[7].player;
 			Assert.Equal((int)SquadManagementHelper.PlayerStatsEnum.Command, player.Skill1.skillId);
 			Assert.Equal((int)SquadManagementHelper.PlayerStatsEnum.BallWinner, player.Skill2.skillId);
@@ -230,11 +230,7 @@ namespace Tests.FrontEnd
 				FrontEndWorld.Frames(5);
 			}
 			world.Press(InputType.aButton);
-			world.Press(InputType.bButton);
-			world.Press(InputType.bButton);
-			Assert.True(GenericPopUpViewController.IsPopupShowing("STR_POPUP_EDITPLAYER_EXITCONFIRM"));
-			world.Press(InputType.aButton);
-			EngineHost.Run(2f);
+			SaveThroughTheExitPopup();
 
 			world.LoadRoster();
 			PlayerData saved = FrontEndDataManager.GetInstance().GetTeamData(team.id).Roster[7].player;
